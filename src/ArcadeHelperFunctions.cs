@@ -1,0 +1,358 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using System.IO;
+using System;
+using UnityEngine.Events;
+using UnityEngine.AddressableAssets;
+using UnityEngine.ResourceManagement.AsyncOperations;
+
+public static class ArcadeHelperFunctions
+{
+    public const string ArcadeFilesIdentifier = "A";
+    public static int TotalRanksCount { get; set; }
+    public static bool ArcadeFilesParsed { get; set; }
+    public static float ArcadeModeProgress { get; set; }
+    static string ArcadeProgressString { get; set; } = string.Empty;
+
+    static byte[] ArcadeHolder = new byte[0];
+
+    static System.Globalization.CultureInfo ConversionNumberStyles = new System.Globalization.CultureInfo("en-US");
+
+    static ArcadeLevel[] Progression;
+
+    public static byte[] RetrieveArcadeBytes()
+    {
+        return ArcadeHolder;
+    }
+
+    static void CalculateModeProgress(int CurrentRank, int CurrentProgress)
+    {
+        int RankFloor = Mathf.FloorToInt((CurrentRank + 1) / 5.0f) * 5;
+        float Completed = 0;
+        float Max = 0;
+
+        ArcadeModeProgress = RankFloor / (float)Progression.Length;
+
+        if (RankFloor + 5 > Progression.Length)
+        {
+            ArcadeModeProgress = 1;
+
+            return;
+        }
+
+        RankFloor--;
+
+        for (int i = 0; i < 5; i++)
+        {
+            if (RankFloor + i < 0)
+            {
+
+                continue;
+            }
+
+            Max += Progression[RankFloor + i].ProgressCount;
+
+            if (RankFloor + i < CurrentRank)
+            {
+                Completed = Max;
+            }
+            else if (RankFloor + i == CurrentRank)
+            {
+                Completed += CurrentProgress;
+            }
+        }
+
+        ArcadeModeProgress += 0.25f * (Completed / Max);
+    }
+
+    public static void PopulateArcadeHolder(byte[] BytesInput)
+    {
+        ArcadeHolder = BytesInput;
+    }
+
+    public static int[] TranslateArcadeString()
+    {
+        if (!ArcadeFilesParsed)
+        {
+
+            return null;
+        }
+
+        int[] RetrievedProgression = new int[5];
+
+        ParseArcadeProgressHolder();
+
+        for (int i = 0; i < Progression.Length; i++)
+        {
+            for (int j = 0; j <= Progression[i].ProgressCount; j++)
+            {
+                if (GenerateArcadeString(i, j) == ArcadeProgressString)
+                {
+                    RetrievedProgression[0] = i;
+                    RetrievedProgression[1] = j;
+                    RetrievedProgression[2] = Progression[i].ProgressCount;
+                    RetrievedProgression[3] = Progression[i].Marbles;
+                    RetrievedProgression[4] = Progression[i].Seconds;
+
+                    CalculateModeProgress(i, j);
+
+                    return RetrievedProgression;
+                }
+            }
+        }
+
+        return RetrievedProgression;
+    }
+
+    public static string GenerateArcadeString(int Index, int Progress)
+    {
+        return SharedFunctions.GetHashedString("Index" + Index + "Progress" + Progress);
+    }
+
+    public static IEnumerator DelayedArcadeLevelsLoad(UnityAction Finish)
+    {
+        if (Progression == null)
+        {
+            AsyncOperationHandle<TextAsset> Holder = Addressables.LoadAssetAsync<TextAsset>("ArcadeLevels");
+            yield return Holder;
+
+            if (Holder.Status == AsyncOperationStatus.Succeeded)
+            {
+                ParseArcadeLevelsFile(Holder.Result);
+                ParseArcadeProgressHolder();
+                ArcadeFilesParsed = true;
+
+                Addressables.Release(Holder);
+                Finish();
+            }
+        }
+    }
+
+    static void ParseArcadeLevelsFile(TextAsset TextAssetInput)
+    {
+        List<ArcadeLevel> PopulatedProgression = new();
+
+        foreach (string LevelsString in TextAssetInput.text.Split('\n'))
+        {
+            string[] SplitString = LevelsString.Split('\t');
+
+            if (SplitString[0] != string.Empty)
+            {
+
+                ArcadeLevel TemporaryProgression = new()
+                {
+                    Index = int.Parse(SplitString[0], ConversionNumberStyles),
+                    ProgressCount = int.Parse(SplitString[1], ConversionNumberStyles),
+                    Marbles = int.Parse(SplitString[2], ConversionNumberStyles),
+                    Seconds = int.Parse(SplitString[3], ConversionNumberStyles),
+                    WinBonus = int.Parse(SplitString[4], ConversionNumberStyles),
+                    TimeBonus = float.Parse($"{SplitString[5][..(SplitString[5].Length - 1)]}", ConversionNumberStyles),
+                };
+
+                PopulatedProgression.Add(TemporaryProgression);
+            }
+        }
+
+        Progression = PopulatedProgression.ToArray();
+        TotalRanksCount = PopulatedProgression.Count;
+    }
+
+    public static void ParseArcadeProgressHolder()
+    {
+        try
+        {
+            if (ArcadeHolder.Length != 0)
+            {
+                BinaryReader ProgressReader = new BinaryReader(new MemoryStream(ArcadeHolder));
+
+                ProgressReader.ReadString();
+
+                long Length = ProgressReader.BaseStream.Length;
+
+                while (ProgressReader.BaseStream.Position != Length)
+                {
+                    ArcadeProgressString = ProgressReader.ReadString();
+                }
+            }
+            else
+            {
+                _ = SharedFunctions.ReadLocalAggregatedProgressFile();
+
+                BinaryReader ProgressReader = new BinaryReader(new MemoryStream(ArcadeHolder));
+
+                ProgressReader.ReadString();
+
+                long Length = ProgressReader.BaseStream.Length;
+
+                while (ProgressReader.BaseStream.Position != Length)
+                {
+                    ArcadeProgressString = ProgressReader.ReadString();
+                }
+            }
+        }
+        catch (Exception e)
+        {
+            Debug.Log("ArcadeProgressString Error: " + e);
+        }
+    }
+
+    public static MemoryStream ResetArcadeFile()
+    {
+        _ = SharedFunctions.WriteToProgressFile("arcade.bin", null, true, false);
+
+        return new MemoryStream(ArcadeHolder);
+    }
+
+    static void ResetHolderForUpdate()
+    {
+        MemoryStream ProgressStream = new MemoryStream();
+        BinaryWriter ProgressWriter = new BinaryWriter(ProgressStream);
+        ProgressWriter.Write("Do not edit this file.");
+        ArcadeHolder = ProgressStream.ToArray();
+        ProgressWriter.Close();
+        ProgressStream.Close();
+    }
+
+    public static void SetUpRankImage(UnityEngine.UI.Image ImageHolder, Sprite[] RankSprites, int RankInput, int OffsetType)
+    {
+        int RankCount = Mathf.FloorToInt(RankInput / 7);
+
+        Color FilterColor = new Color(0, 0, 0, 0);
+        int RankIndex = RankInput - (RankCount * 7);
+
+        if (RankCount == 0)
+        {
+            FilterColor = new Color(0.8f, 0.5f, 0.2f, 1.0f);
+        }
+
+        if (RankCount == 1)
+        {
+            FilterColor = new Color(1.0f, 1.0f, 1.0f, 1.0f);
+        }
+
+        if (RankCount == 2)
+        {
+            FilterColor = new Color(1.0f, 0.745f, 0.015f);
+        }
+
+        ImageHolder.color = FilterColor;
+        ImageHolder.sprite = RankSprites[RankIndex];
+
+        if (OffsetType == 0 && RankIndex > 3)
+        {
+            ImageHolder.rectTransform.anchoredPosition -= new Vector2(0, 30);
+        }
+
+        if (OffsetType == 1)
+        {
+            if (RankIndex == 0)
+            {
+                ImageHolder.transform.parent.GetComponent<RectTransform>().sizeDelta = new Vector2(300, 90);
+            }
+
+            if (RankIndex == 1)
+            {
+                ImageHolder.transform.parent.GetComponent<RectTransform>().sizeDelta = new Vector2(310, 90);
+            }
+
+            if (RankIndex == 2)
+            {
+                ImageHolder.transform.parent.GetComponent<RectTransform>().sizeDelta = new Vector2(325, 90);
+            }
+
+            if (RankIndex >= 3)
+            {
+                ImageHolder.transform.parent.GetComponent<RectTransform>().sizeDelta = new Vector2(340, 90);
+            }
+        }
+    }
+
+    static byte[] GetArcadeStringBytes(string ArcadeStringInput)
+    {
+        MemoryStream ArcadeStream = new MemoryStream();
+        BinaryWriter ArcadeBinaryWriter = new BinaryWriter(ArcadeStream);
+
+        ArcadeBinaryWriter.Write(ArcadeStringInput);
+
+        byte[] OutputReturn = ArcadeStream.ToArray();
+
+        ArcadeBinaryWriter.Close();
+        ArcadeStream.Close();
+        
+        return OutputReturn;
+    }
+
+    public static ArcadeLevel GetCurrentLevel()
+    {
+        int[] Progress = TranslateArcadeString();
+
+        return Progression[Progress[0]];
+    }
+
+    public static int UpdateArcadeProgress()
+    {
+        int[] TranslatedString = TranslateArcadeString();
+        int TempProgress = TranslatedString[1];
+        int TempIndex = TranslatedString[0];
+        int Advanced = 0;
+
+        if (TempProgress + 1 >= TranslatedString[2])
+        {
+            if (TranslatedString[0] < TotalRanksCount - 1)
+            {
+                TempIndex++;
+                TempProgress = 0;
+                Advanced = 2;
+            }
+            else if (TranslatedString[1] < TranslatedString[2])
+            {
+                TempProgress++;
+                Advanced = 1;
+            }
+        }
+        else
+        {
+            TempProgress++;
+            Advanced = 1;
+        }
+
+        AchievementControl.UnlockZ66Z1(TempIndex);
+        AchievementControl.Unlock08WIJ(TempIndex);
+        AchievementControl.Unlock25WYT(TempIndex);
+        AchievementControl.UnlockV1C6O(TempIndex);
+
+        ArcadeProgressString = GenerateArcadeString(TempIndex, TempProgress);
+
+        CalculateModeProgress(TempIndex, TempProgress);
+
+        if (Advanced != 0)
+        {
+            ResetHolderForUpdate();
+
+            _ = SharedFunctions.WriteToProgressFile("arcade.bin", GetArcadeStringBytes(ArcadeProgressString), false, true);
+        }
+
+        return Advanced;
+    }
+
+    public static float[] GetExtraCueBallsPricesForRank(int Rank)
+    {
+        float[] Prices = new float[2];
+
+        Prices[0] = Rank;
+        Prices[1] = 1;
+
+        return Prices;
+    }
+
+    public static float[] GetVictoryRewardsForRank(int Rank, int RewardsCollectedInput)
+    {
+        float[] Rewards = new float[2];
+
+        Rewards[0] = Rank * 4;
+        Rewards[1] = RewardsCollectedInput == 0 ? Mathf.Ceil(Rewards[0] / 30) : 0;
+
+        return Rewards;
+    }
+}

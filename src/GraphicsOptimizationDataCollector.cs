@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class GraphicsOptimizationDataCollector : MonoBehaviour
+{
+    private void Update()
+    {
+        Persist.GraphicsOptimizationInput.GraphicsOptimizationRepeater();
+    }
+}

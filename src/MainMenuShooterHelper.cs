@@ -1,0 +1,30 @@
+using UnityEngine; 
+
+public class MainMenuShooterHelper : MonoBehaviour
+{
+	public Rigidbody ShooterRigidbody; 
+	public SphereShadowControl SphereShadow; 
+	public MeshRenderer ShooterRenderer; 
+
+	private Vector3 DestinationPosition; 
+
+	/// <summary>
+	/// Enabling the component starts FixedUpdate. It disables itself once the rigidbody position
+	/// equals the destination.
+	/// </summary>
+	public void StartMovement(Vector3 DestinationPositionInput)
+	{
+		DestinationPosition = DestinationPositionInput; 
+		enabled = true; 
+	}
+
+	private void FixedUpdate()
+	{
+		// Each step adds DestinationPosition, scaled by frame time, to the current position.
+		ShooterRigidbody.MovePosition (ShooterRigidbody.position + DestinationPosition * Time.deltaTime); 
+		if (ShooterRigidbody.position == DestinationPosition)
+		{
+			enabled = false; 
+		}
+	}
+}

@@ -1,0 +1,48 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+/// <summary>
+/// Sends marbles leaving a wall trigger to the gameplay of the set GameType. Objects with "Rake" in
+/// their name are skipped.
+/// </summary>
+public class WallCollisionDetector : MonoBehaviour
+{
+    public string GameType;
+
+    private void OnTriggerExit(Collider ExitingObject)
+    {
+        if (Persist.PhysicsAudio != null)
+        {
+            // No wall events while collision sounds are muted, as during the tutorial.
+            if (!Persist.PhysicsAudio.BallCollisionSoundsEnabled)
+            {
+                return;
+            }
+        }
+
+        Transform GameObjectHolder = ExitingObject.transform;
+
+        if (GameObjectHolder.gameObject.layer == LayerMask.NameToLayer("Marbles"))
+        {
+            if (!GameObjectHolder.name.Contains("Rake"))
+            {
+                Rigidbody HolderPocket = ExitingObject.GetComponent<Rigidbody>();
+
+                if (GameType == "Spin")
+                {
+                    Persist.SpinGameplay.WallCollisionSphere(HolderPocket);
+                }
+
+                if (GameType == "Pocket")
+                {
+                    Persist.PocketGameplay.WallCollisionSphere(HolderPocket);
+                }
+
+                if (GameType == "Magnet")
+                {
+                    Persist.MagnetGameplay.WallCollisionSphere(HolderPocket);
+                }
+            }
+        }
+    }
+}
