@@ -177,7 +177,7 @@ public static class ArcadeHelperFunctions
             }
             else
             {
-                _ = SharedFunctions.ReadLocalAggregatedProgressFile();
+                SharedFunctions.ReadLocalAggregatedProgressFile();
 
                 BinaryReader ProgressReader = new BinaryReader(new MemoryStream(ArcadeHolder));
 

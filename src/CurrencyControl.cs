@@ -110,7 +110,7 @@ public static class CurrencyControl
             }
             else
             {
-                _ = SharedFunctions.ReadLocalAggregatedProgressFile();
+                SharedFunctions.ReadLocalAggregatedProgressFile();
 
                 BinaryReader SalliesReader = new BinaryReader(new MemoryStream(SalliesHolder));
 
@@ -178,7 +178,7 @@ public static class CurrencyControl
         return Values;
     }
 
-    public static bool IncrementCurrency(IncrementCurrencyInput[] Increments)
+    public static bool IncrementCurrency(params IncrementCurrencyInput[] Increments)
     {
         MemoryStream ResourceStream = new MemoryStream();
         BinaryWriter ResourceWriter = new BinaryWriter(ResourceStream);

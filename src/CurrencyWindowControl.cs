@@ -101,7 +101,7 @@ public class CurrencyWindowControl : MonoBehaviour
     }
 
     // Forcefully update the currency values.
-    public void IncrementCurrency(int CurrencyType, bool Instant)
+    public void IncrementCurrency(int CurrencyType, bool Instant = false)
     {
         // This must be computed before UpdateScore enables a counter. Sound plays only when no
         // counter was already counting, the update is not instant, and the value went up.

@@ -254,8 +254,8 @@ public class GalleryControl : MonoBehaviour
         // appears after the display ball.
         StartCoroutine(ShooterMaterialFunctions.LoadShooterMaterial(ShooterControlInput.ShooterRenderer, delegate
         {
-            AchievementControl.GiveGalleryAchievement();
-            AchievementControl.GiveNewCueAchievement();
+            AchievementControl.Unlock43ABX();
+            AchievementControl.UnlockREXW8G7H4W1U4PG();
 
             LoadShooterMaterialInDisplayInitial();
             StartCoroutine(LoadThumbnails());

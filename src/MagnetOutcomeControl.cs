@@ -386,21 +386,21 @@ public class MagnetOutcomeControl : MonoBehaviour
 
 		// Achievement tracking.
 		if ( Persist.MagnetGameplay.PolaritySwitchOnly == true )
-			AchievementControl.UnlockPolarityBrilliance(PlaygroundStart.LoadedLevel.LevelId);
+			AchievementControl.UnlockM9Q1J(PlaygroundStart.LoadedLevel.LevelId);
 
 		if ( Persist.MagnetGameplay.NormalOnly == true )
-			AchievementControl.UnlockAllCuesAreLies(PlaygroundStart.LoadedLevel.LevelId);
+			AchievementControl.UnlockL6NII(PlaygroundStart.LoadedLevel.LevelId);
 
 		if ( Persist.MagnetGameplay.OutsideGreenCircle == false )
-			AchievementControl.UnlockApotheosis(PlaygroundStart.LoadedLevel.LevelId);
+			AchievementControl.Unlock7Z11I(PlaygroundStart.LoadedLevel.LevelId);
 
 		// These calls take no level id, so they run after every solved level.
-		AchievementControl.UnlockReliantButCapable ();
-		AchievementControl.UnlockAlchemyAdept();
-		AchievementControl.UnlockMistressOfGems ();
-		AchievementControl.UnlockAngelus ();
-		AchievementControl.UnlockPolarityTalent();
-		AchievementControl.UnlockMysticProwess();
+		AchievementControl.UnlockNF3LV ();
+		AchievementControl.UnlockJTWBF();
+		AchievementControl.UnlockILT89 ();
+		AchievementControl.UnlockHK7LE ();
+		AchievementControl.UnlockUYQWP();
+		AchievementControl.Unlock6TZNT();
 	}
 
 	void RewardPlayer(bool[] RewardFlags)

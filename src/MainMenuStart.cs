@@ -584,7 +584,7 @@ public class MainMenuStart : MonoBehaviour
             if (LoadMaterial)
             {
                 // Apply latest unlock or default shooter appearance when entering the main menu from another scene
-                StartCoroutine(ShooterMaterialFunctions.LoadShooterMaterial(GalleryShooter.ShooterRenderer));
+                StartCoroutine(ShooterMaterialFunctions.LoadShooterMaterial(GalleryShooter.ShooterRenderer, null));
             }
         }
 

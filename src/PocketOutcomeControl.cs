@@ -811,7 +811,7 @@ public class PocketOutcomeControl : MonoBehaviour
             RankHolder += 1;
         }
 
-        ArcadeHelperFunctions.SetUpRankImage(RankIndicatorImage, RankImages, RankHolder);
+        ArcadeHelperFunctions.SetUpRankImage(RankIndicatorImage, RankImages, RankHolder, 1);
         RankIndicator.text = (CurrentProgress[0] + 1).ToString();
 
         StarIndicators[0].gameObject.SetActive(false);

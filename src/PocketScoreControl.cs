@@ -189,6 +189,25 @@ public partial class PocketScoreControl : MonoBehaviour
 
     // ------------------------------------------------------------------------------------------------------------------
 
+    // Show a score notice: the next free notifier joins the queue below the active ones; the first in the queue fades, then TriggerMove moves the rest up.
+
+    void ActivateFadeaway(string NotifierText, Color NotifierColor)
+    {
+        TextFadeawayMoving Element = GetNextTextFadeawayMoving();
+        Element.MainText.text = NotifierText;
+        Element.MainText.color = NotifierColor;
+        Element.MoveHelper.position = NotifierHolder.position - new Vector3(0f, CurrentActiveNotifiers.Count * Element.MoveHelper.rect.height * Persist.PlaygroundCanvas.transform.localScale.x, 0f);
+        Element.FinishAction = TriggerMove;
+        Element.gameObject.SetActive(true);
+        CurrentActiveNotifiers.Add(Element);
+        if (CurrentActiveNotifiers.Count == 1)
+        {
+            Element.InitiateFade();
+        }
+    }
+
+    // ------------------------------------------------------------------------------------------------------------------
+
     // Move notifiers along after completing their course up to the point where/when the light of the element is at its lowest.
 
     void TriggerMove()

@@ -247,7 +247,7 @@ public static class SharedFunctions
         MarbleRigidbodyInput.maxDepenetrationVelocity = 1000f;
     }
 
-    public static bool WriteToProgressFile(string ProgressFileName, byte[] WriteEntry, bool Initial, bool CloudProgressUpdate, bool SkipHolderLoad)
+    public static bool WriteToProgressFile(string ProgressFileName, byte[] WriteEntry, bool Initial, bool CloudProgressUpdate, bool SkipHolderLoad = false)
     {
         BinaryWriter CloudProgressWriter = null;
         FileStream ProgressFileStream = null;

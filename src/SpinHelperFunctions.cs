@@ -175,7 +175,7 @@ public static class SpinHelperFunctions
             }
             else
             {
-                _ = SharedFunctions.ReadLocalAggregatedProgressFile();
+                SharedFunctions.ReadLocalAggregatedProgressFile();
 
                 BinaryReader ProgressReader = new BinaryReader(new MemoryStream(SpinHolder));
 

@@ -150,6 +150,23 @@ public partial class SpinScoreControl : MonoBehaviour
         return NextText;
     }
     /// <summary>
+    /// Shows a score notice: the next free notifier joins the queue below the active ones; the first in the queue fades, then TriggerMove moves the rest up.
+    /// </summary>
+    void ActivateFadeaway(string NotifierText, Color NotifierColor)
+    {
+        TextFadeawayMoving Element = GetNextTextFadeawayMoving();
+        Element.MainText.text = NotifierText;
+        Element.MainText.color = NotifierColor;
+        Element.MoveHelper.position = NotifierHolder.position - new Vector3(0f, CurrentActiveNotifiers.Count * Element.MoveHelper.rect.height * Persist.PlaygroundCanvas.transform.localScale.x, 0f);
+        Element.FinishAction = TriggerMove;
+        Element.gameObject.SetActive(true);
+        CurrentActiveNotifiers.Add(Element);
+        if (CurrentActiveNotifiers.Count == 1)
+        {
+            Element.InitiateFade();
+        }
+    }
+    /// <summary>
     /// Drops the oldest notifier. The new first one moves with true, the rest with false.
     /// </summary>
     void TriggerMove()

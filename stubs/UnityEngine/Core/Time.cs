@@ -1,0 +1,73 @@
+// Stand-in for the Unity engine: Time, advanced by EngineLoop.Step.
+namespace UnityEngine
+{
+    public static class Time
+    {
+        private static float frameTime;
+        private static float frameDeltaTime;
+        private static bool inFixedStep;
+
+        public static float time => inFixedStep ? fixedTime : frameTime;
+
+        public static float deltaTime => inFixedStep ? fixedDeltaTime : frameDeltaTime;
+
+        public static float fixedDeltaTime { get; set; } = 0.02f;
+
+        public static float fixedTime { get; private set; }
+
+        public static float timeScale { get; set; } = 1f;
+
+        public static float unscaledTime { get; private set; }
+
+        public static float unscaledDeltaTime { get; private set; }
+
+        public static float realtimeSinceStartup => unscaledTime;
+
+        public static float timeSinceLevelLoad => frameTime;
+
+        public static float smoothDeltaTime => frameDeltaTime;
+
+        public static int frameCount => EngineLoop.FrameCount;
+
+        internal static void ResetClock()
+        {
+            frameTime = 0f;
+            frameDeltaTime = 0f;
+            fixedTime = 0f;
+            unscaledTime = 0f;
+            unscaledDeltaTime = 0f;
+            timeScale = 1f;
+            fixedDeltaTime = 0.02f;
+            inFixedStep = false;
+        }
+
+        internal static void BeginFrame(float delta)
+        {
+            unscaledDeltaTime = delta;
+            unscaledTime += delta;
+            frameDeltaTime = delta * timeScale;
+            frameTime += frameDeltaTime;
+        }
+
+        internal static void BeginFixedStep()
+        {
+            fixedTime += fixedDeltaTime;
+            inFixedStep = true;
+        }
+
+        internal static void EndFixedStep() => inFixedStep = false;
+    }
+
+    public static class Debug
+    {
+        public static void Log(object message) => System.Console.WriteLine(message);
+
+        public static void Log(object message, Object context) => Log(message);
+
+        public static void LogWarning(object message) => Log(message);
+
+        public static void LogError(object message) => System.Console.Error.WriteLine(message);
+
+        public static void LogException(System.Exception exception) => EngineLoop.ReportException(exception);
+    }
+}

@@ -1,0 +1,61 @@
+// Stand-in for the Unity engine: PositionConstraint keeps its sources and settings; it moves nothing.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Animations
+{
+    public struct ConstraintSource
+    {
+        public Transform sourceTransform { get; set; }
+
+        public float weight { get; set; }
+    }
+
+    public sealed class PositionConstraint : Behaviour
+    {
+        private List<ConstraintSource> sources = new List<ConstraintSource>();
+
+        public bool constraintActive { get; set; }
+
+        public bool locked { get; set; }
+
+        public float weight { get; set; } = 1f;
+
+        public Vector3 translationAtRest { get; set; }
+
+        public Vector3 translationOffset { get; set; }
+
+        public int sourceCount => sources.Count;
+
+        public ConstraintSource GetSource(int index) => sources[index];
+
+        public void SetSource(int index, ConstraintSource source) => sources[index] = source;
+
+        public int AddSource(ConstraintSource source)
+        {
+            sources.Add(source);
+            return sources.Count - 1;
+        }
+
+        public void RemoveSource(int index) => sources.RemoveAt(index);
+
+        public void GetSources(List<ConstraintSource> sourceList)
+        {
+            sourceList.Clear();
+            sourceList.AddRange(sources);
+        }
+
+        public void SetSources(List<ConstraintSource> sourceList) => sources = new List<ConstraintSource>(sourceList);
+
+        // A copy made by Instantiate gets its own list; sources inside the copied hierarchy point at their copies.
+        internal override void OnCloned(Func<object, object> remap)
+        {
+            List<ConstraintSource> copy = new List<ConstraintSource>(sources.Count);
+            foreach (ConstraintSource s in sources)
+            {
+                copy.Add(new ConstraintSource { sourceTransform = remap(s.sourceTransform) as Transform, weight = s.weight });
+            }
+            sources = copy;
+        }
+    }
+}
