@@ -59,7 +59,7 @@ public class ShopControl : MonoBehaviour
 	/// </summary>
 	private void FixedUpdate()
 	{
-		if (CloudSaveHelperFunctions.ShopItemsLoaded)
+		if (CloudSaveHelperFunctions.ShopItemsLoaded && Persist.ShooterMaterials != null)
 		{
 			enabled = false;
 			InitializeShop();

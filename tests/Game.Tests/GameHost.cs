@@ -1,4 +1,7 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
@@ -20,25 +23,57 @@ public static class GameHost
         return root;
     }
 
-    // A new start of the game on the same folders.
-    public static void Restart()
+    // The initial value of every static of the game assembly, taken before any test runs.
+    private static readonly List<(FieldInfo Field, object Value)> InitialStatics = TakeInitialStatics();
+
+    private static List<(FieldInfo, object)> TakeInitialStatics()
     {
-        Steamworks.SteamClient.ResetStandIn();
-        EngineLoop.Reset();
+        List<(FieldInfo, object)> values = new List<(FieldInfo, object)>();
         foreach (Type type in typeof(Persist).Assembly.GetTypes())
         {
             if (type.ContainsGenericParameters)
             {
                 continue;
             }
+            RuntimeHelpers.RunClassConstructor(type.TypeHandle);
             foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
             {
                 if (!field.IsLiteral && !field.IsInitOnly)
                 {
-                    field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
+                    values.Add((field, field.GetValue(null)));
                 }
             }
-            type.TypeInitializer?.Invoke(null, null);
         }
+        return values;
+    }
+
+    // A new start of the game on the same folders.
+    public static void Restart()
+    {
+        Steamworks.SteamClient.ResetStandIn();
+        EngineLoop.Reset();
+        foreach ((FieldInfo field, object value) in InitialStatics)
+        {
+            field.SetValue(null, Copy(value));
+        }
+    }
+
+    // Collections start empty in each run, as they did at the first start.
+    private static object Copy(object value)
+    {
+        if (value is Array array)
+        {
+            return array.Clone();
+        }
+        if (value is IList list && value.GetType().GetConstructor(Type.EmptyTypes) != null)
+        {
+            IList copy = (IList)Activator.CreateInstance(value.GetType());
+            foreach (object item in list)
+            {
+                copy.Add(item);
+            }
+            return copy;
+        }
+        return value;
     }
 }

@@ -161,6 +161,7 @@ namespace UnityEngine
 
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
+            (value as Collision)?.SetReceiver(GetComponent<Collider>());
             foreach (Component c in components.ToArray())
             {
                 if (c is MonoBehaviour behaviour && !c.isDestroyed)

@@ -387,6 +387,11 @@ namespace UnityEngine
         public Vector3 point { get; set; }
 
         public Vector3 normal { get; set; }
+
+        // The receiver's own collider (filled in by SendMessage) and the other body's.
+        public Collider thisCollider { get; set; }
+
+        public Collider otherCollider { get; set; }
     }
 
     // What the host sends with OnCollisionEnter/Exit: the other body and the contact.
@@ -398,7 +403,12 @@ namespace UnityEngine
         {
             collider = other;
             this.relativeVelocity = relativeVelocity;
-            contacts = new[] { new ContactPoint { point = contactPoint, normal = Vector3.up } };
+            contacts = new[] { new ContactPoint { point = contactPoint, normal = Vector3.up, otherCollider = other } };
+        }
+
+        internal void SetReceiver(Collider receiver)
+        {
+            contacts[0].thisCollider = receiver;
         }
 
         public Collider collider { get; }

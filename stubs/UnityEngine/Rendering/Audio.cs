@@ -304,7 +304,7 @@ namespace UnityEngine.Audio
         private Dictionary<string, float> values = new Dictionary<string, float>();
 
         // A mixer with no groups and no exposed parameters (the host adds them).
-        internal AudioMixer()
+        public AudioMixer()
         {
         }
 

@@ -1,0 +1,38 @@
+// Small builders for the set-ups: the arrays and prefabs that a scene file would hold.
+using UnityEngine;
+
+public static class Parts
+{
+    public static T[] Many<T>(string name, int count) where T : Component
+    {
+        T[] parts = new T[count];
+        for (int i = 0; i < count; i++)
+        {
+            parts[i] = new GameObject(name + i).AddComponent<T>();
+        }
+        return parts;
+    }
+
+    public static GameObject[] Objects(string name, int count)
+    {
+        GameObject[] parts = new GameObject[count];
+        for (int i = 0; i < count; i++)
+        {
+            parts[i] = new GameObject(name + i);
+        }
+        return parts;
+    }
+
+    public static Sprite[] Sprites(string name, int count)
+    {
+        Sprite[] sprites = new Sprite[count];
+        for (int i = 0; i < count; i++)
+        {
+            sprites[i] = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+            sprites[i].name = name + i;
+        }
+        return sprites;
+    }
+
+    public static GameObject Prefab<T>(string name) where T : Component => EngineLoop.CreatePrefab(name, root => root.AddComponent<T>());
+}
