@@ -63,6 +63,40 @@ public static class MainMenuScene
         shop.ShopItemPrefab = Parts.Prefab<ShopItemControl>("ShopItem").GetComponent<ShopItemControl>();
         shop.ShopItemSprites = Parts.Sprites("ShopItem", 2);
         menu.ShopControlHolder = shop;
+        menu.SettingsInput = CreateGameMenu("", menu);
+    }
+
+    // The options panel (GameType "") or a playground's game menu: its windows on their own canvases, the
+    // sliders' ranges, and each slider and toggle joined to its setter as the scene's UI events are.
+    public static GameMenuControl CreateGameMenu(string gameType, MainMenuStart menu)
+    {
+        GameObject root = new GameObject("GameMenu");
+        GameMenuControl options = root.AddComponent<GameMenuControl>();
+        options.GameType = gameType;
+        options.MainMenuControl = menu;
+        options.GeneralWindow = (RectTransform)Child<Canvas>(root, "GeneralWindow").transform;
+        options.GraphicsWindow = (RectTransform)Child<Canvas>(root, "GraphicsWindow").transform;
+        options.GeneralElements = (RectTransform)Child<Canvas>(root, "GeneralElements").transform;
+        options.MusicSlider = Child<UnityEngine.UI.Slider>(root, "MusicSlider");
+        options.SFXSlider = Child<UnityEngine.UI.Slider>(root, "SFXSlider");
+        options.MusicSlider.minValue = options.SFXSlider.minValue = 0.0001f;
+        options.AntialiasingSlider = Child<UnityEngine.UI.Slider>(root, "AntialiasingSlider");
+        options.AntialiasingSlider.maxValue = 3;
+        options.ResolutionScaleSlider = Child<UnityEngine.UI.Slider>(root, "ResolutionScaleSlider");
+        options.AntialiasingSlider.wholeNumbers = options.ResolutionScaleSlider.wholeNumbers = true;
+        options.ColorBlindToggle = Child<UnityEngine.UI.Toggle>(options.GeneralElements.gameObject, "ColorBlindToggle");
+        options.VSyncToggle = Child<UnityEngine.UI.Toggle>(root, "VSyncToggle");
+        options.FullScreenToggle = Child<UnityEngine.UI.Toggle>(root, "FullScreenToggle");
+        options.CloudSavesToggle = Child<UnityEngine.UI.Toggle>(root, "CloudSavesToggle");
+        options.MusicSlider.onValueChanged.AddListener(value => options.SetMusicLevel());
+        options.SFXSlider.onValueChanged.AddListener(value => options.SetSFXLevel());
+        options.AntialiasingSlider.onValueChanged.AddListener(value => options.SetAntialiasingScale());
+        options.ResolutionScaleSlider.onValueChanged.AddListener(value => options.SetResolutionScale());
+        options.ColorBlindToggle.onValueChanged.AddListener(value => options.SetColorBlindMode());
+        options.VSyncToggle.onValueChanged.AddListener(value => options.SetVSync());
+        options.FullScreenToggle.onValueChanged.AddListener(value => options.SetFullScreen());
+        options.CloudSavesToggle.onValueChanged.AddListener(value => options.SetCloudSaves());
+        return options;
     }
 
     // The message and choice window, closed, with its own background, texts and three buttons (the filling

@@ -1,0 +1,37 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+// The message and choice window, driven through the prompts the game raises.
+public class InputWindowTests
+{
+    // The main menu's tutorial replay question: its text and buttons show in the window, and "Yes"
+    // runs the menu's action (the Spin playground is requested, not as a tutorial) and closes it.
+    [Fact]
+    public void TutorialReplayQuestionShowsAndYesRunsTheActionAndCloses()
+    {
+        GameHost.Fresh("InputWindow");
+        Boot.Register();
+        bool booted = Boot.ToMainMenu();
+        Assert.True(booted, string.Join("\n", EngineLoop.Exceptions));
+        MainMenuStart menu = Boot.MainMenu;
+        InputWindowControl window = menu.GalleryHolder.InputWindow;
+
+        menu.StartTutorial("Spin");
+        EngineLoop.RunFrames(2);
+
+        Assert.True(window.gameObject.activeSelf);
+        Assert.Equal("Would you like to replay the Spin tutorial?", window.MainText.text);
+        Assert.Equal(new[] { "Yes", "No" }, new[] { window.Button1.MoustacheText.text, window.Button2.MoustacheText.text });
+        Assert.Equal(Color.yellow, window.Button1.MoustacheImage.color);
+        Assert.False(window.Button3.gameObject.activeSelf);
+
+        window.Button1.OnPointerDown(new PointerEventData(EventSystem.current));
+        window.Button1.OnPointerUp(new PointerEventData(EventSystem.current));
+
+        Assert.True(EngineLoop.RunUntil(() => !window.gameObject.activeSelf && Persist.SceneLoad != null, 600));
+        Assert.Equal("PlaygroundSpin", Persist.SceneLoad.SceneName);
+        Assert.False(Persist.SceneLoad.Tutorial);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+}
