@@ -36,6 +36,7 @@ public class CurrencyUpdateSpinning : MonoBehaviour // Handles the spinning anim
         if (AnimationTimePassed >= UpdateDuration)
         {
             enabled = false;
+            CurrentValue = FinalValue;
 
             if (FloatValuePrecision == -1)
             {

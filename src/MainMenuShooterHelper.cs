@@ -20,8 +20,8 @@ public class MainMenuShooterHelper : MonoBehaviour
 
 	private void FixedUpdate()
 	{
-		// Each step adds DestinationPosition, scaled by frame time, to the current position.
-		ShooterRigidbody.MovePosition (ShooterRigidbody.position + DestinationPosition * Time.deltaTime); 
+		// Each step moves toward DestinationPosition by its length scaled by frame time, stopping on it.
+		ShooterRigidbody.MovePosition (Vector3.MoveTowards (ShooterRigidbody.position, DestinationPosition, DestinationPosition.magnitude * Time.deltaTime)); 
 		if (ShooterRigidbody.position == DestinationPosition)
 		{
 			enabled = false; 

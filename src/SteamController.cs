@@ -393,9 +393,9 @@ public static class SteamController
                 if (ConsumptionResult != null)
                 {
                     CloudSaveHelperFunctions.FinishPurchase(PurchaseIDHolder.Value, (BuyTrigger ? "Consumption Activation" : "Delayed Activation") + " " + System.DateTime.UtcNow.ToString());
-                    // Consumption returns a new inventory snapshot, so the array being walked is
-                    // replaced inside the loop.
-                    InventoryHolder = ConsumptionResult.Value.GetItems(true);
+                    // The result holds only the consumed item, so the inventory is read again and
+                    // the array being walked is replaced inside the loop.
+                    await RequestInventoryItems();
                 }
             }
         }

@@ -15,6 +15,10 @@ public static class Boot
         EngineLoop.RegisterScene(FirstSceneName, FirstScene.Setup);
         EngineLoop.RegisterScene("MainMenu", MainMenuScene.Setup);
         EngineLoop.RegisterScene("LoadingSceneTutorial", LoadingSceneTutorial.Setup);
+        EngineLoop.RegisterScene("PlaygroundPocket", PlaygroundPocket.Setup);
+        EngineLoop.RegisterScene("PlaygroundMagnet", PlaygroundMagnet.Setup);
+        EngineLoop.RegisterScene("PlaygroundSpin", PlaygroundSpin.Setup);
+        EngineLoop.RegisterScene("TestRigs", TestRigs.Setup);
         Prefabs.Register();
         AnimationEvents.Register();
     }

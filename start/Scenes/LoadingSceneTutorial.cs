@@ -11,8 +11,53 @@ public static class LoadingSceneTutorial
         loader.LoadingElements = root.AddComponent<CanvasGroup>();
         loader.TransitionControl = new GameObject("Transition").AddComponent<SceneTransitionControl>();
         loader.TransitionControl.TransitionDuration = 0.5f;
+        // A sliding hider: with a colour fade, LoadingScreenControl.Start switches itself off and nothing turns it on.
+        loader.TransitionControl.ColorFade = false;
         loader.CameraControl = new GameObject("LoaderCamera").AddComponent<Camera>();
-        loader.TutorialControlInput = new GameObject("Tutorial").AddComponent<TutorialControl>();
+        loader.TutorialControlInput = Demo();
         loader.TutorialControlInput.gameObject.SetActive(false);
+    }
+
+    // The how-to-play demo that TutorialControl.Initiate sets going: its shooter and marble with their shadows, play
+    // button, the two panels (each showing its first child), the Spin, Magnet and Pocket tables with their marble
+    // materials, and its own physics stepping, switched off until Initiate.
+    private static TutorialControl Demo()
+    {
+        GameObject root = new GameObject("Tutorial");
+        TutorialControl demo = root.AddComponent<TutorialControl>();
+        demo.Shooter = MainMenuScene.CreateShooter("TutorialShooter");
+        demo.Shooter.transform.SetParent(root.transform);
+        GameObject marble = new GameObject("TutorialMarble");
+        marble.transform.SetParent(root.transform);
+        demo.Marble = marble.AddComponent<PocketMarble>();
+        demo.Marble.RigidbodyMarble = marble.AddComponent<Rigidbody>();
+        marble.AddComponent<MeshRenderer>();
+        demo.Marble.SphereShadow = new GameObject("TutorialMarbleShadow").AddComponent<SphereShadowControl>();
+        demo.Marble.SphereShadow.transform.SetParent(root.transform);
+        demo.Marble.SphereShadow.ShadowConstraint = demo.Marble.SphereShadow.gameObject.AddComponent<UnityEngine.Animations.PositionConstraint>();
+        demo.Marble.SphereShadow.ShadowConstraint.AddSource(new UnityEngine.Animations.ConstraintSource { sourceTransform = marble.transform, weight = 1f });
+        demo.PlayButton = new GameObject("PlayButton").AddComponent<UnityEngine.UI.Image>();
+        demo.PlayButton.gameObject.AddComponent<MoustacheButton>();
+        demo.PlayButton.transform.SetParent(root.transform);
+        demo.HowToPlayCanvasGroup = new GameObject("HowToPlay").AddComponent<CanvasGroup>();
+        demo.GameModeRulesCanvasGroup = new GameObject("GameModeRules").AddComponent<CanvasGroup>();
+        foreach (CanvasGroup panel in new[] { demo.HowToPlayCanvasGroup, demo.GameModeRulesCanvasGroup })
+        {
+            panel.transform.SetParent(root.transform);
+            new GameObject("Content").transform.SetParent(panel.transform);
+        }
+        demo.TableGameObjects = Parts.Objects("TutorialTable", 3);
+        demo.MarbleMaterials = new Material[3];
+        for (int i = 0; i < 3; i++)
+        {
+            demo.TableGameObjects[i].transform.SetParent(root.transform);
+            demo.MarbleMaterials[i] = new Material(Shader.Find("TutorialMarble" + i));
+        }
+        demo.TutorialPhysics = root.AddComponent<LoadingTutorialPhysicsUpdate>();
+        demo.TutorialPhysics.enabled = false;
+        // The aiming line that the Magnet demo colours.
+        demo.AimingHelper = new GameObject("TutorialAimingHelper").AddComponent<LineRenderer>().transform;
+        demo.AimingHelper.SetParent(root.transform);
+        return demo;
     }
 }

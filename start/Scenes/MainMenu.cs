@@ -7,11 +7,18 @@ public static class MainMenuScene
 {
     public static void Setup()
     {
+        // The Text the filling hands to unset Text fields, so they don't write into the message window.
+        new GameObject("SharedText").AddComponent<UnityEngine.UI.Text>();
         GameObject root = new GameObject("MainMenu");
         MainMenuStart menu = root.AddComponent<MainMenuStart>();
         menu.OverallMixer = CreateMixer();
         menu.MainMenuCamera = new GameObject("MainMenuCamera").AddComponent<Camera>();
         menu.MainMenuCamera.tag = "MainCamera";
+        // The menu camera looks down on the table that the gallery shooter rolls on (its top face at y = 0).
+        menu.MainMenuCamera.transform.SetPositionAndRotation(new Vector3(0f, 10f, 0f), Quaternion.Euler(90f, 0f, 0f));
+        BoxCollider table = new GameObject("MenuTable").AddComponent<BoxCollider>();
+        table.size = new Vector3(40f, 1f, 40f);
+        table.transform.position = new Vector3(0f, -0.5f, 0f);
         menu.MainMenuCanvas = new GameObject("MainMenuCanvas").AddComponent<Canvas>();
         menu.MainMenuCanvas.transform.SetParent(new GameObject("CanvasRoot").transform);
         menu.TransitionControl = new GameObject("Transition").AddComponent<SceneTransitionControl>();
@@ -30,17 +37,12 @@ public static class MainMenuScene
             letter.AddComponent<Rigidbody>().useGravity = false;
         }
         menu.GalleryShooter = CreateShooter("GalleryShooter");
+        menu.GalleryShooter.gameObject.layer = 7; // the display shooter's layer: decorations' clicks (mask 128), GalleryControl.cs:588
 
-        GalleryControl gallery = new GameObject("Gallery").AddComponent<GalleryControl>();
-        gallery.ShooterControlInput = menu.GalleryShooter;
-        gallery.ShooterRigidbody = menu.GalleryShooter.ShooterRigidbody;
-        gallery.MainMenuCamera = menu.MainMenuCamera;
-        gallery.GalleryTilePrefab = EngineLoop.CreatePrefab("GalleryTile", tile => tile.AddComponent<GalleryTile>());
-        gallery.UnlockGameObjects = Parts.Objects("Unlock", 4);
-        gallery.UnlockMoustacheButtons = Parts.Many<MoustacheButton>("UnlockButton", 2);
-        gallery.GalleryDescriptionBackgrounds = Parts.Sprites("DescriptionBackground", 3);
+        GalleryControl gallery = CreateGallery(menu);
         gallery.InputWindow = CreateInputWindow();
         menu.GalleryHolder = gallery;
+        menu.ShooterNotification = CreateShooterNotification();
 
         ArcadePlayControl arcade = new GameObject("ArcadePlay").AddComponent<ArcadePlayControl>();
         arcade.StarIndicators = Parts.Many<UnityEngine.UI.Image>("ArcadeStar", 3);
@@ -52,17 +54,23 @@ public static class MainMenuScene
         menu.SpinPlayControlHolder = spin;
 
         MagnetLevelSelection magnet = new GameObject("MagnetLevelSelection").AddComponent<MagnetLevelSelection>();
-        magnet.PackEntryPrefab = Parts.Prefab<MagnetPackEntry>("PackEntry");
-        magnet.LevelEntryPrefab = Parts.Prefab<MagnetLevelEntry>("LevelEntry");
+        magnet.Title = Child<UnityEngine.UI.Text>(magnet.gameObject, "Title");
+        magnet.StarsIndicator = Child<UnityEngine.UI.Text>(magnet.gameObject, "StarsIndicator");
+        magnet.BackButton = Child<MoustacheButton>(magnet.gameObject, "BackButton");
+        magnet.PackEntryPrefab = EngineLoop.CreatePrefab("PackEntry", MagnetPackEntry);
+        magnet.LevelEntryPrefab = EngineLoop.CreatePrefab("LevelEntry", MagnetLevelEntry);
         magnet.MagnetPackImagesCollection = Parts.Sprites("Pack", 4);
         menu.MagnetLevelSelectionHolder = magnet;
 
         ShopControl shop = new GameObject("Shop").AddComponent<ShopControl>();
         shop.RedGemPacksSizes = new[] { 100, 550, 1200 };
         shop.ProductIDs = new ShopControl.StoreProductIDs { PatronID = "Golden Ticket", RedGemPacksIDs = new[] { "Red Gem Small Pack", "Red Gem Medium Pack", "Red Gem Large Pack" } };
-        shop.ShopItemPrefab = Parts.Prefab<ShopItemControl>("ShopItem").GetComponent<ShopItemControl>();
+        shop.ShopItemPrefab = EngineLoop.CreatePrefab("ShopItem", ShopItem).GetComponent<ShopItemControl>();
         shop.ShopItemSprites = Parts.Sprites("ShopItem", 2);
         menu.ShopControlHolder = shop;
+        shop.InputWindow = gallery.InputWindow;
+        menu.CurrencyWindowInput = CreateCurrencyWindow(menu);
+        menu.CurrencyWindowInput.InputWindow = gallery.InputWindow;
         menu.SettingsInput = CreateGameMenu("", menu);
     }
 
@@ -74,6 +82,9 @@ public static class MainMenuScene
         GameMenuControl options = root.AddComponent<GameMenuControl>();
         options.GameType = gameType;
         options.MainMenuControl = menu;
+        options.BackgroundControlInput = root.AddComponent<BackgroundControl>();
+        options.BackgroundControlInput.TransitionElementsOverall = root.AddComponent<CanvasGroup>();
+        options.BackgroundControlInput.TransitionElementsWithoutTitle = options.BackgroundControlInput.TransitionElementsOverall;
         options.GeneralWindow = (RectTransform)Child<Canvas>(root, "GeneralWindow").transform;
         options.GraphicsWindow = (RectTransform)Child<Canvas>(root, "GraphicsWindow").transform;
         options.GeneralElements = (RectTransform)Child<Canvas>(root, "GeneralElements").transform;
@@ -83,6 +94,8 @@ public static class MainMenuScene
         options.AntialiasingSlider = Child<UnityEngine.UI.Slider>(root, "AntialiasingSlider");
         options.AntialiasingSlider.maxValue = 3;
         options.ResolutionScaleSlider = Child<UnityEngine.UI.Slider>(root, "ResolutionScaleSlider");
+        options.ResolutionScaleDisplay = Child<UnityEngine.UI.Text>(root, "ResolutionScaleDisplay");
+        options.AntialiasingDisplay = Child<UnityEngine.UI.Text>(root, "AntialiasingDisplay");
         options.AntialiasingSlider.wholeNumbers = options.ResolutionScaleSlider.wholeNumbers = true;
         options.ColorBlindToggle = Child<UnityEngine.UI.Toggle>(options.GeneralElements.gameObject, "ColorBlindToggle");
         options.VSyncToggle = Child<UnityEngine.UI.Toggle>(root, "VSyncToggle");
@@ -97,6 +110,116 @@ public static class MainMenuScene
         options.FullScreenToggle.onValueChanged.AddListener(value => options.SetFullScreen());
         options.CloudSavesToggle.onValueChanged.AddListener(value => options.SetCloudSaves());
         return options;
+    }
+
+    // A shop tile with its own name, price and mark texts (the filling would give all three one Text).
+    private static void ShopItem(GameObject root)
+    {
+        ShopItemControl item = root.AddComponent<ShopItemControl>();
+        item.ShopItemName = Child<UnityEngine.UI.Text>(root, "Name");
+        item.ShopItemPrice = Child<UnityEngine.UI.Text>(root, "Price");
+        item.ShopItemMarkText = Child<UnityEngine.UI.Text>(root, "MarkText");
+    }
+
+    // The main menu's currency window: its own canvas and animator, yellow and red gem counters, each with its own text.
+    private static CurrencyWindowControl CreateCurrencyWindow(MainMenuStart menu)
+    {
+        CurrencyWindowControl window = new GameObject("CurrencyWindow").AddComponent<CurrencyWindowControl>();
+        window.MainMenuWindow = true;
+        window.MainMenuStartControl = menu;
+        window.CurrencyWindowAnimator = window.gameObject.AddComponent<Animator>();
+        window.HolderCanvas = window.gameObject.AddComponent<Canvas>();
+        window.Currency1Indicator = Child<CurrencyUpdateSpinning>(window.gameObject, "YellowGems");
+        window.Currency1Indicator.ValueText = Child<UnityEngine.UI.Text>(window.Currency1Indicator.gameObject, "Value");
+        window.Currency2Indicator = Child<CurrencyUpdateSpinning>(window.gameObject, "RedGems");
+        window.Currency2Indicator.ValueText = Child<UnityEngine.UI.Text>(window.Currency2Indicator.gameObject, "Value");
+        return window;
+    }
+
+    // The gallery panel: the display shooter, its name, description and lock, the tile grid (each tile with its own
+    // thumbnail, selection and lock images), the unlock section (yellow and red price buttons inside their objects)
+    // and its three background sprites, the new-cue and tap-cue animators, and the pusher, off until the panel opens.
+    private static GalleryControl CreateGallery(MainMenuStart menu)
+    {
+        GalleryControl gallery = new GameObject("Gallery").AddComponent<GalleryControl>();
+        gallery.ShooterControlInput = menu.GalleryShooter;
+        gallery.ShooterRigidbody = menu.GalleryShooter.ShooterRigidbody;
+        gallery.MainMenuCamera = menu.MainMenuCamera;
+        gallery.ShooterDisplayName = Child<UnityEngine.UI.Text>(gallery.gameObject, "DisplayName");
+        gallery.ShooterDescription = Child<UnityEngine.UI.Text>(gallery.gameObject, "Description");
+        gallery.DisplayNameLock = Child<UnityEngine.UI.Image>(gallery.gameObject, "DisplayNameLock");
+        gallery.GalleryDescriptionBackgroundImage = Child<UnityEngine.UI.Image>(gallery.gameObject, "DescriptionBackground");
+        gallery.GalleryDescriptionBackgrounds = Parts.Sprites("DescriptionBackground", 3);
+        gallery.ViewportRectTransform = (RectTransform)new GameObject("GalleryViewport").transform;
+        gallery.ContentRectTransform = (RectTransform)Child<UnityEngine.UI.GridLayoutGroup>(gallery.ViewportRectTransform.gameObject, "GalleryContent").transform;
+        gallery.GalleryDisplayGrid = gallery.ContentRectTransform.GetComponent<UnityEngine.UI.GridLayoutGroup>();
+        gallery.GalleryDisplayContentSizeFitter = gallery.ContentRectTransform.gameObject.AddComponent<UnityEngine.UI.ContentSizeFitter>();
+        gallery.GalleryTilePrefab = EngineLoop.CreatePrefab("GalleryTile", root =>
+        {
+            GalleryTile tile = root.AddComponent<GalleryTile>();
+            tile.MainGalleryControl = gallery;
+            tile.Display = root.AddComponent<UnityEngine.UI.Image>();
+            tile.Selection = Child<UnityEngine.UI.Image>(root, "Selection");
+            tile.Selection.enabled = false;
+            tile.Lock = Child<UnityEngine.UI.Image>(root, "Lock");
+            tile.NewShooterUnlockFlag = new GameObject("NewShooterUnlockFlag");
+            tile.NewShooterUnlockFlag.transform.SetParent(root.transform);
+            tile.NewShooterUnlockFlag.SetActive(false);
+            tile.Holder = (RectTransform)root.transform;
+        });
+        gallery.UnlockGameObjects = Parts.Objects("Unlock", 4);
+        gallery.UnlockMoustacheButtons = new MoustacheButton[2];
+        for (int i = 0; i < 2; i++)
+        {
+            gallery.UnlockMoustacheButtons[i] = Child<MoustacheButton>(gallery.UnlockGameObjects[i + 1], "UnlockButton");
+            gallery.UnlockMoustacheButtons[i].MoustacheImage = gallery.UnlockMoustacheButtons[i].gameObject.AddComponent<UnityEngine.UI.Image>();
+            gallery.UnlockMoustacheButtons[i].MoustacheText = Child<UnityEngine.UI.Text>(gallery.UnlockMoustacheButtons[i].gameObject, "Price");
+        }
+        gallery.NewCueBallCueAnimator = new GameObject("NewCueBallCue").AddComponent<Animator>();
+        gallery.TapCueAnimator = new GameObject("TapCue").AddComponent<Animator>();
+        gallery.GalleryShooterPen = new GameObject("GalleryShooterPen");
+        gallery.GalleryShooterPen.SetActive(false);
+        gallery.GalleryMoveTriggerControl = new GameObject("GalleryMoveTrigger").AddComponent<GalleryMoveTrigger>();
+        gallery.GalleryMoveTriggerControl.GalleryControlInput = gallery;
+        gallery.GalleryMoveTriggerControl.enabled = false;
+        return gallery;
+    }
+
+    // The shooter unlock notice, hidden until an unlock shows it, with its own thumbnail, texts and animator.
+    private static ShooterUnlockNotification CreateShooterNotification()
+    {
+        ShooterUnlockNotification notification = new GameObject("ShooterUnlockNotification").AddComponent<ShooterUnlockNotification>();
+        notification.ShooterThumbnail = Child<UnityEngine.UI.Image>(notification.gameObject, "Thumbnail");
+        notification.ShooterDisplayName = Child<UnityEngine.UI.Text>(notification.gameObject, "DisplayName");
+        notification.ShooterDescription = Child<UnityEngine.UI.Text>(notification.gameObject, "Description");
+        notification.ShooterUnlockNotificationAnimator = notification.gameObject.AddComponent<Animator>();
+        notification.gameObject.SetActive(false);
+        return notification;
+    }
+
+    // A Magnet pack tile: its own title, progress, lock, shade (an Image) and picture.
+    private static void MagnetPackEntry(GameObject root)
+    {
+        MagnetPackEntry entry = root.AddComponent<MagnetPackEntry>();
+        entry.PackTitle = Child<UnityEngine.UI.Text>(root, "PackTitle");
+        entry.PackProgress = Child<UnityEngine.UI.Text>(root, "PackProgress");
+        entry.Lock = Child<UnityEngine.UI.Image>(root, "Lock").gameObject;
+        entry.Shade = Child<UnityEngine.UI.Image>(root, "Shade").gameObject;
+        entry.PackImage = Child<UnityEngine.UI.Image>(root, "PackImage");
+    }
+
+    // A Magnet level row: its own label, three stars, lock and shade (an Image).
+    private static void MagnetLevelEntry(GameObject root)
+    {
+        MagnetLevelEntry entry = root.AddComponent<MagnetLevelEntry>();
+        entry.LevelIndicator = Child<UnityEngine.UI.Text>(root, "LevelIndicator");
+        entry.Stars = new GameObject[3];
+        for (int i = 0; i < 3; i++)
+        {
+            entry.Stars[i] = Child<UnityEngine.UI.Image>(root, "Star" + i).gameObject;
+        }
+        entry.Lock = Child<UnityEngine.UI.Image>(root, "Lock").gameObject;
+        entry.Shade = Child<UnityEngine.UI.Image>(root, "Shade").gameObject;
     }
 
     // The message and choice window, closed, with its own background, texts and three buttons (the filling

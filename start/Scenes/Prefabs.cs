@@ -83,9 +83,45 @@ public static class Prefabs
         System.Type script = typeof(Persist).Assembly.GetType(DecorationScript(shooterId));
         if (script != null)
         {
-            root.AddComponent(script);
+            Decorate(root.AddComponent(script), Shader.Find(shooterId));
         }
     });
+
+    // What each decoration script reads: its materials and transforms, audio source, particle system, and the
+    // properties of the shooter material's shader (the material "<ID>" has the shader of that name).
+    private static void Decorate(Component script, Shader shooterShader)
+    {
+        switch (script)
+        {
+            case Animation_6TZNT eye:
+                Shader palantir = Shader.Find("6TZNT_Ring");
+                palantir.DeclareProperty("_SizeAndOffset", UnityEngine.Rendering.ShaderPropertyType.Vector);
+                palantir.DeclareProperty("_RingRadius", UnityEngine.Rendering.ShaderPropertyType.Float);
+                palantir.DeclareProperty("_FlameRadius", UnityEngine.Rendering.ShaderPropertyType.Float);
+                eye.RingMaterial = new Material(palantir) { name = "6TZNT_Ring" };
+                eye.EyeMaterial = new Material(palantir) { name = "6TZNT_Eye" };
+                eye.EyeMaterial.SetVector("_SizeAndOffset", new Vector4(0.07f, 0.5f, 0f, 0f));
+                eye.RingTransform = new GameObject("Ring").transform;
+                eye.RingTransform.SetParent(script.transform);
+                break;
+            case AudioSource_V1C6O snore:
+                shooterShader.DeclareProperty("_HelperTime", UnityEngine.Rendering.ShaderPropertyType.Float);
+                snore.HelperAudioSource = script.gameObject.AddComponent<AudioSource>();
+                snore.HelperAudioSource.clip = AudioClip.Create("Snoring", 4 * 44100, 1, 44100, false);
+                snore.HelperAudioSource.loop = true;
+                snore.HelperAudioSource.enabled = false;
+                break;
+            case Flash_K759O:
+                shooterShader.DeclareProperty("FlashState", UnityEngine.Rendering.ShaderPropertyType.Float);
+                break;
+            case GoldenTicket_8RIA7 ticket:
+                ticket.ProgressDuration = 0.5f;
+                break;
+            case Suds_KXNH9:
+                script.gameObject.AddComponent<ParticleSystem>();
+                break;
+        }
+    }
 
     private static string DecorationScript(string shooterId)
     {

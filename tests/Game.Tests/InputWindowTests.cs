@@ -12,8 +12,7 @@ public class InputWindowTests
     {
         GameHost.Fresh("InputWindow");
         Boot.Register();
-        bool booted = Boot.ToMainMenu();
-        Assert.True(booted, string.Join("\n", EngineLoop.Exceptions));
+        Assert.True(Boot.ToMainMenu());
         MainMenuStart menu = Boot.MainMenu;
         InputWindowControl window = menu.GalleryHolder.InputWindow;
 

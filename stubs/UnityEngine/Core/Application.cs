@@ -39,7 +39,7 @@ namespace UnityEngine
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
 
         // The last address the game asked to open (no browser is started).
-        public static string LastOpenedURL { get; private set; }
+        public static string LastOpenedURL { get; internal set; }
 
         public static void OpenURL(string url) => LastOpenedURL = url;
 

@@ -71,6 +71,15 @@ namespace UnityEngine
             Input.ResetInput();
             PlayerPrefs.Reload();
             UIStandInState.Reset();
+            Screen.width = 1920;
+            Screen.height = 1080;
+            Screen.fullScreen = true;
+            QualitySettings.vSyncCount = 1;
+            Rendering.Universal.UniversalRenderPipeline.asset.msaaSampleCount = 4;
+            Rendering.Universal.UniversalRenderPipeline.asset.renderScale = 1f;
+            Application.LastOpenedURL = null;
+            Physics.gravity = new Vector3(0f, -9.81f, 0f);
+            Physics.autoSimulation = true;
             context = new FrameContext();
             SynchronizationContext.SetSynchronizationContext(context);
         }
@@ -138,6 +147,10 @@ namespace UnityEngine
             foreach (MonoBehaviour b in ActiveBehaviours())
             {
                 Invoke(b, "LateUpdate", null);
+            }
+            foreach (Animations.PositionConstraint constraint in LiveObjects<Animations.PositionConstraint>())
+            {
+                constraint.Apply();
             }
             FrameEnded?.Invoke();
             ProcessDestroys();

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: PositionConstraint keeps its sources and settings; it moves nothing.
+// Stand-in for the Unity engine: PositionConstraint keeps its sources and settings, and while active moves its object.
 using System;
 using System.Collections.Generic;
 
@@ -46,6 +46,26 @@ namespace UnityEngine.Animations
         }
 
         public void SetSources(List<ConstraintSource> sourceList) => sources = new List<ConstraintSource>(sourceList);
+
+        // As in Unity, an active constraint moves its object to its sources' weighted position plus the offset (the engine
+        // loop calls this after LateUpdate).
+        internal void Apply()
+        {
+            Vector3 sum = Vector3.zero;
+            float total = 0f;
+            foreach (ConstraintSource s in sources)
+            {
+                if (s.sourceTransform != null)
+                {
+                    sum += s.sourceTransform.position * s.weight;
+                    total += s.weight;
+                }
+            }
+            if (constraintActive && isActiveAndEnabled && total > 0f)
+            {
+                transform.position = Vector3.Lerp(transform.position, sum / total + translationOffset, weight);
+            }
+        }
 
         // A copy made by Instantiate gets its own list; sources inside the copied hierarchy point at their copies.
         internal override void OnCloned(Func<object, object> remap)

@@ -1,0 +1,295 @@
+// Set-up of the "PlaygroundMagnet" scene: the Magnet table with its pools of marbles, bumpers and zones, the
+// shooter, the shot and polarizing controls, camera, canvas, outcome screen, input window and game menu; and the
+// host's part for the table (contacts between bodies, bumper hits, zone triggers).
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Animations;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+public static class PlaygroundMagnet
+{
+    public const float BallScale = 0.127f;
+
+    public static void Setup()
+    {
+        // The project's physics settings: the modes step physics themselves.
+        Physics.autoSimulation = false;
+
+        GameObject root = new GameObject("MagnetPlayground");
+        MagnetPlaygroundStart start = root.AddComponent<MagnetPlaygroundStart>();
+        root.AddComponent<Contacts>();
+
+        // Camera on a pivot at the table's centre, looking down.
+        MagnetRotationControl rotation = new GameObject("RotationDome").AddComponent<MagnetRotationControl>();
+        rotation.PrimaryCameraPivot = new GameObject("CameraPivot").transform;
+        rotation.PrimaryCamera = new GameObject("PrimaryCamera").AddComponent<Camera>();
+        rotation.PrimaryCamera.transform.SetParent(rotation.PrimaryCameraPivot);
+        rotation.PrimaryCamera.transform.position = new Vector3(0f, 5f, 0f);
+        rotation.PrimaryCamera.transform.eulerAngles = new Vector3(90f, 0f, 0f);
+        start.MagnetRotationInput = rotation;
+
+        // The table (a non-trigger box whose top face is at y 0) carries the border.
+        GameObject table = new GameObject("Table");
+        BoxCollider top = table.AddComponent<BoxCollider>();
+        top.size = new Vector3(3.4f, 0.2f, 3.4f);
+        top.center = new Vector3(0f, -0.1f, 0f);
+
+        Canvas canvas = new GameObject("PlaygroundCanvas").AddComponent<Canvas>();
+        MagnetGameplayControl gameplay = new GameObject("Gameplay").AddComponent<MagnetGameplayControl>();
+        gameplay.MagneticForce = 1f;
+        gameplay.MagneticForceRange = 0.5f;
+        gameplay.Break = 2f;
+        gameplay.GameplayUI = UI(canvas.transform, "GameplayUI");
+        gameplay.BorderTransform = new GameObject("Border").transform;
+        gameplay.BorderTransform.SetParent(table.transform);
+        gameplay.PolarityMaterials = new[] { new Material(Shader.Find("Negative")), new Material(Shader.Find("Positive")) };
+        gameplay.AimingHelper = new GameObject("AimingHelper").transform;
+        gameplay.AngleControlInput = new GameObject("AngleControl").AddComponent<AngleControl>();
+        gameplay.AngleControlInput.Arrow = UI(gameplay.GameplayUI.transform, "Arrow").transform;
+        gameplay.RemainingShooters = new GameObject("RemainingShooters").AddComponent<RemainingShootersControl>();
+        gameplay.RemainingShooters.ShootersIndicators = Parts.Many<Image>("ShooterIndicator", 4);
+
+        ShootButtonControl shoot = UI(gameplay.GameplayUI.transform, "ShootButton").AddComponent<ShootButtonControl>();
+        shoot.ButtonImage = shoot.gameObject.AddComponent<Image>();
+        shoot.ButtonStates = Parts.Sprites("ShootButton", 2);
+        shoot.PowerHaloImage = UI(gameplay.GameplayUI.transform, "PowerHalo").AddComponent<Image>();
+        shoot.FullCharge = 1f;
+        shoot.Plateau = 0.5f;
+        gameplay.BreakPowerButton = shoot;
+
+        gameplay.BallButton = UI(gameplay.GameplayUI.transform, "BallButton");
+        gameplay.BallButton.AddComponent<Image>();
+        MoustacheButton ball = gameplay.BallButton.AddComponent<MoustacheButton>();
+        ball.UpActions = new UnityEvent();
+        ball.UpActions.AddListener(gameplay.StartAiming);
+
+        // The polarizing button toggles between its two sprites (0 on, 1 off).
+        gameplay.PolarizingButton = UI(gameplay.GameplayUI.transform, "PolarizingButton").AddComponent<MoustacheButton>();
+        gameplay.PolarizingButton.MoustacheImage = gameplay.PolarizingButton.gameObject.AddComponent<Image>();
+        gameplay.PolarizingButton.ToggleButton = true;
+        gameplay.PolarizingButton.ToggleStates = Parts.Sprites("Polarizing", 2);
+        gameplay.PolarizingButton.MoustacheImage.sprite = gameplay.PolarizingButton.ToggleStates[1];
+        gameplay.PolarizingButton.UpActions = new UnityEvent();
+        gameplay.PolarizingButton.UpActions.AddListener(gameplay.TogglePolarizing);
+
+        gameplay.ShooterContactPoint = UI(gameplay.GameplayUI.transform, "ContactPoint").AddComponent<ShooterContactPointControl>();
+        gameplay.ShooterContactPoint.Holder = UI(gameplay.ShooterContactPoint.transform, "Holder").AddComponent<Image>();
+        gameplay.ShooterContactPoint.MirrorHolder = UI(gameplay.ShooterContactPoint.transform, "MirrorHolder").AddComponent<Image>();
+        start.MagnetGameplayInput = gameplay;
+        start.MagnetPlaycircleInput = new GameObject("Playcircle").AddComponent<MagnetPlaycircleControl>();
+
+        // The shooter with its own capture camera.
+        ShooterControl shooter = MainMenuScene.CreateShooter("ShooterMarble");
+        shooter.transform.localScale = Vector3.one * BallScale;
+        shooter.ShooterCaptureCamera = new GameObject("ShooterCaptureCamera").AddComponent<Camera>();
+        start.ShooterInput = shooter;
+
+        // The pools: ten marbles (the generator makes up to nine), three bumpers and three zones.
+        start.MarbleHolder = new GameObject("MarbleHolder");
+        start.MagnetMarblesInput = new List<MagnetMarble>();
+        for (int i = 0; i < 10; i++)
+        {
+            start.MagnetMarblesInput.Add(Marble(i, start.MarbleHolder.transform, canvas.transform));
+        }
+        start.BumpersInput = new List<MagnetBumper>();
+        start.ModificationZonesInput = new List<MagnetModificationZone>();
+        for (int i = 0; i < 3; i++)
+        {
+            GameObject bumper = new GameObject("Bumper" + i);
+            bumper.transform.SetParent(start.MarbleHolder.transform);
+            bumper.AddComponent<SphereCollider>();
+            start.BumpersInput.Add(bumper.AddComponent<MagnetBumper>());
+            GameObject zone = new GameObject("ModificationZone" + i);
+            zone.transform.SetParent(start.MarbleHolder.transform);
+            zone.AddComponent<SphereCollider>().isTrigger = true;
+            start.ModificationZonesInput.Add(zone.AddComponent<MagnetModificationZone>());
+        }
+
+        // The outcome screen over its background, with the game menu and the input window.
+        MagnetOutcomeControl outcome = new GameObject("Outcome").AddComponent<MagnetOutcomeControl>();
+        outcome.OutcomeWindow = UI(canvas.transform, "OutcomeWindow");
+        outcome.OutcomeWindow.SetActive(false);
+        outcome.OutcomeWindowStars = Parts.Many<Image>("OutcomeStar", 3);
+        GameObject stars = UI(outcome.OutcomeWindow.transform, "Stars");
+        foreach (Image star in outcome.OutcomeWindowStars)
+        {
+            star.transform.SetParent(stars.transform);
+        }
+        outcome.OutcomeFlags = Parts.Many<CanvasGroup>("OutcomeFlag", 2);
+        GameObject rewards = UI(outcome.OutcomeWindow.transform, "CurrencyRewards");
+        outcome.Currency1RewardHolderRectTransform = (RectTransform)UI(rewards.transform, "Currency1Reward").transform;
+        outcome.Currency2RewardHolderRectTransform = (RectTransform)UI(rewards.transform, "Currency2Reward").transform;
+        outcome.CurrencyRewardIndicators = new[]
+        {
+            UI(outcome.Currency1RewardHolderRectTransform, "Currency1Text").AddComponent<Text>(),
+            UI(outcome.Currency2RewardHolderRectTransform, "Currency2Text").AddComponent<Text>()
+        };
+        outcome.BackgroundControlInput = new GameObject("OutcomeBackground").AddComponent<BackgroundControl>();
+        outcome.BackgroundControlInput.ImageRectTransform = (RectTransform)UI(canvas.transform, "BackgroundImage").transform;
+        outcome.BackgroundControlInput.ImageRectTransform.sizeDelta = new Vector2(2208f, 1242f);
+        outcome.BackgroundControlInput.BackgroundMaterial = new Material(Shader.Find("Background"));
+        outcome.InputWindow = MainMenuScene.CreateInputWindow();
+        outcome.ProgressionIndicator = new GameObject("ProgressionIndicator").AddComponent<ProgressionIndicatorControl>();
+        outcome.ProgressionIndicator.Steps = Parts.Many<Image>("ProgressionStep", 1);
+        outcome.GameMenu = new GameObject("GameMenu").AddComponent<GameMenuControl>();
+        outcome.GameMenu.GameType = "Magnet";
+        outcome.GameMenu.OverallMixerInput = MainMenuScene.CreateMixer();
+        // The playground leaves its menu references unset: they point at an inert asset instead of a live main menu.
+        MainMenuStart noMenu = EngineLoop.CreatePrefab("UnsetMainMenu", menu => menu.AddComponent<MainMenuStart>()).GetComponent<MainMenuStart>();
+        outcome.GameMenu.MainMenuControl = noMenu;
+        start.CurrencyWindowControlInput = new GameObject("CurrencyWindow").AddComponent<CurrencyWindowControl>();
+        start.CurrencyWindowControlInput.MainMenuStartControl = noMenu;
+        outcome.GameMenu.gameObject.SetActive(false);
+        start.OutcomeControl = outcome;
+        // The interactive tutorial waits, switched off, for MagnetTutorialControl.Initiate.
+        start.TutorialControl = new GameObject("MagnetTutorial").AddComponent<MagnetTutorialControl>();
+        start.TutorialControl.enabled = false;
+        start.Transition = new GameObject("Transition").AddComponent<SceneTransitionControl>();
+        start.Transition.TransitionDuration = 0.5f;
+    }
+
+    private static GameObject UI(Transform parent, string name)
+    {
+        GameObject made = new GameObject(name);
+        made.transform.SetParent(parent);
+        return made;
+    }
+
+    // A marble of the pool: body, collider, renderer, shadow and its colour-blind indicator (children: negative,
+    // positive) on the canvas.
+    private static MagnetMarble Marble(int index, Transform holder, Transform canvas)
+    {
+        GameObject go = new GameObject("Marble" + index);
+        go.transform.SetParent(holder);
+        go.transform.localScale = Vector3.one * BallScale;
+        go.layer = 8;
+        MagnetMarble marble = go.AddComponent<MagnetMarble>();
+        marble.RigidbodyMarble = go.AddComponent<Rigidbody>();
+        go.AddComponent<SphereCollider>();
+        marble.MarbleRenderer = go.AddComponent<MeshRenderer>();
+        marble.SphereShadow = new GameObject("MarbleShadow" + index).AddComponent<SphereShadowControl>();
+        marble.SphereShadow.transform.SetParent(holder);
+        marble.SphereShadow.ShadowConstraint = marble.SphereShadow.gameObject.AddComponent<PositionConstraint>();
+        marble.SphereShadow.ShadowConstraint.AddSource(new ConstraintSource { sourceTransform = go.transform, weight = 1f });
+        marble.PolarityIndicator = UI(canvas, "PolarityIndicator" + index).transform;
+        UI(marble.PolarityIndicator, "Negative");
+        UI(marble.PolarityIndicator, "Positive");
+        marble.PolarityIndicator.gameObject.SetActive(false);
+        return marble;
+    }
+
+    // The host's part on the table, after each frame's physics: balls that touch bounce off each other (restitution
+    // Bounce) and get OnCollisionEnter, and OnCollisionExit once apart; a ball reaching a bumper bounces and the bumper
+    // gets OnCollisionEnter; a ball whose centre enters or leaves a zone sends the zone OnTriggerEnter/Exit.
+    public class Contacts : MonoBehaviour
+    {
+        public const float Bounce = 0.5f;
+        private readonly HashSet<(Component, Component)> touching = new HashSet<(Component, Component)>();
+
+        private void LateUpdate()
+        {
+            if (Persist.MagnetGameplay == null || Persist.MagnetGameplay.ActiveMarblesList == null)
+            {
+                return;
+            }
+            List<Rigidbody> balls = new List<Rigidbody>();
+            if (Persist.MagnetGameplay.CurrentShooter != null)
+            {
+                balls.Add(Persist.MagnetGameplay.CurrentShooter.ShooterRigidbody);
+            }
+            foreach (MagnetMarble marble in Persist.MagnetGameplay.ActiveMarblesList)
+            {
+                balls.Add(marble.RigidbodyMarble);
+            }
+            balls.RemoveAll(b => !b.gameObject.activeInHierarchy);
+            for (int i = 0; i < balls.Count; i++)
+            {
+                for (int j = i + 1; j < balls.Count; j++)
+                {
+                    Touch(balls[i], balls[j]);
+                }
+                foreach (MagnetBumper bumper in EngineLoop.LiveObjects<MagnetBumper>())
+                {
+                    Touch(balls[i], bumper);
+                }
+                foreach (MagnetModificationZone zone in EngineLoop.LiveObjects<MagnetModificationZone>())
+                {
+                    Trigger(balls[i], zone);
+                }
+            }
+        }
+
+        private static float Radius(Component c) => 0.5f * c.transform.lossyScale.x;
+
+        private void Touch(Rigidbody a, Component b)
+        {
+            Rigidbody other = b as Rigidbody;
+            bool active = b.gameObject.activeInHierarchy;
+            Vector3 apart = b.transform.position - a.transform.position;
+            if (other == null)
+            {
+                apart.y = 0f;
+            }
+            float gap = apart.magnitude - Radius(a) - Radius(b);
+            if (!active || gap > 0.001f)
+            {
+                if (touching.Remove((a, b)))
+                {
+                    Send(a.gameObject, "OnCollisionExit", b, a.position, Vector3.zero);
+                    Send(b.gameObject, "OnCollisionExit", a, a.position, Vector3.zero);
+                }
+                return;
+            }
+            Vector3 normal = apart.normalized;
+            Vector3 relative = (other != null ? other.velocity : Vector3.zero) - a.velocity;
+            float closing = Vector3.Dot(relative, normal);
+            float inverseA = a.isKinematic ? 0f : 1f / a.mass;
+            float inverseB = other == null || other.isKinematic ? 0f : 1f / other.mass;
+            if (inverseA + inverseB > 0f)
+            {
+                float overlap = Mathf.Max(0f, -gap);
+                a.position -= normal * (overlap * inverseA / (inverseA + inverseB));
+                if (other != null)
+                {
+                    other.position += normal * (overlap * inverseB / (inverseA + inverseB));
+                }
+                if (closing < 0f)
+                {
+                    float impulse = -(1f + Bounce) * closing / (inverseA + inverseB);
+                    a.velocity -= normal * (impulse * inverseA);
+                    if (other != null)
+                    {
+                        other.velocity += normal * (impulse * inverseB);
+                    }
+                }
+            }
+            if (touching.Add((a, b)))
+            {
+                Vector3 point = a.position + normal * Radius(a);
+                Send(a.gameObject, "OnCollisionEnter", b, point, relative);
+                Send(b.gameObject, "OnCollisionEnter", a, point, -relative);
+            }
+        }
+
+        private void Trigger(Rigidbody ball, MagnetModificationZone zone)
+        {
+            Vector3 apart = zone.transform.position - ball.position;
+            apart.y = 0f;
+            bool inside = zone.gameObject.activeInHierarchy && apart.magnitude < Radius(zone);
+            if (inside && touching.Add((ball, zone)))
+            {
+                zone.gameObject.SendMessage("OnTriggerEnter", ball.GetComponent<Collider>());
+            }
+            else if (!inside && touching.Remove((ball, zone)))
+            {
+                zone.gameObject.SendMessage("OnTriggerExit", ball.GetComponent<Collider>());
+            }
+        }
+
+        private static void Send(GameObject receiver, string message, Component from, Vector3 point, Vector3 relative)
+        {
+            receiver.SendMessage(message, new Collision(from.GetComponent<Collider>(), point, relative));
+        }
+    }
+}

@@ -1,0 +1,276 @@
+// Set-up of the "PlaygroundPocket" scene: the pocket table (a box to roll on with its top face at y 0, the
+// collection hole under its centre, six pockets with PocketDetection triggers, the rake), nine marbles and the
+// shooter, the camera pivot with its ring of 32 lights, the canvas with the shot controls, score, timer and
+// notifiers, the outcome screen, input window, currency window and game menu; and the host's part for the rake.
+using UnityEngine;
+using UnityEngine.Animations;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+public static class PlaygroundPocket
+{
+    public const float BallScale = 0.127f;
+
+    public static void Setup()
+    {
+        // The Text the filling hands to unset Text fields.
+        new GameObject("SharedText").AddComponent<Text>();
+        GameObject root = new GameObject("PocketPlayground");
+        PocketPlaygroundStart start = root.AddComponent<PocketPlaygroundStart>();
+
+        // The table carries the border; the collection hole's floor lies under its centre, the pockets near its rim.
+        GameObject table = new GameObject("Table");
+        BoxCollider top = table.AddComponent<BoxCollider>();
+        top.size = new Vector3(3.4f, 0.2f, 3.4f);
+        top.center = new Vector3(0f, -0.1f, 0f);
+        BoxCollider floor = UI(table.transform, "CollectionHoleFloor").AddComponent<BoxCollider>();
+        floor.size = new Vector3(0.3f, 0.4f, 0.3f);
+        floor.center = new Vector3(0f, -1f, 0f);
+        for (int i = 0; i < 6; i++)
+        {
+            GameObject pocket = UI(table.transform, "Pocket" + i);
+            pocket.transform.position = Quaternion.Euler(0f, i * 60f, 0f) * new Vector3(0f, 0f, 1.35f);
+            pocket.AddComponent<SphereCollider>().isTrigger = true;
+            pocket.AddComponent<PocketDetection>();
+        }
+
+        // Camera on a pivot at the table's centre; the lights ring the table, light i facing the centre along sector i.
+        PocketRotationControl rotation = new GameObject("RotationDome").AddComponent<PocketRotationControl>();
+        rotation.PrimaryCameraPivot = new GameObject("CameraPivot").transform;
+        rotation.PrimaryCamera = new GameObject("PrimaryCamera").AddComponent<Camera>();
+        rotation.PrimaryCamera.transform.SetParent(rotation.PrimaryCameraPivot);
+        rotation.PrimaryCamera.transform.position = new Vector3(0f, 3f, -2.5f);
+        rotation.PrimaryCamera.transform.LookAt(Vector3.zero);
+        rotation.AreaBound = 60f;
+        rotation.RotationTransition = rotation.MoveOutTransition = rotation.FadeOutTransition = rotation.FinalPlacementTransition = 0.25f;
+        rotation.LightControl = new GameObject("Lights").AddComponent<PocketLightControl>();
+        rotation.LightControl.CircleLightsHolder = UI(rotation.LightControl.transform, "CircleLights");
+        for (int i = 0; i < 32; i++)
+        {
+            GameObject circleLight = UI(rotation.LightControl.CircleLightsHolder.transform, "CircleLight" + i);
+            circleLight.transform.position = Quaternion.Euler(0f, i * 11.25f, 0f) * new Vector3(0f, 0f, 1.7f);
+            circleLight.AddComponent<SpriteRenderer>();
+        }
+        rotation.LightControl.CircleLightsStates = Parts.Sprites("CircleLight", 2);
+        start.RotationDomeInput = rotation;
+        start.PlaycircleInput = new GameObject("Playcircle").AddComponent<PocketPlaycircleControl>();
+
+        Canvas canvas = new GameObject("PlaygroundCanvas").AddComponent<Canvas>();
+        PocketGameplayControl gameplay = new GameObject("Gameplay").AddComponent<PocketGameplayControl>();
+        gameplay.Break = 1.5f;
+        gameplay.GameplayUI = UI(canvas.transform, "GameplayUI");
+        gameplay.BorderTransform = UI(table.transform, "Border").transform;
+        gameplay.AimingHelper = new GameObject("AimingHelper").transform;
+        gameplay.AngleControlInput = new GameObject("AngleControl").AddComponent<AngleControl>();
+        gameplay.AngleControlInput.Arrow = UI(gameplay.GameplayUI.transform, "Arrow").transform;
+        gameplay.RemainingShooters = UI(gameplay.GameplayUI.transform, "RemainingShooters").AddComponent<RemainingShootersControl>();
+        gameplay.RemainingShooters.ShootersIndicators = Parts.Many<Image>("ShooterIndicator", 4);
+        gameplay.TimerDisplay = UI(gameplay.GameplayUI.transform, "Timer").AddComponent<Text>();
+        gameplay.TimerDisplayAnimator = gameplay.TimerDisplay.gameObject.AddComponent<Animator>();
+        gameplay.ShortcutsControl = new GameObject("Shortcuts").AddComponent<ShortcutsWindowControl>();
+        gameplay.ShortcutsControl.GameMode = "Pocket";
+        gameplay.ShortcutsControl.gameObject.SetActive(false);
+
+        ShootButtonControl shoot = UI(gameplay.GameplayUI.transform, "ShootButton").AddComponent<ShootButtonControl>();
+        shoot.ButtonImage = shoot.gameObject.AddComponent<Image>();
+        shoot.ButtonStates = Parts.Sprites("ShootButton", 2);
+        shoot.PowerHaloImage = UI(gameplay.GameplayUI.transform, "PowerHalo").AddComponent<Image>();
+        shoot.FullCharge = 1f;
+        shoot.Plateau = 0.5f;
+        gameplay.BreakPowerButton = shoot;
+
+        gameplay.BallButton = UI(gameplay.GameplayUI.transform, "BallButton");
+        gameplay.BallButton.AddComponent<Image>();
+        MoustacheButton ball = gameplay.BallButton.AddComponent<MoustacheButton>();
+        ball.UpActions = new UnityEvent();
+        ball.UpActions.AddListener(gameplay.StartAiming);
+
+        gameplay.ShooterContactPoint = UI(gameplay.GameplayUI.transform, "ContactPoint").AddComponent<ShooterContactPointControl>();
+        gameplay.ShooterContactPoint.Holder = UI(gameplay.ShooterContactPoint.transform, "Holder").AddComponent<Image>();
+        gameplay.ShooterContactPoint.Target = (RectTransform)UI(gameplay.ShooterContactPoint.Holder.transform, "Target").AddComponent<Image>().transform;
+        gameplay.ShooterContactPoint.MirrorHolder = UI(gameplay.ShooterContactPoint.transform, "MirrorHolder").AddComponent<Image>();
+        gameplay.ShooterContactPoint.MirrorTarget = (RectTransform)UI(gameplay.ShooterContactPoint.MirrorHolder.transform, "MirrorTarget").AddComponent<Image>().transform;
+
+        // Score with its own text, and five notifiers for the score events.
+        PocketScoreControl score = UI(gameplay.GameplayUI.transform, "Score").AddComponent<PocketScoreControl>();
+        score.ScoreIndicator = UI(score.transform, "ScoreIndicator").AddComponent<ScoreUpdateSpinning>();
+        score.ScoreIndicator.ScoreText = score.ScoreIndicator.gameObject.AddComponent<Text>();
+        score.NotifierHolder = (RectTransform)UI(score.transform, "Notifiers").AddComponent<Image>().transform;
+        score.Holder = new TextFadeawayMoving[5];
+        for (int i = 0; i < score.Holder.Length; i++)
+        {
+            score.Holder[i] = UI(score.NotifierHolder, "Notifier" + i).AddComponent<TextFadeawayMoving>();
+            score.Holder[i].MainText = score.Holder[i].gameObject.AddComponent<Text>();
+            score.Holder[i].MoveHelper = (RectTransform)score.Holder[i].transform;
+            score.Holder[i].gameObject.SetActive(false);
+        }
+        gameplay.ScoreControl = score;
+
+        // The rake rises from below the collection hole, pushed by its ConstantForce.
+        GameObject rakeObject = new GameObject("Rake");
+        rakeObject.transform.position = new Vector3(0f, -0.75f, 0f);
+        RakeControl rake = rakeObject.AddComponent<RakeControl>();
+        rake.Rigid = rakeObject.AddComponent<Rigidbody>();
+        rake.Rigid.isKinematic = true;
+        rake.PocketDetector = rakeObject.AddComponent<BoxCollider>();
+        rake.PocketDetector.isTrigger = true;
+        rake.PushForce = rakeObject.AddComponent<ConstantForce>();
+        rake.PushForce.force = new Vector3(0f, 15f, 0f);
+        rake.PushForce.enabled = false;
+        rake.enabled = false;
+        rakeObject.AddComponent<RakeLift>().Rake = rake.Rigid;
+        gameplay.Rake = rake;
+        start.GameplayInput = gameplay;
+
+        // The shooter with its own capture camera, and the nine marbles (the last rank's count).
+        ShooterControl shooter = MainMenuScene.CreateShooter("ShooterMarble");
+        shooter.transform.localScale = Vector3.one * BallScale;
+        shooter.ShooterCaptureCamera = new GameObject("ShooterCaptureCamera").AddComponent<Camera>();
+        start.ShooterInput = shooter;
+        start.MarbleHolder = new GameObject("MarbleHolder");
+        start.PocketMarblesInput = new System.Collections.Generic.List<PocketMarble>();
+        for (int i = 0; i < 9; i++)
+        {
+            start.PocketMarblesInput.Add(Marble(i, start.MarbleHolder.transform));
+        }
+
+        // The scene leaves its main menu references empty: a destroyed object reads as none, and the filling leaves a
+        // set field alone.
+        MainMenuStart none = EngineLoop.CreatePrefab("NoMainMenu", made => made.AddComponent<MainMenuStart>()).GetComponent<MainMenuStart>();
+        Object.DestroyImmediate(none.gameObject);
+        start.CurrencyWindowControlInput = CurrencyWindow();
+        start.CurrencyWindowControlInput.MainMenuStartControl = none;
+        start.OutcomeControl = Outcome(canvas.transform);
+        start.OutcomeControl.GameMenu.Shortcuts = gameplay.ShortcutsControl;
+        start.OutcomeControl.GameMenu.MainMenuControl = none;
+        // The interactive tutorial waits, switched off, for PocketTutorialControl.Initiate.
+        start.TutorialControl = new GameObject("PocketTutorial").AddComponent<PocketTutorialControl>();
+        start.TutorialControl.enabled = false;
+        start.Transition = new GameObject("Transition").AddComponent<SceneTransitionControl>();
+        start.Transition.TransitionDuration = 0.5f;
+    }
+
+    private static GameObject UI(Transform parent, string name)
+    {
+        GameObject made = new GameObject(name);
+        made.transform.SetParent(parent);
+        return made;
+    }
+
+    private static PocketMarble Marble(int index, Transform holder)
+    {
+        GameObject go = new GameObject("Marble" + index);
+        go.transform.SetParent(holder);
+        go.transform.localScale = Vector3.one * BallScale;
+        PocketMarble marble = go.AddComponent<PocketMarble>();
+        marble.RigidbodyMarble = go.AddComponent<Rigidbody>();
+        go.AddComponent<SphereCollider>();
+        go.AddComponent<MeshRenderer>();
+        marble.SphereShadow = UI(holder, "MarbleShadow" + index).AddComponent<SphereShadowControl>();
+        marble.SphereShadow.ShadowConstraint = marble.SphereShadow.gameObject.AddComponent<PositionConstraint>();
+        marble.SphereShadow.ShadowConstraint.AddSource(new ConstraintSource { sourceTransform = go.transform, weight = 1f });
+        return marble;
+    }
+
+    // The playground's currency window: yellow and red gem counters, each with its own text.
+    private static CurrencyWindowControl CurrencyWindow()
+    {
+        CurrencyWindowControl window = new GameObject("CurrencyWindow").AddComponent<CurrencyWindowControl>();
+        window.CurrencyWindowAnimator = window.gameObject.AddComponent<Animator>();
+        window.HolderCanvas = window.gameObject.AddComponent<Canvas>();
+        window.Currency1Indicator = UI(window.transform, "YellowGems").AddComponent<CurrencyUpdateSpinning>();
+        window.Currency1Indicator.ValueText = window.Currency1Indicator.gameObject.AddComponent<Text>();
+        window.Currency2Indicator = UI(window.transform, "RedGems").AddComponent<CurrencyUpdateSpinning>();
+        window.Currency2Indicator.ValueText = window.Currency2Indicator.gameObject.AddComponent<Text>();
+        return window;
+    }
+
+    // The outcome screen over its own background: score rows, rank and stars, gem rewards, progression steps; with
+    // the input window and the game menu.
+    private static PocketOutcomeControl Outcome(Transform canvas)
+    {
+        PocketOutcomeControl outcome = new GameObject("Outcome").AddComponent<PocketOutcomeControl>();
+        outcome.OutcomeSelection = UI(canvas, "OutcomeSelection");
+        outcome.OutcomeSelection.SetActive(false);
+        Transform panel = outcome.OutcomeSelection.transform;
+        outcome.OutcomeSelectionRectTransform = (RectTransform)UI(panel, "Panel").AddComponent<Image>().transform;
+        outcome.NextRankButton = UI(panel, "NextRankButton");
+        outcome.RewardButtonMenu = UI(panel, "RewardButtonMenu");
+        outcome.RestartButton = UI(panel, "RestartButton");
+        outcome.StatsScreen = UI(panel, "StatsScreen");
+        outcome.ScoreScreen = UI(panel, "ScoreScreen");
+        outcome.Score = Row(panel, "Score");
+        outcome.ShootersBonus = Row(panel, "ShootersBonus");
+        outcome.TimeBonus = Row(panel, "TimeBonus");
+        outcome.WinBonus = Row(panel, "WinBonus");
+        outcome.TotalScore = Row(panel, "TotalScore");
+        outcome.OutcomeFlags = Parts.Many<CanvasGroup>("OutcomeFlag", 2);
+        outcome.RankIndicatorImage = UI(UI(panel, "Rank").transform, "RankImage").AddComponent<Image>();
+        outcome.RankImages = Parts.Sprites("Rank", 7);
+        outcome.StarIndicators = Parts.Many<Image>("OutcomeStar", 3);
+        GameObject rewards = UI(panel, "CurrencyRewards");
+        outcome.Currency1RewardHolderRectTransform = (RectTransform)UI(rewards.transform, "Currency1Reward").AddComponent<Image>().transform;
+        outcome.CurrencyRewardIndicators = new[]
+        {
+            UI(outcome.Currency1RewardHolderRectTransform, "Currency1Text").AddComponent<Text>(),
+            UI(UI(rewards.transform, "Currency2Reward").transform, "Currency2Text").AddComponent<Text>()
+        };
+
+        outcome.BackgroundControlInput = new GameObject("OutcomeBackground").AddComponent<BackgroundControl>();
+        outcome.BackgroundControlInput.ImageRectTransform = (RectTransform)UI(canvas, "BackgroundImage").AddComponent<Image>().transform;
+        outcome.BackgroundControlInput.ImageRectTransform.sizeDelta = new Vector2(2208f, 1242f);
+        outcome.BackgroundControlInput.TransitionElementsOverall = outcome.BackgroundControlInput.gameObject.AddComponent<CanvasGroup>();
+        outcome.BackgroundControlInput.TransitionElementsWithoutTitle = outcome.BackgroundControlInput.TransitionElementsOverall;
+        outcome.ButtonControl = UI(panel, "MenuButton").AddComponent<MoustacheButton>();
+        outcome.InputWindow = MainMenuScene.CreateInputWindow();
+
+        outcome.ProgressionIndicator = new GameObject("ProgressionIndicator").AddComponent<ProgressionIndicatorControl>();
+        outcome.ProgressionIndicator.Steps = Parts.Many<Image>("ProgressionStep", 4);
+        foreach (Image step in outcome.ProgressionIndicator.Steps)
+        {
+            UI(step.transform, "Lock");
+        }
+        outcome.ProgressionIndicator.HelperCanvasGroup = UI(panel, "ProgressionHelper").AddComponent<CanvasGroup>();
+
+        outcome.GameMenu = MainMenuScene.CreateGameMenu("Pocket", null);
+        outcome.GameMenu.OverallMixerInput = MainMenuScene.CreateMixer();
+        outcome.GameMenu.gameObject.SetActive(false);
+        return outcome;
+    }
+
+    // A summary row that counts up: its number and its label, hidden until revealed.
+    private static ScoreUpdateSpinningPaused Row(Transform panel, string name)
+    {
+        ScoreUpdateSpinningPaused row = UI(panel, name).AddComponent<ScoreUpdateSpinningPaused>();
+        row.ScoreText = row.gameObject.AddComponent<Text>();
+        row.ScoreLabel = UI(row.transform, "Label").AddComponent<Text>();
+        row.ScoreText.enabled = row.ScoreLabel.enabled = false;
+        return row;
+    }
+
+    // The host's part for the rake: in Unity the rising rake lifts the marbles lying in the collection hole up onto
+    // the table, where they roll apart. The stand-in has no contacts between bodies, so while the rake rises the
+    // marbles in the hole are set on the table at its mouth, rolling outwards.
+    public class RakeLift : MonoBehaviour
+    {
+        public Rigidbody Rake;
+
+        private void FixedUpdate()
+        {
+            if (Rake.isKinematic || Rake.velocity.y <= 0f || Rake.position.y < -0.2f)
+            {
+                return;
+            }
+            foreach (PocketMarble marble in EngineLoop.LiveObjects<PocketMarble>())
+            {
+                Vector3 position = marble.transform.position;
+                if (marble.gameObject.activeInHierarchy && position.y < 0f && new Vector2(position.x, position.z).magnitude < 0.2f)
+                {
+                    Vector3 outwards = Quaternion.Euler(0f, Random.Range(0f, 360f), 0f) * Vector3.forward;
+                    marble.transform.position = outwards * 0.2f + Vector3.up * (BallScale / 2f);
+                    marble.RigidbodyMarble.velocity = outwards * Random.Range(0.3f, 0.9f);
+                }
+            }
+        }
+    }
+}

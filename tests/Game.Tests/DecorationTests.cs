@@ -1,0 +1,131 @@
+using UnityEngine;
+using UnityEngine.AddressableAssets;
+using UnityEngine.EventSystems;
+using Xunit;
+using Xunit.Abstractions;
+
+public class DecorationTests
+{
+    private readonly ITestOutputHelper o;
+    public DecorationTests(ITestOutputHelper o) { this.o = o; }
+
+    private static void Preview(GalleryControl gallery, string shooterId) =>
+        gallery.GalleryTileCollection.Find(t => t.Shooter == shooterId).OnPointerClick(new PointerEventData(EventSystem.current));
+
+    [Fact]
+    public void PreviewedShooterShowsItsDecorationWhichRunsAnswersAClickAndGoesWithTheNextShooter()
+    {
+        GameHost.Fresh("decorations");
+        Boot.Register();
+        Assert.True(Boot.ToMainMenu());
+        MainMenuStart menu = Boot.MainMenu;
+        Assert.True(EngineLoop.RunUntil(() => menu.MainMenuAnimator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1, 600));
+        menu.OpenGalleryPanel();
+        EngineLoop.RunFrames(10);
+        ShooterControl shooter = menu.GalleryShooter;
+
+        Preview(menu.GalleryHolder, "V1C6O");
+        EngineLoop.RunFrames(5);
+        GameObject decoration = shooter.AdditionalObject;
+        Assert.True(decoration != null && decoration.activeInHierarchy && decoration.transform.parent == shooter.transform);
+        AudioSource snoring = decoration.GetComponent<AudioSource>();
+        Material material = shooter.ShooterRenderer.sharedMaterial;
+        float shaderTime = material.GetFloat("_HelperTime");
+        EngineLoop.RunFrames(30);
+        Assert.True(material.GetFloat("_HelperTime") > shaderTime);
+        Assert.True(snoring.isPlaying);
+
+        // A click on the shooter: the shader time retracts, then the snoring stops.
+        Input.mousePosition = menu.MainMenuCamera.WorldToScreenPoint(shooter.transform.position);
+        Input.PressKey(KeyCode.Mouse0);
+        EngineLoop.RunFrames(2);
+        Input.ReleaseKey(KeyCode.Mouse0);
+        EngineLoop.RunSeconds(0.5f);
+        Assert.False(snoring.isPlaying);
+
+        int releases = Addressables.ReleaseCount;
+        Preview(menu.GalleryHolder, "567KT");
+        Assert.False(decoration.activeSelf);
+        EngineLoop.RunFrames(5);
+        Assert.True(decoration == null && shooter.AdditionalObject == null);
+        Assert.Equal(releases + 2, Addressables.ReleaseCount);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    private static T InTestRigs<T>(string name) where T : Object
+    {
+        GameHost.Fresh(name);
+        Boot.Register();
+        EngineLoop.LoadFirstScene("TestRigs");
+        EngineLoop.RunFrames(2);
+        return EngineLoop.FindInScene<T>();
+    }
+
+    [Fact]
+    public void LaunchShootsTheShooterAtTheMarbleAndResetPutsBothBack()
+    {
+        TestLaunch launch = InTestRigs<TestLaunch>("testlaunch");
+        Vector3 shooter = launch.TestShooter.position;
+        Vector3 marble = launch.TestMarble.position;
+        launch.Shoot();
+        EngineLoop.RunFrames(10);
+        Assert.True(Vector3.Distance(launch.TestShooter.position, marble) < Vector3.Distance(shooter, marble) - 0.01f);
+        launch.ResetTest();
+        EngineLoop.RunFrames(10);
+        Assert.Equal(shooter, launch.TestShooter.position);
+        Assert.Equal(marble, launch.TestMarble.position);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // StartMovement moves the shooter to the destination and stops there (it used to add the destination each step).
+    [Fact]
+    public void ShooterHelperStopsAtTheDestination()
+    {
+        MainMenuShooterHelper helper = InTestRigs<MainMenuShooterHelper>("shooterhelper");
+        Vector3 destination = helper.ShooterRigidbody.position + new Vector3(3f, 0f, -2f);
+        helper.StartMovement(destination);
+        Assert.True(EngineLoop.RunUntil(() => !helper.enabled, 300));
+        EngineLoop.RunFrames(30);
+        Assert.Equal(destination, helper.ShooterRigidbody.position);
+    }
+
+    [Theory]
+    [InlineData("V1C6O")]
+    [InlineData("6TZNT")]
+    [InlineData("8RIA7")]
+    public void Playground(string id)
+    {
+        GameHost.Fresh("decorpg");
+        Boot.Register();
+        Assert.True(Boot.ToMainMenu());
+        MainMenuStart menu = Boot.MainMenu;
+        ShooterMaterialFunctions.UnlockShooter("SIQE7", true);
+        if (id != "8RIA7") ShooterMaterialFunctions.UnlockShooter(id, true);
+        PlayerPrefs.SetString("DefaultShooter", id);
+        Assert.True(EngineLoop.RunUntil(() => menu.MainMenuAnimator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1, 600));
+        menu.OpenMagnetLevelSelection();
+        EngineLoop.RunFrames(60);
+        MagnetLevelSelection selection = menu.MagnetLevelSelectionHolder;
+        MagnetPackEntry[] packs = selection.PackContentTransform.GetComponentsInChildren<MagnetPackEntry>(true);
+        packs[0].OnPointerDown(new PointerEventData(EventSystem.current));
+        packs[0].OnPointerUp(new PointerEventData(EventSystem.current));
+        MagnetLevelEntry[] levels = selection.LevelContentTransform.GetComponentsInChildren<MagnetLevelEntry>(true);
+        Assert.True(EngineLoop.RunUntil(() => menu.MainMenuAnimator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1, 600));
+        levels[0].OnPointerDown(new PointerEventData(EventSystem.current));
+        levels[0].OnPointerUp(new PointerEventData(EventSystem.current));
+        Assert.True(EngineLoop.RunUntil(() => Persist.MagnetGameplay != null, 2000));
+        EngineLoop.RunFrames(300);
+        EngineLoop.FindInScene<LoadingScreenControl>()?.ActivateSceneFromTutorial();
+        Assert.True(EngineLoop.RunUntil(() => Persist.CurrentLoader == null, 2000));
+        ShooterControl shooter = Persist.MagnetGameplay.CurrentShooter;
+        Material m = shooter.ShooterRenderer.sharedMaterial;
+        o.WriteLine(id + " mat " + m.name + " deco " + shooter.AdditionalObject?.name + " layer " + shooter.gameObject.layer);
+        for (int k = 0; k < 3; k++)
+        {
+            EngineLoop.RunFrames(20);
+            o.WriteLine(" " + m.GetFloat("_HelperTime") + " " + m.GetFloat("_TextureOffset") + " " + shooter.AdditionalObject?.GetComponent<AudioSource>()?.isPlaying + " ts " + Time.timeScale + " same " + (m == shooter.ShooterRenderer.sharedMaterial) + " act " + shooter.AdditionalObject?.activeInHierarchy + " cw " + (Persist.CurrencyWindow != null) + " pos " + shooter.transform.position + " cam " + Camera.main?.name + " " + Camera.main?.WorldToViewportPoint(shooter.transform.position));
+        }
+        o.WriteLine("ex: " + string.Join("\n", EngineLoop.Exceptions));
+    }
+
+}

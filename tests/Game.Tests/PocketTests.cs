@@ -1,0 +1,120 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+// Arcade (Pocket) mode: a round from the main menu to its outcome, and the rules it rests on. The test plays the
+// host's part: it sends the shooter's and marbles' OnCollisionEnter and a pocket's OnTriggerEnter for each ball it sinks.
+public class PocketTests
+{
+    private static string Ex() => string.Join("\n", EngineLoop.Exceptions);
+
+    private static PointerEventData Pointer() => new PointerEventData(EventSystem.current);
+
+    private static PocketGameplayControl Game => Persist.PocketGameplay;
+
+    private static PocketOutcomeControl Outcome => Game.PlaygroundStartControl.OutcomeControl;
+
+    private static PocketMarble Marble(int index) => Persist.PocketMarbleCollection[index];
+
+    private static void Press(MoustacheButton button)
+    {
+        button.OnPointerDown(Pointer());
+        button.OnPointerUp(Pointer());
+    }
+
+    // From the usable main menu (a new game with the Pocket tutorial done) to the first aim of a round.
+    private static MainMenuStart StartRound(string name)
+    {
+        GameHost.Fresh(name);
+        Boot.Register();
+        Assert.True(Boot.ToMainMenu(), Ex());
+        MainMenuStart menu = Boot.MainMenu;
+        ShooterMaterialFunctions.UnlockShooter("DI3SO", true);
+        Assert.True(EngineLoop.RunUntil(() => menu.MainMenuAnimator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1, 600));
+        menu.OpenArcadePlay();
+        Assert.Equal(4, menu.MainMenuAnimator.GetInteger("SideMenusLeftState"));
+        Assert.True(EngineLoop.RunUntil(() => menu.MainMenuAnimator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1, 600));
+        menu.StartPocket(true);
+        // The loading screen's demo waits for its Play button.
+        Assert.True(EngineLoop.RunUntil(() => EngineLoop.FindInScene<TutorialControl>()?.PlayButton.gameObject.activeSelf == true, 3000), Ex());
+        EngineLoop.FindInScene<LoadingScreenControl>().ActivateSceneFromTutorial();
+        Assert.True(EngineLoop.RunUntil(() => Persist.CurrentLoader == null && Game.BallButton.activeInHierarchy, 3000), Ex());
+        return menu;
+    }
+
+    // A shot: the ball button (unless already aiming), the charge button held down for half a second and let go.
+    private static void Shoot()
+    {
+        if (!Game.AimingStarted)
+        {
+            Press(Game.BallButton.GetComponent<MoustacheButton>());
+        }
+        Assert.True(EngineLoop.RunUntil(() => Game.AimingStarted && !Persist.PocketRotationDome.Transition, 600), Ex());
+        Input.mousePosition = Game.BreakPowerButton.ButtonImage.rectTransform.position + new Vector3(50f, 0f, 0f);
+        Game.BreakPowerButton.OnPointerDown(Pointer());
+        EngineLoop.RunSeconds(0.5f);
+        Game.BreakPowerButton.OnPointerUp(Pointer());
+        Assert.False(Game.AimingStarted);
+    }
+
+    // The engine's contact between two balls: each gets OnCollisionEnter with the other.
+    private static void Hit(Component a, Component b)
+    {
+        a.SendMessage("OnCollisionEnter", new Collision(b.GetComponent<Collider>(), a.transform.position, Vector3.forward));
+        b.SendMessage("OnCollisionEnter", new Collision(a.GetComponent<Collider>(), b.transform.position, Vector3.back));
+    }
+
+    // A ball drops into a pocket: the pocket's trigger fires, and the ball falls through to the collection hole.
+    private static void Sink(Component ball)
+    {
+        EngineLoop.LiveObjects<PocketDetection>().First().SendMessage("OnTriggerEnter", ball.GetComponent<Collider>());
+        ball.transform.position = Game.CollectionHole;
+    }
+
+    // Until the table is still and the shot is judged: aiming again, or the outcome screen.
+    private static void Settle()
+    {
+        Assert.True(EngineLoop.RunUntil(() => Game.AimingStarted || Outcome.OutcomeSelection.activeSelf, 1200), Ex());
+    }
+
+    private static string[] Notices() => Game.ScoreControl.Holder.Where(n => n.gameObject.activeSelf).Select(n => n.MainText.text).ToArray();
+
+    [Fact]
+    public void ARoundFromTheMainMenuIsWonAndItsRankProgressAndGemsAreSaved()
+    {
+        MainMenuStart menu = StartRound("pocket-round");
+        Assert.Equal(1, Game.PlaygroundStartControl.CurrentLevel.Index);
+        Assert.Equal(3, Persist.PocketMarbleCollection.Count(m => m.gameObject.activeSelf));
+        Assert.All(Persist.PocketMarbleCollection.Take(3), m => Assert.True(m.transform.position.y > 0f));
+
+        Shoot();
+        Hit(Game.CurrentShooter, Marble(0));
+        Sink(Marble(0));
+        Settle();
+        Shoot();
+        Hit(Game.CurrentShooter, Marble(1));
+        Hit(Marble(1), Marble(2));
+        Sink(Marble(1));
+        Sink(Marble(2));
+        Settle();
+
+        Assert.True(Outcome.OutcomeSelection.activeSelf);
+        Assert.True(Outcome.NextRankButton.activeSelf);
+        Assert.Equal(new[] { 154f, 1f }, CurrencyControl.GetCurrencyValues());
+        Outcome.LoadNextRank();
+        Assert.True(EngineLoop.RunUntil(() => !Outcome.OutcomeSelection.activeSelf && Game.BallButton.activeInHierarchy, 1200), Ex());
+        Assert.Equal(2, Game.PlaygroundStartControl.CurrentLevel.Index);
+
+        Outcome.GameMenu.OpenGameMenu();
+        Outcome.GameMenu.ReturnToMainMenu();
+        Assert.True(EngineLoop.RunUntil(() => Boot.MainMenuUsable, 3000), Ex());
+        Assert.Empty(EngineLoop.Exceptions);
+
+        GameHost.Restart();
+        Boot.Register();
+        Assert.True(Boot.ToMainMenu(), Ex());
+        Assert.Equal(new[] { 1, 0, 1, 3, 45 }, ArcadeHelperFunctions.TranslateArcadeString());
+        Assert.Equal(new[] { 154f, 1f }, CurrencyControl.GetCurrencyValues());
+    }
+}

@@ -1,0 +1,130 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.AddressableAssets;
+using Xunit;
+
+public class SoundTests
+{
+    private static string Ex() => string.Join("\n", EngineLoop.Exceptions);
+
+    private static void Boot(List<float> musicVolumes = null)
+    {
+        GameHost.Fresh("sound");
+        global::Boot.Register();
+        EngineLoop.FrameEnded += () =>
+        {
+            if (musicVolumes != null && Persist.Music != null && Persist.Music.MusicAudioSource.isPlaying)
+                musicVolumes.Add(Persist.Music.MusicAudioSource.volume);
+        };
+        Assert.True(global::Boot.ToMainMenu(), Ex());
+    }
+
+    // What the engine sends for one contact: each body gets the other's collider and its own relative velocity.
+    private static void Collide(Component a, Component b, float speed)
+    {
+        Vector3 point = (a.transform.position + b.transform.position) / 2;
+        a.SendMessage("OnCollisionEnter", new Collision(b.GetComponent<Collider>(), point, Vector3.forward * speed));
+        b.SendMessage("OnCollisionEnter", new Collision(a.GetComponent<Collider>(), point, Vector3.back * speed));
+    }
+
+    private static PocketMarble Ball(string name)
+    {
+        GameObject ball = new GameObject(name);
+        ball.AddComponent<SphereCollider>();
+        return ball.AddComponent<PocketMarble>();
+    }
+
+    [Fact]
+    public void CollisionPairPlaysOneHitNoneWhilePausedAndSixRubberHitsUnlockTPR1O()
+    {
+        Boot();
+        MoustachePhysicsAudioControl physics = Persist.PhysicsAudio;
+        List<(AudioClip clip, float volumeScale)> played = physics.PhysicsAudioSource.OneShots;
+        PocketMarble a = Ball("Ball A"), b = Ball("Ball B");
+        physics.StartLoopBackgroundSound(0);
+
+        Collide(a, b, 0.5f);
+        Assert.Equal(new[] { (physics.OtherClips[1].Clip, physics.OtherClips[1].Volume * 0.5f) }, played);
+
+        SharedFunctions.PauseGame();
+        Collide(a, b, 0.5f);
+        physics.BorderHit(1f);
+        Assert.Single(played);
+        Assert.False(physics.LoopAudioSource.isPlaying);
+        SharedFunctions.ResumeGame();
+        Assert.True(physics.LoopAudioSource.isPlaying);
+        // As during a playground's set-up and the tutorials.
+        physics.BallCollisionSoundsEnabled = false;
+        Collide(a, b, 0.5f);
+        Assert.Single(played);
+
+        for (int i = 0; i < 6; i++)
+        {
+            Assert.True(ShooterMaterialFunctions.CheckShooterLockedState("TPR1O"));
+            physics.PocketRubberHit(0.3f);
+        }
+        Assert.False(ShooterMaterialFunctions.CheckShooterLockedState("TPR1O"));
+        Assert.Equal((physics.OtherClips[4].Clip, physics.OtherClips[4].Volume * 0.3f), played[played.Count - 1]);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void LoopRestartedDuringAStopFadeKeepsPlayingAndALoopPausedBeforeAPauseStaysPaused()
+    {
+        Boot();
+        MoustachePhysicsAudioControl physics = Persist.PhysicsAudio;
+        AudioSource loop = physics.LoopAudioSource;
+        physics.StartLoopBackgroundSound(1);
+        physics.SpeedUpLoop(2f);
+        Assert.Equal((physics.LoopClips[1].Clip, physics.LoopClips[1].Volume, 2f), (loop.clip, loop.volume, loop.pitch));
+        physics.RevertLoopPitch();
+        physics.StopLoop();
+        EngineLoop.RunSeconds(1);
+        Assert.Equal((false, physics.LoopClips[1].Volume, 1f), (loop.isPlaying, loop.volume, loop.pitch));
+
+        physics.StartLoopBackgroundSound(1);
+        physics.StopLoop();
+        EngineLoop.RunSeconds(0.2f);
+        physics.StartLoopBackgroundSound(0);
+        EngineLoop.RunSeconds(1);
+        Assert.True(loop.isPlaying);
+
+        // Pocket pauses its loop while the marbles roll; a pause and resume then leave it paused.
+        loop.Pause();
+        SharedFunctions.PauseGame();
+        SharedFunctions.ResumeGame();
+        Assert.False(loop.isPlaying);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void BootFadesTheMenuTrackInAndAPlaygroundSwitchesAndAlternatesPlaylist()
+    {
+        List<float> volumes = new List<float>();
+        Boot(volumes);
+        AudioSource music = Persist.Music.MusicAudioSource;
+        Assert.Equal("MusicTrack0", music.clip.name);
+        Assert.True(volumes[0] < 0.1f && volumes[volumes.Count / 2] < 0.9f);
+        Assert.Equal(Persist.Music.Tracks[0].Volume, volumes[volumes.Count - 1]);
+
+        // As the Pocket playground starts its music: the menu track fades out, the playlist's track fades in.
+        int released = Addressables.ReleaseCount;
+        Persist.Music.StartPlaygroundMusic(new[] { 4, 5 }, 1);
+        EngineLoop.RunSeconds(2.5f);
+        Assert.Equal("MusicTrack0", music.clip.name);
+        Assert.InRange(music.volume, 0.4f, 0.6f);
+        EngineLoop.RunSeconds(3);
+        Assert.Equal(("MusicTrack5", true, released + 1), (music.clip.name, music.isPlaying, Addressables.ReleaseCount));
+
+        // The gameplay's LoopUpdate as the track plays on: it plays through once, then the other track follows.
+        foreach (float time in new[] { 10f, 116f, 10f, 116f })
+        {
+            music.time = time;
+            Persist.Music.LoopUpdate();
+        }
+        Assert.Equal("MusicTrack5", music.clip.name);
+        EngineLoop.RunSeconds(6);
+        Assert.Equal(("MusicTrack4", released + 2), (music.clip.name, Addressables.ReleaseCount));
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+}
