@@ -517,7 +517,7 @@ public class GameMenuControl : MonoBehaviour
         FullScreen = Screen.fullScreen;
         FullScreenToggle.SetIsOnWithoutNotify(FullScreen);
         //VSync
-        VSyncToggle.SetIsOnWithoutNotify(QualitySettings.vSyncCount == 1 ? true : false);
+        VSyncToggle.SetIsOnWithoutNotify(QualitySettings.vSyncCount >= 1 ? true : false);
         //Change params
         ChangedResolution = new KeyValuePair<int, int>(Screen.width, Screen.height);
         //Set antialiasing slider index

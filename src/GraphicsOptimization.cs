@@ -280,7 +280,7 @@ public class GraphicsOptimization
 
         if (FPS)
         {
-            FPS.text = FPS.text + "\nCPU Frame Time: " + Math.Round(CPUFrameTimeSum / 1000, 2).ToString() + "\nGPU Frame Time: " + Math.Round(GPUFrameTimeSum / 1000, 2).ToString();
+            FPS.text = FPS.text + "\nCPU Frame Time: " + Math.Round(CPUFrameTimeSum / FrameDataCollection.Count, 2).ToString() + "\nGPU Frame Time: " + Math.Round(GPUFrameTimeSum / FrameDataCollection.Count, 2).ToString();
         }
     }
     public bool Collect(int VSyncTarget)
@@ -306,7 +306,7 @@ public class GraphicsOptimization
         OptimizationFinished = false;
         QualitySettings.vSyncCount = VSyncTarget;
         // Quality is reset to full so that ReduceGraphicsLoad steps down from the top.
-        UniversalRenderPipeline.asset.msaaSampleCount = 0;
+        UniversalRenderPipeline.asset.msaaSampleCount = 8;
         UniversalRenderPipeline.asset.renderScale = 1;
         CurrentCollect = Time.unscaledTime;
 

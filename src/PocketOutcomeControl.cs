@@ -716,7 +716,6 @@ public class PocketOutcomeControl : MonoBehaviour
 
             if (ProgressionResult == 2)
             {
-                Persist.PocketGameplay.PlaygroundStartControl.CurrentLevel = ArcadeHelperFunctions.GetCurrentLevel();
                 NextRankButton.SetActive(true);
                 RestartButton.SetActive(false);
             }

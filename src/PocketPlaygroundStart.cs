@@ -404,6 +404,8 @@ public class PocketPlaygroundStart : MonoBehaviour
 
     void RestartSequence()
     {
+        // The rank is read again here, so the outcome of a won rank still shows that rank's bonuses.
+        CurrentLevel = ArcadeHelperFunctions.GetCurrentLevel();
         Persist.PocketGameplay.TimerDisplay.gameObject.SetActive(false);
         ResetMarblesAndShooter();
         OutcomeControl.CloseOutcomeWindow();

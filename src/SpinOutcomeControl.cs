@@ -108,7 +108,7 @@ public class SpinOutcomeControl : MonoBehaviour {
         NextRankButton.SetActive(false);
         CurrentProgress = SpinHelperFunctions.TranslateSpinString();
 
-        ProgressionIndicator.PopulateProgressionIndicator("Spin", null, ArcadeHelperFunctions.ArcadeModeProgress);
+        ProgressionIndicator.PopulateProgressionIndicator("Spin", null, SpinHelperFunctions.SpinModeProgress);
 
         Persist.SpinRotationDome.enabled = false;
 

@@ -15,9 +15,14 @@ public static class AnimationEvents
         { ("SideMenusRightState", 4), new[] { "AnimationFinishShooterMaterialLoad", "FinishActionExecute" } }
     };
 
+    // The shooter unlock notice plays its animation when its animator is switched on: two sounds, then it hides itself.
+    private static readonly string[] NotificationEvents = { "TriggerExtensionSound", "TriggerUnlockSound", "DisableNotification" };
+    private static readonly HashSet<Animator> NotificationsPlaying = new HashSet<Animator>();
+
     public static void Register()
     {
         Pending.Clear();
+        NotificationsPlaying.Clear();
         Animator.ParameterChanged -= OnParameterChanged;
         Animator.ParameterChanged += OnParameterChanged;
         EngineLoop.FrameEnded += Dispatch;
@@ -38,6 +43,21 @@ public static class AnimationEvents
 
     private static void Dispatch()
     {
+        foreach (ShooterUnlockNotification notification in EngineLoop.LiveObjects<ShooterUnlockNotification>())
+        {
+            Animator animator = notification.ShooterUnlockNotificationAnimator;
+            if (!animator.isActiveAndEnabled)
+            {
+                NotificationsPlaying.Remove(animator);
+            }
+            else if (NotificationsPlaying.Add(animator))
+            {
+                for (int i = 0; i < NotificationEvents.Length; i++)
+                {
+                    Pending.Add((Time.time + animator.StateLength * (i + 1) / NotificationEvents.Length, notification.gameObject, NotificationEvents[i]));
+                }
+            }
+        }
         foreach ((float Time, GameObject Target, string Message) item in Pending.ToArray())
         {
             if (item.Time <= UnityEngine.Time.time)

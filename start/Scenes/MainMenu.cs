@@ -7,8 +7,6 @@ public static class MainMenuScene
 {
     public static void Setup()
     {
-        // The Text the filling hands to unset Text fields, so they don't write into the message window.
-        new GameObject("SharedText").AddComponent<UnityEngine.UI.Text>();
         GameObject root = new GameObject("MainMenu");
         MainMenuStart menu = root.AddComponent<MainMenuStart>();
         menu.OverallMixer = CreateMixer();
@@ -72,6 +70,7 @@ public static class MainMenuScene
         menu.CurrencyWindowInput = CreateCurrencyWindow(menu);
         menu.CurrencyWindowInput.InputWindow = gallery.InputWindow;
         menu.SettingsInput = CreateGameMenu("", menu);
+        menu.GraphicsDiagnosticsDisplay = Child<UnityEngine.UI.Text>(menu.MainMenuCanvas.gameObject, "GraphicsDiagnosticsDisplay");
     }
 
     // The options panel (GameType "") or a playground's game menu: its windows on their own canvases, the
@@ -85,6 +84,7 @@ public static class MainMenuScene
         options.BackgroundControlInput = root.AddComponent<BackgroundControl>();
         options.BackgroundControlInput.TransitionElementsOverall = root.AddComponent<CanvasGroup>();
         options.BackgroundControlInput.TransitionElementsWithoutTitle = options.BackgroundControlInput.TransitionElementsOverall;
+        options.BackgroundControlInput.ImageRectTransform = (RectTransform)Child<UnityEngine.UI.Image>(root, "BackgroundImage").transform;
         options.GeneralWindow = (RectTransform)Child<Canvas>(root, "GeneralWindow").transform;
         options.GraphicsWindow = (RectTransform)Child<Canvas>(root, "GraphicsWindow").transform;
         options.GeneralElements = (RectTransform)Child<Canvas>(root, "GeneralElements").transform;

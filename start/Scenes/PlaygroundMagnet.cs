@@ -37,9 +37,9 @@ public static class PlaygroundMagnet
 
         Canvas canvas = new GameObject("PlaygroundCanvas").AddComponent<Canvas>();
         MagnetGameplayControl gameplay = new GameObject("Gameplay").AddComponent<MagnetGameplayControl>();
-        gameplay.MagneticForce = 1f;
+        gameplay.MagneticForce = 4f;
         gameplay.MagneticForceRange = 0.5f;
-        gameplay.Break = 2f;
+        gameplay.Break = 3f;
         gameplay.GameplayUI = UI(canvas.transform, "GameplayUI");
         gameplay.BorderTransform = new GameObject("Border").transform;
         gameplay.BorderTransform.SetParent(table.transform);
@@ -81,6 +81,7 @@ public static class PlaygroundMagnet
 
         // The shooter with its own capture camera.
         ShooterControl shooter = MainMenuScene.CreateShooter("ShooterMarble");
+        shooter.gameObject.AddComponent<Ball>();
         shooter.transform.localScale = Vector3.one * BallScale;
         shooter.ShooterCaptureCamera = new GameObject("ShooterCaptureCamera").AddComponent<Camera>();
         start.ShooterInput = shooter;
@@ -131,7 +132,11 @@ public static class PlaygroundMagnet
         outcome.BackgroundControlInput.BackgroundMaterial = new Material(Shader.Find("Background"));
         outcome.InputWindow = MainMenuScene.CreateInputWindow();
         outcome.ProgressionIndicator = new GameObject("ProgressionIndicator").AddComponent<ProgressionIndicatorControl>();
-        outcome.ProgressionIndicator.Steps = Parts.Many<Image>("ProgressionStep", 1);
+        outcome.ProgressionIndicator.Steps = Parts.Many<Image>("ProgressionStep", 4);
+        foreach (Image step in outcome.ProgressionIndicator.Steps)
+        {
+            UI(step.transform, "StepLock");
+        }
         outcome.GameMenu = new GameObject("GameMenu").AddComponent<GameMenuControl>();
         outcome.GameMenu.GameType = "Magnet";
         outcome.GameMenu.OverallMixerInput = MainMenuScene.CreateMixer();
@@ -166,6 +171,7 @@ public static class PlaygroundMagnet
         go.layer = 8;
         MagnetMarble marble = go.AddComponent<MagnetMarble>();
         marble.RigidbodyMarble = go.AddComponent<Rigidbody>();
+        go.AddComponent<Ball>();
         go.AddComponent<SphereCollider>();
         marble.MarbleRenderer = go.AddComponent<MeshRenderer>();
         marble.SphereShadow = new GameObject("MarbleShadow" + index).AddComponent<SphereShadowControl>();
@@ -179,13 +185,25 @@ public static class PlaygroundMagnet
         return marble;
     }
 
+    // Marks a ball for the host's part: a ball switched off loses its contacts without OnCollisionExit, as in the engine.
+    public class Ball : MonoBehaviour
+    {
+        private void OnDisable() => Contacts.Touching.RemoveWhere(pair => pair.Item1 == GetComponent<Rigidbody>() || pair.Item2 == GetComponent<Rigidbody>());
+    }
+
     // The host's part on the table, after each frame's physics: balls that touch bounce off each other (restitution
     // Bounce) and get OnCollisionEnter, and OnCollisionExit once apart; a ball reaching a bumper bounces and the bumper
-    // gets OnCollisionEnter; a ball whose centre enters or leaves a zone sends the zone OnTriggerEnter/Exit.
+    // gets OnCollisionEnter; a ball whose centre enters or leaves a zone sends the zone OnTriggerEnter/Exit; the round
+    // border (inner radius Wall) sends balls back.
     public class Contacts : MonoBehaviour
     {
         public const float Bounce = 0.5f;
-        private readonly HashSet<(Component, Component)> touching = new HashSet<(Component, Component)>();
+        public const float RestingSpeed = 0.1f;
+        public const float Wall = 1.67f;
+        internal static readonly HashSet<(Component, Component)> Touching = new HashSet<(Component, Component)>();
+        private HashSet<(Component, Component)> touching => Touching;
+
+        private void Awake() => Touching.Clear();
 
         private void LateUpdate()
         {
@@ -205,6 +223,7 @@ public static class PlaygroundMagnet
             balls.RemoveAll(b => !b.gameObject.activeInHierarchy);
             for (int i = 0; i < balls.Count; i++)
             {
+                Border(balls[i]);
                 for (int j = i + 1; j < balls.Count; j++)
                 {
                     Touch(balls[i], balls[j]);
@@ -256,7 +275,8 @@ public static class PlaygroundMagnet
                 }
                 if (closing < 0f)
                 {
-                    float impulse = -(1f + Bounce) * closing / (inverseA + inverseB);
+                    // Resting contacts (slow closing) don't bounce.
+                    float impulse = -(1f + (closing < -RestingSpeed ? Bounce : 0f)) * closing / (inverseA + inverseB);
                     a.velocity -= normal * (impulse * inverseA);
                     if (other != null)
                     {
@@ -269,6 +289,23 @@ public static class PlaygroundMagnet
                 Vector3 point = a.position + normal * Radius(a);
                 Send(a.gameObject, "OnCollisionEnter", b, point, relative);
                 Send(b.gameObject, "OnCollisionEnter", a, point, -relative);
+            }
+        }
+
+        private static void Border(Rigidbody ball)
+        {
+            Vector3 flat = new Vector3(ball.position.x, 0f, ball.position.z);
+            float limit = Wall - Radius(ball);
+            if (ball.isKinematic || flat.magnitude <= limit)
+            {
+                return;
+            }
+            Vector3 outward = flat.normalized;
+            ball.position -= outward * (flat.magnitude - limit);
+            float speed = Vector3.Dot(ball.velocity, outward);
+            if (speed > 0f)
+            {
+                ball.velocity -= outward * ((1f + Bounce) * speed);
             }
         }
 

@@ -56,6 +56,7 @@ public static class PlaygroundPocket
         start.PlaycircleInput = new GameObject("Playcircle").AddComponent<PocketPlaycircleControl>();
 
         Canvas canvas = new GameObject("PlaygroundCanvas").AddComponent<Canvas>();
+        start.GraphicsDiagnosticsDisplay = UI(canvas.transform, "GraphicsDiagnosticsDisplay").AddComponent<Text>();
         PocketGameplayControl gameplay = new GameObject("Gameplay").AddComponent<PocketGameplayControl>();
         gameplay.Break = 1.5f;
         gameplay.GameplayUI = UI(canvas.transform, "GameplayUI");
@@ -95,6 +96,7 @@ public static class PlaygroundPocket
         PocketScoreControl score = UI(gameplay.GameplayUI.transform, "Score").AddComponent<PocketScoreControl>();
         score.ScoreIndicator = UI(score.transform, "ScoreIndicator").AddComponent<ScoreUpdateSpinning>();
         score.ScoreIndicator.ScoreText = score.ScoreIndicator.gameObject.AddComponent<Text>();
+        score.ScoreHighlightRange = new Gradient();
         score.NotifierHolder = (RectTransform)UI(score.transform, "Notifiers").AddComponent<Image>().transform;
         score.Holder = new TextFadeawayMoving[5];
         for (int i = 0; i < score.Holder.Length; i++)

@@ -44,9 +44,7 @@ public static class PlaygroundSpin
         SpinGameplayControl gameplay = new GameObject("Gameplay").AddComponent<SpinGameplayControl>();
         gameplay.BorderTransform = new GameObject("Border").transform;
         gameplay.BorderTransform.SetParent(table.transform);
-        Surface(gameplay.BorderTransform.gameObject, 3.4f);
-        gameplay.MarbleRetrievalPocket = new GameObject("MarbleRetrievalPocket").transform;
-        gameplay.MarbleRetrievalPocket.position = new Vector3(0f, -1f, 0f);
+        Surface(gameplay.BorderTransform.gameObject, 8f);
 
         // Four pockets in the ring, each a trigger whose detector calls SpinGameplayControl.EvaluateCollision, as
         // the scene's persistent listener does.
@@ -56,11 +54,8 @@ public static class PlaygroundSpin
             pocket.transform.SetParent(gameplay.BorderTransform);
             float angle = (45f + 90f * i) * Mathf.Deg2Rad;
             pocket.transform.position = new Vector3(Mathf.Cos(angle) * PocketRadius, 0f, Mathf.Sin(angle) * PocketRadius);
-            SphereCollider hole = pocket.AddComponent<SphereCollider>();
-            hole.isTrigger = true;
-            hole.radius = 0.1f;
+            pocket.AddComponent<SphereCollider>().isTrigger = true;
             GenericDetector detector = pocket.AddComponent<GenericDetector>();
-            detector.Identifier = "Pocket" + i;
             detector.OnEnterAction = new UnityEvent();
             detector.OnEnterAction.AddListener(Persistent(gameplay, nameof(SpinGameplayControl.EvaluateCollision)));
         }
@@ -70,7 +65,6 @@ public static class PlaygroundSpin
         gameplay.AimingHelper = new GameObject("AimingHelper").transform;
         gameplay.AngleControlInput = new GameObject("AngleControl").AddComponent<AngleControl>();
         gameplay.AngleControlInput.Arrow = UI(gameplay.GameplayUI.transform, "Arrow").transform;
-        gameplay.AngleControlInput.MaxExtend = 0.5f;
         gameplay.RemainingShooters = UI(gameplay.GameplayUI.transform, "RemainingShooters").AddComponent<RemainingShootersControl>();
         gameplay.RemainingShooters.ShootersIndicators = Parts.Many<Image>("ShooterIndicator", 4);
 
@@ -90,13 +84,10 @@ public static class PlaygroundSpin
 
         gameplay.ShooterContactPoint = UI(gameplay.GameplayUI.transform, "ContactPoint").AddComponent<ShooterContactPointControl>();
         gameplay.ShooterContactPoint.Holder = UI(gameplay.ShooterContactPoint.transform, "Holder").AddComponent<Image>();
-        gameplay.ShooterContactPoint.Holder.rectTransform.sizeDelta = new Vector2(100f, 100f);
         gameplay.ShooterContactPoint.MirrorHolder = UI(gameplay.ShooterContactPoint.transform, "MirrorHolder").AddComponent<Image>();
 
         // The numbers over the marbles, hidden until the help button is held.
         SpinMarbleNumerationHelper numeration = UI(canvas.transform, "NumerationHelper").AddComponent<SpinMarbleNumerationHelper>();
-        numeration.NumeratorsDimensions = new Vector2(40f, 40f);
-        numeration.NumeratorOffset = 30f;
         start.NumerationHelper = numeration;
 
         // Wind-up and help: held buttons (down starts, up ends).
@@ -106,7 +97,6 @@ public static class PlaygroundSpin
         gameplay.ArrowPointer = UI(canvas.transform, "ArrowPointer").AddComponent<ArrowPointerControl>();
         gameplay.ArrowPointer.ArrowPointerAnimator = gameplay.ArrowPointer.gameObject.AddComponent<Animator>();
         gameplay.ArrowPointer.ArrowRawImage = gameplay.ArrowPointer.gameObject.AddComponent<Image>();
-        gameplay.ArrowPointer.Repetitions = 3;
         gameplay.ScoreControl = Score(gameplay.GameplayUI.transform);
         start.SpinGameplayInput = gameplay;
 
@@ -190,7 +180,6 @@ public static class PlaygroundSpin
         GameObject go = new GameObject("Marble" + index);
         go.transform.SetParent(holder);
         go.transform.localScale = Vector3.one * BallScale;
-        go.layer = 8;
         SpinMarble marble = go.AddComponent<SpinMarble>();
         marble.RigidbodyMarble = go.AddComponent<Rigidbody>();
         go.AddComponent<SphereCollider>();
@@ -218,7 +207,6 @@ public static class PlaygroundSpin
             score.Holder[i] = UI(score.NotifierHolder, "Notifier" + i).AddComponent<TextFadeawayMoving>();
             score.Holder[i].MainText = score.Holder[i].gameObject.AddComponent<Text>();
             score.Holder[i].MoveHelper = (RectTransform)score.Holder[i].transform;
-            score.Holder[i].MoveHelper.sizeDelta = new Vector2(300f, 40f);
             score.Holder[i].gameObject.SetActive(false);
         }
         return score;

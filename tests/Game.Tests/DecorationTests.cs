@@ -2,13 +2,9 @@ using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.EventSystems;
 using Xunit;
-using Xunit.Abstractions;
 
 public class DecorationTests
 {
-    private readonly ITestOutputHelper o;
-    public DecorationTests(ITestOutputHelper o) { this.o = o; }
-
     private static void Preview(GalleryControl gallery, string shooterId) =>
         gallery.GalleryTileCollection.Find(t => t.Shooter == shooterId).OnPointerClick(new PointerEventData(EventSystem.current));
 
@@ -88,44 +84,4 @@ public class DecorationTests
         EngineLoop.RunFrames(30);
         Assert.Equal(destination, helper.ShooterRigidbody.position);
     }
-
-    [Theory]
-    [InlineData("V1C6O")]
-    [InlineData("6TZNT")]
-    [InlineData("8RIA7")]
-    public void Playground(string id)
-    {
-        GameHost.Fresh("decorpg");
-        Boot.Register();
-        Assert.True(Boot.ToMainMenu());
-        MainMenuStart menu = Boot.MainMenu;
-        ShooterMaterialFunctions.UnlockShooter("SIQE7", true);
-        if (id != "8RIA7") ShooterMaterialFunctions.UnlockShooter(id, true);
-        PlayerPrefs.SetString("DefaultShooter", id);
-        Assert.True(EngineLoop.RunUntil(() => menu.MainMenuAnimator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1, 600));
-        menu.OpenMagnetLevelSelection();
-        EngineLoop.RunFrames(60);
-        MagnetLevelSelection selection = menu.MagnetLevelSelectionHolder;
-        MagnetPackEntry[] packs = selection.PackContentTransform.GetComponentsInChildren<MagnetPackEntry>(true);
-        packs[0].OnPointerDown(new PointerEventData(EventSystem.current));
-        packs[0].OnPointerUp(new PointerEventData(EventSystem.current));
-        MagnetLevelEntry[] levels = selection.LevelContentTransform.GetComponentsInChildren<MagnetLevelEntry>(true);
-        Assert.True(EngineLoop.RunUntil(() => menu.MainMenuAnimator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1, 600));
-        levels[0].OnPointerDown(new PointerEventData(EventSystem.current));
-        levels[0].OnPointerUp(new PointerEventData(EventSystem.current));
-        Assert.True(EngineLoop.RunUntil(() => Persist.MagnetGameplay != null, 2000));
-        EngineLoop.RunFrames(300);
-        EngineLoop.FindInScene<LoadingScreenControl>()?.ActivateSceneFromTutorial();
-        Assert.True(EngineLoop.RunUntil(() => Persist.CurrentLoader == null, 2000));
-        ShooterControl shooter = Persist.MagnetGameplay.CurrentShooter;
-        Material m = shooter.ShooterRenderer.sharedMaterial;
-        o.WriteLine(id + " mat " + m.name + " deco " + shooter.AdditionalObject?.name + " layer " + shooter.gameObject.layer);
-        for (int k = 0; k < 3; k++)
-        {
-            EngineLoop.RunFrames(20);
-            o.WriteLine(" " + m.GetFloat("_HelperTime") + " " + m.GetFloat("_TextureOffset") + " " + shooter.AdditionalObject?.GetComponent<AudioSource>()?.isPlaying + " ts " + Time.timeScale + " same " + (m == shooter.ShooterRenderer.sharedMaterial) + " act " + shooter.AdditionalObject?.activeInHierarchy + " cw " + (Persist.CurrencyWindow != null) + " pos " + shooter.transform.position + " cam " + Camera.main?.name + " " + Camera.main?.WorldToViewportPoint(shooter.transform.position));
-        }
-        o.WriteLine("ex: " + string.Join("\n", EngineLoop.Exceptions));
-    }
-
 }

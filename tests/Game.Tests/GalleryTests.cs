@@ -85,6 +85,7 @@ public class GalleryTests
         Assert.False(gallery.GalleryTileCollection.Single(t => t.Shooter == "D0WTF").Lock.enabled);
         Assert.True(menu.ShooterNotification.gameObject.activeSelf);
         Assert.Equal("D0WTF", menu.ShooterNotification.ShooterDisplayName.text);
+        Assert.True(EngineLoop.RunUntil(() => !menu.ShooterNotification.gameObject.activeSelf, 120));
         Assert.True(EngineLoop.RunUntil(() => !currency.Currency1Indicator.enabled, 120));
         Assert.Equal("0", currency.Currency1Indicator.ValueText.text);
 

@@ -15,6 +15,8 @@ public class PocketTests
 
     private static PocketOutcomeControl Outcome => Game.PlaygroundStartControl.OutcomeControl;
 
+    private const float BallY = PlaygroundPocket.BallScale / 2f;
+
     private static PocketMarble Marble(int index) => Persist.PocketMarbleCollection[index];
 
     private static void Press(MoustacheButton button)
@@ -116,5 +118,126 @@ public class PocketTests
         Assert.True(Boot.ToMainMenu(), Ex());
         Assert.Equal(new[] { 1, 0, 1, 3, 45 }, ArcadeHelperFunctions.TranslateArcadeString());
         Assert.Equal(new[] { 154f, 1f }, CurrencyControl.GetCurrencyValues());
+    }
+
+    // Each pocketed marble scores 200, plus 25 for each earlier marble of the streak, times the count pocketed in the
+    // same shot (multishot); a marble that reaches a pocket after striking or being struck by another adds 100
+    // (ricochet). The win shows the won rank's bonuses.
+    [Fact]
+    public void PocketsScoreWithStreakRicochetAndMultishot()
+    {
+        StartRound("pocket-score");
+
+        Shoot();
+        Hit(Game.CurrentShooter, Marble(0));
+        Sink(Marble(0));
+        Assert.Equal(200f, Game.ScoreControl.Score);
+        Assert.Empty(Notices());
+        Settle();
+        Shoot();
+        Hit(Game.CurrentShooter, Marble(1));
+        Hit(Marble(1), Marble(2));
+        Sink(Marble(1));
+        Assert.Equal(200f + 225f + 100f, Game.ScoreControl.Score);
+        Sink(Marble(2));
+        Assert.Equal(525f + 250f * 2 + 100f, Game.ScoreControl.Score);
+        Assert.Equal(new[] { "Streak (x2): +25", "Ricochet: +100", "Streak (x3): +50", "Multishot: x2", "Ricochet: +100" }, Notices());
+
+        Settle();
+        Assert.True(EngineLoop.RunUntil(() => !Outcome.BackgroundControlInput.Transitioning, 600));
+        Outcome.SkipTransitionCheck();
+        Assert.Equal("100", Outcome.WinBonus.ScoreText.text);
+    }
+
+    // A shot costs half a shooter when it pockets nothing, one when the shooter is sunk or a marble leaves the table.
+    [Theory]
+    [InlineData("nothing", 2.5f)]
+    [InlineData("shooter", 2f)]
+    [InlineData("off table", 2f)]
+    public void AShotCostsShooters(string miss, float shootersLeft)
+    {
+        StartRound("pocket-cost");
+
+        Shoot();
+        Hit(Game.CurrentShooter, Marble(0));
+        if (miss == "shooter")
+        {
+            Sink(Game.CurrentShooter);
+        }
+        if (miss == "off table")
+        {
+            Marble(0).transform.position = new Vector3(0f, BallY, 1.55f);
+        }
+        Settle();
+
+        Assert.Equal(shootersLeft, Game.RemainingShooters.ShootersCount);
+        Assert.Equal(miss == "off table" ? 1 : 0, Game.ScoreControl.MarblesExited);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // With no shooters left the round is lost; the outcome offers one more shooter for gems, at most twice. Red gems
+    // the player lacks are refused; the yellow price (the rank) is debited once and play goes on.
+    [Fact]
+    public void ALostRoundOffersAnExtraCueBallForGemsAtMostTwice()
+    {
+        StartRound("pocket-loss");
+        InputWindowControl window = Outcome.InputWindow;
+
+        for (int purchase = 1; purchase <= 3; purchase++)
+        {
+            do
+            {
+                Shoot();
+                Sink(Game.CurrentShooter);
+                Settle();
+            }
+            while (!Outcome.OutcomeSelection.activeSelf);
+            if (purchase == 3)
+            {
+                break;
+            }
+            Assert.True(EngineLoop.RunUntil(() => window.gameObject.activeSelf, 600), Ex());
+            Assert.Equal("Would you like to get 1 more cue ball and continue playing?", window.MainText.text);
+            Press(window.Button1);
+            Press(window.Button1);
+            Assert.Equal("Would you like to spend yellow gems or red gems?", window.MainText.text);
+            Press(window.Button2);
+            Assert.Equal("You do not have enough red gems to get an extra cue ball.", window.MainText.text);
+            Press(window.Button1);
+            Press(window.Button1);
+
+            Assert.Equal(new[] { 150f - purchase, 0f }, CurrencyControl.GetCurrencyValues());
+            Assert.Equal(1f, Game.RemainingShooters.ShootersCount);
+            Assert.True(EngineLoop.RunUntil(() => !Outcome.OutcomeSelection.activeSelf && Game.AimingStarted, 600), Ex());
+        }
+
+        Assert.True(EngineLoop.RunUntil(() => !Outcome.BackgroundControlInput.Transitioning, 600));
+        Assert.False(window.gameObject.activeSelf);
+        Assert.Equal(new[] { 148f, 0f }, CurrencyControl.GetCurrencyValues());
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // When the aiming time runs out the rake throws the pocketed marbles back onto the table, the score is lost and a
+    // new cycle of the rank's seconds begins.
+    [Fact]
+    public void WhenTimeRunsOutTheRakeEjectsThePocketedMarbles()
+    {
+        StartRound("pocket-rake");
+        Shoot();
+        Hit(Game.CurrentShooter, Marble(0));
+        Sink(Marble(0));
+        Settle();
+
+        Assert.True(EngineLoop.RunUntil(() => Game.Rake.enabled, 60 * 46), Ex());
+        Assert.True(EngineLoop.RunUntil(() => Game.ScoreControl.Score == 0f, 600), Ex());
+        Assert.Contains("Ejection: -200", Notices());
+        Assert.True(EngineLoop.RunUntil(() => !Game.Rake.enabled, 600), Ex());
+
+        Assert.False(Marble(0).Pocketed);
+        Assert.True(Marble(0).transform.position.y > 0f);
+        Assert.Equal(45, (int)System.Math.Round(Game.RemainingTime.TotalSeconds));
+        Assert.Equal(2, Game.ScoreControl.EjectionsCount);
+        Assert.True(Game.TimerRunning);
+        Assert.Empty(EngineLoop.Exceptions);
     }
 }

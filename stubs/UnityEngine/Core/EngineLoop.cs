@@ -59,6 +59,7 @@ namespace UnityEngine
             coroutines.Clear();
             pendingDestroys.Clear();
             pendingLoads.Clear();
+            emptyFields.Clear();
             loadedScenes.Clear();
             activeScene = "";
             createdDuringLoad = null;
@@ -80,6 +81,7 @@ namespace UnityEngine
             Application.LastOpenedURL = null;
             Physics.gravity = new Vector3(0f, -9.81f, 0f);
             Physics.autoSimulation = true;
+            FrameDeltaTime = 1f / 60f;
             context = new FrameContext();
             SynchronizationContext.SetSynchronizationContext(context);
         }
@@ -762,7 +764,7 @@ namespace UnityEngine
                 }
                 foreach (FieldInfo field in component.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
                 {
-                    if (field.IsInitOnly || field.IsNotSerialized || field.GetValue(component) != null)
+                    if (field.IsInitOnly || field.IsNotSerialized || field.GetValue(component) != null || emptyFields.Contains((component, field.Name)))
                     {
                         continue;
                     }
@@ -774,6 +776,11 @@ namespace UnityEngine
                 }
             }
         }
+
+        private static readonly HashSet<(Component, string)> emptyFields = new HashSet<(Component, string)>();
+
+        // A set-up marks a reference that its scene file leaves empty, so the filling passes it by.
+        public static void LeaveEmpty(Component owner, string fieldName) => emptyFields.Add((owner, fieldName));
 
         private static readonly Dictionary<Type, Type> concreteTypes = new Dictionary<Type, Type>
         {
