@@ -535,7 +535,6 @@ public class SpinOutcomeControl : MonoBehaviour {
         }
 
         if (ProgressChange == 2) { //Level up
-            Persist.SpinGameplay.SpinPlaygroundStartControl.CurrentLevel = SpinHelperFunctions.GetCurrentLevel();
             NextRankButton.SetActive(true);
             RestartButton.SetActive(false);
         }

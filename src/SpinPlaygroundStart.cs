@@ -404,6 +404,8 @@ public class SpinPlaygroundStart : MonoBehaviour
 
     void RestartSequence()
     {
+        // The rank is read again here, so the outcome of a won rank still shows that rank's bonuses.
+        CurrentLevel = SpinHelperFunctions.GetCurrentLevel();
         OutcomeControl.CloseOutcomeWindow();
         Organize();
         Persist.SpinGameplay.ResumeGame();

@@ -16,6 +16,9 @@ public static class PlaygroundMagnet
         // The project's physics settings: the modes step physics themselves.
         Physics.autoSimulation = false;
 
+        // The Text and Image the filling hands to unset fields (diagnostics, currency counters, notices, hiders).
+        new GameObject("SharedText").AddComponent<Text>();
+        new GameObject("SharedImage").AddComponent<Image>();
         GameObject root = new GameObject("MagnetPlayground");
         MagnetPlaygroundStart start = root.AddComponent<MagnetPlaygroundStart>();
         root.AddComponent<Contacts>();
@@ -36,10 +39,11 @@ public static class PlaygroundMagnet
         top.center = new Vector3(0f, -0.1f, 0f);
 
         Canvas canvas = new GameObject("PlaygroundCanvas").AddComponent<Canvas>();
+        start.LevelIndicator = UI(canvas.transform, "LevelIndicator").AddComponent<Text>();
         MagnetGameplayControl gameplay = new GameObject("Gameplay").AddComponent<MagnetGameplayControl>();
         gameplay.MagneticForce = 4f;
         gameplay.MagneticForceRange = 0.5f;
-        gameplay.Break = 3f;
+        gameplay.Break = 2f;
         gameplay.GameplayUI = UI(canvas.transform, "GameplayUI");
         gameplay.BorderTransform = new GameObject("Border").transform;
         gameplay.BorderTransform.SetParent(table.transform);
@@ -126,6 +130,8 @@ public static class PlaygroundMagnet
             UI(outcome.Currency1RewardHolderRectTransform, "Currency1Text").AddComponent<Text>(),
             UI(outcome.Currency2RewardHolderRectTransform, "Currency2Text").AddComponent<Text>()
         };
+        outcome.MagnetPackIndicator = UI(outcome.OutcomeWindow.transform, "PackIndicator").AddComponent<Text>();
+        outcome.MagnetLevelIndicator = UI(outcome.OutcomeWindow.transform, "LevelIndicator").AddComponent<Text>();
         outcome.BackgroundControlInput = new GameObject("OutcomeBackground").AddComponent<BackgroundControl>();
         outcome.BackgroundControlInput.ImageRectTransform = (RectTransform)UI(canvas.transform, "BackgroundImage").transform;
         outcome.BackgroundControlInput.ImageRectTransform.sizeDelta = new Vector2(2208f, 1242f);
@@ -137,14 +143,14 @@ public static class PlaygroundMagnet
         {
             UI(step.transform, "StepLock");
         }
-        outcome.GameMenu = new GameObject("GameMenu").AddComponent<GameMenuControl>();
-        outcome.GameMenu.GameType = "Magnet";
+        // The playground leaves the main menu references of its game menu and currency window empty.
+        outcome.GameMenu = MainMenuScene.CreateGameMenu("Magnet", null);
+        EngineLoop.LeaveEmpty(outcome.GameMenu, nameof(GameMenuControl.MainMenuControl));
         outcome.GameMenu.OverallMixerInput = MainMenuScene.CreateMixer();
-        // The playground leaves its menu references unset: they point at an inert asset instead of a live main menu.
-        MainMenuStart noMenu = EngineLoop.CreatePrefab("UnsetMainMenu", menu => menu.AddComponent<MainMenuStart>()).GetComponent<MainMenuStart>();
-        outcome.GameMenu.MainMenuControl = noMenu;
+        outcome.GameMenu.Shortcuts = gameplay.ShortcutsControl = new GameObject("Shortcuts").AddComponent<ShortcutsWindowControl>();
+        gameplay.ShortcutsControl.gameObject.SetActive(false);
         start.CurrencyWindowControlInput = new GameObject("CurrencyWindow").AddComponent<CurrencyWindowControl>();
-        start.CurrencyWindowControlInput.MainMenuStartControl = noMenu;
+        EngineLoop.LeaveEmpty(start.CurrencyWindowControlInput, nameof(CurrencyWindowControl.MainMenuStartControl));
         outcome.GameMenu.gameObject.SetActive(false);
         start.OutcomeControl = outcome;
         // The interactive tutorial waits, switched off, for MagnetTutorialControl.Initiate.
@@ -152,6 +158,7 @@ public static class PlaygroundMagnet
         start.TutorialControl.enabled = false;
         start.Transition = new GameObject("Transition").AddComponent<SceneTransitionControl>();
         start.Transition.TransitionDuration = 0.5f;
+        Tutorials.AddMagnet(start);
     }
 
     private static GameObject UI(Transform parent, string name)
@@ -188,12 +195,16 @@ public static class PlaygroundMagnet
     // Marks a ball for the host's part: a ball switched off loses its contacts without OnCollisionExit, as in the engine.
     public class Ball : MonoBehaviour
     {
-        private void OnDisable() => Contacts.Touching.RemoveWhere(pair => pair.Item1 == GetComponent<Rigidbody>() || pair.Item2 == GetComponent<Rigidbody>());
+        private void OnDisable()
+        {
+            Rigidbody body = GetComponent<Rigidbody>();
+            Contacts.Touching.RemoveWhere(pair => pair.Item1 == body || pair.Item2 == body);
+        }
     }
 
     // The host's part on the table, after each frame's physics: balls that touch bounce off each other (restitution
     // Bounce) and get OnCollisionEnter, and OnCollisionExit once apart; a ball reaching a bumper bounces and the bumper
-    // gets OnCollisionEnter; a ball whose centre enters or leaves a zone sends the zone OnTriggerEnter/Exit; the round
+    // gets OnCollisionEnter; a ball that comes to overlap a zone, or leaves it, sends the zone OnTriggerEnter/Exit; the round
     // border (inner radius Wall) sends balls back.
     public class Contacts : MonoBehaviour
     {
@@ -201,7 +212,6 @@ public static class PlaygroundMagnet
         public const float RestingSpeed = 0.1f;
         public const float Wall = 1.67f;
         internal static readonly HashSet<(Component, Component)> Touching = new HashSet<(Component, Component)>();
-        private HashSet<(Component, Component)> touching => Touching;
 
         private void Awake() => Touching.Clear();
 
@@ -253,7 +263,7 @@ public static class PlaygroundMagnet
             float gap = apart.magnitude - Radius(a) - Radius(b);
             if (!active || gap > 0.001f)
             {
-                if (touching.Remove((a, b)))
+                if (Touching.Remove((a, b)))
                 {
                     Send(a.gameObject, "OnCollisionExit", b, a.position, Vector3.zero);
                     Send(b.gameObject, "OnCollisionExit", a, a.position, Vector3.zero);
@@ -284,7 +294,7 @@ public static class PlaygroundMagnet
                     }
                 }
             }
-            if (touching.Add((a, b)))
+            if (Touching.Add((a, b)))
             {
                 Vector3 point = a.position + normal * Radius(a);
                 Send(a.gameObject, "OnCollisionEnter", b, point, relative);
@@ -313,12 +323,12 @@ public static class PlaygroundMagnet
         {
             Vector3 apart = zone.transform.position - ball.position;
             apart.y = 0f;
-            bool inside = zone.gameObject.activeInHierarchy && apart.magnitude < Radius(zone);
-            if (inside && touching.Add((ball, zone)))
+            bool inside = zone.gameObject.activeInHierarchy && apart.magnitude < Radius(zone) + Radius(ball);
+            if (inside && Touching.Add((ball, zone)))
             {
                 zone.gameObject.SendMessage("OnTriggerEnter", ball.GetComponent<Collider>());
             }
-            else if (!inside && touching.Remove((ball, zone)))
+            else if (!inside && Touching.Remove((ball, zone)))
             {
                 zone.gameObject.SendMessage("OnTriggerExit", ball.GetComponent<Collider>());
             }

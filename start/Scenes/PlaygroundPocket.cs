@@ -13,6 +13,8 @@ public static class PlaygroundPocket
 
     public static void Setup()
     {
+        // The project's physics settings: the modes step physics themselves.
+        Physics.autoSimulation = false;
         // The Text the filling hands to unset Text fields.
         new GameObject("SharedText").AddComponent<Text>();
         GameObject root = new GameObject("PocketPlayground");
@@ -91,6 +93,7 @@ public static class PlaygroundPocket
         gameplay.ShooterContactPoint.Target = (RectTransform)UI(gameplay.ShooterContactPoint.Holder.transform, "Target").AddComponent<Image>().transform;
         gameplay.ShooterContactPoint.MirrorHolder = UI(gameplay.ShooterContactPoint.transform, "MirrorHolder").AddComponent<Image>();
         gameplay.ShooterContactPoint.MirrorTarget = (RectTransform)UI(gameplay.ShooterContactPoint.MirrorHolder.transform, "MirrorTarget").AddComponent<Image>().transform;
+        gameplay.ShooterContactPoint.ContactPointSelectorSensitivity = 1f;
 
         // Score with its own text, and five notifiers for the score events.
         PocketScoreControl score = UI(gameplay.GameplayUI.transform, "Score").AddComponent<PocketScoreControl>();
@@ -136,20 +139,18 @@ public static class PlaygroundPocket
             start.PocketMarblesInput.Add(Marble(i, start.MarbleHolder.transform));
         }
 
-        // The scene leaves its main menu references empty: a destroyed object reads as none, and the filling leaves a
-        // set field alone.
-        MainMenuStart none = EngineLoop.CreatePrefab("NoMainMenu", made => made.AddComponent<MainMenuStart>()).GetComponent<MainMenuStart>();
-        Object.DestroyImmediate(none.gameObject);
+        // The scene leaves its main menu references empty (a MainMenuStart here would purge Persist when it starts).
         start.CurrencyWindowControlInput = CurrencyWindow();
-        start.CurrencyWindowControlInput.MainMenuStartControl = none;
+        EngineLoop.LeaveEmpty(start.CurrencyWindowControlInput, nameof(CurrencyWindowControl.MainMenuStartControl));
         start.OutcomeControl = Outcome(canvas.transform);
         start.OutcomeControl.GameMenu.Shortcuts = gameplay.ShortcutsControl;
-        start.OutcomeControl.GameMenu.MainMenuControl = none;
+        EngineLoop.LeaveEmpty(start.OutcomeControl.GameMenu, nameof(GameMenuControl.MainMenuControl));
         // The interactive tutorial waits, switched off, for PocketTutorialControl.Initiate.
         start.TutorialControl = new GameObject("PocketTutorial").AddComponent<PocketTutorialControl>();
         start.TutorialControl.enabled = false;
         start.Transition = new GameObject("Transition").AddComponent<SceneTransitionControl>();
         start.Transition.TransitionDuration = 0.5f;
+        Tutorials.AddPocket(start);
     }
 
     private static GameObject UI(Transform parent, string name)

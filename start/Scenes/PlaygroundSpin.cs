@@ -11,10 +11,10 @@ using UnityEngine.UI;
 
 public static class PlaygroundSpin
 {
-    public const float BallScale = 0.127f;
+    private const float BallScale = 0.127f;
     // The centre table and the ring share one surface, at the height the marbles are placed on.
-    public const float SurfaceY = 0.0135f;
-    public const float PocketRadius = 1.42f;
+    private const float SurfaceY = 0.0135f;
+    private const float PocketRadius = 1.42f;
 
     public static void Setup()
     {
@@ -37,7 +37,8 @@ public static class PlaygroundSpin
         start.SpinPlaycircleInput = new GameObject("Playcircle").AddComponent<SpinPlaycircleControl>();
 
         // The table: the still centre (a non-trigger box with its top face at SurfaceY) and the border that turns
-        // with the ring; the ring's surface reaches past the border so a ball that runs out of the ring stays on it.
+        // with the ring. The stand-in has no walls, so the ring's surface reaches past the border: a ball driven
+        // out onto the ring stays on it instead of falling.
         GameObject table = new GameObject("Table");
         Surface(table, 2.75f);
         Canvas canvas = new GameObject("PlaygroundCanvas").AddComponent<Canvas>();
@@ -121,11 +122,9 @@ public static class PlaygroundSpin
         start.OutcomeControl = Outcome(canvas.transform);
         start.GameMenu = start.OutcomeControl.GameMenu;
         start.CurrencyWindowControlInput = CurrencyWindow(canvas.transform, start.OutcomeControl.InputWindow);
-        // The scene leaves the main menu references of its game menu and currency window empty; the filling would
-        // give them a live MainMenuStart (which purges Persist on Start), so they get an inert one from an asset.
-        MainMenuStart noMenu = Parts.Prefab<MainMenuStart>("NoMainMenu").GetComponent<MainMenuStart>();
-        start.GameMenu.MainMenuControl = noMenu;
-        start.CurrencyWindowControlInput.MainMenuStartControl = noMenu;
+        // The scene leaves the main menu references of its game menu and currency window empty.
+        EngineLoop.LeaveEmpty(start.GameMenu, nameof(GameMenuControl.MainMenuControl));
+        EngineLoop.LeaveEmpty(start.CurrencyWindowControlInput, nameof(CurrencyWindowControl.MainMenuStartControl));
         start.UnlockNotificationInput = new GameObject("ShooterUnlockNotification").AddComponent<ShooterUnlockNotification>();
         start.UnlockNotificationInput.ShooterUnlockNotificationAnimator = start.UnlockNotificationInput.gameObject.AddComponent<Animator>();
         start.UnlockNotificationInput.gameObject.SetActive(false);
@@ -134,6 +133,7 @@ public static class PlaygroundSpin
         start.TutorialControl.enabled = false;
         start.Transition = new GameObject("Transition").AddComponent<SceneTransitionControl>();
         start.Transition.TransitionDuration = 0.5f;
+        Tutorials.AddSpin(start);
     }
 
     // A scene file's persistent listener: a call whose target is the component and whose method is the named one

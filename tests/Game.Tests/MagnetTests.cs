@@ -1,4 +1,5 @@
-using System;
+using System.Globalization;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -8,187 +9,61 @@ public class MagnetTests
 {
     private static PointerEventData Pointer() => new PointerEventData(EventSystem.current);
 
-    private static string Ex() => string.Join("\n", EngineLoop.Exceptions.Select(e => e.GetType().Name + " " + e.StackTrace.Split('\n')[0]).Distinct());
+    private static string Errors() => string.Join("\n", EngineLoop.Exceptions);
 
-    [Fact]
-    public void Explore()
+    private static void Tap(IPointerDownHandler down, IPointerUpHandler up)
     {
-        GameHost.Fresh("magnet");
+        down.OnPointerDown(Pointer());
+        up.OnPointerUp(Pointer());
+    }
+
+    private static void Press(MoustacheButton button) => Tap(button, button);
+
+    private static void WaitForMenuAnimation() => Assert.True(EngineLoop.RunUntil(() => Boot.MainMenu.MainMenuAnimator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1, 600));
+
+    private static MagnetLevel Saved(string levelId) => MagnetModeSupportFunctions.LocateMagnetLevel(SharedFunctions.GetHashedString(levelId));
+
+    // A new game with the Magnet tutorial's reward (SIQE7) unlocked, so Magnet opens for normal play.
+    private static void BootPastTheTutorial(string name)
+    {
+        GameHost.Fresh(name);
         Boot.Register();
-        Assert.True(Boot.ToMainMenu(), Ex());
-        MainMenuStart menu = Boot.MainMenu;
+        Assert.True(Boot.ToMainMenu(), Errors());
         ShooterMaterialFunctions.UnlockShooter("SIQE7", true);
-        Assert.True(EngineLoop.RunUntil(() => menu.MainMenuAnimator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1, 600));
-        menu.OpenMagnetLevelSelection();
-        EngineLoop.RunFrames(60);
-        MagnetLevelSelection selection = menu.MagnetLevelSelectionHolder;
-        MagnetPackEntry[] packs = selection.PackContentTransform.GetComponentsInChildren<MagnetPackEntry>(true);
-        Console.WriteLine("packs " + string.Join(" | ", packs.Select(p => p.PackTitle.text + " " + p.PackProgress.text + " lock " + p.Lock.activeSelf + " en " + p.enabled)) + " title " + selection.Title.text + " stars " + selection.StarsIndicator.text);
-        packs[0].OnPointerDown(Pointer());
-        packs[0].OnPointerUp(Pointer());
-        MagnetLevelEntry[] levels = selection.LevelContentTransform.GetComponentsInChildren<MagnetLevelEntry>(true);
-        Console.WriteLine("levels " + string.Join(" | ", levels.Select(l => l.LevelIndicator.text + " lock " + l.Lock.activeSelf)) + " title " + selection.Title.text);
-        Console.WriteLine("ex: " + Ex());
-        Assert.True(EngineLoop.RunUntil(() => menu.MainMenuAnimator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1, 600));
-        levels[0].OnPointerDown(Pointer());
-        levels[0].OnPointerUp(Pointer());
-        Assert.True(EngineLoop.RunUntil(() => EngineLoop.FindInScene<LoadingScreenControl>() != null, 2000), Ex());
-        Console.WriteLine("loading; ex: " + Ex());
-        EngineLoop.RunUntil(() => Persist.MagnetGameplay != null, 2000);
-        LoadingScreenControl l0 = EngineLoop.FindInScene<LoadingScreenControl>();
-        Console.WriteLine("scenes " + UnityEngine.SceneManagement.SceneManager.sceneCount + " loader " + (l0 != null) + " enabled " + l0?.enabled + " alpha " + l0?.LoadingElements.alpha + " sceneload " + Persist.SceneLoad?.SceneName);
-        Assert.True(Persist.MagnetGameplay != null, Ex());
-        Console.WriteLine("playground; ex: " + Ex());
-        EngineLoop.RunFrames(300);
-        LoadingScreenControl loader = EngineLoop.FindInScene<LoadingScreenControl>();
-        loader?.ActivateSceneFromTutorial();
-        Assert.True(EngineLoop.RunUntil(() => Persist.CurrentLoader == null, 2000), Ex());
-        Console.WriteLine("started; ex: " + Ex());
-        MagnetGameplayControl game = Persist.MagnetGameplay;
-        Console.WriteLine("level " + game.MagnetPlaygroundStartControl.LoadedLevel.LevelId + " marbles " + game.ActiveMarblesList.Count + " shooters " + game.RemainingShooters.ShootersCount + " enabled " + game.enabled);
-        foreach (MagnetMarble m in game.ActiveMarblesList)
-        {
-            Console.WriteLine(" marble " + m.transform.position + " neg " + m.NegativePolarity);
-        }
-        Play(game, 2, 3, 0.55f);
-        Dump(game);
-        Play(game, 0, 1, 0.64f);
-        Dump(game);
-        MagnetOutcomeControl outcome = game.MagnetPlaygroundStartControl.OutcomeControl;
-        Console.WriteLine("outcome " + outcome.OutcomeWindow.activeSelf + " stars " + string.Join(",", outcome.OutcomeWindowStars.Select(st => st.color == Color.yellow)) + " next " + outcome.NextLevelButton.activeSelf + " gems " + string.Join(",", CurrencyControl.GetCurrencyValues()));
-        EngineLoop.RunFrames(300);
-        Dump(game);
-        outcome.LoadNextLevel();
-        EngineLoop.RunFrames(120);
-        Console.WriteLine("next: level " + game.MagnetPlaygroundStartControl.LoadedLevel.LevelId + " outcome " + outcome.OutcomeWindow.activeSelf + " timescale " + Time.timeScale);
-        Dump(game);
-        outcome.GameMenu.ReturnToMainMenu();
-        Assert.True(EngineLoop.RunUntil(() => Boot.MainMenuUsable, 5000), Ex());
-        menu = Boot.MainMenu;
-        Assert.True(EngineLoop.RunUntil(() => menu.MainMenuAnimator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1, 600));
-        menu.OpenMagnetLevelSelection();
-        EngineLoop.RunFrames(60);
-        selection = menu.MagnetLevelSelectionHolder;
-        packs = selection.PackContentTransform.GetComponentsInChildren<MagnetPackEntry>(true);
-        Console.WriteLine("packs " + string.Join(" | ", packs.Select(p => p.PackTitle.text + " " + p.PackProgress.text + " lock " + p.Lock.activeSelf + " en " + p.enabled)) + " title " + selection.Title.text + " stars " + selection.StarsIndicator.text);
-        packs[0].OnPointerDown(Pointer());
-        packs[0].OnPointerUp(Pointer());
-        levels = selection.LevelContentTransform.GetComponentsInChildren<MagnetLevelEntry>(true);
-        Console.WriteLine("levels " + string.Join(" | ", levels.Select(l => l.LevelIndicator.text + " lock " + l.Lock.activeSelf + " stars " + l.Stars.Count(x => x.activeSelf))) + " title " + selection.Title.text + " stars " + selection.StarsIndicator.text);
-        Console.WriteLine("ex: " + Ex());
+        WaitForMenuAnimation();
+    }
+
+    // Through the loading screen (its Play button) into the level.
+    private static MagnetGameplayControl EnterLevel()
+    {
+        Assert.True(EngineLoop.RunUntil(() => EngineLoop.FindInScene<LoadingScreenControl>()?.TutorialControlInput.PlayButton.gameObject.activeSelf == true, 3000), Errors());
+        EngineLoop.FindInScene<LoadingScreenControl>().ActivateSceneFromTutorial();
+        Assert.True(EngineLoop.RunUntil(() => Persist.CurrentLoader == null && Persist.MagnetGameplay != null, 3000), Errors());
+        return Persist.MagnetGameplay;
     }
 
     private static MagnetGameplayControl StartLevel(string levelId)
     {
-        GameHost.Fresh("magnet-" + levelId);
-        Boot.Register();
-        Assert.True(Boot.ToMainMenu(), Ex());
-        ShooterMaterialFunctions.UnlockShooter("SIQE7", true);
-        Assert.True(EngineLoop.RunUntil(() => Boot.MainMenu.MainMenuAnimator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1, 600));
+        BootPastTheTutorial("magnet-" + levelId);
         Boot.MainMenu.MagnetLevelSelectionHolder.LoadMagnetLevel(levelId);
-        Assert.True(EngineLoop.RunUntil(() => EngineLoop.FindInScene<LoadingScreenControl>()?.TutorialControlInput.PlayButton.gameObject.activeSelf == true, 3000), Ex());
-        EngineLoop.FindInScene<LoadingScreenControl>().ActivateSceneFromTutorial();
-        Assert.True(EngineLoop.RunUntil(() => Persist.CurrentLoader == null && Persist.MagnetGameplay != null, 3000), Ex());
-        return Persist.MagnetGameplay;
+        return EnterLevel();
     }
 
-    [Fact]
-    public void ExploreDepleted()
-    {
-        MagnetGameplayControl game = StartLevel("SLR5P");
-        MagnetOutcomeControl outcome = game.MagnetPlaygroundStartControl.OutcomeControl;
-        for (int i = 0; i < 3; i++)
-        {
-            Play(game, 0, 2, 0.1f);
-            Dump(game);
-        }
-        Console.WriteLine("outcome " + outcome.OutcomeWindow.activeSelf + " flags " + outcome.OutcomeFlags[0].gameObject.activeSelf + outcome.OutcomeFlags[1].gameObject.activeSelf + " input " + outcome.InputWindow.gameObject.activeSelf);
-        EngineLoop.RunSeconds(3);
-        Console.WriteLine("input " + outcome.InputWindow.gameObject.activeSelf + " " + outcome.InputWindow.MainText.text + " b1 " + outcome.InputWindow.Button1.MoustacheText.text);
-        Press(outcome.InputWindow.Button1);
-        EngineLoop.RunSeconds(1);
-        Console.WriteLine("input " + outcome.InputWindow.gameObject.activeSelf + " " + outcome.InputWindow.MainText.text + " b1 " + outcome.InputWindow.Button1.MoustacheText.text + " b2 " + outcome.InputWindow.Button2.MoustacheText.text);
-        Press(outcome.InputWindow.Button1);
-        EngineLoop.RunSeconds(1);
-        Console.WriteLine("input " + outcome.InputWindow.gameObject.activeSelf + " " + outcome.InputWindow.MainText.text + " b1 " + outcome.InputWindow.Button1.MoustacheText.text + " b2 " + outcome.InputWindow.Button2.MoustacheText.text);
-        Press(outcome.InputWindow.Button1);
-        EngineLoop.RunSeconds(1);
-        Console.WriteLine("after buy: outcome " + outcome.OutcomeWindow.activeSelf + " gems " + string.Join(",", CurrencyControl.GetCurrencyValues()) + " left " + game.RemainingShooters.ShootersCount + " aiming " + game.AimingStarted + " timescale " + Time.timeScale);
-        Play(game, 2, 3, 0.55f);
-        Dump(game);
-        Console.WriteLine("outcome " + outcome.OutcomeWindow.activeSelf + " flags " + outcome.OutcomeFlags[0].gameObject.activeSelf + outcome.OutcomeFlags[1].gameObject.activeSelf);
-        Console.WriteLine("ex: " + Ex());
-    }
-
-    [Fact]
-    public void ExploreBumper()
-    {
-        MagnetGameplayControl game = StartLevel("1VA7L");
-        Dump(game);
-        MagnetPlaygroundStart start = game.MagnetPlaygroundStartControl;
-        Console.WriteLine("bumpers " + string.Join(",", start.BumpersInput.Select(b => b.gameObject.activeSelf + " " + b.transform.position + " " + b.transform.localScale.x)) + " zones " + string.Join(",", start.ModificationZonesInput.Select(b => b.gameObject.activeSelf + " " + b.transform.position + " " + b.transform.localScale.x)));
-        game.StartAiming();
-        EngineLoop.RunFrames(2);
-        Press(game.PolarizingButton);
-        Console.WriteLine("polarizing " + game.CurrentShooter.Polarizing + " sprite " + game.PolarizingButton.MoustacheImage.sprite.name);
-        Play(game, 5, new Vector3(0.74f, 0f, 0.019f), 0.93f);
-        Dump(game);
-        Console.WriteLine("fields " + string.Join(",", game.ActiveMarblesList.Select(m => m.MagneticFieldActive)) + " polarizing " + game.CurrentShooter.Polarizing + " sprite " + game.PolarizingButton.MoustacheImage.sprite.name);
-        Play(game, 1, new Vector3(-0.112f, 0f, -0.287f), 0.8f);
-        Dump(game);
-        Console.WriteLine("ex: " + Ex());
-    }
-
-    [Theory]
-    [InlineData(0.66f)]
-    [InlineData(0.7f)]
-    [InlineData(0.76f)]
-    public void ExploreOff(float charge)
-    {
-        MagnetGameplayControl game = StartLevel("SLR5P");
-        MagnetOutcomeControl outcome = game.MagnetPlaygroundStartControl.OutcomeControl;
-        Play(game, 1, game.ActiveMarblesList[1].transform.position * 2f, charge);
-        Dump(game);
-        Console.WriteLine("outcome " + outcome.OutcomeWindow.activeSelf + " flags " + outcome.OutcomeFlags[0].gameObject.activeSelf + outcome.OutcomeFlags[1].gameObject.activeSelf + " r " + new Vector2(game.ActiveMarblesList[1].transform.position.x, game.ActiveMarblesList[1].transform.position.z).magnitude);
-        EngineLoop.RunSeconds(4);
-        Console.WriteLine("input " + outcome.InputWindow.gameObject.activeSelf + " next " + outcome.NextLevelButton.activeSelf);
-    }
-
-    private static void Press(MoustacheButton button)
-    {
-        button.OnPointerDown(Pointer());
-        button.OnPointerUp(Pointer());
-    }
-
-    private static void Dump(MagnetGameplayControl game)
-    {
-        foreach (MagnetMarble m in game.ActiveMarblesList)
-        {
-            Console.WriteLine(" marble " + m.transform.position + " neg " + m.NegativePolarity + " paired " + m.Paired + " sleep " + m.RigidbodyMarble.IsSleeping());
-        }
-        Console.WriteLine(" shooter " + game.CurrentShooter.transform.position + " left " + game.RemainingShooters.ShootersCount + " shots " + game.ShotsTaken + " aiming " + game.AimingStarted);
-    }
-
-    // Takes a shot at marble 'hit' so that it rolls toward marble 'toward': the table is turned (arrow keys) until the
-    // shooter stands on the line through both, the marble is tapped to aim, and Space is held for the charge.
-    private static void Play(MagnetGameplayControl game, int hit, int toward, float charge) => Play(game, hit, game.ActiveMarblesList[toward].transform.position, charge);
-
-    private static void Play(MagnetGameplayControl game, int hit, Vector3 toward, float charge)
+    // A shot that sends marble 'hit' toward marble 'toward': the table is turned with the arrow keys until the shooter
+    // stands on that line, the marble is tapped to aim at it, and Space is held for the charge. Returns when the next
+    // shooter is placed or the outcome window opens.
+    private static void Shoot(MagnetGameplayControl game, int hit, int toward, float charge)
     {
         if (!game.AimingStarted)
         {
             game.StartAiming();
         }
-        EngineLoop.RunFrames(2);
         Vector3 target = game.ActiveMarblesList[hit].transform.position;
-        Vector3 line = target - toward;
-        line.y = 0f;
-        line.Normalize();
-        Vector2 c = new Vector2(target.x, target.z);
-        Vector2 u = new Vector2(line.x, line.z);
-        float b = Vector2.Dot(c, u);
-        float t = -b + Mathf.Sqrt(b * b - c.sqrMagnitude + 1.605f * 1.605f);
-        Vector2 spot = c + u * t;
+        Vector2 at = new Vector2(target.x, target.z);
+        Vector3 other = game.ActiveMarblesList[toward].transform.position;
+        Vector2 line = (at - new Vector2(other.x, other.z)).normalized;
+        float b = Vector2.Dot(at, line);
+        Vector2 spot = at + line * (-b + Mathf.Sqrt(b * b - at.sqrMagnitude + 1.605f * 1.605f));
         float yaw = Mathf.Atan2(-spot.x, -spot.y) * Mathf.Rad2Deg;
         Transform pivot = Persist.MagnetRotationDome.PrimaryCameraPivot;
         KeyCode key = Mathf.DeltaAngle(pivot.eulerAngles.y, yaw) > 0 ? KeyCode.LeftArrow : KeyCode.RightArrow;
@@ -202,11 +77,218 @@ public class MagnetTests
         Persist.MagnetPlaycircle.OnPointerUp(tap);
         Input.PressKey(KeyCode.Space);
         EngineLoop.RunFrames(1);
-        float from = game.BreakPowerButton.CurrentCharge;
         Assert.True(EngineLoop.RunUntil(() => game.BreakPowerButton.CurrentCharge >= charge, 200));
-        Console.WriteLine("shot from " + game.CurrentShooter.transform.position + " yaw " + pivot.eulerAngles.y + " aim " + game.AimingHelper.forward + " charge " + game.BreakPowerButton.CurrentCharge);
         Input.ReleaseKey(KeyCode.Space);
         EngineLoop.RunFrames(2);
-        Assert.True(EngineLoop.RunUntil(() => game.AimingStarted || game.MagnetPlaygroundStartControl.OutcomeControl.OutcomeWindow.activeSelf, 2000), Ex());
+        Assert.True(EngineLoop.RunUntil(() => game.AimingStarted || game.MagnetPlaygroundStartControl.OutcomeControl.OutcomeWindow.activeSelf, 2000), Errors());
+    }
+
+    [Fact]
+    public void TheFirstLevelSolvedInTwoShotsSavesThreeStarsAndOpensTheNextLevels()
+    {
+        BootPastTheTutorial("magnet");
+        Boot.MainMenu.OpenMagnetLevelSelection();
+        MagnetLevelSelection selection = Boot.MainMenu.MagnetLevelSelectionHolder;
+        MagnetPackEntry[] packs = selection.PackContentTransform.GetComponentsInChildren<MagnetPackEntry>();
+        Assert.Equal(new[] { "0/30", "Need 18", "Need 38", "Need 58" }, packs.Select(p => p.PackProgress.text));
+        Assert.Equal(new[] { false, true, true, true }, packs.Select(p => p.Lock.activeSelf));
+        Tap(packs[0], packs[0]);
+        MagnetLevelEntry[] levels = selection.LevelContentTransform.GetComponentsInChildren<MagnetLevelEntry>();
+        Assert.Equal("4VFJO", selection.Title.text);
+        Assert.Equal(new[] { false, true }, levels.Take(2).Select(l => l.Lock.activeSelf));
+
+        // A drag on a row scrolls the list instead of starting the level; Back returns to the packs.
+        PointerEventData drag = Pointer();
+        drag.delta = new Vector2(0f, 120f);
+        levels[0].OnPointerDown(drag);
+        levels[0].OnBeginDrag(drag);
+        levels[0].OnDrag(drag);
+        levels[0].OnEndDrag(drag);
+        levels[0].OnPointerUp(drag);
+        Assert.Equal(120f, ((RectTransform)selection.LevelContentTransform).anchoredPosition.y);
+        Assert.Null(Persist.SceneLoad);
+        Press(selection.BackButton);
+        Assert.True(selection.PackContentTransform.gameObject.activeSelf);
+        Tap(packs[0], packs[0]);
+        WaitForMenuAnimation();
+        Tap(levels[0], levels[0]);
+        MagnetGameplayControl game = EnterLevel();
+        MagnetPlaygroundStart start = game.MagnetPlaygroundStartControl;
+        Assert.Equal("SLR5P", start.LoadedLevel.LevelId);
+
+        // Marble 2 into its partner 3, then marble 0 into 1: every marble paired with two shots.
+        Shoot(game, 2, 3, 0.83f);
+        Shoot(game, 0, 1, 0.95f);
+        MagnetOutcomeControl outcome = start.OutcomeControl;
+        Assert.True(outcome.OutcomeWindow.activeSelf);
+        Assert.All(outcome.OutcomeWindowStars, star => Assert.Equal(Color.yellow, star.color));
+        Assert.Equal(new[] { 175f, 1f }, CurrencyControl.GetCurrencyValues());
+        Assert.Contains("SLR5P", PlayerPrefs.GetString("L6NII"));
+        Assert.True(outcome.NextLevelButton.activeSelf);
+        outcome.LoadNextLevel();
+        Assert.Equal("SUN7A", start.LoadedLevel.LevelId);
+        Assert.Equal(3f, game.RemainingShooters.ShootersCount);
+
+        outcome.GameMenu.ReturnToMainMenu();
+        Assert.True(EngineLoop.RunUntil(() => Boot.MainMenuUsable, 5000), Errors());
+        WaitForMenuAnimation();
+        Boot.MainMenu.OpenMagnetLevelSelection();
+        selection = Boot.MainMenu.MagnetLevelSelectionHolder;
+        Assert.Equal("3/30", selection.PackContentTransform.GetComponentsInChildren<MagnetPackEntry>()[0].PackProgress.text);
+        packs = selection.PackContentTransform.GetComponentsInChildren<MagnetPackEntry>();
+        Tap(packs[0], packs[0]);
+        levels = selection.LevelContentTransform.GetComponentsInChildren<MagnetLevelEntry>();
+        Assert.Equal(3, levels[0].Stars.Count(s => s.activeSelf));
+        Assert.Equal(new[] { false, false, false, false, true }, levels.Take(5).Select(l => l.Lock.activeSelf));
+        Assert.Empty(EngineLoop.Exceptions);
+
+        GameHost.Restart();
+        Boot.Register();
+        Assert.True(Boot.ToMainMenu());
+        Assert.Equal(3, Saved("SLR5P").ClearedBestResult);
+        Assert.Equal(0, Saved("D2VEY").ClearedBestResult);
+    }
+
+    // SLR5P: three shooters, three stars up to two shots; a fourth shot needs a bought cue ball.
+    [Theory]
+    [InlineData(2, 3)]
+    [InlineData(3, 2)]
+    [InlineData(4, 1)]
+    public void StarsFollowTheShotsUsed(int shots, int stars)
+    {
+        MagnetGameplayControl game = StartLevel("SLR5P");
+        MagnetOutcomeControl outcome = game.MagnetPlaygroundStartControl.OutcomeControl;
+        game.ShotsTaken = shots;
+        outcome.OpenOutcomeWindow("Solved");
+        Assert.Equal(stars, outcome.OutcomeWindowStars.Count(star => star.color == Color.yellow));
+        Assert.Equal(stars, Saved("SLR5P").ClearedBestResult);
+    }
+
+    [Fact]
+    public void ResolveOutcomeKeepsTheBestResultAndOpensTheNextLevelsAndAPackAtItsRequirement()
+    {
+        BootPastTheTutorial("magnet-resolve");
+        MagnetLevel[] first = Persist.MagnetPacks[0].PackLevels.ToArray();
+        MagnetLevel nextPack = Persist.MagnetPacks[1].PackLevels[0];
+        Assert.Equal(new[] { true, true, true }, MagnetModeSupportFunctions.ResolveOutcome(first[0], 3));
+        Assert.Equal(new[] { false, false, false }, MagnetModeSupportFunctions.ResolveOutcome(first[0], 1));
+        Assert.Equal(new[] { 3, 0, 0, 0, -1 }, first.Take(5).Select(level => level.ClearedBestResult));
+        Assert.Equal(new[] { true, false, true }, MagnetModeSupportFunctions.ResolveOutcome(first[1], 2));
+        Assert.Equal(new[] { false, true, true }, MagnetModeSupportFunctions.ResolveOutcome(first[1], 3));
+        for (int i = 2; i < 5; i++)
+        {
+            MagnetModeSupportFunctions.ResolveOutcome(first[i], 3);
+        }
+        Assert.Equal(-1, nextPack.ClearedBestResult);
+
+        // The sixth three-star level brings the total to 18, the second pack's requirement.
+        MagnetModeSupportFunctions.ResolveOutcome(first[5], 3);
+        Assert.Equal(0, nextPack.ClearedBestResult);
+        GameHost.Restart();
+        Boot.Register();
+        Assert.True(Boot.ToMainMenu());
+        Assert.Equal(3, Saved("SLR5P").ClearedBestResult);
+        Assert.Equal(0, Saved("S0VEA").ClearedBestResult);
+    }
+
+    [Fact]
+    public void DepletedShootersOfferAnExtraCueBallForGems()
+    {
+        MagnetGameplayControl game = StartLevel("SLR5P");
+        MagnetOutcomeControl outcome = game.MagnetPlaygroundStartControl.OutcomeControl;
+        for (int i = 0; i < 3; i++)
+        {
+            Shoot(game, 0, 2, 0f);
+        }
+        Assert.True(outcome.OutcomeWindow.activeSelf);
+        Assert.True(outcome.OutcomeFlags[1].gameObject.activeSelf);
+        EngineLoop.RunSeconds(3);
+        InputWindowControl window = outcome.InputWindow;
+        Assert.Equal("Play On", window.Button1.MoustacheText.text);
+        Press(window.Button1);
+        Assert.Equal("Use gems", window.Button1.MoustacheText.text);
+        Press(window.Button1);
+        Assert.Equal(new[] { "10", "1" }, new[] { window.Button1.MoustacheText.text, window.Button2.MoustacheText.text });
+        Press(window.Button1);
+        EngineLoop.RunSeconds(1);
+        Assert.Equal(new[] { 140f, 0f }, CurrencyControl.GetCurrencyValues());
+        Assert.Equal(1f, game.RemainingShooters.ShootersCount);
+        Assert.False(outcome.OutcomeWindow.activeSelf);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Equal(0, Saved("SLR5P").ClearedBestResult);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void AMarbleOutOfTheGreenCircleFailsTheLevelAtTheNextBallAndRestartLaysItOutAgain()
+    {
+        MagnetGameplayControl game = StartLevel("SLR5P");
+        MagnetPlaygroundStart start = game.MagnetPlaygroundStartControl;
+        MagnetOutcomeControl outcome = start.OutcomeControl;
+        Vector3 home = game.ActiveMarblesList[1].transform.position;
+
+        // The marble has rolled to rest between the green circle (radius 1.475) and the border; the ball button.
+        game.ActiveMarblesList[1].transform.position = new Vector3(-1.5f, home.y, 0f);
+        Press(game.BallButton.GetComponent<MoustacheButton>());
+        Assert.True(outcome.OutcomeWindow.activeSelf);
+        Assert.True(outcome.OutcomeFlags[1].gameObject.activeSelf);
+        Assert.False(outcome.OutcomeWindowStars[0].transform.parent.gameObject.activeSelf);
+        EngineLoop.RunSeconds(4);
+        Assert.False(outcome.InputWindow.gameObject.activeSelf);
+        Assert.Equal(0, Saved("SLR5P").ClearedBestResult);
+
+        start.RestartPlayground(false);
+        EngineLoop.RunSeconds(1);
+        Assert.False(outcome.OutcomeWindow.activeSelf);
+        Assert.Equal(home, game.ActiveMarblesList[1].transform.position);
+        Assert.Equal(3f, game.RemainingShooters.ShootersCount);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void TheLevelsFileGivesMarblesBumpersAndZonesThatThePlaygroundLaysOut()
+    {
+        MagnetGameplayControl game = StartLevel("1VA7L");
+        MagnetPlaygroundStart start = game.MagnetPlaygroundStartControl;
+        MagnetLevel level = start.LoadedLevel;
+        Assert.Equal(("KI47J", 6, 4, 2), (level.LevelPack, level.LevelIndex, level.StartingShooters, level.MaximumScoreAt));
+        Assert.Equal(new[] { false, true, true, true, false, false }, level.MarblesSpawnSetups.Select(marble => marble.NegativePolarity));
+        Assert.Equal(new Vector3(-0.38f, 0.0635f, -0.784f), level.MarblesSpawnSetups[1].Position);
+        MagnetBumperSpawnSetup bumper = Assert.Single(level.BumpersSpawnSetups);
+        Assert.Equal((new Vector3(-0.112f, 0.01f, -0.287f), 3f, 0.35f), (bumper.Position, bumper.OutwardForceMultiplier, bumper.Size));
+        MagnetModificationZoneSpawnSetup zone = Assert.Single(level.ModificationZonesSpawnSetups);
+        Assert.Equal((new Vector3(0.74f, 0.02f, 0.019f), -1f, 0.5f), (zone.Position, zone.ModificationCoefficient, zone.ModificationZoneRange));
+
+        Assert.Equal(level.MarblesSpawnSetups.Select(marble => (marble.Position, marble.NegativePolarity)), game.ActiveMarblesList.Select(marble => (marble.transform.position, marble.NegativePolarity)));
+        Assert.Equal(new[] { true, false, false }, start.BumpersInput.Select(b => b.gameObject.activeSelf));
+        Assert.Equal((bumper.Position, 0.35f), (start.BumpersInput[0].transform.position, start.BumpersInput[0].transform.localScale.x));
+        Assert.Equal(new[] { true, false, false }, start.ModificationZonesInput.Select(z => z.gameObject.activeSelf));
+        Assert.Equal(4f, game.RemainingShooters.ShootersCount);
+    }
+
+    [Fact]
+    public void TheGeneratorPlaysARandomLevelAndRecordsItInTheLevelsFormat()
+    {
+        MagnetGameplayControl game = StartLevel("SLR5P");
+        MagnetLevelGenerator generator = new GameObject("Generator").AddComponent<MagnetLevelGenerator>();
+        generator.Restart = game.MagnetPlaygroundStartControl;
+        generator.MarbleSetup = Enumerable.Range(0, 6).Select(i => new MagnetLevelGenerator.MagnetMarbleSetup { NegativePolarity = i % 2 }).ToList();
+        generator.BumperSetup.Add(new MagnetLevelGenerator.MagnetBumperSetup());
+        generator.ModificationZoneSetup.Add(new MagnetLevelGenerator.MagnetModificationZoneSetup());
+        generator.LoadLevel();
+
+        MagnetLevel level = game.MagnetPlaygroundStartControl.LoadedLevel;
+        string[] lines = File.ReadAllLines(Assert.Single(Directory.GetFiles(Application.persistentDataPath, "*.txt")));
+        Assert.Equal(new[] { "Level\t" + level.LevelId, "TotalAttempts\t4", "Maximum\t2" }, lines.Take(3));
+        string[][] marbles = lines.Skip(3).Take(6).Select(line => line.Split('\t')).ToArray();
+        Assert.All(marbles, fields => Assert.Equal("Marble", fields[0]));
+        Assert.Equal(new[] { "True", "False", "True", "False", "True", "False" }, marbles.Select(fields => fields[4]));
+        Assert.Equal(game.ActiveMarblesList.Select(marble => marble.transform.position), marbles.Select(fields => new Vector3(float.Parse(fields[1], CultureInfo.InvariantCulture), float.Parse(fields[2], CultureInfo.InvariantCulture), float.Parse(fields[3], CultureInfo.InvariantCulture))));
+        Assert.EndsWith("\t2\t0.3", lines[9]);
+        Assert.StartsWith("Bumper\t", lines[9]);
+        Assert.StartsWith("ModificationZone\t", lines[10]);
+        Assert.EndsWith("\t-1\t0.5", lines[10]);
+        Assert.Equal(11, lines.Length);
+        Assert.Empty(EngineLoop.Exceptions);
     }
 }

@@ -26,7 +26,7 @@ public class PocketTests
     }
 
     // From the usable main menu (a new game with the Pocket tutorial done) to the first aim of a round.
-    private static MainMenuStart StartRound(string name)
+    private static void StartRound(string name)
     {
         GameHost.Fresh(name);
         Boot.Register();
@@ -42,7 +42,6 @@ public class PocketTests
         Assert.True(EngineLoop.RunUntil(() => EngineLoop.FindInScene<TutorialControl>()?.PlayButton.gameObject.activeSelf == true, 3000), Ex());
         EngineLoop.FindInScene<LoadingScreenControl>().ActivateSceneFromTutorial();
         Assert.True(EngineLoop.RunUntil(() => Persist.CurrentLoader == null && Game.BallButton.activeInHierarchy, 3000), Ex());
-        return menu;
     }
 
     // A shot: the ball button (unless already aiming), the charge button held down for half a second and let go.
@@ -85,12 +84,35 @@ public class PocketTests
     [Fact]
     public void ARoundFromTheMainMenuIsWonAndItsRankProgressAndGemsAreSaved()
     {
-        MainMenuStart menu = StartRound("pocket-round");
+        StartRound("pocket-round");
         Assert.Equal(1, Game.PlaygroundStartControl.CurrentLevel.Index);
         Assert.Equal(3, Persist.PocketMarbleCollection.Count(m => m.gameObject.activeSelf));
         Assert.All(Persist.PocketMarbleCollection.Take(3), m => Assert.True(m.transform.position.y > 0f));
+        Assert.Equal(45, Game.Rake.EjectionCycle.TotalSeconds);
+        Assert.Equal("567KT", Game.CurrentShooter.ShooterRenderer.sharedMaterial.name);
 
+        // Aim: a drag on the play circle turns the aim; a drag on the shooter's picture moves the contact point.
+        Press(Game.BallButton.GetComponent<MoustacheButton>());
+        Assert.True(EngineLoop.RunUntil(() => Game.AimingStarted, 600), Ex());
+        Vector3 towardsCentre = Game.AimingHelper.forward;
+        Input.mousePosition = new Vector3(700f, 400f, 0f);
+        Persist.PocketPlaycircle.OnPointerDown(new PointerEventData(EventSystem.current) { position = new Vector2(700f, 400f) });
+        Input.mousePosition = new Vector3(800f, 400f, 0f);
+        EngineLoop.RunSeconds(0.3f);
+        Persist.PocketPlaycircle.OnPointerUp(Pointer());
+        Vector3 aim = Game.AimingHelper.forward;
+        Assert.InRange(Vector3.Angle(towardsCentre, aim), 5f, 30f);
+        Game.ShooterContactPoint.OnPointerDown(Pointer());
+        Input.mousePosition = Game.ShooterContactPoint.Holder.rectTransform.position + new Vector3(10f, -20f, 0f);
+        EngineLoop.RunFrames(2);
+        Game.ShooterContactPoint.OnPointerUp(Pointer());
+        Assert.NotEqual(Vector2.zero, Game.ShooterContactPoint.Target.anchoredPosition);
         Shoot();
+        EngineLoop.Step();
+        Vector3 rolling = Vector3.ProjectOnPlane(Game.CurrentShooter.ShooterRigidbody.velocity, Vector3.up);
+        Assert.Equal(0.05f + Game.BreakPowerButton.CurrentCharge * Game.Break, rolling.magnitude, 1);
+        Assert.InRange(Vector3.Angle(aim, rolling), 0f, 1f);
+        Assert.InRange(Game.BreakPowerButton.CurrentCharge, 0.4f, 0.6f);
         Hit(Game.CurrentShooter, Marble(0));
         Sink(Marble(0));
         Settle();
@@ -146,7 +168,9 @@ public class PocketTests
         Settle();
         Assert.True(EngineLoop.RunUntil(() => !Outcome.BackgroundControlInput.Transitioning, 600));
         Outcome.SkipTransitionCheck();
-        Assert.Equal("100", Outcome.WinBonus.ScoreText.text);
+        int timeBonus = Mathf.RoundToInt((float)Game.RemainingTime.TotalSeconds);
+        Assert.Equal(new[] { "1175", "1500", timeBonus.ToString(), "100", (2775 + timeBonus).ToString() },
+            new[] { Outcome.Score, Outcome.ShootersBonus, Outcome.TimeBonus, Outcome.WinBonus, Outcome.TotalScore }.Select(r => r.ScoreText.text));
     }
 
     // A shot costs half a shooter when it pockets nothing, one when the shooter is sunk or a marble leaves the table.
@@ -198,13 +222,13 @@ public class PocketTests
             }
             Assert.True(EngineLoop.RunUntil(() => window.gameObject.activeSelf, 600), Ex());
             Assert.Equal("Would you like to get 1 more cue ball and continue playing?", window.MainText.text);
-            Press(window.Button1);
-            Press(window.Button1);
+            Press(window.Button1); // Play On
+            Press(window.Button1); // Use gems
             Assert.Equal("Would you like to spend yellow gems or red gems?", window.MainText.text);
-            Press(window.Button2);
+            Press(window.Button2); // red
             Assert.Equal("You do not have enough red gems to get an extra cue ball.", window.MainText.text);
-            Press(window.Button1);
-            Press(window.Button1);
+            Press(window.Button1); // Back
+            Press(window.Button1); // yellow
 
             Assert.Equal(new[] { 150f - purchase, 0f }, CurrencyControl.GetCurrencyValues());
             Assert.Equal(1f, Game.RemainingShooters.ShootersCount);

@@ -8,7 +8,7 @@ using Xunit;
 // The host's part is sent by the test: what each shot hits first and which marbles fall into a pocket.
 public class SpinTests
 {
-    // Lowest charge kept on the centre table; a full charge carries the shooter out onto the ring.
+    // A soft shot stops on the centre table; a strong one carries the shooter out onto the ring.
     private const float Soft = 0.3f;
     private const float Strong = 0.95f;
 
@@ -21,6 +21,7 @@ public class SpinTests
         Assert.True(Boot.ToMainMenu());
         MainMenuStart menu = Boot.MainMenu;
         ShooterMaterialFunctions.UnlockShooter("P82OG", true);
+        // Rank 1 won before: the progress a won round saves, through the game's own update.
         if (rankOneWon)
         {
             Assert.True(EngineLoop.RunUntil(() => SpinHelperFunctions.SpinFilesParsed, 600));
@@ -92,8 +93,9 @@ public class SpinTests
 
     // Rank 1 (three marbles) played in order, each shot hitting the target first and pocketing it: no shooter is
     // lost, the numbers show while help is held, the win opens the outcome with the rank-up, counts up the score
-    // (pockets 200 + 225 + 250 with the streak) and 3 shooters left × 500, pays 4 yellow and 1 red gem, unlocks AYT8E (won without wind-up), the bar starts from the Spin progress and grows (it flashes);
-    // Next Rank restarts at rank 2, and the progress and gems are read back in a new start.
+    // (pockets 200 + 225 + 250 with the streak) and 3 shooters left × 500, pays 4 yellow and 1 red gem, unlocks
+    // AYT8E (won without wind-up) and the bar grows (it flashes); Next Rank restarts at rank 2, and the progress
+    // and gems are read back in a new start.
     [Fact]
     public void RoundWonInOrderSavesSpinProgressAndGems()
     {
