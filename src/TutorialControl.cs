@@ -234,11 +234,11 @@ public class TutorialControl : MonoBehaviour
     {
         if (Visible == 0)
         {
-            Shooter.gameObject.SetActive(false);
+            AimingHelper.gameObject.SetActive(false);
         }
         else
         {
-            Shooter.gameObject.SetActive(true);
+            AimingHelper.gameObject.SetActive(true);
         }
     }
 

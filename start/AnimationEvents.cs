@@ -19,10 +19,19 @@ public static class AnimationEvents
     private static readonly string[] NotificationEvents = { "TriggerExtensionSound", "TriggerUnlockSound", "DisableNotification" };
     private static readonly HashSet<Animator> NotificationsPlaying = new HashSet<Animator>();
 
+    // The loading screen's how-to-play demo loops one state while its animator runs, spread over the state's length:
+    // set up, show the shooter, number the steps (placing, aiming, power, the rest), show the aiming line and aim,
+    // hide it and shoot; the Spin demo (SpinFlag) numbers three steps and shoots with spin. "Name:n" sends n with the
+    // message.
+    private static readonly string[] DemoEvents = { "ResetAnimation", "ShowShooter", "ChangeActionIndex", "ChangeActionIndex", "ToggleAimingHelper:1", "AimCenter", "ChangeActionIndex", "ToggleAimingHelper:0", "Shoot", "ChangeActionIndex", "ChangeActionIndex" };
+    private static readonly string[] SpinDemoEvents = { "ResetAnimation", "ShowShooter", "ChangeActionIndex", "ToggleAimingHelper:1", "AimCenter", "ChangeActionIndex", "ToggleAimingHelper:0", "ShootWithSpin", "ChangeActionIndex", "ChangeActionIndex" };
+    private static readonly Dictionary<Animator, float> DemosPlaying = new Dictionary<Animator, float>();
+
     public static void Register()
     {
         Pending.Clear();
         NotificationsPlaying.Clear();
+        DemosPlaying.Clear();
         Animator.ParameterChanged -= OnParameterChanged;
         Animator.ParameterChanged += OnParameterChanged;
         EngineLoop.FrameEnded += Dispatch;
@@ -58,6 +67,23 @@ public static class AnimationEvents
                 }
             }
         }
+        foreach (TutorialControl demo in EngineLoop.LiveObjects<TutorialControl>())
+        {
+            Animator animator = demo.DisplayAnimator;
+            if (!animator.isActiveAndEnabled)
+            {
+                DemosPlaying.Remove(animator);
+            }
+            else if (!DemosPlaying.TryGetValue(animator, out float loopEnd) || loopEnd <= Time.time)
+            {
+                string[] events = animator.GetBool("SpinFlag") ? SpinDemoEvents : DemoEvents;
+                for (int i = 0; i < events.Length; i++)
+                {
+                    Pending.Add((Time.time + animator.StateLength * i / events.Length, demo.gameObject, events[i]));
+                }
+                DemosPlaying[animator] = Time.time + animator.StateLength;
+            }
+        }
         foreach ((float Time, GameObject Target, string Message) item in Pending.ToArray())
         {
             if (item.Time <= UnityEngine.Time.time)
@@ -65,7 +91,8 @@ public static class AnimationEvents
                 Pending.Remove(item);
                 if (item.Target)
                 {
-                    item.Target.SendMessage(item.Message);
+                    string[] call = item.Message.Split(':');
+                    item.Target.SendMessage(call[0], call.Length > 1 ? (object)int.Parse(call[1]) : null);
                 }
             }
         }

@@ -58,6 +58,27 @@ public static class LoadingSceneTutorial
         // The aiming line that the Magnet demo colours.
         demo.AimingHelper = new GameObject("TutorialAimingHelper").AddComponent<LineRenderer>().transform;
         demo.AimingHelper.SetParent(root.transform);
+        // Its animator (off until the fade-in ends; AnimationEvents plays its looping state's events), the step
+        // number, each table's top to roll on, and the balls' size; the demo stands apart from the loaded playground.
+        demo.DisplayAnimator = root.AddComponent<Animator>();
+        demo.DisplayAnimator.StateLength = 8f;
+        demo.DisplayAnimator.enabled = false;
+        demo.ActionIndex = new GameObject("ActionIndex").AddComponent<UnityEngine.UI.Text>();
+        demo.ActionIndex.transform.SetParent(root.transform);
+        foreach (GameObject table in demo.TableGameObjects)
+        {
+            BoxCollider top = table.AddComponent<BoxCollider>();
+            top.size = new Vector3(3f, 0.2f, 3f);
+            top.center = new Vector3(0f, -0.1f, 0f);
+        }
+        demo.Shooter.transform.localScale = marble.transform.localScale = Vector3.one * 0.127f;
+        marble.AddComponent<SphereCollider>();
+        root.transform.position = new Vector3(100f, 0f, 0f);
+        // Where the shooter and the marble start, and the shot's strength.
+        demo.ShooterPosition = new Vector3(100f, 0.0635f, -0.8f);
+        demo.MarblePosition = new Vector3(100f, 0.0635f, 0f);
+        demo.ShootForce = 0.8f;
+        demo.AimingHelper.position = demo.ShooterPosition;
         return demo;
     }
 }

@@ -1,7 +1,8 @@
 // What the three playgrounds' interactive tutorials read, as their scenes hold it: the instruction box (the scene's
-// input window), the pointing arrow and position marker, the drag hand with its animator and sprites, the power
-// notifier (its image, text and material) and, for Spin, the help and wind-up buttons' elements. Each set-up calls
-// its Add… at its end.
+// input window), the drag hand with its animator and sprites, the power notifier (its image and text), for Spin the
+// help and wind-up buttons' marks and the wind-up button's own holder; the balls' shadows following the balls, the
+// aiming line's reach and the contact point's red dot. The pointing arrow, position marker and notifier material are
+// the filling's new objects. Each set-up calls its Add… at its end.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -38,7 +39,7 @@ public static class Tutorials
         // The wind-up button sits in its own holder, which the tutorial hides until it explains the button.
         if (start.SpinGameplayInput.WindUpButton.transform.parent == canvas)
         {
-            start.SpinGameplayInput.WindUpButton.transform.SetParent(Part<RectTransform>(canvas, "WindUpHolder").transform);
+            start.SpinGameplayInput.WindUpButton.transform.SetParent(Part<CanvasGroup>(canvas, "WindUpHolder").transform);
         }
     }
 
