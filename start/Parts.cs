@@ -1,5 +1,7 @@
 // Small builders for the set-ups: the arrays and prefabs that a scene file would hold.
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
 
 public static class Parts
 {
@@ -35,4 +37,34 @@ public static class Parts
     }
 
     public static GameObject Prefab<T>(string name) where T : Component => EngineLoop.CreatePrefab(name, root => root.AddComponent<T>());
+
+    public static GameObject Child(Transform parent, string name)
+    {
+        GameObject made = new GameObject(name);
+        made.transform.SetParent(parent);
+        return made;
+    }
+
+    // A playground's charge button.
+    public static ShootButtonControl ShootButton(Transform ui)
+    {
+        ShootButtonControl shoot = Child(ui, "ShootButton").AddComponent<ShootButtonControl>();
+        shoot.ButtonImage = shoot.gameObject.AddComponent<Image>();
+        shoot.ButtonStates = Sprites("ShootButton", 2);
+        shoot.PowerHaloImage = Child(ui, "PowerHalo").AddComponent<Image>();
+        shoot.FullCharge = 1f;
+        shoot.Plateau = 0.5f;
+        return shoot;
+    }
+
+    // A playground's ball button, which starts the aiming.
+    public static GameObject BallButton(Transform ui, UnityAction startAiming)
+    {
+        GameObject button = Child(ui, "BallButton");
+        button.AddComponent<Image>();
+        MoustacheButton ball = button.AddComponent<MoustacheButton>();
+        ball.UpActions = new UnityEvent();
+        ball.UpActions.AddListener(startAiming);
+        return button;
+    }
 }

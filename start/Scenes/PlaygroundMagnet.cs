@@ -39,37 +39,27 @@ public static class PlaygroundMagnet
         top.center = new Vector3(0f, -0.1f, 0f);
 
         Canvas canvas = new GameObject("PlaygroundCanvas").AddComponent<Canvas>();
-        start.LevelIndicator = UI(canvas.transform, "LevelIndicator").AddComponent<Text>();
+        start.LevelIndicator = Parts.Child(canvas.transform, "LevelIndicator").AddComponent<Text>();
         MagnetGameplayControl gameplay = new GameObject("Gameplay").AddComponent<MagnetGameplayControl>();
         gameplay.MagneticForce = 4f;
         gameplay.MagneticForceRange = 0.5f;
         gameplay.Break = 2f;
-        gameplay.GameplayUI = UI(canvas.transform, "GameplayUI");
+        gameplay.GameplayUI = Parts.Child(canvas.transform, "GameplayUI");
         gameplay.BorderTransform = new GameObject("Border").transform;
         gameplay.BorderTransform.SetParent(table.transform);
         gameplay.PolarityMaterials = new[] { new Material(Shader.Find("Negative")), new Material(Shader.Find("Positive")) };
         gameplay.AimingHelper = new GameObject("AimingHelper").transform;
         gameplay.AngleControlInput = new GameObject("AngleControl").AddComponent<AngleControl>();
-        gameplay.AngleControlInput.Arrow = UI(gameplay.GameplayUI.transform, "Arrow").transform;
+        gameplay.AngleControlInput.Arrow = Parts.Child(gameplay.GameplayUI.transform, "Arrow").transform;
         gameplay.RemainingShooters = new GameObject("RemainingShooters").AddComponent<RemainingShootersControl>();
         gameplay.RemainingShooters.ShootersIndicators = Parts.Many<Image>("ShooterIndicator", 4);
 
-        ShootButtonControl shoot = UI(gameplay.GameplayUI.transform, "ShootButton").AddComponent<ShootButtonControl>();
-        shoot.ButtonImage = shoot.gameObject.AddComponent<Image>();
-        shoot.ButtonStates = Parts.Sprites("ShootButton", 2);
-        shoot.PowerHaloImage = UI(gameplay.GameplayUI.transform, "PowerHalo").AddComponent<Image>();
-        shoot.FullCharge = 1f;
-        shoot.Plateau = 0.5f;
-        gameplay.BreakPowerButton = shoot;
+        gameplay.BreakPowerButton = Parts.ShootButton(gameplay.GameplayUI.transform);
 
-        gameplay.BallButton = UI(gameplay.GameplayUI.transform, "BallButton");
-        gameplay.BallButton.AddComponent<Image>();
-        MoustacheButton ball = gameplay.BallButton.AddComponent<MoustacheButton>();
-        ball.UpActions = new UnityEvent();
-        ball.UpActions.AddListener(gameplay.StartAiming);
+        gameplay.BallButton = Parts.BallButton(gameplay.GameplayUI.transform, gameplay.StartAiming);
 
         // The polarizing button toggles between its two sprites (0 on, 1 off).
-        gameplay.PolarizingButton = UI(gameplay.GameplayUI.transform, "PolarizingButton").AddComponent<MoustacheButton>();
+        gameplay.PolarizingButton = Parts.Child(gameplay.GameplayUI.transform, "PolarizingButton").AddComponent<MoustacheButton>();
         gameplay.PolarizingButton.MoustacheImage = gameplay.PolarizingButton.gameObject.AddComponent<Image>();
         gameplay.PolarizingButton.ToggleButton = true;
         gameplay.PolarizingButton.ToggleStates = Parts.Sprites("Polarizing", 2);
@@ -77,9 +67,9 @@ public static class PlaygroundMagnet
         gameplay.PolarizingButton.UpActions = new UnityEvent();
         gameplay.PolarizingButton.UpActions.AddListener(gameplay.TogglePolarizing);
 
-        gameplay.ShooterContactPoint = UI(gameplay.GameplayUI.transform, "ContactPoint").AddComponent<ShooterContactPointControl>();
-        gameplay.ShooterContactPoint.Holder = UI(gameplay.ShooterContactPoint.transform, "Holder").AddComponent<Image>();
-        gameplay.ShooterContactPoint.MirrorHolder = UI(gameplay.ShooterContactPoint.transform, "MirrorHolder").AddComponent<Image>();
+        gameplay.ShooterContactPoint = Parts.Child(gameplay.GameplayUI.transform, "ContactPoint").AddComponent<ShooterContactPointControl>();
+        gameplay.ShooterContactPoint.Holder = Parts.Child(gameplay.ShooterContactPoint.transform, "Holder").AddComponent<Image>();
+        gameplay.ShooterContactPoint.MirrorHolder = Parts.Child(gameplay.ShooterContactPoint.transform, "MirrorHolder").AddComponent<Image>();
         start.MagnetGameplayInput = gameplay;
         start.MagnetPlaycircleInput = new GameObject("Playcircle").AddComponent<MagnetPlaycircleControl>();
 
@@ -113,27 +103,27 @@ public static class PlaygroundMagnet
 
         // The outcome screen over its background, with the game menu and the input window.
         MagnetOutcomeControl outcome = new GameObject("Outcome").AddComponent<MagnetOutcomeControl>();
-        outcome.OutcomeWindow = UI(canvas.transform, "OutcomeWindow");
+        outcome.OutcomeWindow = Parts.Child(canvas.transform, "OutcomeWindow");
         outcome.OutcomeWindow.SetActive(false);
         outcome.OutcomeWindowStars = Parts.Many<Image>("OutcomeStar", 3);
-        GameObject stars = UI(outcome.OutcomeWindow.transform, "Stars");
+        GameObject stars = Parts.Child(outcome.OutcomeWindow.transform, "Stars");
         foreach (Image star in outcome.OutcomeWindowStars)
         {
             star.transform.SetParent(stars.transform);
         }
         outcome.OutcomeFlags = Parts.Many<CanvasGroup>("OutcomeFlag", 2);
-        GameObject rewards = UI(outcome.OutcomeWindow.transform, "CurrencyRewards");
-        outcome.Currency1RewardHolderRectTransform = (RectTransform)UI(rewards.transform, "Currency1Reward").transform;
-        outcome.Currency2RewardHolderRectTransform = (RectTransform)UI(rewards.transform, "Currency2Reward").transform;
+        GameObject rewards = Parts.Child(outcome.OutcomeWindow.transform, "CurrencyRewards");
+        outcome.Currency1RewardHolderRectTransform = (RectTransform)Parts.Child(rewards.transform, "Currency1Reward").transform;
+        outcome.Currency2RewardHolderRectTransform = (RectTransform)Parts.Child(rewards.transform, "Currency2Reward").transform;
         outcome.CurrencyRewardIndicators = new[]
         {
-            UI(outcome.Currency1RewardHolderRectTransform, "Currency1Text").AddComponent<Text>(),
-            UI(outcome.Currency2RewardHolderRectTransform, "Currency2Text").AddComponent<Text>()
+            Parts.Child(outcome.Currency1RewardHolderRectTransform, "Currency1Text").AddComponent<Text>(),
+            Parts.Child(outcome.Currency2RewardHolderRectTransform, "Currency2Text").AddComponent<Text>()
         };
-        outcome.MagnetPackIndicator = UI(outcome.OutcomeWindow.transform, "PackIndicator").AddComponent<Text>();
-        outcome.MagnetLevelIndicator = UI(outcome.OutcomeWindow.transform, "LevelIndicator").AddComponent<Text>();
+        outcome.MagnetPackIndicator = Parts.Child(outcome.OutcomeWindow.transform, "PackIndicator").AddComponent<Text>();
+        outcome.MagnetLevelIndicator = Parts.Child(outcome.OutcomeWindow.transform, "LevelIndicator").AddComponent<Text>();
         outcome.BackgroundControlInput = new GameObject("OutcomeBackground").AddComponent<BackgroundControl>();
-        outcome.BackgroundControlInput.ImageRectTransform = (RectTransform)UI(canvas.transform, "BackgroundImage").transform;
+        outcome.BackgroundControlInput.ImageRectTransform = (RectTransform)Parts.Child(canvas.transform, "BackgroundImage").transform;
         outcome.BackgroundControlInput.ImageRectTransform.sizeDelta = new Vector2(2208f, 1242f);
         outcome.BackgroundControlInput.BackgroundMaterial = new Material(Shader.Find("Background"));
         outcome.InputWindow = MainMenuScene.CreateInputWindow();
@@ -141,7 +131,7 @@ public static class PlaygroundMagnet
         outcome.ProgressionIndicator.Steps = Parts.Many<Image>("ProgressionStep", 4);
         foreach (Image step in outcome.ProgressionIndicator.Steps)
         {
-            UI(step.transform, "StepLock");
+            Parts.Child(step.transform, "StepLock");
         }
         // The playground leaves the main menu references of its game menu and currency window empty.
         outcome.GameMenu = MainMenuScene.CreateGameMenu("Magnet", null);
@@ -161,13 +151,6 @@ public static class PlaygroundMagnet
         Tutorials.AddMagnet(start);
     }
 
-    private static GameObject UI(Transform parent, string name)
-    {
-        GameObject made = new GameObject(name);
-        made.transform.SetParent(parent);
-        return made;
-    }
-
     // A marble of the pool: body, collider, renderer, shadow and its colour-blind indicator (children: negative,
     // positive) on the canvas.
     private static MagnetMarble Marble(int index, Transform holder, Transform canvas)
@@ -185,9 +168,9 @@ public static class PlaygroundMagnet
         marble.SphereShadow.transform.SetParent(holder);
         marble.SphereShadow.ShadowConstraint = marble.SphereShadow.gameObject.AddComponent<PositionConstraint>();
         marble.SphereShadow.ShadowConstraint.AddSource(new ConstraintSource { sourceTransform = go.transform, weight = 1f });
-        marble.PolarityIndicator = UI(canvas, "PolarityIndicator" + index).transform;
-        UI(marble.PolarityIndicator, "Negative");
-        UI(marble.PolarityIndicator, "Positive");
+        marble.PolarityIndicator = Parts.Child(canvas, "PolarityIndicator" + index).transform;
+        Parts.Child(marble.PolarityIndicator, "Negative");
+        Parts.Child(marble.PolarityIndicator, "Positive");
         marble.PolarityIndicator.gameObject.SetActive(false);
         return marble;
     }

@@ -25,12 +25,12 @@ public static class PlaygroundPocket
         BoxCollider top = table.AddComponent<BoxCollider>();
         top.size = new Vector3(3.4f, 0.2f, 3.4f);
         top.center = new Vector3(0f, -0.1f, 0f);
-        BoxCollider floor = UI(table.transform, "CollectionHoleFloor").AddComponent<BoxCollider>();
+        BoxCollider floor = Parts.Child(table.transform, "CollectionHoleFloor").AddComponent<BoxCollider>();
         floor.size = new Vector3(0.3f, 0.4f, 0.3f);
         floor.center = new Vector3(0f, -1f, 0f);
         for (int i = 0; i < 6; i++)
         {
-            GameObject pocket = UI(table.transform, "Pocket" + i);
+            GameObject pocket = Parts.Child(table.transform, "Pocket" + i);
             pocket.transform.position = Quaternion.Euler(0f, i * 60f, 0f) * new Vector3(0f, 0f, 1.35f);
             pocket.AddComponent<SphereCollider>().isTrigger = true;
             pocket.AddComponent<PocketDetection>();
@@ -46,10 +46,10 @@ public static class PlaygroundPocket
         rotation.AreaBound = 60f;
         rotation.RotationTransition = rotation.MoveOutTransition = rotation.FadeOutTransition = rotation.FinalPlacementTransition = 0.25f;
         rotation.LightControl = new GameObject("Lights").AddComponent<PocketLightControl>();
-        rotation.LightControl.CircleLightsHolder = UI(rotation.LightControl.transform, "CircleLights");
+        rotation.LightControl.CircleLightsHolder = Parts.Child(rotation.LightControl.transform, "CircleLights");
         for (int i = 0; i < 32; i++)
         {
-            GameObject circleLight = UI(rotation.LightControl.CircleLightsHolder.transform, "CircleLight" + i);
+            GameObject circleLight = Parts.Child(rotation.LightControl.CircleLightsHolder.transform, "CircleLight" + i);
             circleLight.transform.position = Quaternion.Euler(0f, i * 11.25f, 0f) * new Vector3(0f, 0f, 1.7f);
             circleLight.AddComponent<SpriteRenderer>();
         }
@@ -58,53 +58,43 @@ public static class PlaygroundPocket
         start.PlaycircleInput = new GameObject("Playcircle").AddComponent<PocketPlaycircleControl>();
 
         Canvas canvas = new GameObject("PlaygroundCanvas").AddComponent<Canvas>();
-        start.GraphicsDiagnosticsDisplay = UI(canvas.transform, "GraphicsDiagnosticsDisplay").AddComponent<Text>();
+        start.GraphicsDiagnosticsDisplay = Parts.Child(canvas.transform, "GraphicsDiagnosticsDisplay").AddComponent<Text>();
         PocketGameplayControl gameplay = new GameObject("Gameplay").AddComponent<PocketGameplayControl>();
         gameplay.Break = 1.5f;
-        gameplay.GameplayUI = UI(canvas.transform, "GameplayUI");
-        gameplay.BorderTransform = UI(table.transform, "Border").transform;
+        gameplay.GameplayUI = Parts.Child(canvas.transform, "GameplayUI");
+        gameplay.BorderTransform = Parts.Child(table.transform, "Border").transform;
         gameplay.AimingHelper = new GameObject("AimingHelper").transform;
         gameplay.AngleControlInput = new GameObject("AngleControl").AddComponent<AngleControl>();
-        gameplay.AngleControlInput.Arrow = UI(gameplay.GameplayUI.transform, "Arrow").transform;
-        gameplay.RemainingShooters = UI(gameplay.GameplayUI.transform, "RemainingShooters").AddComponent<RemainingShootersControl>();
+        gameplay.AngleControlInput.Arrow = Parts.Child(gameplay.GameplayUI.transform, "Arrow").transform;
+        gameplay.RemainingShooters = Parts.Child(gameplay.GameplayUI.transform, "RemainingShooters").AddComponent<RemainingShootersControl>();
         gameplay.RemainingShooters.ShootersIndicators = Parts.Many<Image>("ShooterIndicator", 4);
-        gameplay.TimerDisplay = UI(gameplay.GameplayUI.transform, "Timer").AddComponent<Text>();
+        gameplay.TimerDisplay = Parts.Child(gameplay.GameplayUI.transform, "Timer").AddComponent<Text>();
         gameplay.TimerDisplayAnimator = gameplay.TimerDisplay.gameObject.AddComponent<Animator>();
         gameplay.ShortcutsControl = new GameObject("Shortcuts").AddComponent<ShortcutsWindowControl>();
         gameplay.ShortcutsControl.GameMode = "Pocket";
         gameplay.ShortcutsControl.gameObject.SetActive(false);
 
-        ShootButtonControl shoot = UI(gameplay.GameplayUI.transform, "ShootButton").AddComponent<ShootButtonControl>();
-        shoot.ButtonImage = shoot.gameObject.AddComponent<Image>();
-        shoot.ButtonStates = Parts.Sprites("ShootButton", 2);
-        shoot.PowerHaloImage = UI(gameplay.GameplayUI.transform, "PowerHalo").AddComponent<Image>();
-        shoot.FullCharge = 1f;
-        shoot.Plateau = 0.5f;
-        gameplay.BreakPowerButton = shoot;
+        gameplay.BreakPowerButton = Parts.ShootButton(gameplay.GameplayUI.transform);
 
-        gameplay.BallButton = UI(gameplay.GameplayUI.transform, "BallButton");
-        gameplay.BallButton.AddComponent<Image>();
-        MoustacheButton ball = gameplay.BallButton.AddComponent<MoustacheButton>();
-        ball.UpActions = new UnityEvent();
-        ball.UpActions.AddListener(gameplay.StartAiming);
+        gameplay.BallButton = Parts.BallButton(gameplay.GameplayUI.transform, gameplay.StartAiming);
 
-        gameplay.ShooterContactPoint = UI(gameplay.GameplayUI.transform, "ContactPoint").AddComponent<ShooterContactPointControl>();
-        gameplay.ShooterContactPoint.Holder = UI(gameplay.ShooterContactPoint.transform, "Holder").AddComponent<Image>();
-        gameplay.ShooterContactPoint.Target = (RectTransform)UI(gameplay.ShooterContactPoint.Holder.transform, "Target").AddComponent<Image>().transform;
-        gameplay.ShooterContactPoint.MirrorHolder = UI(gameplay.ShooterContactPoint.transform, "MirrorHolder").AddComponent<Image>();
-        gameplay.ShooterContactPoint.MirrorTarget = (RectTransform)UI(gameplay.ShooterContactPoint.MirrorHolder.transform, "MirrorTarget").AddComponent<Image>().transform;
+        gameplay.ShooterContactPoint = Parts.Child(gameplay.GameplayUI.transform, "ContactPoint").AddComponent<ShooterContactPointControl>();
+        gameplay.ShooterContactPoint.Holder = Parts.Child(gameplay.ShooterContactPoint.transform, "Holder").AddComponent<Image>();
+        gameplay.ShooterContactPoint.Target = (RectTransform)Parts.Child(gameplay.ShooterContactPoint.Holder.transform, "Target").AddComponent<Image>().transform;
+        gameplay.ShooterContactPoint.MirrorHolder = Parts.Child(gameplay.ShooterContactPoint.transform, "MirrorHolder").AddComponent<Image>();
+        gameplay.ShooterContactPoint.MirrorTarget = (RectTransform)Parts.Child(gameplay.ShooterContactPoint.MirrorHolder.transform, "MirrorTarget").AddComponent<Image>().transform;
         gameplay.ShooterContactPoint.ContactPointSelectorSensitivity = 1f;
 
         // Score with its own text, and five notifiers for the score events.
-        PocketScoreControl score = UI(gameplay.GameplayUI.transform, "Score").AddComponent<PocketScoreControl>();
-        score.ScoreIndicator = UI(score.transform, "ScoreIndicator").AddComponent<ScoreUpdateSpinning>();
+        PocketScoreControl score = Parts.Child(gameplay.GameplayUI.transform, "Score").AddComponent<PocketScoreControl>();
+        score.ScoreIndicator = Parts.Child(score.transform, "ScoreIndicator").AddComponent<ScoreUpdateSpinning>();
         score.ScoreIndicator.ScoreText = score.ScoreIndicator.gameObject.AddComponent<Text>();
         score.ScoreHighlightRange = new Gradient();
-        score.NotifierHolder = (RectTransform)UI(score.transform, "Notifiers").AddComponent<Image>().transform;
+        score.NotifierHolder = (RectTransform)Parts.Child(score.transform, "Notifiers").AddComponent<Image>().transform;
         score.Holder = new TextFadeawayMoving[5];
         for (int i = 0; i < score.Holder.Length; i++)
         {
-            score.Holder[i] = UI(score.NotifierHolder, "Notifier" + i).AddComponent<TextFadeawayMoving>();
+            score.Holder[i] = Parts.Child(score.NotifierHolder, "Notifier" + i).AddComponent<TextFadeawayMoving>();
             score.Holder[i].MainText = score.Holder[i].gameObject.AddComponent<Text>();
             score.Holder[i].MoveHelper = (RectTransform)score.Holder[i].transform;
             score.Holder[i].gameObject.SetActive(false);
@@ -153,13 +143,6 @@ public static class PlaygroundPocket
         Tutorials.AddPocket(start);
     }
 
-    private static GameObject UI(Transform parent, string name)
-    {
-        GameObject made = new GameObject(name);
-        made.transform.SetParent(parent);
-        return made;
-    }
-
     private static PocketMarble Marble(int index, Transform holder)
     {
         GameObject go = new GameObject("Marble" + index);
@@ -169,7 +152,7 @@ public static class PlaygroundPocket
         marble.RigidbodyMarble = go.AddComponent<Rigidbody>();
         go.AddComponent<SphereCollider>();
         go.AddComponent<MeshRenderer>();
-        marble.SphereShadow = UI(holder, "MarbleShadow" + index).AddComponent<SphereShadowControl>();
+        marble.SphereShadow = Parts.Child(holder, "MarbleShadow" + index).AddComponent<SphereShadowControl>();
         marble.SphereShadow.ShadowConstraint = marble.SphereShadow.gameObject.AddComponent<PositionConstraint>();
         marble.SphereShadow.ShadowConstraint.AddSource(new ConstraintSource { sourceTransform = go.transform, weight = 1f });
         return marble;
@@ -181,9 +164,9 @@ public static class PlaygroundPocket
         CurrencyWindowControl window = new GameObject("CurrencyWindow").AddComponent<CurrencyWindowControl>();
         window.CurrencyWindowAnimator = window.gameObject.AddComponent<Animator>();
         window.HolderCanvas = window.gameObject.AddComponent<Canvas>();
-        window.Currency1Indicator = UI(window.transform, "YellowGems").AddComponent<CurrencyUpdateSpinning>();
+        window.Currency1Indicator = Parts.Child(window.transform, "YellowGems").AddComponent<CurrencyUpdateSpinning>();
         window.Currency1Indicator.ValueText = window.Currency1Indicator.gameObject.AddComponent<Text>();
-        window.Currency2Indicator = UI(window.transform, "RedGems").AddComponent<CurrencyUpdateSpinning>();
+        window.Currency2Indicator = Parts.Child(window.transform, "RedGems").AddComponent<CurrencyUpdateSpinning>();
         window.Currency2Indicator.ValueText = window.Currency2Indicator.gameObject.AddComponent<Text>();
         return window;
     }
@@ -193,47 +176,47 @@ public static class PlaygroundPocket
     private static PocketOutcomeControl Outcome(Transform canvas)
     {
         PocketOutcomeControl outcome = new GameObject("Outcome").AddComponent<PocketOutcomeControl>();
-        outcome.OutcomeSelection = UI(canvas, "OutcomeSelection");
+        outcome.OutcomeSelection = Parts.Child(canvas, "OutcomeSelection");
         outcome.OutcomeSelection.SetActive(false);
         Transform panel = outcome.OutcomeSelection.transform;
-        outcome.OutcomeSelectionRectTransform = (RectTransform)UI(panel, "Panel").AddComponent<Image>().transform;
-        outcome.NextRankButton = UI(panel, "NextRankButton");
-        outcome.RewardButtonMenu = UI(panel, "RewardButtonMenu");
-        outcome.RestartButton = UI(panel, "RestartButton");
-        outcome.StatsScreen = UI(panel, "StatsScreen");
-        outcome.ScoreScreen = UI(panel, "ScoreScreen");
+        outcome.OutcomeSelectionRectTransform = (RectTransform)Parts.Child(panel, "Panel").AddComponent<Image>().transform;
+        outcome.NextRankButton = Parts.Child(panel, "NextRankButton");
+        outcome.RewardButtonMenu = Parts.Child(panel, "RewardButtonMenu");
+        outcome.RestartButton = Parts.Child(panel, "RestartButton");
+        outcome.StatsScreen = Parts.Child(panel, "StatsScreen");
+        outcome.ScoreScreen = Parts.Child(panel, "ScoreScreen");
         outcome.Score = Row(panel, "Score");
         outcome.ShootersBonus = Row(panel, "ShootersBonus");
         outcome.TimeBonus = Row(panel, "TimeBonus");
         outcome.WinBonus = Row(panel, "WinBonus");
         outcome.TotalScore = Row(panel, "TotalScore");
         outcome.OutcomeFlags = Parts.Many<CanvasGroup>("OutcomeFlag", 2);
-        outcome.RankIndicatorImage = UI(UI(panel, "Rank").transform, "RankImage").AddComponent<Image>();
+        outcome.RankIndicatorImage = Parts.Child(Parts.Child(panel, "Rank").transform, "RankImage").AddComponent<Image>();
         outcome.RankImages = Parts.Sprites("Rank", 7);
         outcome.StarIndicators = Parts.Many<Image>("OutcomeStar", 3);
-        GameObject rewards = UI(panel, "CurrencyRewards");
-        outcome.Currency1RewardHolderRectTransform = (RectTransform)UI(rewards.transform, "Currency1Reward").AddComponent<Image>().transform;
+        GameObject rewards = Parts.Child(panel, "CurrencyRewards");
+        outcome.Currency1RewardHolderRectTransform = (RectTransform)Parts.Child(rewards.transform, "Currency1Reward").AddComponent<Image>().transform;
         outcome.CurrencyRewardIndicators = new[]
         {
-            UI(outcome.Currency1RewardHolderRectTransform, "Currency1Text").AddComponent<Text>(),
-            UI(UI(rewards.transform, "Currency2Reward").transform, "Currency2Text").AddComponent<Text>()
+            Parts.Child(outcome.Currency1RewardHolderRectTransform, "Currency1Text").AddComponent<Text>(),
+            Parts.Child(Parts.Child(rewards.transform, "Currency2Reward").transform, "Currency2Text").AddComponent<Text>()
         };
 
         outcome.BackgroundControlInput = new GameObject("OutcomeBackground").AddComponent<BackgroundControl>();
-        outcome.BackgroundControlInput.ImageRectTransform = (RectTransform)UI(canvas, "BackgroundImage").AddComponent<Image>().transform;
+        outcome.BackgroundControlInput.ImageRectTransform = (RectTransform)Parts.Child(canvas, "BackgroundImage").AddComponent<Image>().transform;
         outcome.BackgroundControlInput.ImageRectTransform.sizeDelta = new Vector2(2208f, 1242f);
         outcome.BackgroundControlInput.TransitionElementsOverall = outcome.BackgroundControlInput.gameObject.AddComponent<CanvasGroup>();
         outcome.BackgroundControlInput.TransitionElementsWithoutTitle = outcome.BackgroundControlInput.TransitionElementsOverall;
-        outcome.ButtonControl = UI(panel, "MenuButton").AddComponent<MoustacheButton>();
+        outcome.ButtonControl = Parts.Child(panel, "MenuButton").AddComponent<MoustacheButton>();
         outcome.InputWindow = MainMenuScene.CreateInputWindow();
 
         outcome.ProgressionIndicator = new GameObject("ProgressionIndicator").AddComponent<ProgressionIndicatorControl>();
         outcome.ProgressionIndicator.Steps = Parts.Many<Image>("ProgressionStep", 4);
         foreach (Image step in outcome.ProgressionIndicator.Steps)
         {
-            UI(step.transform, "Lock");
+            Parts.Child(step.transform, "Lock");
         }
-        outcome.ProgressionIndicator.HelperCanvasGroup = UI(panel, "ProgressionHelper").AddComponent<CanvasGroup>();
+        outcome.ProgressionIndicator.HelperCanvasGroup = Parts.Child(panel, "ProgressionHelper").AddComponent<CanvasGroup>();
 
         outcome.GameMenu = MainMenuScene.CreateGameMenu("Pocket", null);
         outcome.GameMenu.OverallMixerInput = MainMenuScene.CreateMixer();
@@ -244,9 +227,9 @@ public static class PlaygroundPocket
     // A summary row that counts up: its number and its label, hidden until revealed.
     private static ScoreUpdateSpinningPaused Row(Transform panel, string name)
     {
-        ScoreUpdateSpinningPaused row = UI(panel, name).AddComponent<ScoreUpdateSpinningPaused>();
+        ScoreUpdateSpinningPaused row = Parts.Child(panel, name).AddComponent<ScoreUpdateSpinningPaused>();
         row.ScoreText = row.gameObject.AddComponent<Text>();
-        row.ScoreLabel = UI(row.transform, "Label").AddComponent<Text>();
+        row.ScoreLabel = Parts.Child(row.transform, "Label").AddComponent<Text>();
         row.ScoreText.enabled = row.ScoreLabel.enabled = false;
         return row;
     }

@@ -62,40 +62,30 @@ public static class PlaygroundSpin
         }
 
         gameplay.Break = 2f;
-        gameplay.GameplayUI = UI(canvas.transform, "GameplayUI");
+        gameplay.GameplayUI = Parts.Child(canvas.transform, "GameplayUI");
         gameplay.AimingHelper = new GameObject("AimingHelper").transform;
         gameplay.AngleControlInput = new GameObject("AngleControl").AddComponent<AngleControl>();
-        gameplay.AngleControlInput.Arrow = UI(gameplay.GameplayUI.transform, "Arrow").transform;
-        gameplay.RemainingShooters = UI(gameplay.GameplayUI.transform, "RemainingShooters").AddComponent<RemainingShootersControl>();
+        gameplay.AngleControlInput.Arrow = Parts.Child(gameplay.GameplayUI.transform, "Arrow").transform;
+        gameplay.RemainingShooters = Parts.Child(gameplay.GameplayUI.transform, "RemainingShooters").AddComponent<RemainingShootersControl>();
         gameplay.RemainingShooters.ShootersIndicators = Parts.Many<Image>("ShooterIndicator", 4);
 
-        ShootButtonControl shoot = UI(gameplay.GameplayUI.transform, "ShootButton").AddComponent<ShootButtonControl>();
-        shoot.ButtonImage = shoot.gameObject.AddComponent<Image>();
-        shoot.ButtonStates = Parts.Sprites("ShootButton", 2);
-        shoot.PowerHaloImage = UI(gameplay.GameplayUI.transform, "PowerHalo").AddComponent<Image>();
-        shoot.FullCharge = 1f;
-        shoot.Plateau = 0.5f;
-        gameplay.BreakPowerButton = shoot;
+        gameplay.BreakPowerButton = Parts.ShootButton(gameplay.GameplayUI.transform);
 
-        gameplay.BallButton = UI(gameplay.GameplayUI.transform, "BallButton");
-        gameplay.BallButton.AddComponent<Image>();
-        MoustacheButton ball = gameplay.BallButton.AddComponent<MoustacheButton>();
-        ball.UpActions = new UnityEvent();
-        ball.UpActions.AddListener(gameplay.StartAiming);
+        gameplay.BallButton = Parts.BallButton(gameplay.GameplayUI.transform, gameplay.StartAiming);
 
-        gameplay.ShooterContactPoint = UI(gameplay.GameplayUI.transform, "ContactPoint").AddComponent<ShooterContactPointControl>();
-        gameplay.ShooterContactPoint.Holder = UI(gameplay.ShooterContactPoint.transform, "Holder").AddComponent<Image>();
-        gameplay.ShooterContactPoint.MirrorHolder = UI(gameplay.ShooterContactPoint.transform, "MirrorHolder").AddComponent<Image>();
+        gameplay.ShooterContactPoint = Parts.Child(gameplay.GameplayUI.transform, "ContactPoint").AddComponent<ShooterContactPointControl>();
+        gameplay.ShooterContactPoint.Holder = Parts.Child(gameplay.ShooterContactPoint.transform, "Holder").AddComponent<Image>();
+        gameplay.ShooterContactPoint.MirrorHolder = Parts.Child(gameplay.ShooterContactPoint.transform, "MirrorHolder").AddComponent<Image>();
 
         // The numbers over the marbles, hidden until the help button is held.
-        SpinMarbleNumerationHelper numeration = UI(canvas.transform, "NumerationHelper").AddComponent<SpinMarbleNumerationHelper>();
+        SpinMarbleNumerationHelper numeration = Parts.Child(canvas.transform, "NumerationHelper").AddComponent<SpinMarbleNumerationHelper>();
         start.NumerationHelper = numeration;
 
         // Wind-up and help: held buttons (down starts, up ends).
         gameplay.WindUpButton = HeldButton(gameplay.GameplayUI.transform, "WindUpButton", () => gameplay.WindUp(true), () => gameplay.WindUp(false));
         gameplay.HelpNotificatorsButton = HeldButton(gameplay.GameplayUI.transform, "HelpNotificatorsButton", () => numeration.ControlNumeratorsVisibility(true), () => numeration.ControlNumeratorsVisibility(false));
 
-        gameplay.ArrowPointer = UI(canvas.transform, "ArrowPointer").AddComponent<ArrowPointerControl>();
+        gameplay.ArrowPointer = Parts.Child(canvas.transform, "ArrowPointer").AddComponent<ArrowPointerControl>();
         gameplay.ArrowPointer.ArrowPointerAnimator = gameplay.ArrowPointer.gameObject.AddComponent<Animator>();
         gameplay.ArrowPointer.ArrowRawImage = gameplay.ArrowPointer.gameObject.AddComponent<Image>();
         gameplay.ScoreControl = Score(gameplay.GameplayUI.transform);
@@ -156,16 +146,9 @@ public static class PlaygroundSpin
         top.center = new Vector3(0f, SurfaceY - 0.1f, 0f);
     }
 
-    private static GameObject UI(Transform parent, string name)
-    {
-        GameObject made = new GameObject(name);
-        made.transform.SetParent(parent);
-        return made;
-    }
-
     private static MoustacheButton HeldButton(Transform parent, string name, UnityAction down, UnityAction up)
     {
-        MoustacheButton button = UI(parent, name).AddComponent<MoustacheButton>();
+        MoustacheButton button = Parts.Child(parent, name).AddComponent<MoustacheButton>();
         button.MoustacheImage = button.gameObject.AddComponent<Image>();
         button.DownActions = new UnityEvent();
         button.DownActions.AddListener(down);
@@ -188,7 +171,7 @@ public static class PlaygroundSpin
         marble.SphereShadow.transform.SetParent(holder);
         marble.SphereShadow.ShadowConstraint = marble.SphereShadow.gameObject.AddComponent<PositionConstraint>();
         marble.SphereShadow.ShadowConstraint.AddSource(new ConstraintSource { sourceTransform = go.transform, weight = 1f });
-        marble.NumerationHelperImage = UI(numbers, "Numerator" + index);
+        marble.NumerationHelperImage = Parts.Child(numbers, "Numerator" + index);
         marble.NumerationHelperImage.AddComponent<Image>();
         return marble;
     }
@@ -196,15 +179,15 @@ public static class PlaygroundSpin
     // The score counter and its four moving notices (each with its own text), off until a notice shows.
     private static SpinScoreControl Score(Transform parent)
     {
-        SpinScoreControl score = UI(parent, "Score").AddComponent<SpinScoreControl>();
-        score.ScoreIndicator = UI(score.transform, "ScoreIndicator").AddComponent<ScoreUpdateSpinning>();
+        SpinScoreControl score = Parts.Child(parent, "Score").AddComponent<SpinScoreControl>();
+        score.ScoreIndicator = Parts.Child(score.transform, "ScoreIndicator").AddComponent<ScoreUpdateSpinning>();
         score.ScoreIndicator.ScoreText = score.ScoreIndicator.gameObject.AddComponent<Text>();
         score.ScoreHighlightRange = new Gradient();
-        score.NotifierHolder = (RectTransform)UI(score.transform, "NotifierHolder").transform;
+        score.NotifierHolder = (RectTransform)Parts.Child(score.transform, "NotifierHolder").transform;
         score.Holder = new TextFadeawayMoving[4];
         for (int i = 0; i < score.Holder.Length; i++)
         {
-            score.Holder[i] = UI(score.NotifierHolder, "Notifier" + i).AddComponent<TextFadeawayMoving>();
+            score.Holder[i] = Parts.Child(score.NotifierHolder, "Notifier" + i).AddComponent<TextFadeawayMoving>();
             score.Holder[i].MainText = score.Holder[i].gameObject.AddComponent<Text>();
             score.Holder[i].MoveHelper = (RectTransform)score.Holder[i].transform;
             score.Holder[i].gameObject.SetActive(false);
@@ -217,51 +200,51 @@ public static class PlaygroundSpin
     private static SpinOutcomeControl Outcome(Transform canvas)
     {
         SpinOutcomeControl outcome = new GameObject("Outcome").AddComponent<SpinOutcomeControl>();
-        outcome.OutcomeSelection = UI(canvas, "OutcomeSelection");
+        outcome.OutcomeSelection = Parts.Child(canvas, "OutcomeSelection");
         outcome.OutcomeSelectionRectTransform = (RectTransform)outcome.OutcomeSelection.transform;
         Transform window = outcome.OutcomeSelection.transform;
-        outcome.NextRankButton = UI(window, "NextRankButton");
-        outcome.RestartButton = UI(window, "RestartButton");
-        outcome.RewardButtonMenu = UI(window, "RewardButtonMenu");
-        outcome.ButtonControl = UI(window, "OutcomeButton").AddComponent<MoustacheButton>();
-        outcome.ScoreScreen = UI(window, "ScoreScreen");
-        outcome.StatsScreen = UI(window, "StatsScreen");
+        outcome.NextRankButton = Parts.Child(window, "NextRankButton");
+        outcome.RestartButton = Parts.Child(window, "RestartButton");
+        outcome.RewardButtonMenu = Parts.Child(window, "RewardButtonMenu");
+        outcome.ButtonControl = Parts.Child(window, "OutcomeButton").AddComponent<MoustacheButton>();
+        outcome.ScoreScreen = Parts.Child(window, "ScoreScreen");
+        outcome.StatsScreen = Parts.Child(window, "StatsScreen");
         outcome.Score = Counter(outcome.ScoreScreen.transform, "Score");
         outcome.ShootersBonus = Counter(outcome.ScoreScreen.transform, "ShootersBonus");
         outcome.WinBonus = Counter(outcome.ScoreScreen.transform, "WinBonus");
         outcome.TotalScore = Counter(outcome.ScoreScreen.transform, "TotalScore");
-        outcome.OutcomeFlags = new[] { UI(window, "WinFlag").AddComponent<CanvasGroup>(), UI(window, "LossFlag").AddComponent<CanvasGroup>() };
-        outcome.OutcomeHelpersHolderRectTransform = (RectTransform)UI(window, "OutcomeHelpers").transform;
-        outcome.StarIndicatorsHolderRectTransform = (RectTransform)UI(outcome.OutcomeHelpersHolderRectTransform, "Stars").transform;
+        outcome.OutcomeFlags = new[] { Parts.Child(window, "WinFlag").AddComponent<CanvasGroup>(), Parts.Child(window, "LossFlag").AddComponent<CanvasGroup>() };
+        outcome.OutcomeHelpersHolderRectTransform = (RectTransform)Parts.Child(window, "OutcomeHelpers").transform;
+        outcome.StarIndicatorsHolderRectTransform = (RectTransform)Parts.Child(outcome.OutcomeHelpersHolderRectTransform, "Stars").transform;
         outcome.StarIndicators = new Image[3];
         for (int i = 0; i < 3; i++)
         {
-            outcome.StarIndicators[i] = UI(outcome.StarIndicatorsHolderRectTransform, "Star" + i).AddComponent<Image>();
+            outcome.StarIndicators[i] = Parts.Child(outcome.StarIndicatorsHolderRectTransform, "Star" + i).AddComponent<Image>();
         }
-        outcome.RankIndicator = UI(outcome.OutcomeHelpersHolderRectTransform, "RankIndicator").AddComponent<Text>();
-        outcome.RankIndicatorImage = UI(UI(outcome.OutcomeHelpersHolderRectTransform, "Rank").transform, "RankImage").AddComponent<Image>();
+        outcome.RankIndicator = Parts.Child(outcome.OutcomeHelpersHolderRectTransform, "RankIndicator").AddComponent<Text>();
+        outcome.RankIndicatorImage = Parts.Child(Parts.Child(outcome.OutcomeHelpersHolderRectTransform, "Rank").transform, "RankImage").AddComponent<Image>();
         outcome.RankImages = Parts.Sprites("Rank", 7);
-        outcome.CurrencyRewardsHolderRectTransform = (RectTransform)UI(outcome.OutcomeHelpersHolderRectTransform, "CurrencyRewards").transform;
-        outcome.Currency1RewardHolderRectTransform = (RectTransform)UI(outcome.CurrencyRewardsHolderRectTransform, "Currency1Reward").transform;
-        Transform currency2 = UI(outcome.CurrencyRewardsHolderRectTransform, "Currency2Reward").transform;
+        outcome.CurrencyRewardsHolderRectTransform = (RectTransform)Parts.Child(outcome.OutcomeHelpersHolderRectTransform, "CurrencyRewards").transform;
+        outcome.Currency1RewardHolderRectTransform = (RectTransform)Parts.Child(outcome.CurrencyRewardsHolderRectTransform, "Currency1Reward").transform;
+        Transform currency2 = Parts.Child(outcome.CurrencyRewardsHolderRectTransform, "Currency2Reward").transform;
         outcome.CurrencyRewardIndicators = new[]
         {
-            UI(outcome.Currency1RewardHolderRectTransform, "Currency1Text").AddComponent<Text>(),
-            UI(currency2, "Currency2Text").AddComponent<Text>()
+            Parts.Child(outcome.Currency1RewardHolderRectTransform, "Currency1Text").AddComponent<Text>(),
+            Parts.Child(currency2, "Currency2Text").AddComponent<Text>()
         };
 
-        outcome.ProgressionIndicator = UI(window, "ProgressionIndicator").AddComponent<ProgressionIndicatorControl>();
+        outcome.ProgressionIndicator = Parts.Child(window, "ProgressionIndicator").AddComponent<ProgressionIndicatorControl>();
         outcome.ProgressionIndicator.Steps = new Image[4];
         for (int i = 0; i < 4; i++)
         {
-            outcome.ProgressionIndicator.Steps[i] = UI(outcome.ProgressionIndicator.transform, "Step" + i).AddComponent<Image>();
-            UI(outcome.ProgressionIndicator.Steps[i].transform, "Lock");
+            outcome.ProgressionIndicator.Steps[i] = Parts.Child(outcome.ProgressionIndicator.transform, "Step" + i).AddComponent<Image>();
+            Parts.Child(outcome.ProgressionIndicator.Steps[i].transform, "Lock");
         }
-        outcome.ProgressionIndicator.Filler = UI(outcome.ProgressionIndicator.transform, "Filler").AddComponent<Image>();
-        outcome.ProgressionIndicator.HelperCanvasGroup = UI(outcome.ProgressionIndicator.transform, "Helper").AddComponent<CanvasGroup>();
+        outcome.ProgressionIndicator.Filler = Parts.Child(outcome.ProgressionIndicator.transform, "Filler").AddComponent<Image>();
+        outcome.ProgressionIndicator.HelperCanvasGroup = Parts.Child(outcome.ProgressionIndicator.transform, "Helper").AddComponent<CanvasGroup>();
 
         outcome.BackgroundControlInput = new GameObject("OutcomeBackground").AddComponent<BackgroundControl>();
-        outcome.BackgroundControlInput.ImageRectTransform = (RectTransform)UI(canvas, "BackgroundImage").transform;
+        outcome.BackgroundControlInput.ImageRectTransform = (RectTransform)Parts.Child(canvas, "BackgroundImage").transform;
         outcome.BackgroundControlInput.ImageRectTransform.sizeDelta = new Vector2(2208f, 1686f);
         outcome.BackgroundControlInput.BackgroundMaterial = new Material(Shader.Find("Background"));
         outcome.InputWindow = MainMenuScene.CreateInputWindow();
@@ -275,23 +258,23 @@ public static class PlaygroundSpin
 
     private static ScoreUpdateSpinningPaused Counter(Transform parent, string name)
     {
-        ScoreUpdateSpinningPaused counter = UI(parent, name).AddComponent<ScoreUpdateSpinningPaused>();
+        ScoreUpdateSpinningPaused counter = Parts.Child(parent, name).AddComponent<ScoreUpdateSpinningPaused>();
         counter.ScoreText = counter.gameObject.AddComponent<Text>();
-        counter.ScoreLabel = UI(counter.transform, "Label").AddComponent<Text>();
+        counter.ScoreLabel = Parts.Child(counter.transform, "Label").AddComponent<Text>();
         return counter;
     }
 
     // The playground's currency window: its own canvas and animator, yellow and red gem counters with their texts.
     private static CurrencyWindowControl CurrencyWindow(Transform canvas, InputWindowControl input)
     {
-        CurrencyWindowControl window = UI(canvas, "CurrencyWindow").AddComponent<CurrencyWindowControl>();
+        CurrencyWindowControl window = Parts.Child(canvas, "CurrencyWindow").AddComponent<CurrencyWindowControl>();
         window.CurrencyWindowAnimator = window.gameObject.AddComponent<Animator>();
         window.HolderCanvas = window.gameObject.AddComponent<Canvas>();
         window.InputWindow = input;
-        window.Currency1Indicator = UI(window.transform, "YellowGems").AddComponent<CurrencyUpdateSpinning>();
-        window.Currency1Indicator.ValueText = UI(window.Currency1Indicator.transform, "Value").AddComponent<Text>();
-        window.Currency2Indicator = UI(window.transform, "RedGems").AddComponent<CurrencyUpdateSpinning>();
-        window.Currency2Indicator.ValueText = UI(window.Currency2Indicator.transform, "Value").AddComponent<Text>();
+        window.Currency1Indicator = Parts.Child(window.transform, "YellowGems").AddComponent<CurrencyUpdateSpinning>();
+        window.Currency1Indicator.ValueText = Parts.Child(window.Currency1Indicator.transform, "Value").AddComponent<Text>();
+        window.Currency2Indicator = Parts.Child(window.transform, "RedGems").AddComponent<CurrencyUpdateSpinning>();
+        window.Currency2Indicator.ValueText = Parts.Child(window.Currency2Indicator.transform, "Value").AddComponent<Text>();
         return window;
     }
 }

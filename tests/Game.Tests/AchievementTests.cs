@@ -103,8 +103,8 @@ public class AchievementTests
         Assert.Equal("SLR5P", game.MagnetPlaygroundStartControl.LoadedLevel.LevelId);
 
         // Two normal shots pair all four marbles: three stars.
-        Shoot(game, 2, 3, 0.83f);
-        Shoot(game, 0, 1, 0.95f);
+        MagnetTests.Shoot(game, 2, 3, 0.83f);
+        MagnetTests.Shoot(game, 0, 1, 0.95f);
         MagnetOutcomeControl outcome = game.MagnetPlaygroundStartControl.OutcomeControl;
         Assert.True(outcome.OutcomeWindow.activeSelf);
         Assert.Equal(3, Level("SLR5P").ClearedBestResult);
@@ -123,38 +123,6 @@ public class AchievementTests
         Boot();
         AssertUnlocked("ILT89", true);
         Assert.Equal(new[] { "SIQE7", "ILT89" }, File.ReadAllLines(Path.Combine(SteamClient.StandInFolder, "achievements.txt")));
-    }
-
-    // A shot that sends marble 'hit' toward marble 'toward': the table is turned until the shooter stands on the
-    // line through both, the marble is tapped to aim and Space held for the charge.
-    private static void Shoot(MagnetGameplayControl game, int hit, int toward, float charge)
-    {
-        if (!game.AimingStarted)
-        {
-            game.StartAiming();
-        }
-        EngineLoop.RunFrames(2);
-        Vector3 target = game.ActiveMarblesList[hit].transform.position;
-        Vector3 line = target - game.ActiveMarblesList[toward].transform.position;
-        Vector2 c = new Vector2(target.x, target.z);
-        Vector2 u = new Vector2(line.x, line.z).normalized;
-        float b = Vector2.Dot(c, u);
-        Vector2 spot = c + u * (-b + Mathf.Sqrt(b * b - c.sqrMagnitude + 1.605f * 1.605f));
-        float yaw = Mathf.Atan2(-spot.x, -spot.y) * Mathf.Rad2Deg;
-        Transform pivot = Persist.MagnetRotationDome.PrimaryCameraPivot;
-        KeyCode key = Mathf.DeltaAngle(pivot.eulerAngles.y, yaw) > 0 ? KeyCode.LeftArrow : KeyCode.RightArrow;
-        Input.PressKey(key);
-        Assert.True(EngineLoop.RunUntil(() => Mathf.Abs(Mathf.DeltaAngle(pivot.eulerAngles.y, yaw)) < 0.35f, 2000));
-        Input.ReleaseKey(key);
-        EngineLoop.RunFrames(1);
-        PointerEventData tap = new PointerEventData(EventSystem.current) { pointerPressRaycast = new RaycastResult { worldPosition = target } };
-        Persist.MagnetPlaycircle.OnPointerDown(tap);
-        Persist.MagnetPlaycircle.OnPointerUp(tap);
-        Input.PressKey(KeyCode.Space);
-        Assert.True(EngineLoop.RunUntil(() => game.BreakPowerButton.CurrentCharge >= charge, 200));
-        Input.ReleaseKey(KeyCode.Space);
-        EngineLoop.RunFrames(2);
-        Assert.True(EngineLoop.RunUntil(() => game.AimingStarted || game.MagnetPlaygroundStartControl.OutcomeControl.OutcomeWindow.activeSelf, 2000), Ex());
     }
 
     // 43ABX counts main menu loads (the gallery's first material load) and PEYK6 its calls, in PlayerPrefs under

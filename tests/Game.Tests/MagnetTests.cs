@@ -52,7 +52,7 @@ public class MagnetTests
     // A shot that sends marble 'hit' toward marble 'toward': the table is turned with the arrow keys until the shooter
     // stands on that line, the marble is tapped to aim at it, and Space is held for the charge. Returns when the next
     // shooter is placed or the outcome window opens.
-    private static void Shoot(MagnetGameplayControl game, int hit, int toward, float charge)
+    internal static void Shoot(MagnetGameplayControl game, int hit, int toward, float charge)
     {
         if (!game.AimingStarted)
         {
