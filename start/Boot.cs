@@ -12,6 +12,8 @@ public static class Boot
 
     public static void Register()
     {
+        // The project's physics settings: the game steps physics itself (PhysicsUpdate in the menu, the modes in play).
+        Physics.autoSimulation = false;
         EngineLoop.RegisterScene(FirstSceneName, FirstScene.Setup);
         EngineLoop.RegisterScene("MainMenu", MainMenuScene.Setup);
         EngineLoop.RegisterScene("LoadingSceneTutorial", LoadingSceneTutorial.Setup);

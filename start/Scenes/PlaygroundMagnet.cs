@@ -13,8 +13,6 @@ public static class PlaygroundMagnet
 
     public static void Setup()
     {
-        // The project's physics settings: the modes step physics themselves.
-        Physics.autoSimulation = false;
 
         // The Text and Image the filling hands to unset fields (diagnostics, currency counters, notices, hiders).
         new GameObject("SharedText").AddComponent<Text>();

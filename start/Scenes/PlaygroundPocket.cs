@@ -13,8 +13,6 @@ public static class PlaygroundPocket
 
     public static void Setup()
     {
-        // The project's physics settings: the modes step physics themselves.
-        Physics.autoSimulation = false;
         // The Text the filling hands to unset Text fields.
         new GameObject("SharedText").AddComponent<Text>();
         GameObject root = new GameObject("PocketPlayground");

@@ -18,8 +18,6 @@ public static class PlaygroundSpin
 
     public static void Setup()
     {
-        // The project's physics settings: the modes step physics themselves.
-        Physics.autoSimulation = false;
         // The Text and Image the filling hands to unset fields, so they don't share one the game reads.
         new GameObject("SharedText").AddComponent<Text>();
         new GameObject("SharedImage").AddComponent<Image>();

@@ -11,6 +11,8 @@ public static class TestRigs
         GameObject floor = new GameObject("Floor");
         floor.AddComponent<BoxCollider>().size = new Vector3(200f, 1f, 200f);
         floor.transform.position = new Vector3(0f, -0.5f, 0f);
+        // The rigs' physics steps as in the menu, since the project's physics settings leave it to the game.
+        floor.AddComponent<PhysicsUpdate>();
 
         // TestPusher: marbles around the world's Y axis (pushed outward or pulled inward), and the trigger marbles.
         TestPusher pusher = new GameObject("TestPusher").AddComponent<TestPusher>();
