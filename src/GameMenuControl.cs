@@ -615,6 +615,7 @@ public class GameMenuControl : MonoBehaviour
         }
         //Start polling
         ResolutionChanged = true;
+        SettingsChanged = true;
     }
     public void SetCloudSaves()
     {

@@ -14,6 +14,8 @@ public static class Boot
     {
         // The project's physics settings: the game steps physics itself (PhysicsUpdate in the menu, the modes in play).
         Physics.autoSimulation = false;
+        // The project's layer names.
+        LayerMask.DefineLayer("Marbles", 10);
         EngineLoop.RegisterScene(FirstSceneName, FirstScene.Setup);
         EngineLoop.RegisterScene("MainMenu", MainMenuScene.Setup);
         EngineLoop.RegisterScene("LoadingSceneTutorial", LoadingSceneTutorial.Setup);

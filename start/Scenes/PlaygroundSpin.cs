@@ -44,6 +44,12 @@ public static class PlaygroundSpin
         gameplay.BorderTransform = new GameObject("Border").transform;
         gameplay.BorderTransform.SetParent(table.transform);
         Surface(gameplay.BorderTransform.gameObject, 8f);
+        // The ring and its pockets lie on layer 8, which the wall sounds' downward ray reads (mask 256): the border
+        // sounds over the ring, the rubber over a pocket. The wall's trigger reports marbles (layer "Marbles") leaving it.
+        gameplay.BorderTransform.gameObject.layer = 8;
+        gameplay.WallCollisionDetectors = new GameObject("WallCollisionDetectors");
+        gameplay.WallCollisionDetectors.transform.SetParent(gameplay.BorderTransform);
+        gameplay.WallCollisionDetectors.AddComponent<WallCollisionDetector>().GameType = "Spin";
 
         // Four pockets in the ring, each a trigger whose detector calls SpinGameplayControl.EvaluateCollision, as
         // the scene's persistent listener does.
@@ -51,6 +57,7 @@ public static class PlaygroundSpin
         {
             GameObject pocket = new GameObject("Pocket" + i);
             pocket.transform.SetParent(gameplay.BorderTransform);
+            pocket.layer = 8;
             float angle = (45f + 90f * i) * Mathf.Deg2Rad;
             pocket.transform.position = new Vector3(Mathf.Cos(angle) * PocketRadius, 0f, Mathf.Sin(angle) * PocketRadius);
             pocket.AddComponent<SphereCollider>().isTrigger = true;
@@ -66,6 +73,9 @@ public static class PlaygroundSpin
         gameplay.AngleControlInput.Arrow = Parts.Child(gameplay.GameplayUI.transform, "Arrow").transform;
         gameplay.RemainingShooters = Parts.Child(gameplay.GameplayUI.transform, "RemainingShooters").AddComponent<RemainingShootersControl>();
         gameplay.RemainingShooters.ShootersIndicators = Parts.Many<Image>("ShooterIndicator", 4);
+        gameplay.ShortcutsControl = new GameObject("Shortcuts").AddComponent<ShortcutsWindowControl>();
+        gameplay.ShortcutsControl.GameMode = "Spin";
+        gameplay.ShortcutsControl.gameObject.SetActive(false);
 
         gameplay.BreakPowerButton = Parts.ShootButton(gameplay.GameplayUI.transform);
 
@@ -109,6 +119,7 @@ public static class PlaygroundSpin
 
         start.OutcomeControl = Outcome(canvas.transform);
         start.GameMenu = start.OutcomeControl.GameMenu;
+        start.GameMenu.Shortcuts = gameplay.ShortcutsControl;
         start.CurrencyWindowControlInput = CurrencyWindow(canvas.transform, start.OutcomeControl.InputWindow);
         // The scene leaves the main menu references of its game menu and currency window empty.
         EngineLoop.LeaveEmpty(start.GameMenu, nameof(GameMenuControl.MainMenuControl));
@@ -161,6 +172,7 @@ public static class PlaygroundSpin
         GameObject go = new GameObject("Marble" + index);
         go.transform.SetParent(holder);
         go.transform.localScale = Vector3.one * BallScale;
+        go.layer = LayerMask.NameToLayer("Marbles");
         SpinMarble marble = go.AddComponent<SpinMarble>();
         marble.RigidbodyMarble = go.AddComponent<Rigidbody>();
         go.AddComponent<SphereCollider>();
@@ -246,8 +258,7 @@ public static class PlaygroundSpin
         outcome.BackgroundControlInput.ImageRectTransform.sizeDelta = new Vector2(2208f, 1686f);
         outcome.BackgroundControlInput.BackgroundMaterial = new Material(Shader.Find("Background"));
         outcome.InputWindow = MainMenuScene.CreateInputWindow();
-        outcome.GameMenu = new GameObject("GameMenu").AddComponent<GameMenuControl>();
-        outcome.GameMenu.GameType = "Spin";
+        outcome.GameMenu = MainMenuScene.CreateGameMenu("Spin", null);
         outcome.GameMenu.OverallMixerInput = MainMenuScene.CreateMixer();
         outcome.GameMenu.gameObject.SetActive(false);
         outcome.OutcomeSelection.SetActive(false);

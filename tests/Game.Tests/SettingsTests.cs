@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using UnityEngine.Rendering.Universal;
@@ -133,31 +134,78 @@ public class SettingsTests : IDisposable
         Assert.Equal(1, QualitySettings.vSyncCount);
     }
 
-    [Fact]
-    public void TheMenuClosesWhilePausedAndSavesItsChangesThenTheGameResumes()
+    // The host's key press: down, frames, up (the frame the game reads it), frames.
+    private static void Key(KeyCode key)
     {
-        GameHost.Fresh("settings-pause");
-        GameMenuControl menu = BootAndOpenOptions();
-        string settings = Path.Combine(Application.persistentDataPath, "settings");
+        Input.PressKey(key);
+        EngineLoop.RunFrames(2);
+        Input.ReleaseKey(key);
+        EngineLoop.RunFrames(2);
+    }
 
-        Persist.PhysicsAudio.StartLoopBackgroundSound(0);
-        SharedFunctions.PauseGame();
-        Assert.False(Persist.PhysicsAudio.LoopAudioSource.isPlaying);
-        menu.MarkBenchmarkPressStart();
-        menu.OpenGameMenu();
-        menu.SFXSlider.value = 0.5f;
+    // In a Pocket round started from the main menu (the Pocket tutorial's reward shooter unlocked, so no tutorial),
+    // aiming: Esc opens the game menu and F1 the shortcuts window, each pausing the round (time and timer stopped,
+    // physics sounds off) until the same key closes it; a full-screen change made in the menu is applied on the
+    // mouse's release and saved at the close. From the menu, a restart begins the round anew and the return goes
+    // through the loading scene to a usable main menu.
+    [Fact]
+    public void InARoundTheGameMenuAndShortcutsPauseTheRoundAndTheMenuRestartsOrReturnsToTheMainMenu()
+    {
+        GameHost.Fresh("settings-round");
+        Boot.Register();
+        Assert.True(Boot.ToMainMenu());
+        MainMenuStart main = Boot.MainMenu;
+        ShooterMaterialFunctions.UnlockShooter("DI3SO", true);
+        Func<bool> still = () => main.MainMenuAnimator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1;
+        Assert.True(EngineLoop.RunUntil(still, 600));
+        main.OpenArcadePlay();
+        Assert.True(EngineLoop.RunUntil(still, 600));
+        main.StartPocket(true);
+        Assert.True(EngineLoop.RunUntil(() => EngineLoop.FindInScene<TutorialControl>()?.PlayButton.gameObject.activeSelf == true, 3000));
+        EngineLoop.FindInScene<LoadingScreenControl>().ActivateSceneFromTutorial();
+        PocketGameplayControl game = Persist.PocketGameplay;
+        GameMenuControl menu = game.PlaygroundStartControl.OutcomeControl.GameMenu;
+        Assert.True(EngineLoop.RunUntil(() => Persist.CurrentLoader == null && game.BallButton.activeInHierarchy, 3000));
+        game.StartAiming();
+        EngineLoop.RunSeconds(1);
+        List<(AudioClip clip, float volumeScale)> sounds = Persist.PhysicsAudio.PhysicsAudioSource.OneShots;
+        AudioSource loop = Persist.PhysicsAudio.LoopAudioSource;
+
+        foreach (KeyCode key in new[] { KeyCode.Escape, KeyCode.F1 })
+        {
+            GameObject window = key == KeyCode.Escape ? menu.gameObject : game.ShortcutsControl.gameObject;
+            Key(key);
+            (int, double) before = (sounds.Count, game.RemainingTime.TotalSeconds);
+            Persist.PhysicsAudio.BorderHit(1f);
+            EngineLoop.RunSeconds(1);
+            Assert.Equal((true, 0f, false, before), (window.activeSelf, Time.timeScale, loop.isPlaying, (sounds.Count, game.RemainingTime.TotalSeconds)));
+            if (key == KeyCode.Escape)
+            {
+                menu.ToggleWindows(true);
+                menu.FullScreenToggle.isOn = false;
+                Key(KeyCode.Mouse0);
+            }
+            Key(key);
+            Assert.True(EngineLoop.RunUntil(() => !window.activeSelf && Time.timeScale == 1f && loop.isPlaying, 600));
+            int count = sounds.Count;
+            Persist.PhysicsAudio.BorderHit(1f);
+            Assert.Equal(count + 1, sounds.Count);
+        }
+        Assert.False(Screen.fullScreen);
+        Assert.Contains("FullScreen\t0", File.ReadAllText(Path.Combine(Application.persistentDataPath, "settings")));
+
+        // The menu's restart button: the round restarts (as from a menu) and the menu closes.
+        Key(KeyCode.Escape);
+        game.PlaygroundStartControl.RestartPlayground(true);
         menu.CloseGameMenu();
-        float pausedAt = Time.time;
-        EngineLoop.RunSeconds(1);
+        Assert.True(EngineLoop.RunUntil(() => game.BallButton.activeInHierarchy && !menu.gameObject.activeSelf, 1200));
+        Assert.Equal((false, false, 45.0, 1f), (game.AimingStarted, game.TimerRunning, game.RemainingTime.TotalSeconds, Time.timeScale));
 
-        Assert.Equal(0f, Time.timeScale);
-        Assert.Equal(pausedAt, Time.time);
-        Assert.False(menu.gameObject.activeSelf);
-        Assert.Contains("SFXVolume\t" + (20 * Mathf.Log10(0.5f)).ToString(System.Globalization.CultureInfo.InvariantCulture), File.ReadAllText(settings));
-        SharedFunctions.ResumeGame();
-        EngineLoop.RunSeconds(1);
-        Assert.True(Time.time > pausedAt);
-        Assert.True(Persist.PhysicsAudio.LoopAudioSource.isPlaying);
+        Key(KeyCode.Escape);
+        menu.ReturnToMainMenu();
+        Assert.True(EngineLoop.RunUntil(() => EngineLoop.FindInScene<LoadingScreenControl>() != null, 600));
+        Assert.True(EngineLoop.RunUntil(() => Boot.MainMenuUsable, 3000));
+        Assert.Equal(1f, Time.timeScale);
         Assert.Empty(EngineLoop.Exceptions);
     }
 }

@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using Xunit;
@@ -27,41 +29,65 @@ public class SoundTests
         b.SendMessage("OnCollisionEnter", new Collision(a.GetComponent<Collider>(), point, Vector3.back * speed));
     }
 
-    private static PocketMarble Ball(string name)
+    // The host's key press: down, frames, up (the frame the game reads it), frames.
+    private static void Key(KeyCode key)
     {
-        GameObject ball = new GameObject(name);
-        ball.AddComponent<SphereCollider>();
-        return ball.AddComponent<PocketMarble>();
+        Input.PressKey(key);
+        EngineLoop.RunFrames(2);
+        Input.ReleaseKey(key);
+        EngineLoop.RunFrames(2);
+    }
+
+    // A Spin round from the main menu: the Spin tutorial's reward shooter unlocked (so no tutorial), Play pressed on
+    // the loading screen.
+    private static void StartSpinRound()
+    {
+        Boot();
+        MainMenuStart menu = global::Boot.MainMenu;
+        ShooterMaterialFunctions.UnlockShooter("P82OG", true);
+        Func<bool> still = () => menu.MainMenuAnimator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1;
+        Assert.True(EngineLoop.RunUntil(still, 600));
+        menu.OpenSpinPlay();
+        Assert.True(EngineLoop.RunUntil(still, 600));
+        menu.StartSpin(true);
+        Assert.True(EngineLoop.RunUntil(() => EngineLoop.FindInScene<LoadingScreenControl>()?.TutorialControlInput.PlayButton.gameObject.activeSelf == true, 3000), Ex());
+        EngineLoop.FindInScene<LoadingScreenControl>().ActivateSceneFromTutorial();
+        Assert.True(EngineLoop.RunUntil(() => Persist.CurrentLoader == null, 600), Ex());
     }
 
     [Fact]
-    public void CollisionPairPlaysOneHitNoneWhilePausedAndSixRubberHitsUnlockTPR1O()
+    public void InARoundACollisionPairPlaysOneHitNoneWhilePausedAndSixRubberHitsUnlockTPR1O()
     {
-        Boot();
+        StartSpinRound();
         MoustachePhysicsAudioControl physics = Persist.PhysicsAudio;
         List<(AudioClip clip, float volumeScale)> played = physics.PhysicsAudioSource.OneShots;
-        PocketMarble a = Ball("Ball A"), b = Ball("Ball B");
-        physics.StartLoopBackgroundSound(0);
+        SpinMarble a = Persist.SpinMarbleCollection[0], b = Persist.SpinMarbleCollection[1];
+        int count = played.Count;
 
         Collide(a, b, 0.5f);
-        Assert.Equal(new[] { (physics.OtherClips[1].Clip, physics.OtherClips[1].Volume * 0.5f) }, played);
+        Assert.Equal((physics.OtherClips[1].Clip, physics.OtherClips[1].Volume * 0.5f), Assert.Single(played.Skip(count)));
 
-        SharedFunctions.PauseGame();
+        // Esc opens the game menu, which pauses the round; Esc again closes it and the round resumes.
+        Key(KeyCode.Escape);
+        Assert.Equal(0f, Time.timeScale);
         Collide(a, b, 0.5f);
-        physics.BorderHit(1f);
-        Assert.Single(played);
-        Assert.False(physics.LoopAudioSource.isPlaying);
-        SharedFunctions.ResumeGame();
-        Assert.True(physics.LoopAudioSource.isPlaying);
+        Assert.Equal(count + 1, played.Count);
+        Key(KeyCode.Escape);
+        Assert.True(EngineLoop.RunUntil(() => Time.timeScale == 1f, 600), Ex());
         // As during a playground's set-up and the tutorials.
         physics.BallCollisionSoundsEnabled = false;
         Collide(a, b, 0.5f);
-        Assert.Single(played);
+        Assert.Equal(count + 1, played.Count);
+        physics.BallCollisionSoundsEnabled = true;
 
+        // A marble leaves the wall's trigger over a pocket's rubber: the host sends the trigger's OnTriggerExit.
+        WallCollisionDetector wall = EngineLoop.LiveObjects<WallCollisionDetector>().Single();
+        a.transform.position = EngineLoop.LiveObjects<GenericDetector>().First().transform.position + Vector3.up * 0.6f;
+        a.RigidbodyMarble.velocity = Vector3.forward * 0.3f;
         for (int i = 0; i < 6; i++)
         {
             Assert.True(ShooterMaterialFunctions.CheckShooterLockedState("TPR1O"));
-            physics.PocketRubberHit(0.3f);
+            wall.SendMessage("OnTriggerExit", a.GetComponent<Collider>());
         }
         Assert.False(ShooterMaterialFunctions.CheckShooterLockedState("TPR1O"));
         Assert.Equal((physics.OtherClips[4].Clip, physics.OtherClips[4].Volume * 0.3f), played[played.Count - 1]);

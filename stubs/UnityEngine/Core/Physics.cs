@@ -280,7 +280,8 @@ namespace UnityEngine
             float q = Vector3.Dot(m, m) - r * r;
             distance = 0f;
             normal = Vector3.zero;
-            if (q > 0f && b > 0f)
+            // A ray that starts inside the sphere does not hit it, as in the engine.
+            if (q <= 0f || b > 0f)
             {
                 return false;
             }
@@ -339,7 +340,12 @@ namespace UnityEngine
                     return false;
                 }
             }
-            distance = Mathf.Max(0f, near);
+            if (near < 0f)
+            {
+                // The ray starts inside the box.
+                return false;
+            }
+            distance = near;
             Vector3 localNormal = Vector3.zero;
             localNormal[axisHit] = d[axisHit] > 0f ? -1f : 1f;
             normal = transform.rotation * localNormal;
