@@ -9,7 +9,6 @@ namespace Steamworks
     {
         public uint Value;
         public static implicit operator AppId(uint value) => new AppId { Value = value };
-        public static implicit operator uint(AppId id) => id.Value;
         public override string ToString() => Value.ToString();
     }
 
@@ -17,7 +16,6 @@ namespace Steamworks
     {
         public ulong Value;
         public static implicit operator SteamId(ulong value) => new SteamId { Value = value };
-        public static implicit operator ulong(SteamId id) => id.Value;
         public override string ToString() => Value.ToString();
     }
 
@@ -27,7 +25,6 @@ namespace Steamworks
             ? env : Path.Combine(Path.GetTempPath(), "steam-standin");
         private static string folder = DefaultFolder;
         private static bool initialised;
-        private static readonly Queue<Action> Callbacks = new Queue<Action>();
 
         internal static uint AppIdValue { get; private set; }
 
@@ -54,27 +51,11 @@ namespace Steamworks
 
         public static SteamId SteamId { get { EnsureInitialised(); return 76561197960265729UL; } }
 
-        /// <summary>Runs the callbacks queued while no SynchronizationContext was present.</summary>
-        public static void RunCallbacks()
-        {
-            while (true)
-            {
-                Action next;
-                lock (Callbacks)
-                {
-                    if (Callbacks.Count == 0) return;
-                    next = Callbacks.Dequeue();
-                }
-                next();
-            }
-        }
-
         /// <summary>Clears the in-memory state so a host can start a fresh session; files stay.</summary>
         public static void ResetStandIn()
         {
             initialised = false;
             AppIdValue = 0;
-            lock (Callbacks) Callbacks.Clear();
             SteamUser.ClearSubscribers();
             SteamInventory.ResetState();
         }
@@ -84,11 +65,6 @@ namespace Steamworks
         internal static void EnsureInitialised()
         {
             if (!initialised) throw new InvalidOperationException("Steam is not initialized (call SteamClient.Init first)");
-        }
-
-        internal static void QueueCallback(Action callback)
-        {
-            lock (Callbacks) Callbacks.Enqueue(callback);
         }
     }
 }

@@ -45,7 +45,7 @@ namespace Steamworks
 
         /// <summary>
         /// Opens an order and returns its id; the answer arrives later through SteamUser.OnMicroTxnAuthorizationResponse,
-        /// posted to the caller's SynchronizationContext or, without one, queued for SteamClient.RunCallbacks.
+        /// posted to the caller's SynchronizationContext (the host's frame loop runs it).
         /// Orders are unpaid unless StandInApproveNextOrder was called first. Null for a missing or unknown definition.
         /// </summary>
         public static Task<InventoryPurchaseResult?> StartPurchaseAsync(InventoryDef[] items)
@@ -67,9 +67,7 @@ namespace Steamworks
                 approveNextOrder = false;
             }
 
-            SynchronizationContext context = SynchronizationContext.Current;
-            if (context != null) context.Post(_ => AnswerOrder(orderId), null);
-            else SteamClient.QueueCallback(() => AnswerOrder(orderId));
+            SynchronizationContext.Current.Post(_ => AnswerOrder(orderId), null);
 
             return Task.FromResult<InventoryPurchaseResult?>(new InventoryPurchaseResult { OrderID = orderId, TransID = transId });
         }

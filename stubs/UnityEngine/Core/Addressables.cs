@@ -86,8 +86,6 @@ namespace UnityEngine.AddressableAssets
             handle.Release();
             ReleaseCount++;
         }
-
-        public static void Release<TObject>(TObject asset) => ReleaseCount++;
     }
 }
 
@@ -147,8 +145,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         public AsyncOperationStatus Status => !IsDone ? AsyncOperationStatus.None : operation.succeeded ? AsyncOperationStatus.Succeeded : AsyncOperationStatus.Failed;
 
         public TObject Result => IsDone && operation.succeeded ? (TObject)operation.result : default;
-
-        public float PercentComplete => IsDone ? 1f : 0f;
 
         internal void Release()
         {

@@ -32,12 +32,6 @@ namespace UnityEngine
 
         public static string version { get; set; } = "1.0";
 
-        public static bool isEditor => false;
-
-        public static int targetFrameRate { get; set; } = -1;
-
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-
         // The last address the game asked to open (no browser is started).
         public static string LastOpenedURL { get; internal set; }
 
@@ -52,13 +46,6 @@ namespace UnityEngine
             PlayerPrefs.Save();
             EngineLoop.QuitRequested = true;
         }
-    }
-
-    public enum RuntimePlatform
-    {
-        WindowsPlayer,
-        LinuxPlayer,
-        OSXPlayer
     }
 
     public static class PlayerPrefs
@@ -87,21 +74,13 @@ namespace UnityEngine
 
         public static void DeleteKey(string key) => Values.Remove(key);
 
-        public static void DeleteAll() => Values.Clear();
-
         public static void SetInt(string key, int value) => Values[key] = "i" + value.ToString(System.Globalization.CultureInfo.InvariantCulture);
-
-        public static void SetFloat(string key, float value) => Values[key] = "f" + value.ToString("R", System.Globalization.CultureInfo.InvariantCulture);
 
         public static void SetString(string key, string value) => Values[key] = "s" + value;
 
         public static int GetInt(string key) => GetInt(key, 0);
 
         public static int GetInt(string key, int defaultValue) => Values.TryGetValue(key, out string v) && v[0] == 'i' ? int.Parse(v.Substring(1), System.Globalization.CultureInfo.InvariantCulture) : defaultValue;
-
-        public static float GetFloat(string key) => GetFloat(key, 0f);
-
-        public static float GetFloat(string key, float defaultValue) => Values.TryGetValue(key, out string v) && v[0] == 'f' ? float.Parse(v.Substring(1), System.Globalization.CultureInfo.InvariantCulture) : defaultValue;
 
         public static string GetString(string key) => GetString(key, "");
 

@@ -196,8 +196,6 @@ namespace UnityEngine
 
         public static T FindInScene<T>(string sceneName = null) where T : Object => LiveObjects<T>().FirstOrDefault(o => sceneName == null || SceneOf(o) == sceneName);
 
-        public static GameObject FindGameObject(string objectName) => gameObjects.FirstOrDefault(g => !g.isDestroyed && !g.isAsset && g.name == objectName);
-
         private static string SceneOf(Object o) => o is GameObject g ? g.sceneName : (o as Component)?.gameObject.sceneName;
 
         internal static void RegisterGameObject(GameObject go)
@@ -346,19 +344,6 @@ namespace UnityEngine
             Advance(co);
             return co;
         }
-
-        internal static void StopCoroutine(Coroutine co)
-        {
-            if (co != null)
-            {
-                co.done = true;
-                coroutines.Remove(co);
-            }
-        }
-
-        internal static void StopCoroutine(MonoBehaviour owner, IEnumerator routine) => coroutines.Where(c => c.owner == owner && c.routine == routine).ToList().ForEach(StopCoroutine);
-
-        internal static void StopAllCoroutines(MonoBehaviour owner) => coroutines.Where(c => c.owner == owner).ToList().ForEach(StopCoroutine);
 
         private static void RunCoroutines()
         {
@@ -660,7 +645,7 @@ namespace UnityEngine
                 }
                 return copy;
             }
-            if (!type.IsValueType && type.IsSerializable && type.Assembly != typeof(object).Assembly && !(value is Delegate))
+            if (!type.IsValueType && type.IsDefined(typeof(SerializableAttribute), false) && type.Assembly != typeof(object).Assembly && !(value is Delegate))
             {
                 object copy = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(value, null);
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
@@ -764,7 +749,7 @@ namespace UnityEngine
                 }
                 foreach (FieldInfo field in component.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
                 {
-                    if (field.IsInitOnly || field.IsNotSerialized || field.GetValue(component) != null || emptyFields.Contains((component, field.Name)))
+                    if (field.IsInitOnly || field.IsDefined(typeof(NonSerializedAttribute), false) || field.GetValue(component) != null || emptyFields.Contains((component, field.Name)))
                     {
                         continue;
                     }
@@ -844,7 +829,7 @@ namespace UnityEngine
                 asset.name = fieldName;
                 return asset;
             }
-            if (!type.IsValueType && type.IsSerializable && !typeof(Delegate).IsAssignableFrom(type) && type.Assembly != typeof(object).Assembly && depth < 3
+            if (!type.IsValueType && type.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(type) && type.Assembly != typeof(object).Assembly && depth < 3
                 && type.GetConstructor(Type.EmptyTypes) != null)
             {
                 object instance = Activator.CreateInstance(type);

@@ -8,8 +8,6 @@ namespace UnityEngine.Events
 
     public delegate void UnityAction<T0>(T0 arg0);
 
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-
     public abstract class UnityEventBase
     {
         internal abstract UnityEventBase CloneEvent();
@@ -19,8 +17,6 @@ namespace UnityEngine.Events
         public abstract Object GetPersistentTarget(int index);
 
         public abstract string GetPersistentMethodName(int index);
-
-        public abstract void RemoveAllListeners();
     }
 
     // Listeners added by a scene set-up count as the persistent (inspector) ones, as a scene file would hold them.
@@ -29,10 +25,6 @@ namespace UnityEngine.Events
         protected List<TDelegate> listeners = new List<TDelegate>();
 
         public void AddListener(TDelegate call) => listeners.Add(call);
-
-        public void RemoveListener(TDelegate call) => listeners.Remove(call);
-
-        public override void RemoveAllListeners() => listeners.Clear();
 
         public override int GetPersistentEventCount() => listeners.Count;
 

@@ -7,8 +7,7 @@ namespace UnityEngine
 {
     public enum SendMessageOptions
     {
-        RequireReceiver,
-        DontRequireReceiver
+        RequireReceiver
     }
 
     public sealed class GameObject : Object
@@ -50,8 +49,6 @@ namespace UnityEngine
 
         public bool activeInHierarchy => activeSelfValue && !isDestroyed && (transformValue == null || transformValue.parent == null || transformValue.parent.gameObject.activeInHierarchy);
 
-        public SceneManagement.Scene scene => new SceneManagement.Scene(sceneName);
-
         public void SetActive(bool value)
         {
             if (activeSelfValue != value)
@@ -86,24 +83,6 @@ namespace UnityEngine
                 }
             }
             return default;
-        }
-
-        public Component GetComponent(Type type)
-        {
-            foreach (Component c in components)
-            {
-                if (type.IsInstanceOfType(c) && !c.isDestroyed)
-                {
-                    return c;
-                }
-            }
-            return null;
-        }
-
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = GetComponent<T>();
-            return component != null;
         }
 
         public T[] GetComponents<T>()
@@ -154,8 +133,6 @@ namespace UnityEngine
             }
             return default;
         }
-
-        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
 
         public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
 

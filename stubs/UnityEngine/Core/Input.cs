@@ -5,10 +5,7 @@ namespace UnityEngine
 {
     public enum KeyCode
     {
-        None,
         Backspace,
-        Tab,
-        Return,
         Escape,
         Space,
         UpArrow,
@@ -19,8 +16,7 @@ namespace UnityEngine
         LeftShift,
         LeftControl,
         LeftAlt,
-        Mouse0,
-        Mouse1
+        Mouse0
     }
 
     public static class Input
@@ -33,9 +29,7 @@ namespace UnityEngine
 
         public static bool touchSupported { get; set; }
 
-        public static bool anyKey => held.Count > 0;
-
-        // Host side: a key or mouse button (Mouse0, Mouse1) goes down or up before the next frame.
+        // Host side: a key or the mouse button (Mouse0) goes down or up before the next frame.
         public static void PressKey(KeyCode key)
         {
             if (held.Add(key))
@@ -72,8 +66,6 @@ namespace UnityEngine
         public static bool GetKeyUp(KeyCode key) => released.Contains(key);
 
         public static bool GetMouseButton(int button) => held.Contains(KeyCode.Mouse0 + button);
-
-        public static bool GetMouseButtonDown(int button) => pressed.Contains(KeyCode.Mouse0 + button);
 
         public static bool GetMouseButtonUp(int button) => released.Contains(KeyCode.Mouse0 + button);
     }

@@ -15,8 +15,6 @@ namespace UnityEngine
 
         public virtual string name { get => objectName; set => objectName = value; }
 
-        public int GetInstanceID() => instanceId;
-
         internal static bool IsAlive(Object o) => !(o is null) && !o.isDestroyed;
 
         public static implicit operator bool(Object o) => IsAlive(o);
@@ -98,33 +96,6 @@ namespace UnityEngine
             asset.OnCloned(o => o);
             return (T)asset;
         }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => Instantiate(original, position, rotation, null);
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            T copy = Instantiate(original, parent, true);
-            Transform t = copy is GameObject g ? g.transform : (copy as Component)?.transform;
-            if (t != null)
-            {
-                t.SetPositionAndRotation(position, rotation);
-            }
-            return copy;
-        }
-
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            foreach (T found in EngineLoop.LiveObjects<T>())
-            {
-                return found;
-            }
-            return null;
-        }
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class SerializeField : Attribute
-    {
     }
 
     public sealed class HideInInspector : Attribute
@@ -136,20 +107,8 @@ namespace UnityEngine
     {
     }
 
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-    public sealed class RequireComponent : Attribute
-    {
-        public RequireComponent(Type type)
-        {
-        }
-    }
-
     public sealed class ColorUsageAttribute : Attribute
     {
-        public ColorUsageAttribute(bool showAlpha)
-        {
-        }
-
         public ColorUsageAttribute(bool showAlpha, bool hdr)
         {
         }

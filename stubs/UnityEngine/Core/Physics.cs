@@ -9,15 +9,7 @@ namespace UnityEngine
     {
         Force,
         Acceleration,
-        Impulse,
-        VelocityChange
-    }
-
-    public enum QueryTriggerInteraction
-    {
-        UseGlobal,
-        Ignore,
-        Collide
+        Impulse
     }
 
     public static class Physics
@@ -59,13 +51,9 @@ namespace UnityEngine
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo) => Raycast(ray.origin, ray.direction, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers);
 
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) => Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, DefaultRaycastLayers);
-
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) => Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask);
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo) => Raycast(origin, direction, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers);
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance) => Raycast(origin, direction, out hitInfo, maxDistance, DefaultRaycastLayers);
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
@@ -101,8 +89,6 @@ namespace UnityEngine
         public float distance { get; set; }
 
         public Transform transform => collider?.transform;
-
-        public Rigidbody rigidbody => collider?.attachedRigidbody;
     }
 
     public class Rigidbody : Component
@@ -119,8 +105,6 @@ namespace UnityEngine
 
         public float drag { get; set; }
 
-        public float angularDrag { get; set; } = 0.05f;
-
         public bool useGravity { get; set; } = true;
 
         public bool isKinematic { get; set; }
@@ -132,8 +116,6 @@ namespace UnityEngine
         public Vector3 position { get => transform.position; set => transform.position = value; }
 
         public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
-
-        public void AddForce(Vector3 force) => AddForce(force, ForceMode.Force);
 
         public void AddForce(Vector3 force, ForceMode mode)
         {
@@ -164,13 +146,7 @@ namespace UnityEngine
 
         public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode) => AddForce(force, mode);
 
-        public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
-        {
-        }
-
         public void MovePosition(Vector3 target) => transform.position = target;
-
-        public void MoveRotation(Quaternion target) => transform.rotation = target;
 
         public bool IsSleeping() => sleeping;
 
@@ -181,8 +157,6 @@ namespace UnityEngine
             pendingVelocityChange = Vector3.zero;
             angularVelocity = Vector3.zero;
         }
-
-        public void WakeUp() => sleeping = false;
 
         internal void Integrate(float step, List<BoxCollider> grounds)
         {
@@ -378,16 +352,6 @@ namespace UnityEngine
         }
     }
 
-    public class MeshCollider : Collider
-    {
-        internal override bool Intersect(Vector3 origin, Vector3 direction, out float distance, out Vector3 normal)
-        {
-            distance = 0f;
-            normal = Vector3.zero;
-            return false;
-        }
-    }
-
     public struct ContactPoint
     {
         public Vector3 point { get; set; }
@@ -421,15 +385,9 @@ namespace UnityEngine
 
         public GameObject gameObject => collider.gameObject;
 
-        public Transform transform => collider.transform;
-
         public Rigidbody rigidbody => collider.attachedRigidbody;
 
         public Vector3 relativeVelocity { get; }
-
-        public Vector3 impulse => relativeVelocity;
-
-        public int contactCount => contacts.Length;
 
         public ContactPoint GetContact(int index) => contacts[index];
     }
@@ -441,29 +399,9 @@ namespace UnityEngine
             { "Default", 0 }, { "TransparentFX", 1 }, { "Ignore Raycast", 2 }, { "Water", 4 }, { "UI", 5 }
         };
 
-        public int value { get; set; }
-
         // The project's own layer names, as its project settings would hold them.
         public static void DefineLayer(string layerName, int layer) => names[layerName] = layer;
 
         public static int NameToLayer(string layerName) => names.TryGetValue(layerName, out int layer) ? layer : -1;
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (string n in layerNames)
-            {
-                int layer = NameToLayer(n);
-                if (layer >= 0)
-                {
-                    mask |= 1 << layer;
-                }
-            }
-            return mask;
-        }
-
-        public static implicit operator int(LayerMask mask) => mask.value;
-
-        public static implicit operator LayerMask(int value) => new LayerMask { value = value };
     }
 }

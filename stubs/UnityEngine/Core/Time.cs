@@ -23,12 +23,6 @@ namespace UnityEngine
 
         public static float realtimeSinceStartup => unscaledTime;
 
-        public static float timeSinceLevelLoad => frameTime;
-
-        public static float smoothDeltaTime => frameDeltaTime;
-
-        public static int frameCount => EngineLoop.FrameCount;
-
         internal static void ResetClock()
         {
             frameTime = 0f;
@@ -61,13 +55,5 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => System.Console.WriteLine(message);
-
-        public static void Log(object message, Object context) => Log(message);
-
-        public static void LogWarning(object message) => Log(message);
-
-        public static void LogError(object message) => System.Console.Error.WriteLine(message);
-
-        public static void LogException(System.Exception exception) => EngineLoop.ReportException(exception);
     }
 }

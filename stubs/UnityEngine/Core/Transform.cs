@@ -7,7 +7,6 @@ namespace UnityEngine
 {
     public enum Space
     {
-        World,
         Self
     }
 
@@ -45,10 +44,6 @@ namespace UnityEngine
 
         public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
 
-        public Vector3 right => rotation * Vector3.right;
-
-        public Vector3 up => rotation * Vector3.up;
-
         public Transform parent { get => parentValue; set => SetParent(value, true); }
 
         public Transform root => parentValue == null ? this : parentValue.root;
@@ -63,10 +58,6 @@ namespace UnityEngine
             Vector3 scale = lossyScale;
             return new Vector3(Divide(local.x, scale.x), Divide(local.y, scale.y), Divide(local.z, scale.z));
         }
-
-        public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
-
-        public Vector3 InverseTransformDirection(Vector3 direction) => Quaternion.Inverse(rotation) * direction;
 
         private static float Divide(float value, float by) => by == 0f ? 0f : value / by;
 
@@ -120,20 +111,6 @@ namespace UnityEngine
 
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-
-        public Transform Find(string childName)
-        {
-            foreach (Transform child in children)
-            {
-                if (child.name == childName)
-                {
-                    return child;
-                }
-            }
-            return null;
-        }
-
         public bool IsChildOf(Transform other)
         {
             for (Transform t = this; t != null; t = t.parentValue)
@@ -152,19 +129,11 @@ namespace UnityEngine
             rotation = newRotation;
         }
 
-        public void Translate(Vector3 translation) => Translate(translation, Space.Self);
-
-        public void Translate(Vector3 translation, Space relativeTo) => position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
-
         public void Rotate(Vector3 eulers) => Rotate(eulers, Space.Self);
 
         public void Rotate(Vector3 eulers, Space relativeTo) => ApplyRotation(Quaternion.Euler(eulers), relativeTo);
 
-        public void Rotate(float xAngle, float yAngle, float zAngle) => Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self);
-
         public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo) => Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo);
-
-        public void Rotate(Vector3 axis, float angle) => Rotate(axis, angle, Space.Self);
 
         public void Rotate(Vector3 axis, float angle, Space relativeTo) => ApplyRotation(Quaternion.AngleAxis(angle, axis), relativeTo);
 
@@ -178,13 +147,6 @@ namespace UnityEngine
             {
                 rotation = delta * rotation;
             }
-        }
-
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            Quaternion delta = Quaternion.AngleAxis(angle, axis);
-            position = point + delta * (position - point);
-            rotation = delta * rotation;
         }
 
         public void LookAt(Transform target) => LookAt(target.position);
@@ -225,8 +187,6 @@ namespace UnityEngine
 
         public Vector2 anchoredPosition { get => new Vector2(localPosition.x, localPosition.y); set => localPosition = new Vector3(value.x, value.y, localPosition.z); }
 
-        public Vector3 anchoredPosition3D { get => localPosition; set => localPosition = value; }
-
         public Vector2 sizeDelta { get => sizeDeltaValue; set => sizeDeltaValue = value; }
 
         public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
@@ -235,27 +195,6 @@ namespace UnityEngine
 
         public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
 
-        public Vector2 offsetMin { get => anchoredPosition - sizeDeltaValue * pivot; set { } }
-
-        public Vector2 offsetMax { get => anchoredPosition + sizeDeltaValue * new Vector2(1f - pivot.x, 1f - pivot.y); set { } }
-
         public Rect rect => new Rect(-pivot.x * sizeDeltaValue.x, -pivot.y * sizeDeltaValue.y, sizeDeltaValue.x, sizeDeltaValue.y);
-
-        public void SetSizeWithCurrentAnchors(RectTransform.Axis axis, float size) => sizeDeltaValue = axis == Axis.Horizontal ? new Vector2(size, sizeDeltaValue.y) : new Vector2(sizeDeltaValue.x, size);
-
-        public void GetWorldCorners(Vector3[] corners)
-        {
-            Rect r = rect;
-            corners[0] = TransformPoint(new Vector3(r.xMin, r.yMin));
-            corners[1] = TransformPoint(new Vector3(r.xMin, r.yMax));
-            corners[2] = TransformPoint(new Vector3(r.xMax, r.yMax));
-            corners[3] = TransformPoint(new Vector3(r.xMax, r.yMin));
-        }
-
-        public enum Axis
-        {
-            Horizontal,
-            Vertical
-        }
     }
 }

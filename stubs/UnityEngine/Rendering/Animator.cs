@@ -16,36 +16,18 @@ namespace UnityEngine
         // Host-settable: the length of every state in seconds.
         public float StateLength = 1f;
 
-        // Host-settable: the name that AnimatorStateInfo.IsName compares to (Play(string) sets it too).
-        public string CurrentStateName = "";
-
         // Host: (animator, parameter name or "Play", new value); for Play the value is the state name or hash given.
         public static event Action<Animator, string, object> ParameterChanged;
 
         public float speed { get; set; } = 1f;
 
-        public static int StringToHash(string name) => Shader.PropertyToID(name);
-
         public void SetInteger(string name, int value) => Change(name, value, 0);
 
         public int GetInteger(string name) => parameters.TryGetValue(name, out object value) && value is int i ? i : 0;
 
-        public void SetFloat(string name, float value) => Change(name, value, 0f);
-
-        public float GetFloat(string name) => parameters.TryGetValue(name, out object value) && value is float f ? f : 0f;
-
         public void SetBool(string name, bool value) => Change(name, value, false);
 
         public bool GetBool(string name) => parameters.TryGetValue(name, out object value) && value is bool b && b;
-
-        // A trigger starts a new state every time it is set (the stand-in has no transition to consume it).
-        public void SetTrigger(string name)
-        {
-            parameters[name] = true;
-            StartState(name, true);
-        }
-
-        public void ResetTrigger(string name) => parameters[name] = false;
 
         public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0f)
         {
@@ -53,18 +35,11 @@ namespace UnityEngine
             StartState("Play", stateNameHash, normalizedTime);
         }
 
-        public void Play(string stateName, int layer = -1, float normalizedTime = 0f)
-        {
-            stateHash = StringToHash(stateName);
-            CurrentStateName = stateName;
-            StartState("Play", stateName, normalizedTime);
-        }
-
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             float elapsed = Time.time - stateStart;
             float normalized = stateStartNormalized + (StateLength > 0f ? elapsed * speed / StateLength : 1f);
-            return new AnimatorStateInfo(normalized, stateHash, StateLength, CurrentStateName);
+            return new AnimatorStateInfo(normalized, stateHash, StateLength);
         }
 
         private void Change(string name, object value, object unsetValue)
@@ -94,15 +69,12 @@ namespace UnityEngine
 
     public struct AnimatorStateInfo
     {
-        private readonly string stateName;
-
-        internal AnimatorStateInfo(float normalizedTime, int hash, float length, string stateName)
+        internal AnimatorStateInfo(float normalizedTime, int hash, float length)
         {
             this.normalizedTime = normalizedTime;
             fullPathHash = hash;
             shortNameHash = hash;
             this.length = length;
-            this.stateName = stateName ?? "";
         }
 
         public float normalizedTime { get; }
@@ -112,7 +84,5 @@ namespace UnityEngine
         public int shortNameHash { get; }
 
         public float length { get; }
-
-        public bool IsName(string name) => name == stateName;
     }
 }

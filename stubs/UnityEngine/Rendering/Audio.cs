@@ -9,19 +9,13 @@ namespace UnityEngine
     public enum FFTWindow
     {
         Rectangular,
-        Triangle,
-        Hamming,
-        Hanning,
-        Blackman,
-        BlackmanHarris
+        Hamming
     }
 
     public enum AudioDataLoadState
     {
         Unloaded,
-        Loading,
-        Loaded,
-        Failed
+        Loaded
     }
 
     public sealed class AudioClip : Object
@@ -38,15 +32,7 @@ namespace UnityEngine
 
         public int channels { get; private set; } = 2;
 
-        public int samples => (int)(length * frequency);
-
         public AudioDataLoadState loadState { get; private set; } = AudioDataLoadState.Loaded;
-
-        public bool LoadAudioData()
-        {
-            loadState = AudioDataLoadState.Loaded;
-            return true;
-        }
 
         public bool UnloadAudioData()
         {
@@ -99,11 +85,7 @@ namespace UnityEngine
 
         public bool loop { get; set; }
 
-        public bool mute { get; set; }
-
         public bool playOnAwake { get; set; } = true;
-
-        public float spatialBlend { get; set; }
 
         public AudioMixerGroup outputAudioMixerGroup { get; set; }
 
@@ -202,16 +184,6 @@ namespace UnityEngine
             }
         }
 
-        public void GetOutputData(float[] samples, int channel)
-        {
-            bool playing = isPlaying;
-            float now = Now;
-            for (int i = 0; i < samples.Length; i++)
-            {
-                samples[i] = playing ? 0.5f * (float)Math.Sin(2.0 * Math.PI * 440.0 * (now + i / 44100.0)) : 0f;
-            }
-        }
-
         // A made-up spectrum that falls off with frequency and shimmers with time (the same for the same clock).
         internal static void AddSpectrum(float[] samples, float scale)
         {
@@ -277,8 +249,6 @@ namespace UnityEngine
     public class AudioListener : Behaviour
     {
         public static float volume { get; set; } = 1f;
-
-        public static bool pause { get; set; }
 
         // The sum of the spectra of every live AudioSource that is playing (zeros when none is).
         public static void GetSpectrumData(float[] samples, int channel, FFTWindow window)
@@ -347,13 +317,6 @@ namespace UnityEngine.Audio
                 value = set;
             }
             return true;
-        }
-
-        // Back to the snapshot value.
-        public bool ClearFloat(string name)
-        {
-            values.Remove(name);
-            return exposedDefaults.ContainsKey(name);
         }
 
         internal override void OnCloned(Func<object, object> remap)

@@ -41,15 +41,9 @@ namespace UnityEngine
 
         public float nearClipPlane { get; set; } = 0.3f;
 
-        public float farClipPlane { get; set; } = 1000f;
-
         public RenderTexture targetTexture { get; set; }
 
         public Color backgroundColor { get; set; } = new Color(0.192f, 0.302f, 0.475f, 0f);
-
-        public int cullingMask { get; set; } = -1;
-
-        public float depth { get; set; }
 
         public int pixelWidth => targetTexture != null ? targetTexture.width : Screen.width;
 
@@ -86,8 +80,6 @@ namespace UnityEngine
             return new Vector3(viewport.x * pixelWidth, viewport.y * pixelHeight, viewport.z);
         }
 
-        public Vector3 ScreenToWorldPoint(Vector3 position) => ViewportToWorldPoint(new Vector3(position.x / pixelWidth, position.y / pixelHeight, position.z));
-
         // Orthographic: a ray along forward from the near plane; perspective: from the camera through the point on the near plane.
         public Ray ViewportPointToRay(Vector3 position)
         {
@@ -102,30 +94,13 @@ namespace UnityEngine
 
     public class Light : Behaviour
     {
-        public Color color { get; set; } = Color.white;
-
-        public float intensity { get; set; } = 1f;
-
-        public float range { get; set; } = 10f;
     }
 
     public class ParticleSystem : Component
     {
         private float shapeRadius = 1f;
-        private bool shapeEnabled = true;
-
-        // A system plays on awake by default, as in Unity.
-        public bool isPlaying { get; private set; } = true;
 
         public ShapeModule shape => new ShapeModule(this);
-
-        public void Play() => isPlaying = true;
-
-        public void Stop() => isPlaying = false;
-
-        public void Clear()
-        {
-        }
 
         // A view of the system's stored shape values (a copy of the module still writes to the system).
         public struct ShapeModule
@@ -138,8 +113,6 @@ namespace UnityEngine
             }
 
             public float radius { get => system.shapeRadius; set => system.shapeRadius = value; }
-
-            public bool enabled { get => system.shapeEnabled; set => system.shapeEnabled = value; }
         }
     }
 }

@@ -31,10 +31,6 @@ namespace UnityEngine
 
         public Shader shader { get; set; }
 
-        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-
-        public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
-
         public bool HasProperty(string name) => HasProperty(Shader.PropertyToID(name));
 
         public bool HasProperty(int nameID) => (shader != null && shader.Declares(nameID)) || floats.ContainsKey(nameID)
@@ -50,25 +46,11 @@ namespace UnityEngine
 
         public void SetInt(string name, int value) => SetFloat(name, value);
 
-        public void SetInt(int nameID, int value) => SetFloat(nameID, value);
-
-        public int GetInt(string name) => (int)GetFloat(name);
-
-        public int GetInt(int nameID) => (int)GetFloat(nameID);
-
         public void SetColor(string name, Color value) => SetVector(name, value);
-
-        public void SetColor(int nameID, Color value) => SetVector(nameID, value);
-
-        public Color GetColor(string name) => GetVector(name);
-
-        public Color GetColor(int nameID) => GetVector(nameID);
 
         public void SetVector(string name, Vector4 value) => SetVector(Shader.PropertyToID(name), value);
 
         public void SetVector(int nameID, Vector4 value) => vectors[nameID] = value;
-
-        public Vector4 GetVector(string name) => GetVector(Shader.PropertyToID(name));
 
         public Vector4 GetVector(int nameID) => vectors.TryGetValue(nameID, out Vector4 value) ? value : Vector4.zero;
 
@@ -76,17 +58,9 @@ namespace UnityEngine
 
         public void SetTexture(int nameID, Texture value) => textures[nameID] = value;
 
-        public Texture GetTexture(string name) => GetTexture(Shader.PropertyToID(name));
-
-        public Texture GetTexture(int nameID) => textures.TryGetValue(nameID, out Texture value) ? value : null;
-
         public void SetTextureOffset(string name, Vector2 value) => SetTextureOffset(Shader.PropertyToID(name), value);
 
         public void SetTextureOffset(int nameID, Vector2 value) => textureOffsets[nameID] = value;
-
-        public Vector2 GetTextureOffset(string name) => GetTextureOffset(Shader.PropertyToID(name));
-
-        public Vector2 GetTextureOffset(int nameID) => textureOffsets.TryGetValue(nameID, out Vector2 value) ? value : Vector2.zero;
 
         internal override void OnCloned(Func<object, object> remap) => CopyProperties(this);
 

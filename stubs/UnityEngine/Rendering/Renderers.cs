@@ -96,10 +96,6 @@ namespace UnityEngine
         public Sprite sprite { get; set; }
 
         public Color color { get; set; } = Color.white;
-
-        public bool flipX { get; set; }
-
-        public bool flipY { get; set; }
     }
 
     public class LineRenderer : Renderer
@@ -109,16 +105,6 @@ namespace UnityEngine
         private Color start = Color.white;
         private Color end = Color.white;
         private Gradient gradient;
-
-        public int positionCount
-        {
-            get => positions.Length;
-            set => Array.Resize(ref positions, Math.Max(0, value));
-        }
-
-        public void SetPosition(int index, Vector3 position) => positions[index] = position;
-
-        public Vector3 GetPosition(int index) => positions[index];
 
         // Sets the first positionCount points (a longer array's extra points are left out, as in Unity).
         public void SetPositions(Vector3[] newPositions) => Array.Copy(newPositions, positions, Math.Min(newPositions.Length, positions.Length));
@@ -166,14 +152,6 @@ namespace UnityEngine
                 }
             }
         }
-
-        public float startWidth { get; set; } = 1f;
-
-        public float endWidth { get; set; } = 1f;
-
-        public float widthMultiplier { get; set; } = 1f;
-
-        public bool useWorldSpace { get; set; } = true;
 
         internal override void OnCloned(Func<object, object> remap)
         {

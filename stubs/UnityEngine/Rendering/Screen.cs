@@ -14,8 +14,6 @@ namespace UnityEngine
 
         public static bool fullScreen { get; set; } = true;
 
-        public static float dpi { get; set; } = 96f;
-
         public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
 
         // The common 16:9 sizes up to 1920x1080 and the current size, smallest first.
@@ -46,8 +44,6 @@ namespace UnityEngine
     public static class QualitySettings
     {
         public static int vSyncCount { get; set; } = 1;
-
-        public static int antiAliasing { get; set; }
     }
 }
 

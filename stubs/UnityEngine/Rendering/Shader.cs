@@ -76,11 +76,7 @@ namespace UnityEngine.Rendering
 {
     public enum ShaderPropertyType
     {
-        Color,
         Vector,
-        Float,
-        Range,
-        Texture,
-        Int
+        Float
     }
 }

@@ -1,17 +1,13 @@
 // Stand-in for the Unity engine: textures that keep their pixels, render textures, sprites and text assets.
 using System;
-using System.Text;
 
 namespace UnityEngine
 {
     public enum TextureFormat
     {
-        Alpha8 = 1,
         ARGB32 = 5,
-        RGB24 = 3,
         RGBA32 = 4,
-        RGBAHalf = 17,
-        RGBAFloat = 20
+        RGBAHalf = 17
     }
 
     public class Texture : Object
@@ -55,12 +51,6 @@ namespace UnityEngine
                 pixels[y * width + x] = color;
             }
         }
-
-        public Color GetPixel(int x, int y) => pixels.Length == 0 ? Color.clear : pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
-
-        public void SetPixels(Color[] colors) => Array.Copy(colors, pixels, Math.Min(colors.Length, pixels.Length));
-
-        public Color[] GetPixels() => (Color[])pixels.Clone();
 
         public void Apply()
         {
@@ -150,8 +140,6 @@ namespace UnityEngine
         }
 
         public string text { get; }
-
-        public byte[] bytes => Encoding.UTF8.GetBytes(text);
 
         public override string ToString() => text;
     }

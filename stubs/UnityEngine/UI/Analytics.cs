@@ -5,20 +5,13 @@ namespace UnityEngine.Analytics
 {
     public enum AcquisitionType
     {
-        Soft,
-        Premium
+        Soft
     }
 
     public enum AnalyticsResult
     {
         Ok,
-        NotInitialized,
-        AnalyticsDisabled,
-        TooManyItems,
-        SizeLimitReached,
-        TooManyRequests,
-        InvalidData,
-        UnsupportedPlatform
+        AnalyticsDisabled
     }
 
     public static class Analytics

@@ -17,35 +17,17 @@ namespace UnityEngine.Animations
 
         public bool constraintActive { get; set; }
 
-        public bool locked { get; set; }
-
         public float weight { get; set; } = 1f;
-
-        public Vector3 translationAtRest { get; set; }
 
         public Vector3 translationOffset { get; set; }
 
-        public int sourceCount => sources.Count;
-
         public ConstraintSource GetSource(int index) => sources[index];
-
-        public void SetSource(int index, ConstraintSource source) => sources[index] = source;
 
         public int AddSource(ConstraintSource source)
         {
             sources.Add(source);
             return sources.Count - 1;
         }
-
-        public void RemoveSource(int index) => sources.RemoveAt(index);
-
-        public void GetSources(List<ConstraintSource> sourceList)
-        {
-            sourceList.Clear();
-            sourceList.AddRange(sources);
-        }
-
-        public void SetSources(List<ConstraintSource> sourceList) => sources = new List<ConstraintSource>(sourceList);
 
         // As in Unity, an active constraint moves its object to its sources' weighted position plus the offset (the engine
         // loop calls this after LateUpdate).

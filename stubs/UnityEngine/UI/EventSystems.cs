@@ -49,23 +49,8 @@ namespace UnityEngine.EventSystems
 
     public class EventSystem : Behaviour
     {
-        // Stand-in only: what IsPointerOverGameObject answers (the host sets it).
-        public static bool PointerOverGameObject { get; set; }
-
         // The first live, active and enabled event system, else null.
         public static EventSystem current => EngineLoop.LiveObjects<EventSystem>().FirstOrDefault(e => e.isActiveAndEnabled);
-
-        public GameObject currentSelectedGameObject { get; private set; }
-
-        public bool sendNavigationEvents { get; set; } = true;
-
-        public int pixelDragThreshold { get; set; } = 10;
-
-        public void SetSelectedGameObject(GameObject selected) => currentSelectedGameObject = selected;
-
-        public bool IsPointerOverGameObject() => PointerOverGameObject;
-
-        public bool IsPointerOverGameObject(int pointerId) => PointerOverGameObject;
     }
 
     public class BaseEventData
@@ -77,30 +62,18 @@ namespace UnityEngine.EventSystems
 
         // Stand-in only: the event system the data was made for (may be null).
         public EventSystem eventSystem { get; }
-
-        public bool used { get; private set; }
-
-        public GameObject selectedObject { get => eventSystem != null ? eventSystem.currentSelectedGameObject : null; set => eventSystem?.SetSelectedGameObject(value); }
-
-        public void Use() => used = true;
-
-        public void Reset() => used = false;
     }
 
     public class PointerEventData : BaseEventData
     {
         public enum InputButton
         {
-            Left,
-            Right,
-            Middle
+            Left
         }
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem)
         {
         }
-
-        public int pointerId { get; set; } = -1;
 
         public Vector2 position { get; set; }
 
@@ -108,45 +81,15 @@ namespace UnityEngine.EventSystems
 
         public Vector2 delta { get; set; }
 
-        public Vector2 scrollDelta { get; set; }
-
         public InputButton button { get; set; } = InputButton.Left;
-
-        public int clickCount { get; set; }
-
-        public float clickTime { get; set; }
 
         public GameObject pointerEnter { get; set; }
 
-        public GameObject pointerPress { get; set; }
-
-        public GameObject pointerDrag { get; set; }
-
         public RaycastResult pointerPressRaycast { get; set; }
-
-        public RaycastResult pointerCurrentRaycast { get; set; }
-
-        public bool dragging { get; set; }
-
-        public bool eligibleForClick { get; set; }
-
-        public bool useDragThreshold { get; set; } = true;
-
-        public bool IsPointerMoving() => delta.sqrMagnitude > 0f;
     }
 
     public struct RaycastResult
     {
-        public GameObject gameObject { get; set; }
-
         public Vector3 worldPosition;
-
-        public Vector3 worldNormal;
-
-        public Vector2 screenPosition;
-
-        public float distance;
-
-        public bool isValid => gameObject != null;
     }
 }

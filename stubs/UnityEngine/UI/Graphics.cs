@@ -9,8 +9,6 @@ namespace UnityEngine.UI
 
         public Color color { get; set; } = Color.white;
 
-        public bool raycastTarget { get; set; } = true;
-
         public virtual Material material
         {
             get => materialValue != null ? materialValue : defaultMaterial;
@@ -20,35 +18,17 @@ namespace UnityEngine.UI
         public virtual Material defaultMaterial => Canvas.GetDefaultCanvasMaterial();
 
         public RectTransform rectTransform => (RectTransform)transform;
-
-        public Canvas canvas => GetComponentInParent<Canvas>();
     }
 
     public abstract class MaskableGraphic : Graphic
     {
-        public bool maskable { get; set; } = true;
     }
 
     public class Image : MaskableGraphic
     {
-        private Sprite overrideSpriteValue;
         private float fillAmountValue = 1f;
 
-        public enum Type
-        {
-            Simple,
-            Sliced,
-            Tiled,
-            Filled
-        }
-
         public Sprite sprite { get; set; }
-
-        public Sprite overrideSprite { get => overrideSpriteValue != null ? overrideSpriteValue : sprite; set => overrideSpriteValue = value; }
-
-        public Type type { get; set; } = Type.Simple;
-
-        public bool preserveAspect { get; set; }
 
         public float fillAmount { get => fillAmountValue; set => fillAmountValue = Math.Clamp(value, 0f, 1f); }
     }
@@ -56,8 +36,6 @@ namespace UnityEngine.UI
     public class RawImage : MaskableGraphic
     {
         public Texture texture { get; set; }
-
-        public Rect uvRect { get; set; } = new Rect(0f, 0f, 1f, 1f);
     }
 
     public class Text : MaskableGraphic
@@ -83,9 +61,6 @@ namespace UnityEngine.UI
                 return 0.5f * fontSize * longest;
             }
         }
-
-        // Estimate: 1.2 times the font size per line.
-        public float preferredHeight => Lines().Length * fontSize * 1.2f;
 
         private string[] Lines() => textValue.Length == 0 ? Array.Empty<string>() : textValue.Split('\n');
     }

@@ -9,22 +9,9 @@ namespace UnityEngine.UI
 
         public RectTransform content { get; set; }
 
-        public RectTransform viewport { get; set; }
-
         public bool horizontal { get; set; } = true;
 
         public bool vertical { get; set; } = true;
-
-        public Vector2 velocity { get; set; }
-
-        public Vector2 normalizedPosition { get => new Vector2(horizontalNormalizedPosition, verticalNormalizedPosition); set { horizontalNormalizedPosition = value.x; verticalNormalizedPosition = value.y; } }
-
-        public float horizontalNormalizedPosition { get; set; }
-
-        public float verticalNormalizedPosition { get; set; }
-
-        // Stand-in only: whether a drag begun by OnBeginDrag is in progress.
-        public bool IsDragging => draggingContent;
 
         public virtual void OnBeginDrag(PointerEventData eventData)
         {
@@ -51,7 +38,5 @@ namespace UnityEngine.UI
                 draggingContent = false;
             }
         }
-
-        public void StopMovement() => velocity = Vector2.zero;
     }
 }

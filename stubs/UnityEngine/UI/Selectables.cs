@@ -6,7 +6,6 @@ namespace UnityEngine.UI
 {
     public class Selectable : Behaviour
     {
-        public bool interactable { get; set; } = true;
     }
 
     public class Slider : Selectable
@@ -30,12 +29,6 @@ namespace UnityEngine.UI
         public bool wholeNumbers { get => wholeNumbersField; set { wholeNumbersField = value; Set(valueField, true); } }
 
         public float value { get => wholeNumbersField ? MathF.Round(valueField) : valueField; set => Set(value, true); }
-
-        public float normalizedValue
-        {
-            get => minValueField == maxValueField ? 0f : (value - minValueField) / (maxValueField - minValueField);
-            set => this.value = minValueField + (maxValueField - minValueField) * value;
-        }
 
         public void SetValueWithoutNotify(float input) => Set(input, false);
 

@@ -5,16 +5,11 @@ namespace UnityEngine.SocialPlatforms
 {
     public interface IUserProfile
     {
-        string userName { get; }
-
-        string id { get; }
-
         Texture2D image { get; }
     }
 
     public interface ILocalUser : IUserProfile
     {
-        bool authenticated { get; }
     }
 
     // Stand-in only: the local user that Social.localUser gives; its values can be set by the host.
@@ -22,12 +17,6 @@ namespace UnityEngine.SocialPlatforms
     {
         private Texture2D imageValue;
         private bool imageSet;
-
-        public string userName { get; set; } = "";
-
-        public string id { get; set; } = "0";
-
-        public bool authenticated { get; set; }
 
         // Unless set, a 1x1 texture named "UnityBlack", like the offline default picture.
         public Texture2D image

@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine: puts the static state of the UI, event-system, social and analytics stand-ins back to its start values.
 using UnityEngine.Analytics;
-using UnityEngine.EventSystems;
 using UnityEngine.SocialPlatforms;
 
 namespace UnityEngine
@@ -11,7 +10,6 @@ namespace UnityEngine
         internal static void Reset()
         {
             Canvas.ResetDefaultMaterial();
-            EventSystem.PointerOverGameObject = false;
             Social.localUser = new StandInLocalUser();
             Analytics.Analytics.enabled = true;
             Analytics.Analytics.deviceStatsEnabled = true;
