@@ -45,6 +45,8 @@ public static class Parts
         return made;
     }
 
+    public static T Child<T>(Transform parent, string name) where T : Component => Child(parent, name).AddComponent<T>();
+
     // A playground's charge button.
     public static ShootButtonControl ShootButton(Transform ui)
     {

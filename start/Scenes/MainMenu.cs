@@ -52,9 +52,9 @@ public static class MainMenuScene
         menu.SpinPlayControlHolder = spin;
 
         MagnetLevelSelection magnet = new GameObject("MagnetLevelSelection").AddComponent<MagnetLevelSelection>();
-        magnet.Title = Child<UnityEngine.UI.Text>(magnet.gameObject, "Title");
-        magnet.StarsIndicator = Child<UnityEngine.UI.Text>(magnet.gameObject, "StarsIndicator");
-        magnet.BackButton = Child<MoustacheButton>(magnet.gameObject, "BackButton");
+        magnet.Title = Parts.Child<UnityEngine.UI.Text>(magnet.transform, "Title");
+        magnet.StarsIndicator = Parts.Child<UnityEngine.UI.Text>(magnet.transform, "StarsIndicator");
+        magnet.BackButton = Parts.Child<MoustacheButton>(magnet.transform, "BackButton");
         magnet.PackEntryPrefab = EngineLoop.CreatePrefab("PackEntry", MagnetPackEntry);
         magnet.LevelEntryPrefab = EngineLoop.CreatePrefab("LevelEntry", MagnetLevelEntry);
         magnet.MagnetPackImagesCollection = Parts.Sprites("Pack", 4);
@@ -70,7 +70,7 @@ public static class MainMenuScene
         menu.CurrencyWindowInput = CreateCurrencyWindow(menu);
         menu.CurrencyWindowInput.InputWindow = gallery.InputWindow;
         menu.SettingsInput = CreateGameMenu("", menu);
-        menu.GraphicsDiagnosticsDisplay = Child<UnityEngine.UI.Text>(menu.MainMenuCanvas.gameObject, "GraphicsDiagnosticsDisplay");
+        menu.GraphicsDiagnosticsDisplay = Parts.Child<UnityEngine.UI.Text>(menu.MainMenuCanvas.transform, "GraphicsDiagnosticsDisplay");
     }
 
     // The options panel (GameType "") or a playground's game menu: its windows on their own canvases, the
@@ -84,23 +84,23 @@ public static class MainMenuScene
         options.BackgroundControlInput = root.AddComponent<BackgroundControl>();
         options.BackgroundControlInput.TransitionElementsOverall = root.AddComponent<CanvasGroup>();
         options.BackgroundControlInput.TransitionElementsWithoutTitle = options.BackgroundControlInput.TransitionElementsOverall;
-        options.BackgroundControlInput.ImageRectTransform = (RectTransform)Child<UnityEngine.UI.Image>(root, "BackgroundImage").transform;
-        options.GeneralWindow = (RectTransform)Child<Canvas>(root, "GeneralWindow").transform;
-        options.GraphicsWindow = (RectTransform)Child<Canvas>(root, "GraphicsWindow").transform;
-        options.GeneralElements = (RectTransform)Child<Canvas>(root, "GeneralElements").transform;
-        options.MusicSlider = Child<UnityEngine.UI.Slider>(root, "MusicSlider");
-        options.SFXSlider = Child<UnityEngine.UI.Slider>(root, "SFXSlider");
+        options.BackgroundControlInput.ImageRectTransform = (RectTransform)Parts.Child<UnityEngine.UI.Image>(root.transform, "BackgroundImage").transform;
+        options.GeneralWindow = (RectTransform)Parts.Child<Canvas>(root.transform, "GeneralWindow").transform;
+        options.GraphicsWindow = (RectTransform)Parts.Child<Canvas>(root.transform, "GraphicsWindow").transform;
+        options.GeneralElements = (RectTransform)Parts.Child<Canvas>(root.transform, "GeneralElements").transform;
+        options.MusicSlider = Parts.Child<UnityEngine.UI.Slider>(root.transform, "MusicSlider");
+        options.SFXSlider = Parts.Child<UnityEngine.UI.Slider>(root.transform, "SFXSlider");
         options.MusicSlider.minValue = options.SFXSlider.minValue = 0.0001f;
-        options.AntialiasingSlider = Child<UnityEngine.UI.Slider>(root, "AntialiasingSlider");
+        options.AntialiasingSlider = Parts.Child<UnityEngine.UI.Slider>(root.transform, "AntialiasingSlider");
         options.AntialiasingSlider.maxValue = 3;
-        options.ResolutionScaleSlider = Child<UnityEngine.UI.Slider>(root, "ResolutionScaleSlider");
-        options.ResolutionScaleDisplay = Child<UnityEngine.UI.Text>(root, "ResolutionScaleDisplay");
-        options.AntialiasingDisplay = Child<UnityEngine.UI.Text>(root, "AntialiasingDisplay");
+        options.ResolutionScaleSlider = Parts.Child<UnityEngine.UI.Slider>(root.transform, "ResolutionScaleSlider");
+        options.ResolutionScaleDisplay = Parts.Child<UnityEngine.UI.Text>(root.transform, "ResolutionScaleDisplay");
+        options.AntialiasingDisplay = Parts.Child<UnityEngine.UI.Text>(root.transform, "AntialiasingDisplay");
         options.AntialiasingSlider.wholeNumbers = options.ResolutionScaleSlider.wholeNumbers = true;
-        options.ColorBlindToggle = Child<UnityEngine.UI.Toggle>(options.GeneralElements.gameObject, "ColorBlindToggle");
-        options.VSyncToggle = Child<UnityEngine.UI.Toggle>(root, "VSyncToggle");
-        options.FullScreenToggle = Child<UnityEngine.UI.Toggle>(root, "FullScreenToggle");
-        options.CloudSavesToggle = Child<UnityEngine.UI.Toggle>(root, "CloudSavesToggle");
+        options.ColorBlindToggle = Parts.Child<UnityEngine.UI.Toggle>(options.GeneralElements.transform, "ColorBlindToggle");
+        options.VSyncToggle = Parts.Child<UnityEngine.UI.Toggle>(root.transform, "VSyncToggle");
+        options.FullScreenToggle = Parts.Child<UnityEngine.UI.Toggle>(root.transform, "FullScreenToggle");
+        options.CloudSavesToggle = Parts.Child<UnityEngine.UI.Toggle>(root.transform, "CloudSavesToggle");
         options.MusicSlider.onValueChanged.AddListener(value => options.SetMusicLevel());
         options.SFXSlider.onValueChanged.AddListener(value => options.SetSFXLevel());
         options.AntialiasingSlider.onValueChanged.AddListener(value => options.SetAntialiasingScale());
@@ -116,9 +116,9 @@ public static class MainMenuScene
     private static void ShopItem(GameObject root)
     {
         ShopItemControl item = root.AddComponent<ShopItemControl>();
-        item.ShopItemName = Child<UnityEngine.UI.Text>(root, "Name");
-        item.ShopItemPrice = Child<UnityEngine.UI.Text>(root, "Price");
-        item.ShopItemMarkText = Child<UnityEngine.UI.Text>(root, "MarkText");
+        item.ShopItemName = Parts.Child<UnityEngine.UI.Text>(root.transform, "Name");
+        item.ShopItemPrice = Parts.Child<UnityEngine.UI.Text>(root.transform, "Price");
+        item.ShopItemMarkText = Parts.Child<UnityEngine.UI.Text>(root.transform, "MarkText");
     }
 
     // The main menu's currency window: its own canvas and animator, yellow and red gem counters, each with its own text.
@@ -129,10 +129,10 @@ public static class MainMenuScene
         window.MainMenuStartControl = menu;
         window.CurrencyWindowAnimator = window.gameObject.AddComponent<Animator>();
         window.HolderCanvas = window.gameObject.AddComponent<Canvas>();
-        window.Currency1Indicator = Child<CurrencyUpdateSpinning>(window.gameObject, "YellowGems");
-        window.Currency1Indicator.ValueText = Child<UnityEngine.UI.Text>(window.Currency1Indicator.gameObject, "Value");
-        window.Currency2Indicator = Child<CurrencyUpdateSpinning>(window.gameObject, "RedGems");
-        window.Currency2Indicator.ValueText = Child<UnityEngine.UI.Text>(window.Currency2Indicator.gameObject, "Value");
+        window.Currency1Indicator = Parts.Child<CurrencyUpdateSpinning>(window.transform, "YellowGems");
+        window.Currency1Indicator.ValueText = Parts.Child<UnityEngine.UI.Text>(window.Currency1Indicator.transform, "Value");
+        window.Currency2Indicator = Parts.Child<CurrencyUpdateSpinning>(window.transform, "RedGems");
+        window.Currency2Indicator.ValueText = Parts.Child<UnityEngine.UI.Text>(window.Currency2Indicator.transform, "Value");
         return window;
     }
 
@@ -145,13 +145,13 @@ public static class MainMenuScene
         gallery.ShooterControlInput = menu.GalleryShooter;
         gallery.ShooterRigidbody = menu.GalleryShooter.ShooterRigidbody;
         gallery.MainMenuCamera = menu.MainMenuCamera;
-        gallery.ShooterDisplayName = Child<UnityEngine.UI.Text>(gallery.gameObject, "DisplayName");
-        gallery.ShooterDescription = Child<UnityEngine.UI.Text>(gallery.gameObject, "Description");
-        gallery.DisplayNameLock = Child<UnityEngine.UI.Image>(gallery.gameObject, "DisplayNameLock");
-        gallery.GalleryDescriptionBackgroundImage = Child<UnityEngine.UI.Image>(gallery.gameObject, "DescriptionBackground");
+        gallery.ShooterDisplayName = Parts.Child<UnityEngine.UI.Text>(gallery.transform, "DisplayName");
+        gallery.ShooterDescription = Parts.Child<UnityEngine.UI.Text>(gallery.transform, "Description");
+        gallery.DisplayNameLock = Parts.Child<UnityEngine.UI.Image>(gallery.transform, "DisplayNameLock");
+        gallery.GalleryDescriptionBackgroundImage = Parts.Child<UnityEngine.UI.Image>(gallery.transform, "DescriptionBackground");
         gallery.GalleryDescriptionBackgrounds = Parts.Sprites("DescriptionBackground", 3);
         gallery.ViewportRectTransform = (RectTransform)new GameObject("GalleryViewport").transform;
-        gallery.ContentRectTransform = (RectTransform)Child<UnityEngine.UI.GridLayoutGroup>(gallery.ViewportRectTransform.gameObject, "GalleryContent").transform;
+        gallery.ContentRectTransform = (RectTransform)Parts.Child<UnityEngine.UI.GridLayoutGroup>(gallery.ViewportRectTransform.transform, "GalleryContent").transform;
         gallery.GalleryDisplayGrid = gallery.ContentRectTransform.GetComponent<UnityEngine.UI.GridLayoutGroup>();
         gallery.GalleryDisplayContentSizeFitter = gallery.ContentRectTransform.gameObject.AddComponent<UnityEngine.UI.ContentSizeFitter>();
         gallery.GalleryTilePrefab = EngineLoop.CreatePrefab("GalleryTile", root =>
@@ -159,9 +159,9 @@ public static class MainMenuScene
             GalleryTile tile = root.AddComponent<GalleryTile>();
             tile.MainGalleryControl = gallery;
             tile.Display = root.AddComponent<UnityEngine.UI.Image>();
-            tile.Selection = Child<UnityEngine.UI.Image>(root, "Selection");
+            tile.Selection = Parts.Child<UnityEngine.UI.Image>(root.transform, "Selection");
             tile.Selection.enabled = false;
-            tile.Lock = Child<UnityEngine.UI.Image>(root, "Lock");
+            tile.Lock = Parts.Child<UnityEngine.UI.Image>(root.transform, "Lock");
             tile.NewShooterUnlockFlag = new GameObject("NewShooterUnlockFlag");
             tile.NewShooterUnlockFlag.transform.SetParent(root.transform);
             tile.NewShooterUnlockFlag.SetActive(false);
@@ -171,9 +171,9 @@ public static class MainMenuScene
         gallery.UnlockMoustacheButtons = new MoustacheButton[2];
         for (int i = 0; i < 2; i++)
         {
-            gallery.UnlockMoustacheButtons[i] = Child<MoustacheButton>(gallery.UnlockGameObjects[i + 1], "UnlockButton");
+            gallery.UnlockMoustacheButtons[i] = Parts.Child<MoustacheButton>(gallery.UnlockGameObjects[i + 1].transform, "UnlockButton");
             gallery.UnlockMoustacheButtons[i].MoustacheImage = gallery.UnlockMoustacheButtons[i].gameObject.AddComponent<UnityEngine.UI.Image>();
-            gallery.UnlockMoustacheButtons[i].MoustacheText = Child<UnityEngine.UI.Text>(gallery.UnlockMoustacheButtons[i].gameObject, "Price");
+            gallery.UnlockMoustacheButtons[i].MoustacheText = Parts.Child<UnityEngine.UI.Text>(gallery.UnlockMoustacheButtons[i].transform, "Price");
         }
         gallery.NewCueBallCueAnimator = new GameObject("NewCueBallCue").AddComponent<Animator>();
         gallery.TapCueAnimator = new GameObject("TapCue").AddComponent<Animator>();
@@ -189,9 +189,9 @@ public static class MainMenuScene
     private static ShooterUnlockNotification CreateShooterNotification()
     {
         ShooterUnlockNotification notification = new GameObject("ShooterUnlockNotification").AddComponent<ShooterUnlockNotification>();
-        notification.ShooterThumbnail = Child<UnityEngine.UI.Image>(notification.gameObject, "Thumbnail");
-        notification.ShooterDisplayName = Child<UnityEngine.UI.Text>(notification.gameObject, "DisplayName");
-        notification.ShooterDescription = Child<UnityEngine.UI.Text>(notification.gameObject, "Description");
+        notification.ShooterThumbnail = Parts.Child<UnityEngine.UI.Image>(notification.transform, "Thumbnail");
+        notification.ShooterDisplayName = Parts.Child<UnityEngine.UI.Text>(notification.transform, "DisplayName");
+        notification.ShooterDescription = Parts.Child<UnityEngine.UI.Text>(notification.transform, "Description");
         notification.ShooterUnlockNotificationAnimator = notification.gameObject.AddComponent<Animator>();
         notification.gameObject.SetActive(false);
         return notification;
@@ -201,25 +201,25 @@ public static class MainMenuScene
     private static void MagnetPackEntry(GameObject root)
     {
         MagnetPackEntry entry = root.AddComponent<MagnetPackEntry>();
-        entry.PackTitle = Child<UnityEngine.UI.Text>(root, "PackTitle");
-        entry.PackProgress = Child<UnityEngine.UI.Text>(root, "PackProgress");
-        entry.Lock = Child<UnityEngine.UI.Image>(root, "Lock").gameObject;
-        entry.Shade = Child<UnityEngine.UI.Image>(root, "Shade").gameObject;
-        entry.PackImage = Child<UnityEngine.UI.Image>(root, "PackImage");
+        entry.PackTitle = Parts.Child<UnityEngine.UI.Text>(root.transform, "PackTitle");
+        entry.PackProgress = Parts.Child<UnityEngine.UI.Text>(root.transform, "PackProgress");
+        entry.Lock = Parts.Child<UnityEngine.UI.Image>(root.transform, "Lock").gameObject;
+        entry.Shade = Parts.Child<UnityEngine.UI.Image>(root.transform, "Shade").gameObject;
+        entry.PackImage = Parts.Child<UnityEngine.UI.Image>(root.transform, "PackImage");
     }
 
     // A Magnet level row: its own label, three stars, lock and shade (an Image).
     private static void MagnetLevelEntry(GameObject root)
     {
         MagnetLevelEntry entry = root.AddComponent<MagnetLevelEntry>();
-        entry.LevelIndicator = Child<UnityEngine.UI.Text>(root, "LevelIndicator");
+        entry.LevelIndicator = Parts.Child<UnityEngine.UI.Text>(root.transform, "LevelIndicator");
         entry.Stars = new GameObject[3];
         for (int i = 0; i < 3; i++)
         {
-            entry.Stars[i] = Child<UnityEngine.UI.Image>(root, "Star" + i).gameObject;
+            entry.Stars[i] = Parts.Child<UnityEngine.UI.Image>(root.transform, "Star" + i).gameObject;
         }
-        entry.Lock = Child<UnityEngine.UI.Image>(root, "Lock").gameObject;
-        entry.Shade = Child<UnityEngine.UI.Image>(root, "Shade").gameObject;
+        entry.Lock = Parts.Child<UnityEngine.UI.Image>(root.transform, "Lock").gameObject;
+        entry.Shade = Parts.Child<UnityEngine.UI.Image>(root.transform, "Shade").gameObject;
     }
 
     // The message and choice window, closed, with its own background, texts and three buttons (the filling
@@ -232,27 +232,20 @@ public static class MainMenuScene
         window.BackgroundControlInput.TransitionElementsOverall = root.AddComponent<CanvasGroup>();
         window.BackgroundControlInput.TransitionElementsWithoutTitle = window.BackgroundControlInput.TransitionElementsOverall;
         window.BackgroundImage = root.AddComponent<UnityEngine.UI.Image>();
-        window.MainText = Child<UnityEngine.UI.Text>(root, "MainText");
-        window.EntryText = Child<UnityEngine.UI.Text>(root, "EntryText");
+        window.MainText = Parts.Child<UnityEngine.UI.Text>(root.transform, "MainText");
+        window.EntryText = Parts.Child<UnityEngine.UI.Text>(root.transform, "EntryText");
         MoustacheButton[] buttons = new MoustacheButton[3];
         for (int i = 0; i < 3; i++)
         {
-            buttons[i] = Child<MoustacheButton>(root, "Button" + (i + 1));
+            buttons[i] = Parts.Child<MoustacheButton>(root.transform, "Button" + (i + 1));
             buttons[i].MoustacheImage = buttons[i].gameObject.AddComponent<UnityEngine.UI.Image>();
-            buttons[i].MoustacheText = Child<UnityEngine.UI.Text>(buttons[i].gameObject, "Text");
+            buttons[i].MoustacheText = Parts.Child<UnityEngine.UI.Text>(buttons[i].transform, "Text");
         }
         window.Button1 = buttons[0];
         window.Button2 = buttons[1];
         window.Button3 = buttons[2];
         root.SetActive(false);
         return window;
-    }
-
-    private static T Child<T>(GameObject parent, string name) where T : Component
-    {
-        GameObject child = new GameObject(name);
-        child.transform.SetParent(parent.transform);
-        return child.AddComponent<T>();
     }
 
     public static ShooterControl CreateShooter(string name)

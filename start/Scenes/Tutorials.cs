@@ -14,9 +14,9 @@ public static class Tutorials
         PocketTutorialControl tutorial = start.TutorialControl;
         Transform canvas = start.GameplayInput.GameplayUI.transform;
         tutorial.InstructionText = start.OutcomeControl.InputWindow;
-        tutorial.DragHandHolder = Part<Animator>(canvas, "DragHand");
-        tutorial.TutorialNotifierHolder = Part<Image>(canvas, "TutorialNotifier");
-        tutorial.TutorialNotifierText = Part<Text>(tutorial.TutorialNotifierHolder.transform, "TutorialNotifierText");
+        tutorial.DragHandHolder = Parts.Child<Animator>(canvas, "DragHand");
+        tutorial.TutorialNotifierHolder = Parts.Child<Image>(canvas, "TutorialNotifier");
+        tutorial.TutorialNotifierText = Parts.Child<Text>(tutorial.TutorialNotifierHolder.transform, "TutorialNotifierText");
         FollowShadows(start.ShooterInput, start.PocketMarblesInput.ConvertAll(marble => marble.SphereShadow));
         AimingReach(start.GameplayInput.AngleControlInput);
     }
@@ -26,20 +26,20 @@ public static class Tutorials
         SpinTutorialControl tutorial = start.TutorialControl;
         Transform canvas = start.SpinGameplayInput.GameplayUI.transform;
         tutorial.InstructionText = start.OutcomeControl.InputWindow;
-        tutorial.DragHandHolder = Part<Animator>(canvas, "DragHand");
+        tutorial.DragHandHolder = Parts.Child<Animator>(canvas, "DragHand");
         tutorial.DragHandImage = tutorial.DragHandHolder.gameObject.AddComponent<Image>();
         tutorial.DragHandImageSprites = Parts.Sprites("DragHand", 2);
-        tutorial.TutorialNotifierHolder = Part<Image>(canvas, "TutorialNotifier");
-        tutorial.TutorialNotifierText = Part<Text>(tutorial.TutorialNotifierHolder.transform, "TutorialNotifierText");
+        tutorial.TutorialNotifierHolder = Parts.Child<Image>(canvas, "TutorialNotifier");
+        tutorial.TutorialNotifierText = Parts.Child<Text>(tutorial.TutorialNotifierHolder.transform, "TutorialNotifierText");
         // The help button's and the wind-up button's tutorial marks.
-        tutorial.HelperButtonsElements = new[] { Part<Image>(canvas, "HelpMark").gameObject, Part<Image>(canvas, "WindUpMark").gameObject };
+        tutorial.HelperButtonsElements = new[] { Parts.Child<Image>(canvas, "HelpMark").gameObject, Parts.Child<Image>(canvas, "WindUpMark").gameObject };
         FollowShadows(start.ShooterInput, start.SpinMarblesInput.ConvertAll(marble => marble.SphereShadow));
         AimingReach(start.SpinGameplayInput.AngleControlInput);
         SpinDot(start.SpinGameplayInput.ShooterContactPoint);
         // The wind-up button sits in its own holder, which the tutorial hides until it explains the button.
         if (start.SpinGameplayInput.WindUpButton.transform.parent == canvas)
         {
-            start.SpinGameplayInput.WindUpButton.transform.SetParent(Part<CanvasGroup>(canvas, "WindUpHolder").transform);
+            start.SpinGameplayInput.WindUpButton.transform.SetParent(Parts.Child<CanvasGroup>(canvas, "WindUpHolder").transform);
         }
     }
 
@@ -48,11 +48,11 @@ public static class Tutorials
         MagnetTutorialControl tutorial = start.TutorialControl;
         Transform canvas = start.MagnetGameplayInput.GameplayUI.transform;
         tutorial.InstructionText = start.OutcomeControl.InputWindow;
-        tutorial.DragHandHolder = Part<Animator>(canvas, "DragHand");
+        tutorial.DragHandHolder = Parts.Child<Animator>(canvas, "DragHand");
         tutorial.DragHandImage = tutorial.DragHandHolder.gameObject.AddComponent<Image>();
         tutorial.DragHandImageSprites = Parts.Sprites("DragHand", 2);
-        tutorial.TutorialNotifierHolder = Part<Image>(canvas, "TutorialNotifier");
-        tutorial.TutorialNotifierText = Part<Text>(tutorial.TutorialNotifierHolder.transform, "TutorialNotifierText");
+        tutorial.TutorialNotifierHolder = Parts.Child<Image>(canvas, "TutorialNotifier");
+        tutorial.TutorialNotifierText = Parts.Child<Text>(tutorial.TutorialNotifierHolder.transform, "TutorialNotifierText");
         FollowShadows(start.ShooterInput, start.MagnetMarblesInput.ConvertAll(marble => marble.SphereShadow));
         AimingReach(start.MagnetGameplayInput.AngleControlInput);
         SpinDot(start.MagnetGameplayInput.ShooterContactPoint);
@@ -82,15 +82,8 @@ public static class Tutorials
     {
         if (contact.Target == null)
         {
-            contact.Target = (RectTransform)Part<Image>(contact.Holder.transform, "Target").transform;
+            contact.Target = (RectTransform)Parts.Child<Image>(contact.Holder.transform, "Target").transform;
             contact.ContactPointSelectorSensitivity = 1f;
         }
-    }
-
-    private static T Part<T>(Transform parent, string name) where T : Component
-    {
-        GameObject made = new GameObject(name);
-        made.transform.SetParent(parent);
-        return made.AddComponent<T>();
     }
 }

@@ -96,9 +96,8 @@ public class AchievementTests
         MagnetLevelEntry first = menu.MagnetLevelSelectionHolder.LevelContentTransform.GetComponentsInChildren<MagnetLevelEntry>(true)[0];
         first.OnPointerDown(new PointerEventData(EventSystem.current));
         first.OnPointerUp(new PointerEventData(EventSystem.current));
-        Assert.True(EngineLoop.RunUntil(() => EngineLoop.FindInScene<TutorialControl>()?.PlayButton.gameObject.activeSelf == true, 3000), Ex());
-        EngineLoop.FindInScene<LoadingScreenControl>().ActivateSceneFromTutorial();
-        Assert.True(EngineLoop.RunUntil(() => Persist.CurrentLoader == null && Persist.MagnetGameplay != null, 3000), Ex());
+        GameHost.PressPlayOnLoadingScreen();
+        Assert.True(EngineLoop.RunUntil(() => Persist.MagnetGameplay != null, 3000), Ex());
         MagnetGameplayControl game = Persist.MagnetGameplay;
         Assert.Equal("SLR5P", game.MagnetPlaygroundStartControl.LoadedLevel.LevelId);
 

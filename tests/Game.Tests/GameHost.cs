@@ -23,6 +23,14 @@ public static class GameHost
         return root;
     }
 
+    // The loading screen's demo waits for its Play button; pressing it hands over to the loaded playground.
+    public static void PressPlayOnLoadingScreen()
+    {
+        Assert.True(EngineLoop.RunUntil(() => EngineLoop.FindInScene<LoadingScreenControl>()?.TutorialControlInput.PlayButton.gameObject.activeSelf == true, 3000), string.Join("\n", EngineLoop.Exceptions));
+        EngineLoop.FindInScene<LoadingScreenControl>().ActivateSceneFromTutorial();
+        Assert.True(EngineLoop.RunUntil(() => Persist.CurrentLoader == null, 3000), string.Join("\n", EngineLoop.Exceptions));
+    }
+
     // The initial value of every static of the game assembly, taken before any test runs.
     private static readonly List<(FieldInfo Field, object Value)> InitialStatics = TakeInitialStatics();
 

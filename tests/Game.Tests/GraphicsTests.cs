@@ -34,9 +34,8 @@ public class GraphicsTests : IDisposable
         menu.OpenArcadePlay();
         Assert.True(EngineLoop.RunUntil(() => menu.MainMenuAnimator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1, 600));
         menu.StartPocket(true);
-        Assert.True(EngineLoop.RunUntil(() => EngineLoop.FindInScene<TutorialControl>()?.PlayButton.gameObject.activeSelf == true, 3000), Ex());
-        EngineLoop.FindInScene<LoadingScreenControl>().ActivateSceneFromTutorial();
-        Assert.True(EngineLoop.RunUntil(() => Persist.CurrentLoader == null && Persist.PocketGameplay.BallButton.activeInHierarchy, 3000), Ex());
+        GameHost.PressPlayOnLoadingScreen();
+        Assert.True(EngineLoop.RunUntil(() => Persist.PocketGameplay.BallButton.activeInHierarchy, 3000), Ex());
     }
 
     // Starts a Pocket round and runs until the settings file is written; answers the distinct MSAA/render

@@ -36,9 +36,8 @@ public class MagnetTests
     // Through the loading screen (its Play button) into the level.
     private static MagnetGameplayControl EnterLevel()
     {
-        Assert.True(EngineLoop.RunUntil(() => EngineLoop.FindInScene<LoadingScreenControl>()?.TutorialControlInput.PlayButton.gameObject.activeSelf == true, 3000), Errors());
-        EngineLoop.FindInScene<LoadingScreenControl>().ActivateSceneFromTutorial();
-        Assert.True(EngineLoop.RunUntil(() => Persist.CurrentLoader == null && Persist.MagnetGameplay != null, 3000), Errors());
+        GameHost.PressPlayOnLoadingScreen();
+        Assert.True(EngineLoop.RunUntil(() => Persist.MagnetGameplay != null, 3000), Errors());
         return Persist.MagnetGameplay;
     }
 

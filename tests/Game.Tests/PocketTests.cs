@@ -38,10 +38,8 @@ public class PocketTests
         Assert.Equal(4, menu.MainMenuAnimator.GetInteger("SideMenusLeftState"));
         Assert.True(EngineLoop.RunUntil(() => menu.MainMenuAnimator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1, 600));
         menu.StartPocket(true);
-        // The loading screen's demo waits for its Play button.
-        Assert.True(EngineLoop.RunUntil(() => EngineLoop.FindInScene<TutorialControl>()?.PlayButton.gameObject.activeSelf == true, 3000), Ex());
-        EngineLoop.FindInScene<LoadingScreenControl>().ActivateSceneFromTutorial();
-        Assert.True(EngineLoop.RunUntil(() => Persist.CurrentLoader == null && Game.BallButton.activeInHierarchy, 3000), Ex());
+        GameHost.PressPlayOnLoadingScreen();
+        Assert.True(EngineLoop.RunUntil(() => Game.BallButton.activeInHierarchy, 3000), Ex());
     }
 
     // A shot: the ball button (unless already aiming), the charge button held down for half a second and let go.

@@ -161,11 +161,10 @@ public class SettingsTests : IDisposable
         main.OpenArcadePlay();
         Assert.True(EngineLoop.RunUntil(still, 600));
         main.StartPocket(true);
-        Assert.True(EngineLoop.RunUntil(() => EngineLoop.FindInScene<TutorialControl>()?.PlayButton.gameObject.activeSelf == true, 3000));
-        EngineLoop.FindInScene<LoadingScreenControl>().ActivateSceneFromTutorial();
+        GameHost.PressPlayOnLoadingScreen();
         PocketGameplayControl game = Persist.PocketGameplay;
         GameMenuControl menu = game.PlaygroundStartControl.OutcomeControl.GameMenu;
-        Assert.True(EngineLoop.RunUntil(() => Persist.CurrentLoader == null && game.BallButton.activeInHierarchy, 3000));
+        Assert.True(EngineLoop.RunUntil(() => game.BallButton.activeInHierarchy, 3000));
         game.StartAiming();
         EngineLoop.RunSeconds(1);
         List<(AudioClip clip, float volumeScale)> sounds = Persist.PhysicsAudio.PhysicsAudioSource.OneShots;

@@ -50,9 +50,7 @@ public class SoundTests
         menu.OpenSpinPlay();
         Assert.True(EngineLoop.RunUntil(still, 600));
         menu.StartSpin(true);
-        Assert.True(EngineLoop.RunUntil(() => EngineLoop.FindInScene<LoadingScreenControl>()?.TutorialControlInput.PlayButton.gameObject.activeSelf == true, 3000), Ex());
-        EngineLoop.FindInScene<LoadingScreenControl>().ActivateSceneFromTutorial();
-        Assert.True(EngineLoop.RunUntil(() => Persist.CurrentLoader == null, 600), Ex());
+        GameHost.PressPlayOnLoadingScreen();
     }
 
     [Fact]

@@ -31,9 +31,7 @@ public class SpinTests
         menu.OpenSpinPlay();
         Assert.True(EngineLoop.RunUntil(() => menu.MainMenuAnimator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1, 600));
         menu.StartSpin(true);
-        Assert.True(EngineLoop.RunUntil(() => EngineLoop.FindInScene<LoadingScreenControl>()?.TutorialControlInput.PlayButton.gameObject.activeSelf == true, 3000));
-        EngineLoop.FindInScene<LoadingScreenControl>().ActivateSceneFromTutorial();
-        Assert.True(EngineLoop.RunUntil(() => Persist.CurrentLoader == null, 600));
+        GameHost.PressPlayOnLoadingScreen();
         SpinGameplayControl game = Persist.SpinGameplay;
         Assert.False(game.SpinPlaygroundStartControl.Tutorial);
         Press(game.BallButton.GetComponent<MoustacheButton>());
