@@ -68,7 +68,6 @@ namespace UnityEngine
     {
         internal MonoBehaviour owner;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
-        internal IEnumerator routine;
         internal object waitingFor;
         internal float waitUntil;
         internal bool done;
@@ -79,16 +78,6 @@ namespace UnityEngine
         internal readonly float seconds;
 
         public WaitForSeconds(float seconds)
-        {
-            this.seconds = seconds;
-        }
-    }
-
-    public sealed class WaitForSecondsRealtime : YieldInstruction
-    {
-        internal readonly float seconds;
-
-        public WaitForSecondsRealtime(float seconds)
         {
             this.seconds = seconds;
         }

@@ -194,9 +194,7 @@ namespace UnityEngine
             return liveComponents.Where(c => c is T && !c.isDestroyed && !c.gameObject.isAsset).Cast<T>().ToList();
         }
 
-        public static T FindInScene<T>(string sceneName = null) where T : Object => LiveObjects<T>().FirstOrDefault(o => sceneName == null || SceneOf(o) == sceneName);
-
-        private static string SceneOf(Object o) => o is GameObject g ? g.sceneName : (o as Component)?.gameObject.sceneName;
+        public static T FindInScene<T>() where T : Object => LiveObjects<T>().FirstOrDefault();
 
         internal static void RegisterGameObject(GameObject go)
         {
@@ -338,7 +336,7 @@ namespace UnityEngine
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            Coroutine co = new Coroutine { owner = owner, routine = routine };
+            Coroutine co = new Coroutine { owner = owner };
             co.stack.Push(routine);
             coroutines.Add(co);
             Advance(co);
@@ -364,7 +362,7 @@ namespace UnityEngine
                 co.done = true;
                 return;
             }
-            if (co.waitingFor is WaitForSeconds && Time.time < co.waitUntil || co.waitingFor is WaitForSecondsRealtime && Time.realtimeSinceStartup < co.waitUntil
+            if (co.waitingFor is WaitForSeconds && Time.time < co.waitUntil
                 || co.waitingFor is AsyncOperation op && !op.isDone || co.waitingFor is Coroutine inner && !inner.done)
             {
                 return;
@@ -397,10 +395,6 @@ namespace UnityEngine
                     case WaitForSeconds wait:
                         co.waitingFor = wait;
                         co.waitUntil = Time.time + wait.seconds;
-                        return;
-                    case WaitForSecondsRealtime realtime:
-                        co.waitingFor = realtime;
-                        co.waitUntil = Time.realtimeSinceStartup + realtime.seconds;
                         return;
                     case IEnumerator nested:
                         co.stack.Push(nested);

@@ -21,8 +21,6 @@ namespace UnityEngine
 
         public static float unscaledDeltaTime { get; private set; }
 
-        public static float realtimeSinceStartup => unscaledTime;
-
         internal static void ResetClock()
         {
             frameTime = 0f;
