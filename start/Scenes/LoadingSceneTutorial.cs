@@ -14,14 +14,14 @@ public static class LoadingSceneTutorial
         // A sliding hider: with a colour fade, LoadingScreenControl.Start switches itself off and nothing turns it on.
         loader.TransitionControl.ColorFade = false;
         loader.CameraControl = new GameObject("LoaderCamera").AddComponent<Camera>();
-        loader.TutorialControlInput = Demo();
+        loader.TutorialControlInput = Demo(loader);
         loader.TutorialControlInput.gameObject.SetActive(false);
     }
 
     // The how-to-play demo that TutorialControl.Initiate sets going: its shooter and marble with their shadows, play
     // button, the two panels (each showing its first child), the Spin, Magnet and Pocket tables with their marble
     // materials, and its own physics stepping, switched off until Initiate.
-    private static TutorialControl Demo()
+    private static TutorialControl Demo(LoadingScreenControl loader)
     {
         GameObject root = new GameObject("Tutorial");
         TutorialControl demo = root.AddComponent<TutorialControl>();
@@ -36,8 +36,12 @@ public static class LoadingSceneTutorial
         demo.Marble.SphereShadow.transform.SetParent(root.transform);
         demo.Marble.SphereShadow.ShadowConstraint = demo.Marble.SphereShadow.gameObject.AddComponent<UnityEngine.Animations.PositionConstraint>();
         demo.Marble.SphereShadow.ShadowConstraint.AddSource(new UnityEngine.Animations.ConstraintSource { sourceTransform = marble.transform, weight = 1f });
+        demo.Marble.SphereShadow.ShadowConstraint.constraintActive = true;
         demo.PlayButton = new GameObject("PlayButton").AddComponent<UnityEngine.UI.Image>();
-        demo.PlayButton.gameObject.AddComponent<MoustacheButton>();
+        // Its up action hands over to the loaded playground.
+        MoustacheButton play = demo.PlayButton.gameObject.AddComponent<MoustacheButton>();
+        play.UpActions = new UnityEngine.Events.UnityEvent();
+        play.UpActions.AddListener(loader.ActivateSceneFromTutorial);
         demo.PlayButton.transform.SetParent(root.transform);
         demo.HowToPlayCanvasGroup = new GameObject("HowToPlay").AddComponent<CanvasGroup>();
         demo.GameModeRulesCanvasGroup = new GameObject("GameModeRules").AddComponent<CanvasGroup>();

@@ -258,6 +258,7 @@ public static class MainMenuScene
         control.SphereShadow = new GameObject(name + "Shadow").AddComponent<SphereShadowControl>();
         control.SphereShadow.ShadowConstraint = control.SphereShadow.gameObject.AddComponent<PositionConstraint>();
         control.SphereShadow.ShadowConstraint.AddSource(new ConstraintSource { sourceTransform = shooter.transform, weight = 1f });
+        control.SphereShadow.ShadowConstraint.constraintActive = true;
         return control;
     }
 

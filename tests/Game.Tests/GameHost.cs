@@ -23,11 +23,13 @@ public static class GameHost
         return root;
     }
 
-    // The loading screen's demo waits for its Play button; pressing it hands over to the loaded playground.
+    // The loading screen's demo waits for its Play button; pressing the button hands over to the loaded playground.
     public static void PressPlayOnLoadingScreen()
     {
         Assert.True(EngineLoop.RunUntil(() => EngineLoop.FindInScene<LoadingScreenControl>()?.TutorialControlInput.PlayButton.gameObject.activeSelf == true, 3000), string.Join("\n", EngineLoop.Exceptions));
-        EngineLoop.FindInScene<LoadingScreenControl>().ActivateSceneFromTutorial();
+        MoustacheButton play = EngineLoop.FindInScene<LoadingScreenControl>().TutorialControlInput.PlayButton.GetComponent<MoustacheButton>();
+        play.OnPointerDown(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
+        play.OnPointerUp(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
         Assert.True(EngineLoop.RunUntil(() => Persist.CurrentLoader == null, 3000), string.Join("\n", EngineLoop.Exceptions));
     }
 
