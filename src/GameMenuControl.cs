@@ -352,7 +352,7 @@ public class GameMenuControl : MonoBehaviour
         Persist.SceneLoad = new SceneLoader
         {
             SceneName = "MainMenu",
-            LoadingMode = LoadSceneMode.Single,
+            LoadingMode = LoadSceneMode.Additive,
             Tutorial = false,
         };
         Exiting = true;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.Rendering.Universal;
 using UnityEngine.UI;
@@ -205,6 +206,32 @@ public class SettingsTests : IDisposable
         Assert.True(EngineLoop.RunUntil(() => EngineLoop.FindInScene<LoadingScreenControl>() != null, 600));
         Assert.True(EngineLoop.RunUntil(() => Boot.MainMenuUsable, 3000));
         Assert.Equal(1f, Time.timeScale);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+    // Twice, a Pocket round is played and the game menu returns to the main menu: the boot's music, UI and physics
+    // players are the only ones, the round's track crossfades to the menu's, and the loading screen finishes.
+    [Fact]
+    public void ReturningFromARoundKeepsOneSetOfAudioPlayersAndCrossfadesToTheMenuTrack()
+    {
+        GameHost.Fresh("settings-return");
+        Boot.Register();
+        Assert.True(Boot.ToMainMenu());
+        ShooterMaterialFunctions.UnlockShooter("DI3SO", true);
+        MoustacheMusicControl music = Persist.Music;
+        for (int round = 0; round < 2; round++)
+        {
+            Assert.True(EngineLoop.RunUntil(() => Boot.MainMenu.MainMenuAnimator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1, 600));
+            Boot.MainMenu.StartPocket(true);
+            GameHost.PressPlayOnLoadingScreen();
+            Assert.True(EngineLoop.RunUntil(() => music.MusicAudioSource.clip?.name != "MusicTrack0", 1200));
+            Key(KeyCode.Escape);
+            Persist.PocketGameplay.PlaygroundStartControl.OutcomeControl.GameMenu.ReturnToMainMenu();
+            Assert.True(EngineLoop.RunUntil(() => Persist.CurrentLoader != null, 600));
+            Assert.True(EngineLoop.RunUntil(() => music.MusicAudioSource.clip.name == "MusicTrack0", 1200));
+            Assert.True(EngineLoop.RunUntil(() => Boot.MainMenuUsable && Persist.CurrentLoader == null, 3000));
+            EngineLoop.RunSeconds(3);
+            Assert.Equal((1, 1, 1, 1f), (EngineLoop.LiveObjects<MoustacheMusicControl>().Count(), EngineLoop.LiveObjects<MoustacheAudioSourceControl>().Count(), EngineLoop.LiveObjects<MoustachePhysicsAudioControl>().Count(), music.MusicAudioSource.volume));
+        }
         Assert.Empty(EngineLoop.Exceptions);
     }
 }
