@@ -16,6 +16,7 @@ public static class LoadingSceneTutorial
         loader.CameraControl = new GameObject("LoaderCamera").AddComponent<Camera>();
         loader.TutorialControlInput = Demo(loader);
         loader.TutorialControlInput.gameObject.SetActive(false);
+        loader.ShooterUnlock = MainMenuScene.CreateShooterNotification();
     }
 
     // The how-to-play demo that TutorialControl.Initiate sets going: its shooter and marble with their shadows, play
@@ -38,11 +39,12 @@ public static class LoadingSceneTutorial
         demo.Marble.SphereShadow.ShadowConstraint.AddSource(new UnityEngine.Animations.ConstraintSource { sourceTransform = marble.transform, weight = 1f });
         demo.Marble.SphereShadow.ShadowConstraint.constraintActive = true;
         demo.PlayButton = new GameObject("PlayButton").AddComponent<UnityEngine.UI.Image>();
-        // Its up action hands over to the loaded playground.
+        // Hidden until the demo fades it in; its up action hands over to the loaded playground.
         MoustacheButton play = demo.PlayButton.gameObject.AddComponent<MoustacheButton>();
         play.UpActions = new UnityEngine.Events.UnityEvent();
         play.UpActions.AddListener(loader.ActivateSceneFromTutorial);
         demo.PlayButton.transform.SetParent(root.transform);
+        demo.PlayButton.gameObject.SetActive(false);
         demo.HowToPlayCanvasGroup = new GameObject("HowToPlay").AddComponent<CanvasGroup>();
         demo.GameModeRulesCanvasGroup = new GameObject("GameModeRules").AddComponent<CanvasGroup>();
         foreach (CanvasGroup panel in new[] { demo.HowToPlayCanvasGroup, demo.GameModeRulesCanvasGroup })

@@ -45,10 +45,18 @@ public static class MainMenuScene
         ArcadePlayControl arcade = new GameObject("ArcadePlay").AddComponent<ArcadePlayControl>();
         arcade.StarIndicators = Parts.Many<UnityEngine.UI.Image>("ArcadeStar", 3);
         arcade.RankImages = Parts.Sprites("Rank", 7);
+        arcade.RankIndicator = Parts.Child<UnityEngine.UI.Text>(arcade.transform, "RankIndicator");
+        arcade.RankProgressLabel = Parts.Child<UnityEngine.UI.Text>(arcade.transform, "RankProgressLabel");
+        arcade.BallIndicator = Parts.Child<UnityEngine.UI.Text>(arcade.transform, "BallIndicator");
+        arcade.TimeIndicator = Parts.Child<UnityEngine.UI.Text>(arcade.transform, "TimeIndicator");
         menu.ArcadePlayControlHolder = arcade;
         SpinPlayControl spin = new GameObject("SpinPlay").AddComponent<SpinPlayControl>();
         spin.StarIndicators = Parts.Many<UnityEngine.UI.Image>("SpinStar", 3);
         spin.RankImages = Parts.Sprites("Rank", 7);
+        spin.RankIndicator = Parts.Child<UnityEngine.UI.Text>(spin.transform, "RankIndicator");
+        spin.RankProgressLabel = Parts.Child<UnityEngine.UI.Text>(spin.transform, "RankProgressLabel");
+        spin.BallIndicator = Parts.Child<UnityEngine.UI.Text>(spin.transform, "BallIndicator");
+        spin.TimeIndicator = Parts.Child<UnityEngine.UI.Text>(spin.transform, "TimeIndicator");
         menu.SpinPlayControlHolder = spin;
 
         MagnetLevelSelection magnet = new GameObject("MagnetLevelSelection").AddComponent<MagnetLevelSelection>();
@@ -58,6 +66,7 @@ public static class MainMenuScene
         magnet.PackEntryPrefab = EngineLoop.CreatePrefab("PackEntry", MagnetPackEntry);
         magnet.LevelEntryPrefab = EngineLoop.CreatePrefab("LevelEntry", MagnetLevelEntry);
         magnet.MagnetPackImagesCollection = Parts.Sprites("Pack", 4);
+        magnet.MainMenuControl = menu;
         menu.MagnetLevelSelectionHolder = magnet;
 
         ShopControl shop = new GameObject("Shop").AddComponent<ShopControl>();
@@ -65,16 +74,19 @@ public static class MainMenuScene
         shop.ProductIDs = new ShopControl.StoreProductIDs { PatronID = "Golden Ticket", RedGemPacksIDs = new[] { "Red Gem Small Pack", "Red Gem Medium Pack", "Red Gem Large Pack" } };
         shop.ShopItemPrefab = EngineLoop.CreatePrefab("ShopItem", ShopItem).GetComponent<ShopItemControl>();
         shop.ShopItemSprites = Parts.Sprites("ShopItem", 2);
+        shop.MainMenuStartInput = menu;
         menu.ShopControlHolder = shop;
         shop.InputWindow = gallery.InputWindow;
         menu.CurrencyWindowInput = CreateCurrencyWindow(menu);
         menu.CurrencyWindowInput.InputWindow = gallery.InputWindow;
         menu.SettingsInput = CreateGameMenu("", menu);
+        // The main menu holds no help window.
+        EngineLoop.LeaveEmpty(menu.SettingsInput, nameof(GameMenuControl.Shortcuts));
         menu.GraphicsDiagnosticsDisplay = Parts.Child<UnityEngine.UI.Text>(menu.MainMenuCanvas.transform, "GraphicsDiagnosticsDisplay");
     }
 
-    // The options panel (GameType "") or a playground's game menu: its windows on their own canvases, the
-    // sliders' ranges, and each slider and toggle joined to its setter as the scene's UI events are.
+    // The options panel (GameType "") or a playground's game menu: its windows on their own canvases, the graphics
+    // window's "calculating" notice (hidden until a run), the sliders' ranges, and each slider and toggle joined to its setter as the scene's UI events are.
     public static GameMenuControl CreateGameMenu(string gameType, MainMenuStart menu)
     {
         GameObject root = new GameObject("GameMenu");
@@ -88,6 +100,8 @@ public static class MainMenuScene
         options.GeneralWindow = (RectTransform)Parts.Child<Canvas>(root.transform, "GeneralWindow").transform;
         options.GraphicsWindow = (RectTransform)Parts.Child<Canvas>(root.transform, "GraphicsWindow").transform;
         options.GeneralElements = (RectTransform)Parts.Child<Canvas>(root.transform, "GeneralElements").transform;
+        options.CalculatingNotification = Parts.Child(root.transform, "CalculatingNotification");
+        options.CalculatingNotification.SetActive(false);
         options.MusicSlider = Parts.Child<UnityEngine.UI.Slider>(root.transform, "MusicSlider");
         options.SFXSlider = Parts.Child<UnityEngine.UI.Slider>(root.transform, "SFXSlider");
         options.MusicSlider.minValue = options.SFXSlider.minValue = 0.0001f;
@@ -112,7 +126,7 @@ public static class MainMenuScene
         return options;
     }
 
-    // A shop tile with its own name, price and mark texts (the filling would give all three one Text).
+    // A shop tile with its own name, price and mark texts.
     private static void ShopItem(GameObject root)
     {
         ShopItemControl item = root.AddComponent<ShopItemControl>();
@@ -186,7 +200,7 @@ public static class MainMenuScene
     }
 
     // The shooter unlock notice, hidden until an unlock shows it, with its own thumbnail, texts and animator.
-    private static ShooterUnlockNotification CreateShooterNotification()
+    public static ShooterUnlockNotification CreateShooterNotification()
     {
         ShooterUnlockNotification notification = new GameObject("ShooterUnlockNotification").AddComponent<ShooterUnlockNotification>();
         notification.ShooterThumbnail = Parts.Child<UnityEngine.UI.Image>(notification.transform, "Thumbnail");
@@ -222,8 +236,7 @@ public static class MainMenuScene
         entry.Shade = Parts.Child<UnityEngine.UI.Image>(root.transform, "Shade").gameObject;
     }
 
-    // The message and choice window, closed, with its own background, texts and three buttons (the filling
-    // would give it the scene's shared Text, Image, CanvasGroup and MoustacheButton).
+    // The message and choice window, closed, with its own background, texts and three buttons.
     public static InputWindowControl CreateInputWindow()
     {
         GameObject root = new GameObject("InputWindow");

@@ -13,10 +13,6 @@ public static class PlaygroundMagnet
 
     public static void Setup()
     {
-
-        // The Text and Image the filling hands to unset fields (diagnostics, currency counters, notices, hiders).
-        new GameObject("SharedText").AddComponent<Text>();
-        new GameObject("SharedImage").AddComponent<Image>();
         GameObject root = new GameObject("MagnetPlayground");
         MagnetPlaygroundStart start = root.AddComponent<MagnetPlaygroundStart>();
         root.AddComponent<Contacts>();
@@ -101,6 +97,7 @@ public static class PlaygroundMagnet
 
         // The outcome screen over its background, with the game menu and the input window.
         MagnetOutcomeControl outcome = new GameObject("Outcome").AddComponent<MagnetOutcomeControl>();
+        outcome.PlaygroundStart = start;
         outcome.OutcomeWindow = Parts.Child(canvas.transform, "OutcomeWindow");
         outcome.OutcomeWindow.SetActive(false);
         outcome.OutcomeWindowStars = Parts.Many<Image>("OutcomeStar", 3);
@@ -139,6 +136,8 @@ public static class PlaygroundMagnet
         gameplay.ShortcutsControl.gameObject.SetActive(false);
         start.CurrencyWindowControlInput = new GameObject("CurrencyWindow").AddComponent<CurrencyWindowControl>();
         EngineLoop.LeaveEmpty(start.CurrencyWindowControlInput, nameof(CurrencyWindowControl.MainMenuStartControl));
+        start.CurrencyWindowControlInput.InputWindow = outcome.InputWindow;
+        start.UnlockNotificationInput = MainMenuScene.CreateShooterNotification();
         outcome.GameMenu.gameObject.SetActive(false);
         start.OutcomeControl = outcome;
         // The interactive tutorial waits, switched off, for MagnetTutorialControl.Initiate.

@@ -13,8 +13,6 @@ public static class PlaygroundPocket
 
     public static void Setup()
     {
-        // The Text the filling hands to unset Text fields.
-        new GameObject("SharedText").AddComponent<Text>();
         GameObject root = new GameObject("PocketPlayground");
         PocketPlaygroundStart start = root.AddComponent<PocketPlaygroundStart>();
 
@@ -131,6 +129,8 @@ public static class PlaygroundPocket
         start.CurrencyWindowControlInput = CurrencyWindow();
         EngineLoop.LeaveEmpty(start.CurrencyWindowControlInput, nameof(CurrencyWindowControl.MainMenuStartControl));
         start.OutcomeControl = Outcome(canvas.transform);
+        start.CurrencyWindowControlInput.InputWindow = start.OutcomeControl.InputWindow;
+        start.UnlockNotificationInput = MainMenuScene.CreateShooterNotification();
         start.OutcomeControl.GameMenu.Shortcuts = gameplay.ShortcutsControl;
         EngineLoop.LeaveEmpty(start.OutcomeControl.GameMenu, nameof(GameMenuControl.MainMenuControl));
         // The interactive tutorial waits, switched off, for PocketTutorialControl.Initiate.
@@ -169,7 +169,7 @@ public static class PlaygroundPocket
         return window;
     }
 
-    // The outcome screen over its own background: score rows, rank and stars, gem rewards, progression steps; with
+    // The outcome screen over its own background: score rows, the stats screen's own texts, rank and stars, gem rewards, progression steps; with
     // the input window and the game menu.
     private static PocketOutcomeControl Outcome(Transform canvas)
     {
@@ -183,6 +183,15 @@ public static class PlaygroundPocket
         outcome.RestartButton = Parts.Child(panel, "RestartButton");
         outcome.StatsScreen = Parts.Child(panel, "StatsScreen");
         outcome.ScoreScreen = Parts.Child(panel, "ScoreScreen");
+        Transform stats = outcome.StatsScreen.transform;
+        outcome.Accuracy = Parts.Child<Text>(stats, "Accuracy");
+        outcome.LongestStreak = Parts.Child<Text>(stats, "LongestStreak");
+        outcome.BiggestMultishot = Parts.Child<Text>(stats, "BiggestMultishot");
+        outcome.RicochetShots = Parts.Child<Text>(stats, "RicochetShots");
+        outcome.Ejections = Parts.Child<Text>(stats, "Ejections");
+        outcome.ShooterErrors = Parts.Child<Text>(stats, "ShooterErrors");
+        outcome.MarblesLost = Parts.Child<Text>(stats, "MarblesLost");
+        outcome.Time = Parts.Child<Text>(stats, "Time");
         outcome.Score = Row(panel, "Score");
         outcome.ShootersBonus = Row(panel, "ShootersBonus");
         outcome.TimeBonus = Row(panel, "TimeBonus");

@@ -18,10 +18,6 @@ public static class PlaygroundSpin
 
     public static void Setup()
     {
-        // The Text and Image the filling hands to unset fields, so they don't share one the game reads.
-        new GameObject("SharedText").AddComponent<Text>();
-        new GameObject("SharedImage").AddComponent<Image>();
-
         GameObject root = new GameObject("SpinPlayground");
         SpinPlaygroundStart start = root.AddComponent<SpinPlaygroundStart>();
 
@@ -124,9 +120,7 @@ public static class PlaygroundSpin
         // The scene leaves the main menu references of its game menu and currency window empty.
         EngineLoop.LeaveEmpty(start.GameMenu, nameof(GameMenuControl.MainMenuControl));
         EngineLoop.LeaveEmpty(start.CurrencyWindowControlInput, nameof(CurrencyWindowControl.MainMenuStartControl));
-        start.UnlockNotificationInput = new GameObject("ShooterUnlockNotification").AddComponent<ShooterUnlockNotification>();
-        start.UnlockNotificationInput.ShooterUnlockNotificationAnimator = start.UnlockNotificationInput.gameObject.AddComponent<Animator>();
-        start.UnlockNotificationInput.gameObject.SetActive(false);
+        start.UnlockNotificationInput = MainMenuScene.CreateShooterNotification();
         // The interactive tutorial waits, switched off, for SpinTutorialControl.Initiate.
         start.TutorialControl = new GameObject("SpinTutorial").AddComponent<SpinTutorialControl>();
         start.TutorialControl.enabled = false;
@@ -243,7 +237,8 @@ public static class PlaygroundSpin
             Parts.Child(currency2, "Currency2Text").AddComponent<Text>()
         };
 
-        outcome.ProgressionIndicator = Parts.Child(window, "ProgressionIndicator").AddComponent<ProgressionIndicatorControl>();
+        // The progression bar is filled before the window opens, so it stands beside the window.
+        outcome.ProgressionIndicator = Parts.Child(canvas, "ProgressionIndicator").AddComponent<ProgressionIndicatorControl>();
         outcome.ProgressionIndicator.Steps = new Image[4];
         for (int i = 0; i < 4; i++)
         {

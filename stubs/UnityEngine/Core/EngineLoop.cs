@@ -730,7 +730,8 @@ namespace UnityEngine
         }
 
         // A scene file fills every serialized reference: a null public field of a component that a set-up made
-        // gets the scene's component of that type, or a new object carrying one; lists, arrays, strings and events start empty.
+        // gets a component of that type on the same object, or a new object carrying one; lists, arrays, strings and
+        // events start empty.
         private static void FillSerializedFields(List<Object> created, Transform prefabRoot)
         {
             Queue<Component> queue = new Queue<Component>(created.OfType<Component>());
@@ -795,10 +796,9 @@ namespace UnityEngine
             }
             if (typeof(Component).IsAssignableFrom(type))
             {
-                string scene = owner.gameObject.sceneName;
                 foreach (Component c in liveComponents)
                 {
-                    if (type.IsInstanceOfType(c) && c != owner && !c.isDestroyed && (prefabRoot != null ? c.transform.IsChildOf(prefabRoot) : c.gameObject.sceneName == scene && !c.gameObject.isAsset))
+                    if (type.IsInstanceOfType(c) && c != owner && !c.isDestroyed && c.gameObject == owner.gameObject)
                     {
                         return c;
                     }
