@@ -232,6 +232,7 @@ public class MagnetPlaygroundStart : MonoBehaviour
         // wanted with 2 left adds 3; a negative difference lowers the count.
         Persist.MagnetGameplay.RemainingShooters.IncrementShooters(LoadedLevel.StartingShooters - Persist.MagnetGameplay.RemainingShooters.ShootersCount);
         Persist.MagnetGameplay.ShootingElementsVisibility("Retrieving");
+        ScenarioLoad();
     }
 
     private void PositionObjects()

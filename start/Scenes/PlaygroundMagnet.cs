@@ -20,6 +20,12 @@ public static class PlaygroundMagnet
         GameObject root = new GameObject("MagnetPlayground");
         MagnetPlaygroundStart start = root.AddComponent<MagnetPlaygroundStart>();
         root.AddComponent<Contacts>();
+        // The random level generator, run from the editor, with the one default entry per setup list of its Reset.
+        MagnetLevelGenerator generator = root.AddComponent<MagnetLevelGenerator>();
+        generator.Restart = start;
+        generator.MarbleSetup.Add(new MagnetLevelGenerator.MagnetMarbleSetup());
+        generator.BumperSetup.Add(new MagnetLevelGenerator.MagnetBumperSetup());
+        generator.ModificationZoneSetup.Add(new MagnetLevelGenerator.MagnetModificationZoneSetup());
 
         // Camera on a pivot at the table's centre, looking down.
         MagnetRotationControl rotation = new GameObject("RotationDome").AddComponent<MagnetRotationControl>();
@@ -64,6 +70,9 @@ public static class PlaygroundMagnet
         gameplay.PolarizingButton.MoustacheImage.sprite = gameplay.PolarizingButton.ToggleStates[1];
         gameplay.PolarizingButton.UpActions = new UnityEvent();
         gameplay.PolarizingButton.UpActions.AddListener(gameplay.TogglePolarizing);
+        // The arrow pointing at the polarizing button, hidden until a level introduces the button.
+        start.ArrowPointerPolarizing = Parts.Child(gameplay.GameplayUI.transform, "ArrowPointerPolarizing");
+        start.ArrowPointerPolarizing.SetActive(false);
 
         gameplay.ShooterContactPoint = Parts.Child(gameplay.GameplayUI.transform, "ContactPoint").AddComponent<ShooterContactPointControl>();
         gameplay.ShooterContactPoint.Holder = Parts.Child(gameplay.ShooterContactPoint.transform, "Holder").AddComponent<Image>();
@@ -136,6 +145,7 @@ public static class PlaygroundMagnet
         EngineLoop.LeaveEmpty(outcome.GameMenu, nameof(GameMenuControl.MainMenuControl));
         outcome.GameMenu.OverallMixerInput = MainMenuScene.CreateMixer();
         outcome.GameMenu.Shortcuts = gameplay.ShortcutsControl = new GameObject("Shortcuts").AddComponent<ShortcutsWindowControl>();
+        gameplay.ShortcutsControl.GameMode = "Magnet";
         gameplay.ShortcutsControl.gameObject.SetActive(false);
         start.CurrencyWindowControlInput = new GameObject("CurrencyWindow").AddComponent<CurrencyWindowControl>();
         EngineLoop.LeaveEmpty(start.CurrencyWindowControlInput, nameof(CurrencyWindowControl.MainMenuStartControl));
@@ -274,6 +284,13 @@ public static class PlaygroundMagnet
                         other.velocity += normal * (impulse * inverseB);
                     }
                 }
+            }
+            // A slow pair that the magnets hold together (opposite poles) comes to rest, as on a real table.
+            MagnetMarble first = a.GetComponent<MagnetMarble>(), second = b.GetComponent<MagnetMarble>();
+            if (first != null && second != null && first.NegativePolarity != second.NegativePolarity && a.velocity.magnitude < RestingSpeed && other.velocity.magnitude < RestingSpeed)
+            {
+                a.Sleep();
+                other.Sleep();
             }
             if (Touching.Add((a, b)))
             {

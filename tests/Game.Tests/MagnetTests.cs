@@ -225,6 +225,8 @@ public class MagnetTests
         MagnetPlaygroundStart start = game.MagnetPlaygroundStartControl;
         MagnetOutcomeControl outcome = start.OutcomeControl;
         Vector3 home = game.ActiveMarblesList[1].transform.position;
+        // The level's hint is closed first.
+        Press(outcome.InputWindow.Button1);
 
         // The marble has rolled to rest between the green circle (radius 1.475) and the border; the ball button.
         game.ActiveMarblesList[1].transform.position = new Vector3(-1.5f, home.y, 0f);
@@ -265,29 +267,90 @@ public class MagnetTests
         Assert.Equal(4f, game.RemainingShooters.ShootersCount);
     }
 
+    // The playground's own generator, with its default setup lists: one marble, one bumper and one zone.
     [Fact]
     public void TheGeneratorPlaysARandomLevelAndRecordsItInTheLevelsFormat()
     {
         MagnetGameplayControl game = StartLevel("SLR5P");
-        MagnetLevelGenerator generator = new GameObject("Generator").AddComponent<MagnetLevelGenerator>();
-        generator.Restart = game.MagnetPlaygroundStartControl;
-        generator.MarbleSetup = Enumerable.Range(0, 6).Select(i => new MagnetLevelGenerator.MagnetMarbleSetup { NegativePolarity = i % 2 }).ToList();
-        generator.BumperSetup.Add(new MagnetLevelGenerator.MagnetBumperSetup());
-        generator.ModificationZoneSetup.Add(new MagnetLevelGenerator.MagnetModificationZoneSetup());
-        generator.LoadLevel();
+        MagnetPlaygroundStart start = game.MagnetPlaygroundStartControl;
+        start.GetComponent<MagnetLevelGenerator>().LoadLevel();
 
-        MagnetLevel level = game.MagnetPlaygroundStartControl.LoadedLevel;
+        MagnetLevel level = start.LoadedLevel;
         string[] lines = File.ReadAllLines(Assert.Single(Directory.GetFiles(Application.persistentDataPath, "*.txt")));
-        Assert.Equal(new[] { "Level\t" + level.LevelId, "TotalAttempts\t4", "Maximum\t2" }, lines.Take(3));
-        string[][] marbles = lines.Skip(3).Take(6).Select(line => line.Split('\t')).ToArray();
-        Assert.All(marbles, fields => Assert.Equal("Marble", fields[0]));
-        Assert.Equal(new[] { "True", "False", "True", "False", "True", "False" }, marbles.Select(fields => fields[4]));
-        Assert.Equal(game.ActiveMarblesList.Select(marble => marble.transform.position), marbles.Select(fields => new Vector3(float.Parse(fields[1], CultureInfo.InvariantCulture), float.Parse(fields[2], CultureInfo.InvariantCulture), float.Parse(fields[3], CultureInfo.InvariantCulture))));
-        Assert.EndsWith("\t2\t0.3", lines[9]);
-        Assert.StartsWith("Bumper\t", lines[9]);
-        Assert.StartsWith("ModificationZone\t", lines[10]);
-        Assert.EndsWith("\t-1\t0.5", lines[10]);
-        Assert.Equal(11, lines.Length);
+        Assert.Equal(new[] { "Level\t" + level.LevelId, "TotalAttempts\t3", "Maximum\t2" }, lines.Take(3));
+        string[] marble = lines[3].Split('\t');
+        Assert.Equal("Marble", marble[0]);
+        Vector3 position = new Vector3(float.Parse(marble[1], CultureInfo.InvariantCulture), float.Parse(marble[2], CultureInfo.InvariantCulture), float.Parse(marble[3], CultureInfo.InvariantCulture));
+        Assert.Equal((position, marble[4]), (Assert.Single(game.ActiveMarblesList).transform.position, game.ActiveMarblesList[0].NegativePolarity.ToString()));
+        Assert.Matches("^Bumper\t.*\t2\t0.3$", lines[4]);
+        Assert.Matches("^ModificationZone\t.*\t-1\t0.5$", lines[5]);
+        Assert.Equal(6, lines.Length);
+        Assert.Equal(new[] { true, false, false }, start.BumpersInput.Select(b => b.gameObject.activeSelf));
+        Assert.Equal(new[] { true, false, false }, start.ModificationZonesInput.Select(z => z.gameObject.activeSelf));
+        Assert.Equal(3f, game.RemainingShooters.ShootersCount);
         Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // SLR5P, SUN7A and S0VEA, each played from the level list, open their hint as the level starts; the first level
+    // hides the polarizing button's image, S0VEA shows the button with its arrow until its hint's button is pressed.
+    [Fact]
+    public void LevelsWithAScenarioShowTheirHintWhenPlayedFromTheLevelList()
+    {
+        BootPastTheTutorial("magnet-hints");
+        for (int i = 0; i < 6; i++)
+        {
+            MagnetModeSupportFunctions.ResolveOutcome(Persist.MagnetPacks[0].PackLevels[i], 3);
+        }
+        foreach ((int pack, int row, string hint) in new[] { (0, 0, "The objective"), (0, 1, "limited number of shots"), (1, 0, "Polarizing mode") })
+        {
+            Boot.MainMenu.OpenMagnetLevelSelection();
+            MagnetLevelSelection selection = Boot.MainMenu.MagnetLevelSelectionHolder;
+            MagnetPackEntry packEntry = selection.PackContentTransform.GetComponentsInChildren<MagnetPackEntry>()[pack];
+            Tap(packEntry, packEntry);
+            WaitForMenuAnimation();
+            MagnetLevelEntry levelEntry = selection.LevelContentTransform.GetComponentsInChildren<MagnetLevelEntry>()[row];
+            Tap(levelEntry, levelEntry);
+            MagnetGameplayControl game = EnterLevel();
+            MagnetPlaygroundStart start = game.MagnetPlaygroundStartControl;
+            InputWindowControl window = start.OutcomeControl.InputWindow;
+            Assert.True(window.gameObject.activeSelf);
+            Assert.Contains(hint, window.MainText.text);
+            Assert.Equal((pack == 1, pack == 1, pack + row > 0), (game.PolarizingButton.gameObject.activeSelf, start.ArrowPointerPolarizing.activeSelf, game.PolarizingButton.MoustacheImage.enabled));
+            Press(window.Button1);
+            Assert.True(EngineLoop.RunUntil(() => !window.gameObject.activeSelf, 600));
+            Assert.False(start.ArrowPointerPolarizing.activeSelf || game.PolarizingButton.gameObject.activeSelf);
+            start.OutcomeControl.GameMenu.ReturnToMainMenu();
+            Assert.True(EngineLoop.RunUntil(() => Boot.MainMenuUsable, 5000), Errors());
+            WaitForMenuAnimation();
+        }
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // F1 opens the shortcuts window and pauses the round (time stopped, magnets off, controls hidden); F1 resumes it.
+    [Fact]
+    public void F1PausesAndResumesTheRound()
+    {
+        MagnetGameplayControl game = StartLevel("SLR5P");
+        foreach (bool open in new[] { true, false })
+        {
+            Input.PressKey(KeyCode.F1);
+            EngineLoop.RunFrames(2);
+            Input.ReleaseKey(KeyCode.F1);
+            EngineLoop.RunFrames(2);
+            Assert.Equal((open, open ? 0f : 1f, !open, !open), (game.ShortcutsControl.gameObject.activeSelf, Time.timeScale, game.ActiveMarblesList[0].MagneticFieldActive, game.GameplayUI.activeSelf));
+        }
+    }
+
+    // Marble 2 pairs with marble 3; the pair stays where it met while the table waits and the next shot is played.
+    [Fact]
+    public void APairedCoupleStaysWhereItMetWhileFurtherShotsArePlayed()
+    {
+        MagnetGameplayControl game = StartLevel("SLR5P");
+        Shoot(game, 2, 3, 0.83f);
+        Vector3[] met = game.ActiveMarblesList.Skip(2).Select(marble => marble.transform.position).ToArray();
+        EngineLoop.RunSeconds(5);
+        Shoot(game, 0, 1, 0f);
+        Assert.All(game.ActiveMarblesList.Skip(2), marble => Assert.True(marble.Paired > 0));
+        Assert.All(met, (position, i) => Assert.True(Vector3.Distance(position, game.ActiveMarblesList[i + 2].transform.position) < PlaygroundMagnet.BallScale));
     }
 }
