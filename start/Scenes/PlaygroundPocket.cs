@@ -214,7 +214,10 @@ public static class PlaygroundPocket
         outcome.BackgroundControlInput.ImageRectTransform.sizeDelta = new Vector2(2208f, 1242f);
         outcome.BackgroundControlInput.TransitionElementsOverall = outcome.BackgroundControlInput.gameObject.AddComponent<CanvasGroup>();
         outcome.BackgroundControlInput.TransitionElementsWithoutTitle = outcome.BackgroundControlInput.TransitionElementsOverall;
+        // The outcome's button: a tap ends the count-up, later taps switch between score and stats.
         outcome.ButtonControl = Parts.Child(panel, "MenuButton").AddComponent<MoustacheButton>();
+        outcome.ButtonControl.UpActions = new UnityEvent();
+        outcome.ButtonControl.UpActions.AddListener(outcome.SkipTransitionCheck);
         outcome.InputWindow = MainMenuScene.CreateInputWindow();
 
         outcome.ProgressionIndicator = new GameObject("ProgressionIndicator").AddComponent<ProgressionIndicatorControl>();

@@ -100,6 +100,9 @@ public class AchievementTests
         Assert.True(EngineLoop.RunUntil(() => Persist.MagnetGameplay != null, 3000), Ex());
         MagnetGameplayControl game = Persist.MagnetGameplay;
         Assert.Equal("SLR5P", game.MagnetPlaygroundStartControl.LoadedLevel.LevelId);
+        ShooterUnlockNotification notice = game.MagnetPlaygroundStartControl.UnlockNotificationInput;
+        Assert.True(EngineLoop.RunUntil(() => Persist.UnlockNotification == notice, 600));
+        Assert.False(notice.gameObject.activeSelf);
 
         // Two normal shots pair all four marbles: three stars.
         MagnetTests.Shoot(game, 2, 3, 0.83f);
@@ -108,12 +111,17 @@ public class AchievementTests
         Assert.True(outcome.OutcomeWindow.activeSelf);
         Assert.Equal(3, Level("SLR5P").ClearedBestResult);
         AssertUnlocked("ILT89", true);
-        Assert.Equal("ILT89", Persist.UnlockNotification.ShooterDisplayName.text);
-        Assert.True(Persist.UnlockNotification.gameObject.activeSelf);
+        // The round's own notice shows the shooter's name and thumbnail.
+        Assert.True(EngineLoop.RunUntil(() => notice.ShooterThumbnail.sprite != null, 600), Ex());
+        Assert.Equal(("ILT89", "ILT89_thumbnail", true), (notice.ShooterDisplayName.text, notice.ShooterThumbnail.sprite.name, notice.gameObject.activeSelf));
+        Assert.True(notice.ShooterDisplayName.transform.IsChildOf(notice.transform) && notice.ShooterThumbnail.transform.IsChildOf(notice.transform));
         AssertUnlocked("HK7LE", false);
         Assert.True(EngineLoop.Exceptions.Count == 0, Ex());
         // The level-ID collections took the level as play left their flags: normal shots only, shooter kept inside.
         Assert.Equal(new[] { "", "SLR5P", "SLR5P" }, new[] { "M9Q1J", "L6NII", "7Z11I" }.Select(key => PlayerPrefs.GetString(key)));
+        // The outcome pauses the round; the notice plays out once the next level starts.
+        outcome.LoadNextLevel();
+        Assert.True(EngineLoop.RunUntil(() => !notice.gameObject.activeSelf, 600));
 
         // Another solved level runs the rule again: nothing more.
         AchievementControl.UnlockILT89();

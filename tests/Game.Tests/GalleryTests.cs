@@ -70,9 +70,13 @@ public class GalleryTests
         // The toy: once the display shooter rests, a tap pushes it.
         Assert.True(EngineLoop.RunUntil(() => gallery.GalleryMoveTriggerControl.PusherEnabled, 600));
         Vector3 resting = gallery.ShooterRigidbody.position;
+        Transform shadow = gallery.ShooterControlInput.SphereShadow.transform;
+        Assert.True(Vector3.Distance(gallery.ShooterControlInput.transform.position, shadow.position) < 0.01f);
         gallery.GalleryMoveTriggerControl.OnPointerClick(new PointerEventData(EventSystem.current) { pressPosition = new Vector2(600f, 500f) });
         EngineLoop.RunFrames(5);
         Assert.NotEqual(resting, gallery.ShooterRigidbody.position);
+        // Its shadow follows it.
+        Assert.True(Vector3.Distance(gallery.ShooterControlInput.transform.position, shadow.position) < 0.01f);
 
         // A locked shooter is previewed with its prices but does not become the default.
         Assert.Equal("Are you sure you want to unlock D0WTF for 150 yellow gems?", AskToUnlock(gallery, "D0WTF", 1));

@@ -1,6 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 
 // Arcade (Pocket) mode: a round from the main menu to its outcome, and the rules it rests on. The test plays the
@@ -124,6 +125,16 @@ public class PocketTests
         Assert.True(Outcome.OutcomeSelection.activeSelf);
         Assert.True(Outcome.NextRankButton.activeSelf);
         Assert.Equal(new[] { 154f, 1f }, CurrencyControl.GetCurrencyValues());
+        // The bar shows the rank shooters' thumbnails; the outcome's button ends the count, then shows the stats, each
+        // in its own text on the stats screen.
+        Assert.True(EngineLoop.RunUntil(() => Outcome.ProgressionIndicator.Steps[3].sprite?.name == "V1C6O_thumbnail", 600), Ex());
+        Assert.True(EngineLoop.RunUntil(() => !Outcome.BackgroundControlInput.Transitioning, 600));
+        Press(Outcome.ButtonControl);
+        Press(Outcome.ButtonControl);
+        Assert.True(Outcome.StatsScreen.activeSelf);
+        Text[] stats = { Outcome.Accuracy, Outcome.LongestStreak, Outcome.BiggestMultishot, Outcome.RicochetShots, Outcome.ShooterErrors, Outcome.MarblesLost };
+        Assert.Equal(new[] { "100%", "3", "2", "2", "0", "0" }, stats.Select(text => text.text));
+        Assert.All(stats.Append(Outcome.Time), text => Assert.True(text.transform.IsChildOf(Outcome.StatsScreen.transform)));
         Outcome.LoadNextRank();
         Assert.True(EngineLoop.RunUntil(() => !Outcome.OutcomeSelection.activeSelf && Game.BallButton.activeInHierarchy, 1200), Ex());
         Assert.Equal(2, Game.PlaygroundStartControl.CurrentLevel.Index);
@@ -138,6 +149,36 @@ public class PocketTests
         Assert.True(Boot.ToMainMenu(), Ex());
         Assert.Equal(new[] { 1, 0, 1, 3, 45 }, ArcadeHelperFunctions.TranslateArcadeString());
         Assert.Equal(new[] { 154f, 1f }, CurrencyControl.GetCurrencyValues());
+        // The Arcade panel shows the saved rank, balls and time in its own texts.
+        ArcadePlayControl arcade = Boot.MainMenu.ArcadePlayControlHolder;
+        Boot.MainMenu.OpenArcadePlay();
+        EngineLoop.RunSeconds(2);
+        Assert.Equal(new[] { "2", "3", "00:45" }, new[] { arcade.RankIndicator.text, arcade.BallIndicator.text, arcade.TimeIndicator.text });
+        Assert.All(new[] { arcade.RankIndicator, arcade.BallIndicator, arcade.TimeIndicator }, text => Assert.True(text.transform.IsChildOf(arcade.transform)));
+    }
+
+    // A round won with two and a half shooters left unlocks XOGGV: the round's own notice, hidden until then, shows
+    // its name and thumbnail, and hides itself when it has played.
+    [Fact]
+    public void AnUnlockInTheRoundShowsInTheRoundsOwnNotice()
+    {
+        StartRound("pocket-unlock");
+        ShooterUnlockNotification notice = Game.PlaygroundStartControl.UnlockNotificationInput;
+        Assert.Equal((notice, false), (Persist.UnlockNotification, notice.gameObject.activeSelf));
+        Shoot();
+        Settle();
+        Shoot();
+        Hit(Game.CurrentShooter, Marble(0));
+        Sink(Marble(0));
+        Sink(Marble(1));
+        Sink(Marble(2));
+        Settle();
+        Assert.True(EngineLoop.RunUntil(() => notice.ShooterThumbnail.sprite != null, 600), Ex());
+        Assert.Equal(("XOGGV", "XOGGV_thumbnail", true), (notice.ShooterDisplayName.text, notice.ShooterThumbnail.sprite.name, notice.gameObject.activeSelf));
+        Assert.True(notice.ShooterDisplayName.transform.IsChildOf(notice.transform) && notice.ShooterThumbnail.transform.IsChildOf(notice.transform));
+        // The outcome pauses the round; the notice plays out once the next rank starts.
+        Outcome.LoadNextRank();
+        Assert.True(EngineLoop.RunUntil(() => !notice.gameObject.activeSelf, 1200));
     }
 
     // Each pocketed marble scores 200, plus 25 for each earlier marble of the streak, times the count pocketed in the
@@ -165,7 +206,7 @@ public class PocketTests
 
         Settle();
         Assert.True(EngineLoop.RunUntil(() => !Outcome.BackgroundControlInput.Transitioning, 600));
-        Outcome.SkipTransitionCheck();
+        Press(Outcome.ButtonControl);
         int timeBonus = Mathf.RoundToInt((float)Game.RemainingTime.TotalSeconds);
         Assert.Equal(new[] { "1175", "1500", timeBonus.ToString(), "100", (2775 + timeBonus).ToString() },
             new[] { Outcome.Score, Outcome.ShootersBonus, Outcome.TimeBonus, Outcome.WinBonus, Outcome.TotalScore }.Select(r => r.ScoreText.text));

@@ -62,6 +62,19 @@ public class SettingsTests : IDisposable
         Assert.Empty(EngineLoop.Exceptions);
     }
 
+    // A new game shows no "calculating" notice; Esc with the options panel open closes it (the main menu has no help
+    // window to leave the key to).
+    [Fact]
+    public void ANewGameShowsNoCalculatingNoticeAndEscClosesTheOptions()
+    {
+        GameHost.Fresh("settings-esc");
+        GameMenuControl options = BootAndOpenOptions();
+        Assert.False(options.CalculatingNotification.activeInHierarchy);
+        Assert.True(options.gameObject.activeSelf);
+        Key(KeyCode.Escape);
+        Assert.True(EngineLoop.RunUntil(() => !options.gameObject.activeSelf, 600));
+    }
+
     [Theory]
     [InlineData(true)]
     [InlineData(false)]

@@ -123,6 +123,8 @@ public class SpinTests
         Assert.True(EngineLoop.RunUntil(() => outcome.ButtonControl.SecondarySound, 1200));
         Assert.Equal(new[] { "675", "1500" }, new[] { outcome.Score.ScoreText.text, outcome.ShootersBonus.ScoreText.text });
         Assert.True(outcome.ProgressionIndicator.HelperCanvasGroup.gameObject.activeSelf);
+        // The progression bar shows the rank shooters' thumbnails.
+        Assert.Equal(new[] { "ZLVXV_thumbnail", "OEA4A_thumbnail", "R9CLI_thumbnail", "E18TN_thumbnail" }, outcome.ProgressionIndicator.Steps.Select(step => step.sprite?.name));
 
         outcome.LoadNextRank();
         Assert.True(EngineLoop.RunUntil(() => !outcome.OutcomeSelection.activeSelf, 600));
@@ -136,6 +138,13 @@ public class SpinTests
         Assert.True(Boot.ToMainMenu());
         Assert.Equal(SpinHelperFunctions.GenerateSpinString(1, 0), SavedSpinString());
         Assert.Equal(new[] { 154f, 1f }, CurrencyControl.GetCurrencyValues().Take(2));
+        // The Spin panel shows the saved rank, balls and time in its own texts.
+        SpinPlayControl panel = Boot.MainMenu.SpinPlayControlHolder;
+        Boot.MainMenu.OpenSpinPlay();
+        EngineLoop.RunSeconds(2);
+        int[] progress = SpinHelperFunctions.TranslateSpinString();
+        Assert.Equal(new[] { "2", progress[3].ToString(), "00:" + progress[4].ToString("00") }, new[] { panel.RankIndicator.text, panel.BallIndicator.text, panel.TimeIndicator.text });
+        Assert.All(new[] { panel.RankIndicator, panel.BallIndicator, panel.TimeIndicator }, text => Assert.True(text.transform.IsChildOf(panel.transform)));
     }
 
     // The target is marble 0. Hitting it first and pocketing keeps the shooter; a wrong first hit or nothing
