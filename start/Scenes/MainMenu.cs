@@ -86,7 +86,8 @@ public static class MainMenuScene
     }
 
     // The options panel (GameType "") or a playground's game menu: its windows on their own canvases, the graphics
-    // window's "calculating" notice (hidden until a run), the sliders' ranges, and each slider and toggle joined to its setter as the scene's UI events are.
+    // window's "calculating" notice (hidden until a run), the sliders' ranges, and each slider and toggle joined to its
+    // setter as the scene's UI events are.
     public static GameMenuControl CreateGameMenu(string gameType, MainMenuStart menu)
     {
         GameObject root = new GameObject("GameMenu");

@@ -169,8 +169,9 @@ public static class PlaygroundPocket
         return window;
     }
 
-    // The outcome screen over its own background: score rows, the stats screen's own texts, rank and stars, gem rewards, progression steps; with
-    // the input window and the game menu.
+    // The outcome screen over its own background: score rows, the stats screen's own texts, rank and stars, gem
+    // rewards, progression steps, the button that skips the count and switches screens; with the input window and the
+    // game menu.
     private static PocketOutcomeControl Outcome(Transform canvas)
     {
         PocketOutcomeControl outcome = new GameObject("Outcome").AddComponent<PocketOutcomeControl>();

@@ -221,6 +221,7 @@ public class SettingsTests : IDisposable
         Assert.Equal(1f, Time.timeScale);
         Assert.Empty(EngineLoop.Exceptions);
     }
+
     // Twice, a Pocket round is played and the game menu returns to the main menu: the boot's music, UI and physics
     // players are the only ones, the round's track crossfades to the menu's, and the loading screen finishes.
     [Fact]

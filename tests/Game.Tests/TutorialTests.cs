@@ -306,8 +306,8 @@ public class TutorialTests
     }
 
     // The loading screen of a round shows the mode's how-to-play demo: its animator's events show and shoot the
-    // shooter and number the steps (Spin three, the others four), the shadows follow the balls; its Play button hands over to
-    // the loaded playground.
+    // shooter and number the steps (Spin three, the others four), the shadows follow the balls; its Play button hands
+    // over to the loaded playground.
     [Theory]
     [InlineData("Arcade", "4+.")]
     [InlineData("Spin", "3+.")]
@@ -332,10 +332,9 @@ public class TutorialTests
         Assert.False(demo.AimingHelper.gameObject.activeSelf);
         Assert.InRange(demo.Shooter.transform.position.z - demo.ShooterPosition.z, 0.1f, 2f);
         // The balls' shadows follow the balls.
-        foreach (Transform ball in new[] { demo.Shooter.transform, demo.Marble.transform })
+        foreach ((Transform ball, SphereShadowControl shadow) in new[] { (demo.Shooter.transform, demo.Shooter.SphereShadow), (demo.Marble.transform, demo.Marble.SphereShadow) })
         {
-            Transform shadow = ball == demo.Shooter.transform ? demo.Shooter.SphereShadow.transform : demo.Marble.SphereShadow.transform;
-            Assert.True(Vector3.Distance(ball.position, shadow.position) < 0.01f, ball.name + " " + ball.position + " shadow " + shadow.position);
+            Assert.True(Vector3.Distance(ball.position, shadow.transform.position) < 0.01f, ball.name + " " + ball.position + " shadow " + shadow.transform.position);
         }
         GameHost.PressPlayOnLoadingScreen();
         EngineLoop.RunSeconds(3.5f);
