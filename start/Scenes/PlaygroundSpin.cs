@@ -210,9 +210,19 @@ public static class PlaygroundSpin
         outcome.NextRankButton = Parts.Child(window, "NextRankButton");
         outcome.RestartButton = Parts.Child(window, "RestartButton");
         outcome.RewardButtonMenu = Parts.Child(window, "RewardButtonMenu");
+        // The outcome's button: a tap ends the count-up, later taps switch between score and stats.
         outcome.ButtonControl = Parts.Child(window, "OutcomeButton").AddComponent<MoustacheButton>();
+        outcome.ButtonControl.UpActions = new UnityEvent();
+        outcome.ButtonControl.UpActions.AddListener(outcome.SkipTransitionCheck);
         outcome.ScoreScreen = Parts.Child(window, "ScoreScreen");
         outcome.StatsScreen = Parts.Child(window, "StatsScreen");
+        Transform stats = outcome.StatsScreen.transform;
+        outcome.Accuracy = Parts.Child<Text>(stats, "Accuracy");
+        outcome.LongestStreak = Parts.Child<Text>(stats, "LongestStreak");
+        outcome.BiggestMultishot = Parts.Child<Text>(stats, "BiggestMultishot");
+        outcome.RicochetShots = Parts.Child<Text>(stats, "RicochetShots");
+        outcome.ShooterErrors = Parts.Child<Text>(stats, "ShooterErrors");
+        outcome.IndirectScore = Parts.Child<Text>(stats, "IndirectScore");
         outcome.Score = Counter(outcome.ScoreScreen.transform, "Score");
         outcome.ShootersBonus = Counter(outcome.ScoreScreen.transform, "ShootersBonus");
         outcome.WinBonus = Counter(outcome.ScoreScreen.transform, "WinBonus");

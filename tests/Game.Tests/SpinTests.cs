@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 
 // Spin mode: a round on the rotating table from the usable main menu to its outcome, and the rules it rests on.
@@ -120,8 +121,20 @@ public class SpinTests
         Assert.Equal(SpinHelperFunctions.GenerateSpinString(1, 0), SavedSpinString());
         Assert.Equal(new[] { 154f, 1f }, CurrencyControl.GetCurrencyValues().Take(2));
         Assert.False(ShooterMaterialFunctions.CheckShooterLockedState("AYT8E"));
-        Assert.True(EngineLoop.RunUntil(() => outcome.ButtonControl.SecondarySound, 1200));
+        // The outcome's button ends the count-up at the totals, then switches to the stats, each in its own text on the
+        // stats screen, and back.
+        Assert.True(EngineLoop.RunUntil(() => !outcome.BackgroundControlInput.Transitioning, 600));
+        Assert.False(outcome.ButtonControl.SecondarySound);
+        Press(outcome.ButtonControl);
+        Assert.True(outcome.ButtonControl.SecondarySound);
         Assert.Equal(new[] { "675", "1500" }, new[] { outcome.Score.ScoreText.text, outcome.ShootersBonus.ScoreText.text });
+        Press(outcome.ButtonControl);
+        Assert.True(outcome.StatsScreen.activeSelf && !outcome.ScoreScreen.activeSelf);
+        Text[] stats = { outcome.Accuracy, outcome.LongestStreak, outcome.BiggestMultishot, outcome.RicochetShots, outcome.ShooterErrors, outcome.IndirectScore };
+        Assert.Equal(new[] { "100%", "3", "1", "0", "0", "0" }, stats.Select(text => text.text));
+        Assert.All(stats, text => Assert.True(text.transform.IsChildOf(outcome.StatsScreen.transform)));
+        Press(outcome.ButtonControl);
+        Assert.True(outcome.ScoreScreen.activeSelf && !outcome.StatsScreen.activeSelf);
         Assert.True(outcome.ProgressionIndicator.HelperCanvasGroup.gameObject.activeSelf);
         // The progression bar shows the rank shooters' thumbnails.
         Assert.Equal(new[] { "ZLVXV_thumbnail", "OEA4A_thumbnail", "R9CLI_thumbnail", "E18TN_thumbnail" }, outcome.ProgressionIndicator.Steps.Select(step => step.sprite?.name));
