@@ -127,7 +127,7 @@ public class SpinTests
         Assert.False(outcome.ButtonControl.SecondarySound);
         Press(outcome.ButtonControl);
         Assert.True(outcome.ButtonControl.SecondarySound);
-        Assert.Equal(new[] { "675", "1500" }, new[] { outcome.Score.ScoreText.text, outcome.ShootersBonus.ScoreText.text });
+        Assert.Equal(new[] { "675", "1500", "100", "2275" }, new[] { outcome.Score.ScoreText.text, outcome.ShootersBonus.ScoreText.text, outcome.WinBonus.ScoreText.text, outcome.TotalScore.ScoreText.text });
         Press(outcome.ButtonControl);
         Assert.True(outcome.StatsScreen.activeSelf && !outcome.ScoreScreen.activeSelf);
         Text[] stats = { outcome.Accuracy, outcome.LongestStreak, outcome.BiggestMultishot, outcome.RicochetShots, outcome.ShooterErrors, outcome.IndirectScore };
