@@ -59,14 +59,20 @@ public static class Parts
         return shoot;
     }
 
+    // A button whose release calls up.
+    public static MoustacheButton Button(Transform parent, string name, UnityAction up)
+    {
+        MoustacheButton button = Child<MoustacheButton>(parent, name);
+        button.UpActions = new UnityEvent();
+        button.UpActions.AddListener(up);
+        return button;
+    }
+
     // A playground's ball button, which starts the aiming.
     public static GameObject BallButton(Transform ui, UnityAction startAiming)
     {
-        GameObject button = Child(ui, "BallButton");
+        GameObject button = Button(ui, "BallButton", startAiming).gameObject;
         button.AddComponent<Image>();
-        MoustacheButton ball = button.AddComponent<MoustacheButton>();
-        ball.UpActions = new UnityEvent();
-        ball.UpActions.AddListener(startAiming);
         return button;
     }
 }

@@ -4,7 +4,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Animations;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 public static class PlaygroundMagnet
@@ -59,13 +58,11 @@ public static class PlaygroundMagnet
         gameplay.BallButton = Parts.BallButton(gameplay.GameplayUI.transform, gameplay.StartAiming);
 
         // The polarizing button toggles between its two sprites (0 on, 1 off).
-        gameplay.PolarizingButton = Parts.Child(gameplay.GameplayUI.transform, "PolarizingButton").AddComponent<MoustacheButton>();
+        gameplay.PolarizingButton = Parts.Button(gameplay.GameplayUI.transform, "PolarizingButton", gameplay.TogglePolarizing);
         gameplay.PolarizingButton.MoustacheImage = gameplay.PolarizingButton.gameObject.AddComponent<Image>();
         gameplay.PolarizingButton.ToggleButton = true;
         gameplay.PolarizingButton.ToggleStates = Parts.Sprites("Polarizing", 2);
         gameplay.PolarizingButton.MoustacheImage.sprite = gameplay.PolarizingButton.ToggleStates[1];
-        gameplay.PolarizingButton.UpActions = new UnityEvent();
-        gameplay.PolarizingButton.UpActions.AddListener(gameplay.TogglePolarizing);
         // The arrow pointing at the polarizing button, hidden until a level introduces the button.
         start.ArrowPointerPolarizing = Parts.Child(gameplay.GameplayUI.transform, "ArrowPointerPolarizing");
         start.ArrowPointerPolarizing.SetActive(false);

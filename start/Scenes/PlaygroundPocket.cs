@@ -4,7 +4,6 @@
 // notifiers, the outcome screen, input window, currency window and game menu; and the host's part for the rake.
 using UnityEngine;
 using UnityEngine.Animations;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 public static class PlaygroundPocket
@@ -216,9 +215,7 @@ public static class PlaygroundPocket
         outcome.BackgroundControlInput.TransitionElementsOverall = outcome.BackgroundControlInput.gameObject.AddComponent<CanvasGroup>();
         outcome.BackgroundControlInput.TransitionElementsWithoutTitle = outcome.BackgroundControlInput.TransitionElementsOverall;
         // The outcome's button: a tap ends the count-up, later taps switch between score and stats.
-        outcome.ButtonControl = Parts.Child(panel, "MenuButton").AddComponent<MoustacheButton>();
-        outcome.ButtonControl.UpActions = new UnityEvent();
-        outcome.ButtonControl.UpActions.AddListener(outcome.SkipTransitionCheck);
+        outcome.ButtonControl = Parts.Button(panel, "MenuButton", outcome.SkipTransitionCheck);
         outcome.InputWindow = MainMenuScene.CreateInputWindow();
 
         outcome.ProgressionIndicator = new GameObject("ProgressionIndicator").AddComponent<ProgressionIndicatorControl>();

@@ -211,9 +211,7 @@ public static class PlaygroundSpin
         outcome.RestartButton = Parts.Child(window, "RestartButton");
         outcome.RewardButtonMenu = Parts.Child(window, "RewardButtonMenu");
         // The outcome's button: a tap ends the count-up, later taps switch between score and stats.
-        outcome.ButtonControl = Parts.Child(window, "OutcomeButton").AddComponent<MoustacheButton>();
-        outcome.ButtonControl.UpActions = new UnityEvent();
-        outcome.ButtonControl.UpActions.AddListener(outcome.SkipTransitionCheck);
+        outcome.ButtonControl = Parts.Button(window, "OutcomeButton", outcome.SkipTransitionCheck);
         outcome.ScoreScreen = Parts.Child(window, "ScoreScreen");
         outcome.StatsScreen = Parts.Child(window, "StatsScreen");
         Transform stats = outcome.StatsScreen.transform;
