@@ -17,6 +17,7 @@ public class MagnetMarble : MonoBehaviour
     public bool InWallCollision { get; set; }
     public bool MagneticFieldActive = true;
     public float Modifier = 1f;
+    public int FieldDisablingZones { get; set; }
     public float PolaritySwitchTransition { get; set; }
 
     public void ExerciseMagneticFieldOld()

@@ -23,6 +23,7 @@ public class MagnetModificationZone : MonoBehaviour
         {
             if (ModificationCoefficient < (-0.99f))
             {
+                MarbleHolder.FieldDisablingZones++;
                 MarbleHolder.MagneticFieldActive = false;
                 return;
             }
@@ -38,7 +39,9 @@ public class MagnetModificationZone : MonoBehaviour
         {
             if (ModificationCoefficient < (-0.99f))
             {
-                MarbleHolder.MagneticFieldActive = true;
+                // The field comes back only once the marble has left every field-disabling zone.
+                MarbleHolder.FieldDisablingZones--;
+                MarbleHolder.MagneticFieldActive = MarbleHolder.FieldDisablingZones == 0;
                 return;
             }
             // Undoes the change made on enter, so overlapping zones stack and unwind cleanly.

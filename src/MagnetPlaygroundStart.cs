@@ -274,6 +274,7 @@ public class MagnetPlaygroundStart : MonoBehaviour
             Persist.MagnetMarbleCollection[a].Paired = 0;
             Persist.MagnetMarbleCollection[a].MagneticFieldActive = true;
             Persist.MagnetMarbleCollection[a].Modifier = 1f;
+            Persist.MagnetMarbleCollection[a].FieldDisablingZones = 0;
             Persist.MagnetGameplay.ActiveMarblesList.Add(Persist.MagnetMarbleCollection[a]);
             Persist.MagnetMarbleCollection[a].gameObject.SetActive(true);
             Persist.MagnetMarbleCollection[a].ChangePolarityIndicator();

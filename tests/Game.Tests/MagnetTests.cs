@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -288,6 +289,40 @@ public class MagnetTests
         Assert.Equal(new[] { true, false, false }, start.BumpersInput.Select(b => b.gameObject.activeSelf));
         Assert.Equal(new[] { true, false, false }, start.ModificationZonesInput.Select(z => z.gameObject.activeSelf));
         Assert.Equal(3f, game.RemainingShooters.ShootersCount);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // A level handed to the playground as the generator does, with two field-disabling zones whose triggers (radius
+    // 0.25) overlap: the marble that leaves one keeps its field off while in the other, and gets it back once out of
+    // both.
+    [Fact]
+    public void AMarbleLeavingOneOfTwoOverlappingFieldDisablingZonesKeepsItsFieldOff()
+    {
+        MagnetGameplayControl game = StartLevel("1VA7L");
+        MagnetPlaygroundStart start = game.MagnetPlaygroundStartControl;
+        start.LoadedLevel = new MagnetLevel
+        {
+            StartingShooters = 3,
+            MarblesSpawnSetups = new List<MagnetMarbleSpawnSetup> { new MagnetMarbleSpawnSetup { Position = new Vector3(0.15f, 0.0635f, 0f) } },
+            BumpersSpawnSetups = new List<MagnetBumperSpawnSetup>(),
+            ModificationZonesSpawnSetups = new List<MagnetModificationZoneSpawnSetup>
+            {
+                new MagnetModificationZoneSpawnSetup { Position = new Vector3(0f, 0.02f, 0f) },
+                new MagnetModificationZoneSpawnSetup { Position = new Vector3(0.3f, 0.02f, 0f) }
+            }
+        };
+        start.Organize();
+        EngineLoop.RunFrames(2);
+        MagnetMarble marble = Assert.Single(game.ActiveMarblesList);
+        Assert.False(marble.MagneticFieldActive);
+
+        marble.transform.position = new Vector3(0.5f, 0.0635f, 0f);
+        EngineLoop.RunFrames(2);
+        Assert.False(marble.MagneticFieldActive);
+
+        marble.transform.position = new Vector3(1f, 0.0635f, 0f);
+        EngineLoop.RunFrames(2);
+        Assert.True(marble.MagneticFieldActive);
         Assert.Empty(EngineLoop.Exceptions);
     }
 
