@@ -295,8 +295,9 @@ public class MagnetGameplayControl : MonoBehaviour
 
     public void ControlMagneticFields(bool On)
     {
+        // A marble inside a field-disabling zone keeps its field off when the fields come back on.
         for (int i = 0; i < ActiveMarblesList.Count; i++)
-            ActiveMarblesList[i].MagneticFieldActive = On;
+            ActiveMarblesList[i].MagneticFieldActive = On && ActiveMarblesList[i].FieldDisablingZones == 0;
     }
 
     #endregion

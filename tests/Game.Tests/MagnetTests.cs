@@ -293,8 +293,8 @@ public class MagnetTests
     }
 
     // A level handed to the playground as the generator does, with two field-disabling zones whose triggers (radius
-    // 0.25) overlap: the marble that leaves one keeps its field off while in the other, and gets it back once out of
-    // both.
+    // 0.25) overlap: the marble that leaves one keeps its field off while in the other, also after a pause (F1), and
+    // gets it back once out of both.
     [Fact]
     public void AMarbleLeavingOneOfTwoOverlappingFieldDisablingZonesKeepsItsFieldOff()
     {
@@ -318,6 +318,15 @@ public class MagnetTests
 
         marble.transform.position = new Vector3(0.5f, 0.0635f, 0f);
         EngineLoop.RunFrames(2);
+        Assert.False(marble.MagneticFieldActive);
+        foreach (bool open in new[] { true, false })
+        {
+            Input.PressKey(KeyCode.F1);
+            EngineLoop.RunFrames(2);
+            Input.ReleaseKey(KeyCode.F1);
+            EngineLoop.RunFrames(2);
+            Assert.Equal(open, game.ShortcutsControl.gameObject.activeSelf);
+        }
         Assert.False(marble.MagneticFieldActive);
 
         marble.transform.position = new Vector3(1f, 0.0635f, 0f);
