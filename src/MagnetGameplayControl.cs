@@ -140,9 +140,10 @@ public class MagnetGameplayControl : MonoBehaviour
 
         if (Input.GetKeyUp(KeyCode.Backspace) && BackspaceDown)
         {
+            // The release clears the flag even when the shot has hidden the button meanwhile.
+            BackspaceDown = false;
             if (PolarizingButton.gameObject.activeSelf)
             {
-                BackspaceDown = false;
                 PolarizingButton.OnPointerUp(null);
             }
         }
