@@ -686,7 +686,7 @@ public class MagnetTutorialControl : MonoBehaviour
 			InstructionPushPointer.gameObject.SetActive(false);
 			Persist.MagnetGameplay.BallButton.GetComponent<Image>().enabled = false;
 			InstructionText.InitiateBooleanChoice("Welcome to the Magnet mode tutorial!\n\nIt seems that you have already played a tutorial for one of the other game modes.\n\nWould you like to skip the basic shooting training?", 1,
-				new InputWindowButton() {ButtonText = "Yes, skip!", ButtonColor = Color.yellow, ButtonAction = () => MagnetInstruction13(false)},
+				new InputWindowButton() {ButtonText = "Yes, skip!", ButtonColor = Color.yellow, ButtonAction = () => { SkipDone = true; MagnetInstruction13(false); } },
 				new InputWindowButton() {ButtonText = "No, teach me!", ButtonColor = Color.red, ButtonAction = () => { Persist.MagnetGameplay.StartAiming(); Persist.MagnetGameplay.BallButton.GetComponent<Image>().enabled = true; InstructionPushPointer.gameObject.SetActive(true); } }
 			);
 		}
