@@ -142,8 +142,11 @@ public class RakeControl : MonoBehaviour
 		PushForce.enabled = false;
 		StageTransitionPeriod = Time.time + 2f;
 
-		Persist.PhysicsAudio.BallCollisionSoundsEnabled = true;
-		Persist.PhysicsAudio.PhysicsAudioSource.PlayOneShot(Persist.PhysicsAudio.OtherClips[0].Clip);
+		if (Persist.PhysicsAudio != null)
+		{
+			Persist.PhysicsAudio.BallCollisionSoundsEnabled = true;
+			Persist.PhysicsAudio.PhysicsAudioSource.PlayOneShot(Persist.PhysicsAudio.OtherClips[0].Clip);
+		}
 		if (Persist.PocketMarbleCollection.Count > 0)
 		{
 			// Clears every marble in the collection, not only the level's count.
