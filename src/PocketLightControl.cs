@@ -56,9 +56,11 @@ public class PocketLightControl : MonoBehaviour
 	public void PowerDownLights()
 	{
 		PowerDownStartTime = Time.fixedTime;
-		// Takes a snapshot of the lit lights and clears the live list, so lights lit after this
-		// call go into a new batch.
-		CircleLightsToPowerDown = new List<int>(LitUpLights);
+		// Adds the lit lights to the pending batch (a batch still waiting keeps its lights) and
+		// clears the live list, so lights lit after this call go into the next call's batch.
+		if (CircleLightsToPowerDown == null)
+			CircleLightsToPowerDown = new List<int>();
+		CircleLightsToPowerDown.AddRange(LitUpLights);
 		LitUpLights = new List<int>();
 		CircleLighting = true;
 		enabled = true;

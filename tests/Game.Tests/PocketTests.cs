@@ -43,8 +43,9 @@ public class PocketTests
         Assert.True(EngineLoop.RunUntil(() => Game.BallButton.activeInHierarchy, 3000), Ex());
     }
 
-    // A shot: the ball button (unless already aiming), the charge button held down for half a second and let go.
-    private static void Shoot()
+    // A shot: the ball button (unless already aiming), the charge button held down for half a second (or the given
+    // time) and let go.
+    private static void Shoot(float hold = 0.5f)
     {
         if (!Game.AimingStarted)
         {
@@ -53,7 +54,7 @@ public class PocketTests
         Assert.True(EngineLoop.RunUntil(() => Game.AimingStarted && !Persist.PocketRotationDome.Transition, 600), Ex());
         Input.mousePosition = Game.BreakPowerButton.ButtonImage.rectTransform.position + new Vector3(50f, 0f, 0f);
         Game.BreakPowerButton.OnPointerDown(Pointer());
-        EngineLoop.RunSeconds(0.5f);
+        EngineLoop.RunSeconds(hold);
         Game.BreakPowerButton.OnPointerUp(Pointer());
         Assert.False(Game.AimingStarted);
     }
@@ -76,6 +77,14 @@ public class PocketTests
     private static void Settle()
     {
         Assert.True(EngineLoop.RunUntil(() => Game.AimingStarted || Outcome.OutcomeSelection.activeSelf, 1200), Ex());
+    }
+
+    // The ring's lights that show lit.
+    private static int[] LitLights()
+    {
+        PocketLightControl lights = Persist.PocketRotationDome.LightControl;
+        SpriteRenderer[] ring = lights.CircleLightsHolder.GetComponentsInChildren<SpriteRenderer>();
+        return Enumerable.Range(0, ring.Length).Where(i => ring[i].sprite == lights.CircleLightsStates[1]).ToArray();
     }
 
     private static string[] Notices() => Game.ScoreControl.Holder.Where(n => n.gameObject.activeSelf).Select(n => n.MainText.text).ToArray();
@@ -235,6 +244,36 @@ public class PocketTests
 
         Assert.Equal(shootersLeft, Game.RemainingShooters.ShootersCount);
         Assert.Equal(miss == "off table" ? 1 : 0, Game.ScoreControl.MarblesExited);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // A shooter at rest in the circle lights its sector, which goes out half a second after the next shot; so do two
+    // sectors when a second shot (the ball button skipping the shooter's way back) follows within that half second.
+    [Fact]
+    public void LitSectorsGoOutHalfASecondAfterTheNextShot()
+    {
+        StartRound("pocket-lights");
+        MoustacheButton ball = Game.BallButton.GetComponent<MoustacheButton>();
+
+        Shoot(0.25f);
+        EngineLoop.RunFrames(5);
+        Press(ball);
+        Press(ball);
+        int[] first = LitLights();
+        Assert.Equal(5, first.Length);
+        // The camera turned left, so the next shot rests in another sector.
+        Input.PressKey(KeyCode.LeftArrow);
+        EngineLoop.RunSeconds(2f);
+        Input.ReleaseKey(KeyCode.LeftArrow);
+        Shoot(0.25f);
+        EngineLoop.RunFrames(5);
+        Press(ball);
+        Press(ball);
+        Assert.Equal(10, LitLights().Union(first).Count());
+        Shoot(0.03f);
+        EngineLoop.RunSeconds(0.6f);
+
+        Assert.Empty(LitLights());
         Assert.Empty(EngineLoop.Exceptions);
     }
 
