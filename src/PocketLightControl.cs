@@ -74,13 +74,11 @@ public class PocketLightControl : MonoBehaviour
 		// material to undo this.
 		l.sharedMaterials = new Material[] { l.sharedMaterial, PocketShadowClipperMaterial };
 		LitUpLights.Add(CircleLightIndex);
-		// Relighting a light queued for power-down takes it off the queue, so the pending turn-off
-		// leaves it lit.
+		// Relighting a light queued for power-down takes every entry of it off the queue, so the
+		// pending turn-off leaves it lit.
 		if (CircleLightsToPowerDown != null)
 		{
-			int i = CircleLightsToPowerDown.IndexOf(CircleLightIndex);
-			if (i != -1)
-				CircleLightsToPowerDown.RemoveAt(i);
+			CircleLightsToPowerDown.RemoveAll(Light => Light == CircleLightIndex);
 		}
 	}
 
@@ -115,6 +113,7 @@ public class PocketLightControl : MonoBehaviour
 		for (int i = 0; i < CircleLightsRenderers.Length; i++)
 		{
 			CircleLightsRenderers[i].sprite = CircleLightsStates[1];
+			LitUpLights.Add(i);
 		}
 		PowerDownLights();
 	}
