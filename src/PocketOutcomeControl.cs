@@ -624,8 +624,8 @@ public class PocketOutcomeControl : MonoBehaviour
 
         SpinningOutcome = true;
 
-        // Zero shots taken divides 0 by 0, which gives NaN and prints as such.
-        Accuracy.text = System.Math.Round((OutcomeHolder[3] / OutcomeHolder[4] * 100), 1).ToString() + "%";
+        // Zero shots taken shows 0% rather than dividing 0 by 0.
+        Accuracy.text = System.Math.Round((OutcomeHolder[4] == 0 ? 0 : OutcomeHolder[3] / OutcomeHolder[4] * 100), 1).ToString() + "%";
 
         LongestStreak.text = System.Math.Round(OutcomeHolder[5]).ToString();
         BiggestMultishot.text = System.Math.Round(OutcomeHolder[6]).ToString();
