@@ -87,7 +87,7 @@ public class AngleControl : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
 
                 else
                 {
-                    Angle = 270 - Arrow.eulerAngles.z;
+                    Angle = Arrow.eulerAngles.z - 270;
                 }
             }
         }

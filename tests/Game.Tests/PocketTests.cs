@@ -166,6 +166,28 @@ public class PocketTests
         Assert.All(new[] { arcade.RankIndicator, arcade.BallIndicator, arcade.TimeIndicator }, text => Assert.True(text.transform.IsChildOf(arcade.transform)));
     }
 
+    // The arrow may not turn into its 90..270 range: a drag past 270 stops it there, and the aim with it (a quarter turn
+    // from the centre).
+    [Fact]
+    public void ADragOnThePlayCircleStopsTheArrowAt270()
+    {
+        StartRound("pocket-arrow");
+        Press(Game.BallButton.GetComponent<MoustacheButton>());
+        Assert.True(EngineLoop.RunUntil(() => Game.AimingStarted, 600), Ex());
+        Vector3 towardsCentre = Game.AimingHelper.forward;
+        for (int drag = 0; drag < 2; drag++)
+        {
+            // Each drag sweeps 60 degrees round the centre half a screen below the press.
+            Input.mousePosition = new Vector3(700f, 400f, 0f);
+            Persist.PocketPlaycircle.OnPointerDown(new PointerEventData(EventSystem.current) { position = new Vector2(700f, 400f) });
+            Input.mousePosition = new Vector3(700f + 540f * Mathf.Tan(60f * Mathf.Deg2Rad), 400f, 0f);
+            EngineLoop.RunSeconds(0.3f);
+            Persist.PocketPlaycircle.OnPointerUp(Pointer());
+        }
+        Assert.Equal(270f, Game.AngleControlInput.Arrow.eulerAngles.z, 1);
+        Assert.Equal(90f, Vector3.Angle(towardsCentre, Game.AimingHelper.forward), 1);
+    }
+
     // A round won with two and a half shooters left unlocks XOGGV: the round's own notice, hidden until then, shows
     // its name and thumbnail, and hides itself when it has played.
     [Fact]
