@@ -61,6 +61,7 @@ public class LoadingScreenControl : MonoBehaviour
             TransitionControl.TransitionFinishAction = () =>
             {
                 LoadingFading = true;
+                enabled = true;
             };
             TransitionControl.StartTransition(true);
             enabled = false;

@@ -11,7 +11,7 @@ public static class LoadingSceneTutorial
         loader.LoadingElements = root.AddComponent<CanvasGroup>();
         loader.TransitionControl = new GameObject("Transition").AddComponent<SceneTransitionControl>();
         loader.TransitionControl.TransitionDuration = 0.5f;
-        // A sliding hider: with a colour fade, LoadingScreenControl.Start switches itself off and nothing turns it on.
+        // A sliding hider.
         loader.TransitionControl.ColorFade = false;
         loader.CameraControl = new GameObject("LoaderCamera").AddComponent<Camera>();
         loader.TutorialControlInput = Demo(loader);

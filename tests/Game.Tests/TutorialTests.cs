@@ -342,4 +342,24 @@ public class TutorialTests
         Assert.True(Game(mode).enabled);
         Assert.Empty(EngineLoop.Exceptions);
     }
+
+    // A loading screen whose transition is a colour fade fades its elements in once the transition ends, loads the
+    // round and hands over.
+    [Fact]
+    public void ALoadingScreenWithAColourFadeLoadsTheRound()
+    {
+        GameHost.Fresh("tutorial-colour-fade");
+        Boot.Register();
+        EngineLoop.RegisterScene("LoadingSceneTutorial", () =>
+        {
+            LoadingSceneTutorial.Setup();
+            EngineLoop.FindInScene<LoadingScreenControl>().TransitionControl.ColorFade = true;
+        });
+        MainMenuStart menu = Menu();
+        ShooterMaterialFunctions.UnlockShooter(Reward["Arcade"], true);
+        menu.StartPocket(true);
+        GameHost.PressPlayOnLoadingScreen();
+        Assert.True(EngineLoop.RunUntil(() => Persist.PocketGameplay.BallButton.activeInHierarchy, 3000), Ex());
+        Assert.Empty(EngineLoop.Exceptions);
+    }
 }
