@@ -46,7 +46,7 @@ public class TestLaunch : MonoBehaviour
     {
         // Ray starts one scale width behind the shooter and slightly raised; if it hits nothing,
         // the returned point is the default zero vector.
-        Physics.Raycast(ShooterPosition - TestShooter.transform.localScale.x * ShootDirection + new Vector3(0f, TestShooter.transform.localScale.y / 2.4f, 0f), ShootDirection, out RaycastHit HitPoint);
+        Physics.Raycast(TestShooter.transform.position - TestShooter.transform.localScale.x * ShootDirection + new Vector3(0f, TestShooter.transform.localScale.y / 2.4f, 0f), ShootDirection, out RaycastHit HitPoint);
         return HitPoint.point;
     }
 }

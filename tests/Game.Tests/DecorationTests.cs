@@ -70,6 +70,12 @@ public class DecorationTests
         EngineLoop.RunFrames(10);
         Assert.Equal(shooter, launch.TestShooter.position);
         Assert.Equal(marble, launch.TestMarble.position);
+        // Moved aside since the last shot, the shooter is still struck on its back above its centre: topspin about
+        // the level axis across the shot.
+        launch.TestShooter.position = shooter + Vector3.right;
+        launch.Shoot();
+        Vector3 across = Vector3.Cross(Vector3.up, marble - launch.TestShooter.position);
+        Assert.InRange(Vector3.Angle(across, launch.TestShooter.angularVelocity), 0f, 1f);
         Assert.Empty(EngineLoop.Exceptions);
     }
 

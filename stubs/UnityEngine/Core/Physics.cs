@@ -144,7 +144,17 @@ namespace UnityEngine
         // The torque part is left out: the stand-in moves bodies without spin.
         public void AddForceAtPosition(Vector3 force, Vector3 position) => AddForce(force, ForceMode.Force);
 
-        public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode) => AddForce(force, mode);
+        // An impulse off a sphere's centre also spins it (a solid ball's inertia, no limit); the spin shows only in
+        // angularVelocity, since the stand-in moves bodies without spin.
+        public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode)
+        {
+            AddForce(force, mode);
+            SphereCollider sphere = GetComponent<SphereCollider>();
+            if (mode == ForceMode.Impulse && !isKinematic && sphere != null)
+            {
+                angularVelocity += Vector3.Cross(position - transform.position, force) / (0.4f * mass * sphere.WorldRadius * sphere.WorldRadius);
+            }
+        }
 
         public void MovePosition(Vector3 target) => transform.position = target;
 
