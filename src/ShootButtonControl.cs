@@ -74,8 +74,9 @@ public class ShootButtonControl : MonoBehaviour,IPointerDownHandler, IPointerUpH
 
     public void OnDisable ()
     {
-        // true skips AudioStop, because the object is going away and no shot sound is playing.
-        ResetButton (true);
+        // A charge still going has its charging sound stopped; otherwise AudioStop is skipped, so a
+        // shot sound just played goes on.
+        ResetButton (!Charging);
     }
 
     void FixedUpdate ()
