@@ -29,14 +29,11 @@ public class SphereShadowControl : MonoBehaviour
     {
         float YPos = SphereTransform.position.y;
 
-        // Scale only changes on a landed/airborne transition, so the airborne size comes from the
-        // first frame above the threshold. Example: 0.5 above gives 1.18 times InitialSize.
+        // Airborne, the scale follows the height above the threshold each call; landed, it is set
+        // back once. Example: 0.5 above gives 1.18 times InitialSize.
         if (YPos > ShadowOffsetTriggerY){
-            if (Landed == true)
-            {
-                transform.localScale = InitialSize * (1 + ((YPos - ShadowOffsetTriggerY) * .36f));
-                Landed = false;
-            }
+            transform.localScale = InitialSize * (1 + ((YPos - ShadowOffsetTriggerY) * .36f));
+            Landed = false;
         }
         else
         {
