@@ -48,6 +48,9 @@ public class ShooterControl : MonoBehaviour
         }
         ShooterRenderer.sharedMaterial.SetFloat ("RotationInDegrees", 0);
         RenderTexture.active = RenderTextureHolder;
+        // The picture is read into CustomTexture, so the render texture is let go.
+        ShooterCaptureCamera.targetTexture = null;
+        Destroy (ShooterRenderTexture);
         Sprite AimLeftArrowSprite = Sprite.Create (CustomTexture, new Rect (Vector2.zero, PictureSize), new Vector2 (0.5f, 0.5f));
         Persist.ShooterContactPoint.Holder.sprite = AimLeftArrowSprite;
         Persist.ShooterContactPoint.MirrorHolder.sprite = AimLeftArrowSprite;
