@@ -28,6 +28,8 @@ public class ScoreUpdateSpinning : MonoBehaviour
 		if (DeltaValue >= UpdateDuration)
 		{
 			enabled = false;
+			// The next roll starts from the final value that is now shown.
+			CurrentValue = FinalValue;
 			if (FloatScorePrecision == -1)
 			{
 				ScoreText.text = AdditionalSignFront + Mathf.FloorToInt(FinalValue).ToString();

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -199,6 +201,34 @@ public class SpinTests
         game.WindUpButton.OnPointerUp(new PointerEventData(EventSystem.current));
         Assert.Equal(-9.81f, Physics.gravity.y, 3);
         Assert.Equal(0.288f, Turn(ring, 60), 3);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // At 33 frames a second, where the score counter's last step falls short of its end: after two pockets, a miss
+    // ends the streak of two (+25) and the counter rolls on from the 425 it shows, never back below it.
+    [Fact]
+    public void ScoreCounterRollsOnFromTheShownTotal()
+    {
+        SpinGameplayControl game = StartRound("SpinCounter");
+        Text counter = game.ScoreControl.ScoreIndicator.ScoreText;
+        List<int> shown = new List<int>();
+        Action record = () => shown.Add(int.Parse(counter.text));
+        EngineLoop.FrameDeltaTime = 0.03f;
+        EngineLoop.FrameEnded += record;
+        try
+        {
+            Shoot(game, Soft, 0, 0);
+            Shoot(game, Soft, 1, 1);
+            Shoot(game, Soft, -1);
+            EngineLoop.RunSeconds(1);
+        }
+        finally
+        {
+            EngineLoop.FrameEnded -= record;
+            EngineLoop.FrameDeltaTime = 1f / 60f;
+        }
+        Assert.Equal(shown.OrderBy(value => value), shown);
+        Assert.Equal("450", counter.text);
         Assert.Empty(EngineLoop.Exceptions);
     }
 
