@@ -48,6 +48,10 @@ public class ArrowPointerControl : MonoBehaviour
 
     public void ToggleArrowPointer (bool Visible, int MarbleFocus)
     {
+        // The focus index is stored first, even when hiding or when blocked, so the positioning
+        // below and later uses the newest marble.
+        MarbleToFocusOn = MarbleFocus;
+
         if (Visible)
         {
             if (Block == true)
@@ -75,10 +79,6 @@ public class ArrowPointerControl : MonoBehaviour
         {
             ToggleImage(false);
         }
-
-        // The focus index is stored even when hiding or when blocked, so later positioning uses
-        // the newest marble.
-        MarbleToFocusOn = MarbleFocus;
     }
 
     public void PositionArrow ()

@@ -182,6 +182,24 @@ public class SpinTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
+    // The target (marble 0) falls into the pocket while the player aims at it: the aim moves on to marble 1 and
+    // the arrow shows at once 85 canvas units above marble 1 on the screen.
+    [Fact]
+    public void TargetPocketedWhileAimingMovesTheArrowToTheNextMarble()
+    {
+        SpinGameplayControl game = StartRound("SpinArrow");
+        ArrowPointerControl arrow = game.ArrowPointer;
+        SpinMarble next = Persist.SpinMarbleCollection[1];
+
+        EngineLoop.LiveObjects<GenericDetector>().First().SendMessage("OnTriggerEnter", Body(Persist.SpinMarbleCollection[0]));
+
+        Assert.True(game.AimingStarted);
+        Assert.True(arrow.ArrowRawImage.enabled);
+        Vector3 above = Persist.SpinRotationDome.PrimaryCamera.WorldToScreenPoint(next.transform.position) + new Vector3(0, 85) * Persist.PlaygroundCanvas.transform.localScale.x;
+        Assert.True(Vector3.Distance(above, arrow.transform.position) < 0.01f, above + " arrow " + arrow.transform.position);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
     // The ring turns every step at the level's speed (rank 1: a turn in 30 s, 0.24° a step), 1.2 times faster for
     // each pocketed marble, and 1° a step with gravity tripled while wind-up is held, back on release.
     [Fact]
