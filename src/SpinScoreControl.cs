@@ -123,7 +123,7 @@ public partial class SpinScoreControl : MonoBehaviour
 
         if(EventType.IndexOf("StillPocketed") > -1)
         {
-            Score += 0.5f * SpinningScoreIncrement;
+            Score -= 0.5f * SpinningScoreIncrement;
             Color NotificationColor = Color.red;
             ScoreIndicator.UpdateScore(Score);
             IndirectScoreCount++;
