@@ -66,8 +66,9 @@ public class ScoreUpdateSpinningPaused : MonoBehaviour
                     {
                         Persist.Sound.AudioPlay (7);
                     }
-                    // A zero target skips the counting loop, leaving only the reveal sound.
-                    if (FinalValue > 0)
+                    // A zero target skips the counting loop, leaving only the reveal sound; without
+                    // a sound object there is no loop either.
+                    if (FinalValue > 0 && Persist.Sound != null)
                     {
                         LoopSound = true;
                         // Starts the loop 0.15 s before clip 7 ends so there is no silent gap. For
