@@ -815,6 +815,7 @@ public class SpinTutorialControl : MonoBehaviour
                 ButtonColor = Color.yellow,
                 ButtonAction = () =>
                 {
+                    SkipDone = true; // The finish event reports the skipped training
                     SpinInstruction11(false); // Proceed to spin instruction 11
                 },
             },
