@@ -26,6 +26,9 @@ public class SpinMarble : MonoBehaviour
             // reaches only this marble's renderer.
             Materials[i] = new Material(MarbleMeshRenderer.materials[i]);
             Materials[i].SetColor("MarkColorInput", ColorInput);
+            // The replaced material is this renderer's own copy, so it is released (at the end of
+            // the frame, after the new array has taken its place).
+            Destroy(MarbleMeshRenderer.materials[i]);
         }
         // The array is assigned back as a whole, because changing elements of the returned
         // materials array would not reach the renderer.
