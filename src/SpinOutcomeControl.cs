@@ -468,7 +468,8 @@ public class SpinOutcomeControl : MonoBehaviour {
         SpinningOutcome = true;
 
         //Detail Stats
-        Accuracy.text = System.Math.Round(OutcomeHolder[3] / OutcomeHolder[4] * 100, 1).ToString() + "%";
+        // With no shot taken the accuracy shows 0%, not the NaN of 0 / 0.
+        Accuracy.text = System.Math.Round(OutcomeHolder[4] > 0 ? OutcomeHolder[3] / OutcomeHolder[4] * 100 : 0, 1).ToString() + "%";
         LongestStreak.text = System.Math.Round(OutcomeHolder[5]).ToString();
         BiggestMultishot.text = System.Math.Round(OutcomeHolder[6]).ToString();
         RicochetShots.text = System.Math.Round(OutcomeHolder[7]).ToString();
