@@ -112,7 +112,8 @@ public static class SteamController
         if (!CloudSaveHelperFunctions.ShopItemsLoaded)
         {
             ItemsForPurchase = await SteamInventory.GetDefinitionsWithPricesAsync();
-            CloudSaveHelperFunctions.ShopItemsLoaded = true;
+            // A failed fetch returns null and leaves the flag off, so the next call fetches again.
+            CloudSaveHelperFunctions.ShopItemsLoaded = ItemsForPurchase != null;
         }
     }
 
@@ -314,6 +315,11 @@ public static class SteamController
             // consumed on arrival.
             OpenOrders.Add(new SteamInGamePurchaseOrder(PurchaseHolder.Value.OrderID, ProductNameInput, (ProductNameInput.IndexOf("Ticket") > -1 ? false : true)));
         }
+        else
+        {
+            // Steam refused to start the purchase, so no answer will replace the message above.
+            Persist.CurrencyWindow.InputWindow.InitiateInformation("Your purchase did not go through.\n\nPlease try again later.", new InputWindowButton() { ButtonText = "Okay", ButtonAction = () => { return; }, CloseInputWindow = true });
+        }
     }
 
     private static void OnPurchaseFinished(AppId AppiI, UInt64 OrderId, Boolean Success)
@@ -393,9 +399,12 @@ public static class SteamController
                 if (ConsumptionResult != null)
                 {
                     CloudSaveHelperFunctions.FinishPurchase(PurchaseIDHolder.Value, (BuyTrigger ? "Consumption Activation" : "Delayed Activation") + " " + System.DateTime.UtcNow.ToString());
+                    ConsumptionResult.Value.Dispose();
                     // The result holds only the consumed item, so the inventory is read again and
-                    // the array being walked is replaced inside the loop.
+                    // the walk starts over on the new array, where the items after the consumed
+                    // one have moved up.
                     await RequestInventoryItems();
+                    Edno = -1;
                 }
             }
         }

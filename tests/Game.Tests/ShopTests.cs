@@ -129,6 +129,20 @@ public class ShopTests
         Assert.Equal(550f, RedGems);
     }
 
+    // Each of several packs held at the boot is consumed and credited, not only the first.
+    [Fact]
+    public void SeveralPacksApprovedWhileTheGameWasClosedAreAllCreditedAtTheNextBoot()
+    {
+        GameHost.Fresh("shop-closed-packs");
+        SteamClient.Init(0);
+        PurchaseOutsideTheGame(1, 2, 3);
+
+        GameHost.Restart();
+        BootToMainMenu();
+        Assert.Equal(1850f, RedGems);
+        Assert.Equal(0, HeldItems);
+    }
+
     [Fact]
     public void AnOrderTheGameDidNotOpenIsIgnored()
     {
