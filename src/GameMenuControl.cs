@@ -620,8 +620,8 @@ public class GameMenuControl : MonoBehaviour
     public void SetCloudSaves()
     {
         CloudSaveHelperFunctions.SwitchCloudSaves();
-        // The toggle stays locked for three seconds after a switch so repeated clicks cannot start
-        // overlapping switches.
+        // The toggle stays locked for three seconds after a switch, or until the menu closes, so
+        // repeated clicks cannot start overlapping switches.
         CloudSavesToggle.enabled = false;
         StartCoroutine(ReactiveCloudSaveToggle());
     }
@@ -662,6 +662,12 @@ public class GameMenuControl : MonoBehaviour
         if (SettingsChanged)
         {
             Persist.Settings.SaveSettings();
+        }
+        // Closing the menu stops the coroutine that would unlock the cloud saves toggle, so the
+        // lock ends here.
+        if (CloudSavesToggle != null)
+        {
+            CloudSavesToggle.enabled = true;
         }
     }
 }

@@ -160,8 +160,9 @@ public class SettingsTests : IDisposable
     // In a Pocket round started from the main menu (the Pocket tutorial's reward shooter unlocked, so no tutorial),
     // aiming: Esc opens the game menu and F1 the shortcuts window, each pausing the round (time and timer stopped,
     // physics sounds off) until the same key closes it; a full-screen change made in the menu is applied on the
-    // mouse's release and saved at the close. From the menu, a restart begins the round anew and the return goes
-    // through the loading scene to a usable main menu.
+    // mouse's release and saved at the close, and the cloud saves toggle, locked by a switch, is usable again when the
+    // menu reopens. From the menu, a restart begins the round anew and the return goes through the loading scene to a
+    // usable main menu.
     [Fact]
     public void InARoundTheGameMenuAndShortcutsPauseTheRoundAndTheMenuRestartsOrReturnsToTheMainMenu()
     {
@@ -197,6 +198,8 @@ public class SettingsTests : IDisposable
                 menu.ToggleWindows(true);
                 menu.FullScreenToggle.isOn = false;
                 Key(KeyCode.Mouse0);
+                menu.CloudSavesToggle.isOn = false;
+                Assert.False(menu.CloudSavesToggle.enabled);
             }
             Key(key);
             Assert.True(EngineLoop.RunUntil(() => !window.activeSelf && Time.timeScale == 1f && loop.isPlaying, 600));
@@ -209,6 +212,7 @@ public class SettingsTests : IDisposable
 
         // The menu's restart button: the round restarts (as from a menu) and the menu closes.
         Key(KeyCode.Escape);
+        Assert.True(menu.CloudSavesToggle.enabled);
         game.PlaygroundStartControl.RestartPlayground(true);
         menu.CloseGameMenu();
         Assert.True(EngineLoop.RunUntil(() => game.BallButton.activeInHierarchy && !menu.gameObject.activeSelf, 1200));
