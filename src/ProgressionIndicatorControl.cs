@@ -114,20 +114,23 @@ public class ProgressionIndicatorControl : MonoBehaviour
 	}
 	private IEnumerator LoadShooterThumbnails(string[] ShooterIDs)
 	{
+		// This call's own handles: the shared list may still hold earlier handles that are loading.
+		List<AsyncOperationHandle<Sprite>> Handles = new List<AsyncOperationHandle<Sprite>>();
 		for (int i = 0; i < ShooterIDs.Length; i++)
 		{
-			ThumbnailAsyncOperationHandles.Add(Addressables.LoadAssetAsync<Sprite>(ShooterIDs[i] + "_thumbnail"));
+			Handles.Add(Addressables.LoadAssetAsync<Sprite>(ShooterIDs[i] + "_thumbnail"));
 		}
+		ThumbnailAsyncOperationHandles.AddRange(Handles);
 		for (int i = 0; i < Steps.Length; i++)
 		{
 			if (i < ProgressionSteps)
 			{
 				// Waits for each load in order. A failed load leaves that step as it was.
-				yield return ThumbnailAsyncOperationHandles[i];
-				if (ThumbnailAsyncOperationHandles[i].Status == AsyncOperationStatus.Succeeded)
+				yield return Handles[i];
+				if (Handles[i].Status == AsyncOperationStatus.Succeeded)
 				{
 					Steps[i].gameObject.SetActive(true);
-					Steps[i].sprite = ThumbnailAsyncOperationHandles[i].Result;
+					Steps[i].sprite = Handles[i].Result;
 				}
 			}
 			else
