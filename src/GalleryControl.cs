@@ -443,7 +443,7 @@ public class GalleryControl : MonoBehaviour
         Vector2 BackgroundSizeDelta = GalleryDescriptionBackgroundImage.rectTransform.sizeDelta;
         Vector2 BackgroundAnchoredPosition = GalleryDescriptionBackgroundImage.rectTransform.anchoredPosition;
         Vector2 TextDescriptionSizeDelta = ShooterDescription.rectTransform.sizeDelta;
-        Vector2 TextDescriptionAnchoredPosition = GalleryDescriptionBackgroundImage.rectTransform.anchoredPosition;
+        Vector2 TextDescriptionAnchoredPosition = ShooterDescription.rectTransform.anchoredPosition;
 
         float[] RetrievePrice = CurrencyControl.GetShooterPrice(ShooterIDInput);
 
