@@ -170,10 +170,14 @@ public class SpinGameplayControl : MonoBehaviour
             BackspaceDown = true;
             WindUpButton.OnPointerDown(null);
         }
-        if (Input.GetKeyUp(KeyCode.Backspace) == true && BackspaceDown == true && WindUpButton.gameObject.activeSelf == true)
+        if (Input.GetKeyUp(KeyCode.Backspace) == true && BackspaceDown == true)
         {
+            // The release clears the flag even when the shot has hidden the button meanwhile.
             BackspaceDown = false;
-            WindUpButton.OnPointerUp(null);
+            if (WindUpButton.gameObject.activeSelf == true)
+            {
+                WindUpButton.OnPointerUp(null);
+            }
         }
 
         // Shortcuts Window
