@@ -365,7 +365,7 @@ public class PocketTutorialControl : MonoBehaviour
 				{
 					ButtonText = "Yes, please!",
 					ButtonColor = Color.yellow,
-					ButtonAction = new UnityAction(() => { PocketInstruction13(false); })
+					ButtonAction = new UnityAction(() => { SkipDone = true; PocketInstruction13(false); })
 				},
 				new InputWindowButton
 				{
