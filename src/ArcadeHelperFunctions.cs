@@ -127,6 +127,11 @@ public static class ArcadeHelperFunctions
                 Finish();
             }
         }
+        else
+        {
+            // The levels are loaded already, so the caller goes on at once.
+            Finish();
+        }
     }
 
     static void ParseArcadeLevelsFile(TextAsset TextAssetInput)
