@@ -127,9 +127,10 @@ public class MoustacheButton : MonoBehaviour, IPointerDownHandler, IPointerUpHan
             {
                 MoustacheImage.sprite = ToggleStates[0];
             }
-            if (MoustacheText != null)
+            // Restores the unshrunk text scale when switching on, once Start has recorded it (text
+            // shrink on); otherwise the text keeps its scale.
+            if (MoustacheText != null && TextOriginalLocalScale != Vector2.zero)
             {
-                // Restores the unshrunk text scale when switching on.
                 MoustacheText.rectTransform.localScale = TextOriginalLocalScale * 1;
             }
         }
@@ -199,6 +200,11 @@ public class MoustacheButton : MonoBehaviour, IPointerDownHandler, IPointerUpHan
             }
             ExitActions.Invoke();
             PointerDown = false;
+        }
+        else if (ToggleButton == false)
+        {
+            // Leaving without a press takes back the hover sprite.
+            ExecuteSpriteChange(0);
         }
     }
     public void OnPointerEnter(PointerEventData eventData)

@@ -60,6 +60,13 @@ public static class TestRigs
         mover.SphereShadow.ShadowConstraint.constraintActive = true;
         mover.enabled = false;
 
+        // MoustacheButton on its own: a button that shows a sprite for each state (normal, pressed, hover).
+        MoustacheButton button = new GameObject("SpriteButton").AddComponent<MoustacheButton>();
+        button.MoustacheImage = button.gameObject.AddComponent<Image>();
+        button.SpriteChange = true;
+        button.SpriteStates = Parts.Sprites("SpriteButton", 3);
+        button.MoustacheImage.sprite = button.SpriteStates[0];
+
         // WaveformTexture on its own: the spectrum of a playing source drawn into a material's texture.
         WaveformTexture waveform = new GameObject("WaveformTexture").AddComponent<WaveformTexture>();
         waveform.WaveformMaterial = new Material(Shader.Find("Waveform"));

@@ -79,6 +79,17 @@ public class DecorationTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
+    // A pointer that hovers over a sprite-changing button and leaves without pressing takes the hover sprite away.
+    [Fact]
+    public void ButtonShowsItsHoverSpriteOnlyWhileThePointerIsOverIt()
+    {
+        MoustacheButton button = InTestRigs<MoustacheButton>("button");
+        button.OnPointerEnter(new PointerEventData(EventSystem.current));
+        Assert.Equal(button.SpriteStates[2], button.MoustacheImage.sprite);
+        button.OnPointerExit(new PointerEventData(EventSystem.current));
+        Assert.Equal(button.SpriteStates[0], button.MoustacheImage.sprite);
+    }
+
     // StartMovement moves the shooter to the destination and stops there (it used to add the destination each step).
     [Fact]
     public void ShooterHelperStopsAtTheDestination()

@@ -218,6 +218,8 @@ public class TutorialTests
         if (mode == "Magnet")
         {
             Assert.Equal("SLR5P", Persist.MagnetGameplay.MagnetPlaygroundStartControl.LoadedLevel.LevelId);
+            // The polarizing button that the tutorial switched on keeps its label's scale (its text doesn't shrink).
+            Assert.Equal(Vector3.one, Persist.MagnetGameplay.PolarizingButton.MoustacheText.rectTransform.localScale);
         }
         Assert.Empty(EngineLoop.Exceptions);
     }
