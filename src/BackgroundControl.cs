@@ -55,11 +55,17 @@ public class BackgroundControl : MonoBehaviour
         // Timing uses unscaled time, so the transition still runs while Time.timeScale is zero.
         TransitionStart = Time.unscaledTime;
         TransitionIn = TransitionInInput;
+        // The current size is read before the zeroing below, because it is the target the
+        // background grows back to or shrinks from. A show started while a transition still runs
+        // keeps the size read before, as the material is then part way.
+        if (!Transitioning || !TransitionIn)
+        {
+            CurrentDimensions = new Vector2(BackgroundMaterial.GetFloat("_Width"), BackgroundMaterial.GetFloat("_Height"));
+        }
         Transitioning = true;
         TransitionDuration = Duration;
-        // The current size is read before the zeroing below, because it is the target the
-        // background grows back to or shrinks from.
-        CurrentDimensions = new Vector2(BackgroundMaterial.GetFloat("_Width"), BackgroundMaterial.GetFloat("_Height"));
+        // A new transition starts at its first stage, even when the previous one was in its second.
+        SecondTransitionStage = false;
 
         // If the transition goes in. Set the current values to 0 and 0 (In case the call is made before the previous transition has fully finished).
         if (TransitionIn)

@@ -245,6 +245,10 @@ public static class MainMenuScene
         window.BackgroundControlInput = root.AddComponent<BackgroundControl>();
         window.BackgroundControlInput.TransitionElementsOverall = root.AddComponent<CanvasGroup>();
         window.BackgroundControlInput.TransitionElementsWithoutTitle = window.BackgroundControlInput.TransitionElementsOverall;
+        // The background's material at its rest size, the size that BackgroundControl puts back when it is disabled.
+        window.BackgroundControlInput.BackgroundMaterial = new Material(Shader.Find("Background"));
+        window.BackgroundControlInput.BackgroundMaterial.SetFloat("_Width", 0.5f);
+        window.BackgroundControlInput.BackgroundMaterial.SetFloat("_Height", 0.5f);
         window.BackgroundImage = root.AddComponent<UnityEngine.UI.Image>();
         window.MainText = Parts.Child<UnityEngine.UI.Text>(root.transform, "MainText");
         window.EntryText = Parts.Child<UnityEngine.UI.Text>(root.transform, "EntryText");

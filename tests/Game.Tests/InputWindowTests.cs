@@ -33,4 +33,30 @@ public class InputWindowTests
         Assert.False(Persist.SceneLoad.Tutorial);
         Assert.Empty(EngineLoop.Exceptions);
     }
+
+    // A prompt raised while the window's background is still shrinking away after "No" grows the background back to
+    // its full size before the prompt's texts fade in.
+    [Fact]
+    public void APromptRaisedWhileTheWindowClosesShowsItsFullBackground()
+    {
+        GameHost.Fresh("InputWindow");
+        Boot.Register();
+        Assert.True(Boot.ToMainMenu());
+        MainMenuStart menu = Boot.MainMenu;
+        InputWindowControl window = menu.GalleryHolder.InputWindow;
+        BackgroundControl background = window.BackgroundControlInput;
+
+        menu.StartTutorial("Spin");
+        Assert.True(EngineLoop.RunUntil(() => !background.Transitioning, 600));
+        float width = background.BackgroundMaterial.GetFloat("_Width");
+        window.Button2.OnPointerDown(new PointerEventData(EventSystem.current));
+        window.Button2.OnPointerUp(new PointerEventData(EventSystem.current));
+        EngineLoop.RunSeconds(0.35f);
+
+        menu.StartTutorial("Spin");
+        Assert.True(EngineLoop.RunUntil(() => !background.Transitioning, 600));
+        Assert.True(window.gameObject.activeSelf);
+        Assert.Equal((width, 1f), (background.BackgroundMaterial.GetFloat("_Width"), background.TransitionElementsOverall.alpha));
+        Assert.Empty(EngineLoop.Exceptions);
+    }
 }
