@@ -58,11 +58,21 @@ public class WaveformTexture : MonoBehaviour
             }
         }
     }
+    void OnEnable()
+    {
+        // Puts back the texture that OnDisable cleared; on the first enable Start sets it after.
+        WaveformMaterial.SetTexture("_WaveTexture", WaveformTextureHolder);
+    }
     void OnDisable()
     {
         // Clears the texture slots so the material does not keep pointing at this texture after
         // the component is disabled.
         WaveformMaterial.SetTexture("_WaveTexture", null);
         WaveformMaterial.SetTexture("_WaveTextureOld", null);
+    }
+    void OnDestroy()
+    {
+        // The texture made in Start is not freed with the component.
+        Destroy(WaveformTextureHolder);
     }
 }

@@ -90,6 +90,20 @@ public class DecorationTests
         Assert.Equal(button.SpriteStates[0], button.MoustacheImage.sprite);
     }
 
+    // The waveform disabled and enabled again: its material shows again the texture it draws into.
+    [Fact]
+    public void WaveformShowsItsTextureAgainWhenEnabledAgain()
+    {
+        WaveformTexture waveform = InTestRigs<WaveformTexture>("waveform");
+        Texture drawn = waveform.WaveformMaterial.GetTexture("_WaveTexture");
+        Assert.NotNull(drawn);
+        waveform.enabled = false;
+        waveform.enabled = true;
+        EngineLoop.RunFrames(5);
+        Assert.Same(drawn, waveform.WaveformMaterial.GetTexture("_WaveTexture"));
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
     // StartMovement moves the shooter to the destination and stops there (it used to add the destination each step).
     [Fact]
     public void ShooterHelperStopsAtTheDestination()

@@ -58,6 +58,8 @@ namespace UnityEngine
 
         public void SetTexture(int nameID, Texture value) => textures[nameID] = value;
 
+        public Texture GetTexture(string name) => textures.TryGetValue(Shader.PropertyToID(name), out Texture value) ? value : null;
+
         public void SetTextureOffset(string name, Vector2 value) => SetTextureOffset(Shader.PropertyToID(name), value);
 
         public void SetTextureOffset(int nameID, Vector2 value) => textureOffsets[nameID] = value;
