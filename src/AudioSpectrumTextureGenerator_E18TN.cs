@@ -44,6 +44,12 @@ public class AudioSpectrumTextureGenerator_E18TN : MonoBehaviour
         AudioSpectrumTexture.Apply();
     }
 
+    void OnDestroy()
+    {
+        // The texture made in Awake is not freed with the object.
+        Destroy(AudioSpectrumTexture);
+    }
+
     private void GenerateSamples()
     {
         // ChopStep should divide 4096; otherwise the trailing samples keep their raw values.
