@@ -44,9 +44,10 @@ public class AudioSource_V1C6O : MonoBehaviour
             // Audio starts only when the parent is within the main menu camera's viewport.
             if (Persist.CurrencyWindow.MainMenuStartControl != null)
             {
-                Vector2 parentViewportPos = Persist.CurrencyWindow.MainMenuStartControl.MainMenuCamera.WorldToViewportPoint(transform.parent.position);
+                Vector3 parentViewportPos = Persist.CurrencyWindow.MainMenuStartControl.MainMenuCamera.WorldToViewportPoint(transform.parent.position);
 
-                if (Mathf.Abs(parentViewportPos.x) <= 1 && Mathf.Abs(parentViewportPos.y) <= 1)
+                // The view spans 0 to 1 on x and y, in front of the camera (z above zero).
+                if (parentViewportPos.x >= 0 && parentViewportPos.x <= 1 && parentViewportPos.y >= 0 && parentViewportPos.y <= 1 && parentViewportPos.z > 0)
                 {
 
                     ToggleSnoring(true);
@@ -68,11 +69,11 @@ public class AudioSource_V1C6O : MonoBehaviour
         {
             if(Retract == true)
             {
-                // Eases from StartValue to TargetValue as RetractDurationHolder counts down from
-                // RetractDuration to zero.
-                TimeHolder = Mathf.Lerp(StartValue, TargetValue, 1 - RetractDurationHolder / RetractDuration);
                 RetractDurationHolder -= Time.deltaTime;
                 RetractDurationHolder = Mathf.Clamp(RetractDurationHolder, 0, RetractDuration);
+                // Eases from StartValue to TargetValue as RetractDurationHolder counts down from
+                // RetractDuration to zero, so the last step lands on TargetValue.
+                TimeHolder = Mathf.Lerp(StartValue, TargetValue, 1 - RetractDurationHolder / RetractDuration);
 
 
                 // The clamp makes this exact zero reachable, so the toggle runs once per retract.
@@ -107,11 +108,13 @@ public class AudioSource_V1C6O : MonoBehaviour
     /// Layer mask 128 is layer 7 only.
     /// </summary>
     private int RaycastMaskHelper = 128;
+    private bool MouseHeld;
 
     private void RaycastDetection()
     {
-        // Clicks are ignored while a retract is running, so a held button cannot restart it.
-        if (Input.GetMouseButton(0) == true && Retract == false)
+        // Clicks are ignored while a retract is running, and only a new press starts one, so a
+        // held button cannot restart it.
+        if (Input.GetMouseButton(0) == true && Retract == false && MouseHeld == false)
         {
             Ray RaycastTrail = Camera.main.ScreenPointToRay(Input.mousePosition);
             RaycastHit RaycastHitPoint;
@@ -126,6 +129,7 @@ public class AudioSource_V1C6O : MonoBehaviour
                 StartRetract();
             }
         }
+        MouseHeld = Input.GetMouseButton(0);
     }
 
     private void StartRetract()
