@@ -25,6 +25,7 @@ public class MoustacheMusicControl : MonoBehaviour
 
 	public MusicTrack CurrentTrack { get; set; } = new MusicTrack();
 	private AsyncOperationHandle<AudioClip> CurrentTrackAsyncOperationHandle;
+	private MusicTrack LoadedTrack; // The track whose clip MusicAudioSource holds.
 	[System.Serializable]
 	public class MoustacheMusicTrack
 	{
@@ -111,14 +112,17 @@ public class MoustacheMusicControl : MonoBehaviour
 			MusicAudioSource.time = MusicTrackInput.Progress;
 			MusicAudioSource.Play();
 			CurrentTrackAsyncOperationHandle = AudioClipHandle;
+			LoadedTrack = MusicTrackInput;
 			if (FinishActionInput != null)
 				FinishActionInput();
 		}
 	}
 	private void OnDisable()
 	{
-		// Remembers the position so OnEnable resumes the same track where it stopped.
-		CurrentTrack.Progress = MusicAudioSource.time;
+		// Remembers the position so OnEnable resumes the same track where it stopped. A track still
+		// loading or waiting its delay keeps its start, as the source still holds the previous clip.
+		if (LoadedTrack == CurrentTrack)
+			CurrentTrack.Progress = MusicAudioSource.time;
 		Disabled = true;
 	}
 	private void OnEnable()
