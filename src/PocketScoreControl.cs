@@ -3,13 +3,9 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 
-// ======================================================================================================================
-//|| PocketScoreControl.cs [Asm-CSharp] ||
-
 // Attached to a GameObject component within the Pocket scene. This controls all score elements that are displayed within the playground for the player.
-// ======================================================================================================================
 
-public partial class PocketScoreControl : MonoBehaviour
+public class PocketScoreControl : MonoBehaviour
 {
     #region Declarations
 
@@ -55,8 +51,8 @@ public partial class PocketScoreControl : MonoBehaviour
         Color NotifierTextColor = Color.white;
         // Fractions in 0..1 that pick the notifier colour from the gradient. The multiplier is
         // scaled against 4.
-        float ScoreFractionMarbles = ((float)Streak)/(float)(Persist.PocketMarbleCollection.Count);
-        float ScoreFractionMultiplier = ((float)Multiplier) / (float)4;
+        float ScoreFractionMarbles = (float)Streak / Persist.PocketMarbleCollection.Count;
+        float ScoreFractionMultiplier = Multiplier / 4f;
         // Bonus for the streak length. For example, a streak of 3 gives 2 * 25 = 50. This is
         // negative when Streak is 0, so it is only added where Streak > 1.
         int StreakScore = (Streak - 1) * StreakScoreIncrement;
