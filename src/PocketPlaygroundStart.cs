@@ -5,12 +5,8 @@ using UnityEngine.UI;
 using TMPro;
 using UnityEngine.Rendering.Universal;
 
-// ======================================================================================================================
-//|| PocketPlaygroundStart.cs [Asm-CSharp] ||
-
 // Attached to the "PocketPlaygroundStart" GameObject Component within the Pocket scene. This controls the execution of all logic by triggering
 // actions according to the current context of the game.
-// ======================================================================================================================
 
 public class PocketPlaygroundStart : MonoBehaviour
 {

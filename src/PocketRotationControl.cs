@@ -2,11 +2,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
-// ======================================================================================================================
-//|| PocketRotationControl.cs [Asm-CSharp] ||
-
 // Gives the player the capability to rotate the angle of the playground camera.
-// ======================================================================================================================
 
 public class PocketRotationControl : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
 {
