@@ -35,14 +35,14 @@ public class ArcadePlayControl : MonoBehaviour
         CurrentProgress = ArcadeHelperFunctions.TranslateArcadeString();
         // Rank index is bumped past the last rank when the final rank has all its stars, so the
         // image shows a completed state.
-        int num = CurrentProgress[0];
-        if (CurrentProgress[1] == CurrentProgress[2] && num == ArcadeHelperFunctions.TotalRanksCount - 1)
+        int RankImageIndex = CurrentProgress[0];
+        if (CurrentProgress[1] == CurrentProgress[2] && RankImageIndex == ArcadeHelperFunctions.TotalRanksCount - 1)
         {
-            num++;
+            RankImageIndex++;
         }
         UpdateStarIndicator();
         UpdateTextIndicators();
-        ArcadeHelperFunctions.SetUpRankImage(RankIndicatorImage, RankImages, num, 0);
+        ArcadeHelperFunctions.SetUpRankImage(RankIndicatorImage, RankImages, RankImageIndex, 0);
     }
 
     private void UpdateStarIndicator()
@@ -78,11 +78,11 @@ public class ArcadePlayControl : MonoBehaviour
     {
         // Example: with TotalRanksCount 5, rank index 4 gives 6 > 5, so only the last rank can
         // reach "Well done!".
-        int num = CurrentProgress[0] + 2;
+        int RankCount = CurrentProgress[0] + 2;
         RankIndicator.text = (CurrentProgress[0] + 1).ToString();
         RankProgressLabel.text = "Progress:";
         BallIndicator.text = CurrentProgress[3].ToString();
-        if (num > ArcadeHelperFunctions.TotalRanksCount && CurrentProgress[1] >= CurrentProgress[2])
+        if (RankCount > ArcadeHelperFunctions.TotalRanksCount && CurrentProgress[1] >= CurrentProgress[2])
         {
             RankProgressLabel.text = "Well done!";
             // Forces all three slots visible on completion, which is why the star indicator is
