@@ -19,7 +19,7 @@ public class RakeControl : MonoBehaviour
 		StartingPosition = transform.position;
 		// Worked: a localScale.y of 1 puts the turn-around height at about 0.0265 above the
 		// origin.
-		ReversePosition = Vector3.zero + new Vector3(0, transform.localScale.y * 0.1f - 0.0735297f, 0);
+		ReversePosition = new Vector3(0, transform.localScale.y * 0.1f - 0.0735297f, 0);
 	}
 	public void InitiateEjection(float SecondOffset)
 	{
@@ -47,14 +47,14 @@ public class RakeControl : MonoBehaviour
 			// many are woken.
 			for (int i = 0; i < Persist.PocketGameplay.PlaygroundStartControl.CurrentLevel.Marbles; i++)
 			{
-				PocketMarble PocketMarbleInt = Persist.PocketMarbleCollection[i];
-				PocketMarbleInt.RigidbodyMarble.isKinematic = false;
-				if (PocketMarbleInt.Pocketed)
+				PocketMarble CurrentMarble = Persist.PocketMarbleCollection[i];
+				CurrentMarble.RigidbodyMarble.isKinematic = false;
+				if (CurrentMarble.Pocketed)
 				{
-					PocketMarbleInt.Ejected = true;
-					PocketMarbleInt.Entered = true;
+					CurrentMarble.Ejected = true;
+					CurrentMarble.Entered = true;
 				}
-				PocketMarbleInt.SphereShadow.gameObject.SetActive(true);
+				CurrentMarble.SphereShadow.gameObject.SetActive(true);
 			}
 		}
 
@@ -94,16 +94,16 @@ public class RakeControl : MonoBehaviour
 			// The tutorial always wakes exactly the first five entries.
 			for (int i = 0; i < 5; i++)
 			{
-				PocketMarble PocketMarbleInt = Persist.PocketMarbleCollection[i];
-				PocketMarbleInt.RigidbodyMarble.isKinematic = false;
-				if (PocketMarbleInt.Pocketed)
+				PocketMarble CurrentMarble = Persist.PocketMarbleCollection[i];
+				CurrentMarble.RigidbodyMarble.isKinematic = false;
+				if (CurrentMarble.Pocketed)
 				{
-					PocketMarbleInt.Ejected = true;
-					PocketMarbleInt.Entered = true;
+					CurrentMarble.Ejected = true;
+					CurrentMarble.Entered = true;
 				}
-				if (PocketMarbleInt.gameObject.activeSelf)
+				if (CurrentMarble.gameObject.activeSelf)
 				{
-					PocketMarbleInt.SphereShadow.gameObject.SetActive(true);
+					CurrentMarble.SphereShadow.gameObject.SetActive(true);
 				}
 			}
 		}
@@ -150,9 +150,9 @@ public class RakeControl : MonoBehaviour
 		if (Persist.PocketMarbleCollection.Count > 0)
 		{
 			// Clears every marble in the collection, not only the level's count.
-			foreach (PocketMarble PocketMarbleInt in Persist.PocketMarbleCollection)
+			foreach (PocketMarble CurrentMarble in Persist.PocketMarbleCollection)
 			{
-				PocketMarbleInt.Pocketed = false;
+				CurrentMarble.Pocketed = false;
 			}
 		}
 	}
@@ -222,16 +222,16 @@ public class RakeControl : MonoBehaviour
 	}
 	private void RetrieveLostMarbles()
 	{
-		foreach (PocketMarble PocketMarbleInt in Persist.PocketMarbleCollection)
+		foreach (PocketMarble CurrentMarble in Persist.PocketMarbleCollection)
 		{
 			// && binds tighter than ||, so InitialDone == false only gates the radial test. A
 			// marble more than 1 unit above or below y = 0 counts as lost in every round. Only
 			// ejected marbles are moved back.
-			if (Mathf.Abs(PocketMarbleInt.transform.position.y) > 1 || Vector3.Distance(new Vector2(PocketMarbleInt.RigidbodyMarble.position.x, PocketMarbleInt.RigidbodyMarble.position.z), Vector2.zero) > 1.475 && InitialDone == false)
+			if (Mathf.Abs(CurrentMarble.transform.position.y) > 1 || Vector3.Distance(new Vector2(CurrentMarble.RigidbodyMarble.position.x, CurrentMarble.RigidbodyMarble.position.z), Vector2.zero) > 1.475 && InitialDone == false)
 			{
-				if (PocketMarbleInt.Ejected == true)
+				if (CurrentMarble.Ejected == true)
 				{
-					RandomPositionBall(PocketMarbleInt);
+					RandomPositionBall(CurrentMarble);
 				}
 			}
 		}
@@ -245,9 +245,9 @@ public class RakeControl : MonoBehaviour
 		{
 			Success = true;
 			PositionValue = GenerateRandomPosition();
-			foreach (PocketMarble MarbleInt in Persist.PocketMarbleCollection)
+			foreach (PocketMarble CurrentMarble in Persist.PocketMarbleCollection)
 			{
-				if (Vector3.Distance(MarbleInt.transform.position, PositionValue) <= 0.25)
+				if (Vector3.Distance(CurrentMarble.transform.position, PositionValue) <= 0.25)
 				{
 					Success = false;
 					break;
@@ -262,7 +262,7 @@ public class RakeControl : MonoBehaviour
 		float AngleValue = UnityEngine.Random.Range(0f, 360f);
 		// The height term is normalized together with the direction, so spawn height scales with
 		// the radius: magnitude 1.5 gives y ≈ 0.095, and 0.3 gives y ≈ 0.019.
-		return new Vector3(Mathf.Sin(AngleValue * Mathf.Deg2Rad), 0 * 0.5f + 0.0635f, Mathf.Cos(AngleValue * Mathf.Deg2Rad)).normalized * MagnitudeValue;
+		return new Vector3(Mathf.Sin(AngleValue * Mathf.Deg2Rad), 0.0635f, Mathf.Cos(AngleValue * Mathf.Deg2Rad)).normalized * MagnitudeValue;
 	}
 	public void RandomPositionBall(PocketMarble InputMarble)
 	{
