@@ -6,8 +6,7 @@ public class PocketLightControl : MonoBehaviour
 	public Sprite[] CircleLightsStates;
 	public Material PocketShadowClipperMaterial, BorderLightingMaterial;
 	SpriteRenderer[] CircleLightsRenderers;
-	string PatternToPlay;
-	float StartHolder, PowerDownStartTime;
+	float PowerDownStartTime;
 	List<int> CircleLightsToPowerDown, LitUpLights = new List<int>();
 	bool CircleLighting, BorderLighting;
 	int BorderLightingScenario;
@@ -68,11 +67,11 @@ public class PocketLightControl : MonoBehaviour
 
 	public void TriggerLightOn(int CircleLightIndex)
 	{
-		SpriteRenderer l = CircleLightsRenderers[CircleLightIndex];
-		l.sprite = CircleLightsStates[1];
+		SpriteRenderer LightRenderer = CircleLightsRenderers[CircleLightIndex];
+		LightRenderer.sprite = CircleLightsStates[1];
 		// Adds the shadow clipper as a second material. TurnOffLights keeps only the first
 		// material to undo this.
-		l.sharedMaterials = new Material[] { l.sharedMaterial, PocketShadowClipperMaterial };
+		LightRenderer.sharedMaterials = new Material[] { LightRenderer.sharedMaterial, PocketShadowClipperMaterial };
 		LitUpLights.Add(CircleLightIndex);
 		// Relighting a light queued for power-down takes every entry of it off the queue, so the
 		// pending turn-off leaves it lit.
@@ -154,9 +153,8 @@ public class PocketLightControl : MonoBehaviour
 
 	public Vector3 GetCorrectForwardVector(int SectorInput)
 	{
-		Vector3 Forward;
 		// Points from the light toward the world origin, flattened onto the horizontal plane.
-		Forward = -CircleLightsRenderers[FindLight(SectorInput)].transform.position;
+		Vector3 Forward = -CircleLightsRenderers[FindLight(SectorInput)].transform.position;
 		Forward.y = 0;
 		return Forward.normalized;
 	}
