@@ -174,10 +174,10 @@ public class PocketOutcomeControl : MonoBehaviour
 
         // Panel size as a fraction of the background image feeds the shader. Example: panel
         // 1104x903 on a 1920x1080 image gives 0.575 and about 0.836.
-        Vector2 b = OutcomeSelectionRectTransform.sizeDelta/BackgroundControlInput.ImageRectTransform.sizeDelta;
+        Vector2 BackgroundMaterialMultiplier = OutcomeSelectionRectTransform.sizeDelta/BackgroundControlInput.ImageRectTransform.sizeDelta;
 
-        BackgroundControlInput.BackgroundMaterial.SetFloat("_Width", b.x);
-        BackgroundControlInput.BackgroundMaterial.SetFloat("_Height", b.y);
+        BackgroundControlInput.BackgroundMaterial.SetFloat("_Width", BackgroundMaterialMultiplier.x);
+        BackgroundControlInput.BackgroundMaterial.SetFloat("_Height", BackgroundMaterialMultiplier.y);
 
         OutcomeSelection.SetActive(true);
 
@@ -186,7 +186,7 @@ public class PocketOutcomeControl : MonoBehaviour
 
         // Score count-up starts only when the background transition completes, so its delays count
         // from that moment.
-        BackgroundControlInput.OutcomeTransitionInitiate(new Vector2((400f - 85f) / BackgroundControlInput.ImageRectTransform.sizeDelta.y, b.y), delegate { GenerateOutcome(Win); });
+        BackgroundControlInput.OutcomeTransitionInitiate(new Vector2((400f - 85f) / BackgroundControlInput.ImageRectTransform.sizeDelta.y, BackgroundMaterialMultiplier.y), delegate { GenerateOutcome(Win); });
 
         // On a loss with fewer than two purchases and an affordable option, the player is asked
         // before the panel finishes opening.
@@ -525,10 +525,10 @@ public class PocketOutcomeControl : MonoBehaviour
             // match.
             OutcomeSelectionRectTransform.sizeDelta = new Vector2(1104, 1013);
 
-            Vector2 b = OutcomeSelectionRectTransform.sizeDelta / BackgroundControlInput.ImageRectTransform.sizeDelta;
+            Vector2 BackgroundMaterialMultiplier = OutcomeSelectionRectTransform.sizeDelta / BackgroundControlInput.ImageRectTransform.sizeDelta;
 
-            BackgroundControlInput.BackgroundMaterial.SetFloat("_Width", b.x);
-            BackgroundControlInput.BackgroundMaterial.SetFloat("_Height", b.y);
+            BackgroundControlInput.BackgroundMaterial.SetFloat("_Width", BackgroundMaterialMultiplier.x);
+            BackgroundControlInput.BackgroundMaterial.SetFloat("_Height", BackgroundMaterialMultiplier.y);
         }
         else
         {
@@ -537,10 +537,10 @@ public class PocketOutcomeControl : MonoBehaviour
 
             OutcomeSelectionRectTransform.sizeDelta = new Vector2(1104, 903);
 
-            Vector2 b = OutcomeSelectionRectTransform.sizeDelta / BackgroundControlInput.ImageRectTransform.sizeDelta;
+            Vector2 BackgroundMaterialMultiplier = OutcomeSelectionRectTransform.sizeDelta / BackgroundControlInput.ImageRectTransform.sizeDelta;
 
-            BackgroundControlInput.BackgroundMaterial.SetFloat("_Width", b.x);
-            BackgroundControlInput.BackgroundMaterial.SetFloat("_Height", b.y);
+            BackgroundControlInput.BackgroundMaterial.SetFloat("_Width", BackgroundMaterialMultiplier.x);
+            BackgroundControlInput.BackgroundMaterial.SetFloat("_Height", BackgroundMaterialMultiplier.y);
         }
     }
 
