@@ -152,7 +152,7 @@ public static class ArcadeHelperFunctions
                     Marbles = int.Parse(SplitString[2], ConversionNumberStyles),
                     Seconds = int.Parse(SplitString[3], ConversionNumberStyles),
                     WinBonus = int.Parse(SplitString[4], ConversionNumberStyles),
-                    TimeBonus = float.Parse($"{SplitString[5][..(SplitString[5].Length - 1)]}", ConversionNumberStyles),
+                    TimeBonus = float.Parse(SplitString[5][..(SplitString[5].Length - 1)], ConversionNumberStyles),
                 };
 
                 PopulatedProgression.Add(TemporaryProgression);
