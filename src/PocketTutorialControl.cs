@@ -242,9 +242,9 @@ public class PocketTutorialControl : MonoBehaviour
 			// The aiming helper's local yaw is folded into 0 to 180 degrees so it can be compared
 			// with the unsigned target angle stored by step 6. The tolerance is ±0.5°, so 359.7°
 			// folds to 0.3° and matches a target of 0.5°.
-			float RotationSign = Persist.PocketGameplay.AimingHelper.localEulerAngles.y;
-			if (RotationSign > 180.0f) RotationSign = 360.0f - RotationSign;
-			if (RotationSign > RotationAngleHolder - 0.5f && RotationSign < RotationAngleHolder + 0.5f) PocketInstruction7(false);
+			float HelperYaw = Persist.PocketGameplay.AimingHelper.localEulerAngles.y;
+			if (HelperYaw > 180.0f) HelperYaw = 360.0f - HelperYaw;
+			if (HelperYaw > RotationAngleHolder - 0.5f && HelperYaw < RotationAngleHolder + 0.5f) PocketInstruction7(false);
 		}
 		else if (InstructionIndex == 7 && DelayFinished && !AimingStarted)
 		{
@@ -498,9 +498,9 @@ public class PocketTutorialControl : MonoBehaviour
 		// This points from the cue ball towards marble 1, turned 2.9° to give a cut angle. The aim
 		// point is placed at the angle control's maximum reach. The marker is shifted sideways by
 		// 0.11 so it does not cover the aim point.
-		Vector2 Destination02 = (Vector2)(Quaternion.Euler(0, 0, 2.9f) * (new Vector2(Persist.PocketMarbleCollection[1].RigidbodyMarble.position.x, Persist.PocketMarbleCollection[1].RigidbodyMarble.position.z) - new Vector2(Persist.PocketGameplay.CurrentShooter.ShooterRigidbody.position.x, Persist.PocketGameplay.CurrentShooter.ShooterRigidbody.position.z)).normalized);
-		DestinationPositionHolder = Persist.PocketGameplay.CurrentShooter.ShooterRigidbody.position + new Vector3(Destination02.x, 0, Destination02.y) * Persist.PocketGameplay.AngleControlInput.MaxExtend;
-		PositionIndicator.transform.position = (DestinationPositionHolder) + Vector3.Cross(new Vector3(Destination02.x, 0, Destination02.y), Vector3.up) * 0.11f;
+		Vector2 AimDirection = (Vector2)(Quaternion.Euler(0, 0, 2.9f) * (new Vector2(Persist.PocketMarbleCollection[1].RigidbodyMarble.position.x, Persist.PocketMarbleCollection[1].RigidbodyMarble.position.z) - new Vector2(Persist.PocketGameplay.CurrentShooter.ShooterRigidbody.position.x, Persist.PocketGameplay.CurrentShooter.ShooterRigidbody.position.z)).normalized);
+		DestinationPositionHolder = Persist.PocketGameplay.CurrentShooter.ShooterRigidbody.position + new Vector3(AimDirection.x, 0, AimDirection.y) * Persist.PocketGameplay.AngleControlInput.MaxExtend;
+		PositionIndicator.transform.position = (DestinationPositionHolder) + Vector3.Cross(new Vector3(AimDirection.x, 0, AimDirection.y), Vector3.up) * 0.11f;
 		PositionIndicator.transform.LookAt(DestinationPositionHolder);
 		PositionIndicator.transform.Rotate(new Vector3(90, 0, 0));
 		PositionIndicator.SetActive(true);
@@ -517,14 +517,14 @@ public class PocketTutorialControl : MonoBehaviour
 		Persist.PocketMarbleCollection[1].RigidbodyMarble.Sleep();
 		Persist.PocketMarbleCollection[1].RigidbodyMarble.position = MarblePositionHolder;
 		Persist.PocketGameplay.StartShooterPlacement();
-		Vector2 Destination02 = (Vector2)(Quaternion.Euler(0, 0, 2.9f) * (new Vector2(Persist.PocketMarbleCollection[1].RigidbodyMarble.position.x, Persist.PocketMarbleCollection[1].RigidbodyMarble.position.z) - new Vector2(Persist.PocketGameplay.CurrentShooter.ShooterRigidbody.position.x, Persist.PocketGameplay.CurrentShooter.ShooterRigidbody.position.z)).normalized);
+		Vector2 AimDirection = (Vector2)(Quaternion.Euler(0, 0, 2.9f) * (new Vector2(Persist.PocketMarbleCollection[1].RigidbodyMarble.position.x, Persist.PocketMarbleCollection[1].RigidbodyMarble.position.z) - new Vector2(Persist.PocketGameplay.CurrentShooter.ShooterRigidbody.position.x, Persist.PocketGameplay.CurrentShooter.ShooterRigidbody.position.z)).normalized);
 		if (Reset)
 			InstructionText.InitiateTutorialInstruction("No worries, try shooting again!");
 		else
 		{
 			// The aim point is computed again only on the first attempt. A retry reuses the stored
 			// one, so the shot direction stays the same.
-			DestinationPositionHolder = Persist.PocketGameplay.CurrentShooter.ShooterRigidbody.position + new Vector3(Destination02.x, 0, Destination02.y) * Persist.PocketGameplay.AngleControlInput.MaxExtend;
+			DestinationPositionHolder = Persist.PocketGameplay.CurrentShooter.ShooterRigidbody.position + new Vector3(AimDirection.x, 0, AimDirection.y) * Persist.PocketGameplay.AngleControlInput.MaxExtend;
 			InstructionText.InitiateTutorialInstruction("Now shoot!");
 		}
 		DragHandHolder.gameObject.SetActive(false);
@@ -780,9 +780,8 @@ public class PocketTutorialControl : MonoBehaviour
 		// The lit sector is the one opposite the cue ball's resting place. The marker sits 0.3
 		// (scaled) inward from the sector light and faces it.
 		TargetSectorHolder = Persist.PocketRotationDome.LightControl.FindLight(Persist.PocketRotationDome.SectorToLightUp);
-		Vector3 MarkerDirection;
 		Vector3 TargetPosition = Persist.PocketRotationDome.LightControl.CircleLightsHolder.transform.GetChild(TargetSectorHolder).position;
-		MarkerDirection = (new Vector3(0, TargetPosition.y, 0) - TargetPosition).normalized;
+		Vector3 MarkerDirection = (new Vector3(0, TargetPosition.y, 0) - TargetPosition).normalized;
 		InstructionText.InitiateTutorialInstruction("After a successful shot the cue ball will be moved to the ring sector opposite to the cue ball's final resting position.", 0,
 			new InputWindowButton
 			{
@@ -1024,10 +1023,10 @@ public class PocketTutorialControl : MonoBehaviour
 		{
 			PocketMarble currentMarble = Persist.PocketMarbleCollection[i];
 
-			bool RigidbodyValue = currentMarble.RigidbodyMarble.IsSleeping() || currentMarble.RigidbodyMarble.velocity.magnitude < 0.0005f;
-			if (!RigidbodyValue && !currentMarble.Pocketed)
+			bool Stillness = currentMarble.RigidbodyMarble.IsSleeping() || currentMarble.RigidbodyMarble.velocity.magnitude < 0.0005f;
+			if (!Stillness && !currentMarble.Pocketed)
 				return false;
-			else if (currentMarble.Pocketed && RigidbodyValue)
+			else if (currentMarble.Pocketed && Stillness)
 				currentMarble.RigidbodyMarble.isKinematic = true;
 		}
 		return true;
