@@ -56,9 +56,9 @@ public class MagnetLevelGenerator : MonoBehaviour
         public float ModificationZoneRange = 0.5f;
     }
 
-    private List<MagnetMarbleSpawnSetup> MarbleCount;
-    private List<MagnetBumperSpawnSetup> BumperCount;
-    private List<MagnetModificationZoneSpawnSetup> ModificationZoneCount;
+    private List<MagnetMarbleSpawnSetup> MarbleSpawnList;
+    private List<MagnetBumperSpawnSetup> BumperSpawnList;
+    private List<MagnetModificationZoneSpawnSetup> ModificationZoneSpawnList;
     /// <summary>
     /// xyz is a placed position and w is that object's spacing radius, read by later placements.
     /// </summary>
@@ -94,75 +94,75 @@ public class MagnetLevelGenerator : MonoBehaviour
         if (MarbleSetup.Count == 0)
         {
             // Integer Random.Range excludes the maximum, so this gives 4 to 9 marbles.
-            MarbleCount = SharedFunctions.GenerateListOfTypeAndLength<MagnetMarbleSpawnSetup>(UnityEngine.Random.Range(4, 10));
+            MarbleSpawnList = SharedFunctions.GenerateListOfTypeAndLength<MagnetMarbleSpawnSetup>(UnityEngine.Random.Range(4, 10));
         }
         else
         {
-            MarbleCount = ConvertMagnetMarbleSetupList();
+            MarbleSpawnList = ConvertMagnetMarbleSetupList();
         }
 
         if (BumperSetup.Count == 0)
         {
             // Gives 0 or 1 bumpers.
-            BumperCount = SharedFunctions.GenerateListOfTypeAndLength<MagnetBumperSpawnSetup>(UnityEngine.Random.Range(0, 2));
+            BumperSpawnList = SharedFunctions.GenerateListOfTypeAndLength<MagnetBumperSpawnSetup>(UnityEngine.Random.Range(0, 2));
         }
         else
         {
-            BumperCount = ConvertMagnetBumperSetupList();
+            BumperSpawnList = ConvertMagnetBumperSetupList();
         }
 
         if (ModificationZoneSetup.Count == 0)
         {
-            ModificationZoneCount =SharedFunctions.GenerateListOfTypeAndLength<MagnetModificationZoneSpawnSetup>(UnityEngine.Random.Range(0, 2));
+            ModificationZoneSpawnList =SharedFunctions.GenerateListOfTypeAndLength<MagnetModificationZoneSpawnSetup>(UnityEngine.Random.Range(0, 2));
         }
         else
         {
-            ModificationZoneCount = ConvertMagnetModificationZoneSetupList();
+            ModificationZoneSpawnList = ConvertMagnetModificationZoneSetupList();
         }
 
         // Cleared on each generation so spacing checks only see objects of this level.
         ObjectPositions = new List<Vector4>();
-        MagnetLevel MagnetLevelPack = new MagnetLevel
+        MagnetLevel GeneratedLevel = new MagnetLevel
         {
             LevelId = SharedFunctions.GenerateRandomIdentificationString(5),
             LevelIndex = -1,
-            MarblesSpawnSetups = MarbleCount,
-            BumpersSpawnSetups = BumperCount,
-            ModificationZonesSpawnSetups = ModificationZoneCount
+            MarblesSpawnSetups = MarbleSpawnList,
+            BumpersSpawnSetups = BumperSpawnList,
+            ModificationZonesSpawnSetups = ModificationZoneSpawnList
         };
         // Up to 5 marbles gives 3 shooters, more gives 4; the two tests cover every count.
-        if (MarbleCount.Count <= 5)
+        if (MarbleSpawnList.Count <= 5)
         {
-            MagnetLevelPack.StartingShooters = 3;
-            MagnetLevelPack.MaximumScoreAt = 2;
+            GeneratedLevel.StartingShooters = 3;
+            GeneratedLevel.MaximumScoreAt = 2;
         }
-        if (MarbleCount.Count > 5)
+        if (MarbleSpawnList.Count > 5)
         {
-            MagnetLevelPack.StartingShooters = 4;
-            MagnetLevelPack.MaximumScoreAt = 2;
+            GeneratedLevel.StartingShooters = 4;
+            GeneratedLevel.MaximumScoreAt = 2;
         }
         // Marbles are placed first, then bumpers, then zones, so later types are spaced against
         // everything placed before them.
-        foreach (MagnetMarbleSpawnSetup Marble in MarbleCount)
+        foreach (MagnetMarbleSpawnSetup Marble in MarbleSpawnList)
         {
             Vector4 Position = CalculateRandomPosition(MagneticFieldRadius, "Marble");
             ObjectPositions.Add(Position);
             Marble.Position = Position;
         }
-        foreach (MagnetBumperSpawnSetup Bumper in BumperCount)
+        foreach (MagnetBumperSpawnSetup Bumper in BumperSpawnList)
         {
             Vector4 Position = CalculateRandomPosition(Bumper.Size, "Bumper");
             ObjectPositions.Add(Position);
             Bumper.Position = Position;
         }
-        foreach (MagnetModificationZoneSpawnSetup ModificationZone in ModificationZoneCount)
+        foreach (MagnetModificationZoneSpawnSetup ModificationZone in ModificationZoneSpawnList)
         {
             Vector4 Position = CalculateRandomPosition(ModificationZone.ModificationZoneRange, "ModificationZone");
             ObjectPositions.Add(Position);
             ModificationZone.Position = Position;
         }
 
-        return MagnetLevelPack;
+        return GeneratedLevel;
     }
 
     private List<MagnetMarbleSpawnSetup> ConvertMagnetMarbleSetupList()
@@ -265,7 +265,7 @@ public class MagnetLevelGenerator : MonoBehaviour
             {
                 // The w component is ignored by the Vector3 conversion, so only xyz distance
                 // counts.
-                if (UnityEngine.Vector3.Distance(ExistingPosition, Holder) <= Mathf.Max(ImpactRadius, ExistingPosition.w))
+                if (Vector3.Distance(ExistingPosition, Holder) <= Mathf.Max(ImpactRadius, ExistingPosition.w))
                 {
                     Next = false;
                     break;
@@ -284,7 +284,7 @@ public class MagnetLevelGenerator : MonoBehaviour
     /// centre. Bumpers and zones shrink the disc by their size so they stay inside, e.g. a 0.3
     /// bumper gets radius up to 1.1.
     /// </summary>
-    private UnityEngine.Vector3 GenerateRandomPosition(string Type, float SizeModifier)
+    private Vector3 GenerateRandomPosition(string Type, float SizeModifier)
     {
         float MaxValue = 1.4f;
         float Radius;
@@ -316,7 +316,7 @@ public class MagnetLevelGenerator : MonoBehaviour
             YPosition = 0.02f;
         }
 
-        return new UnityEngine.Vector3(
+        return new Vector3(
             Mathf.Cos(Angle * Mathf.Deg2Rad) * Radius,
             YPosition,
             Mathf.Sin(Angle * Mathf.Deg2Rad) * Radius
@@ -336,7 +336,7 @@ public class MagnetLevelGenerator : MonoBehaviour
 
         for (int b = 0; b < LevelHolder.MarblesSpawnSetups.Count; b++)
         {
-            UnityEngine.Vector3 PositionHolder = LevelHolder.MarblesSpawnSetups[b].Position;
+            Vector3 PositionHolder = LevelHolder.MarblesSpawnSetups[b].Position;
             bool NegativePolarityHolder = LevelHolder.MarblesSpawnSetups[b].NegativePolarity;
             // Tab-separated; numbers use the invariant culture so the decimal point does not
             // depend on the system locale.
@@ -348,7 +348,7 @@ public class MagnetLevelGenerator : MonoBehaviour
 
         for (int b = 0; b < LevelHolder.BumpersSpawnSetups.Count; b++)
         {
-            UnityEngine.Vector3 PositionHolder = LevelHolder.BumpersSpawnSetups[b].Position;
+            Vector3 PositionHolder = LevelHolder.BumpersSpawnSetups[b].Position;
             float OutwardForceMultiplierHolder = LevelHolder.BumpersSpawnSetups[b].OutwardForceMultiplier;
             float SizeHolder = LevelHolder.BumpersSpawnSetups[b].Size;
             OutputFile.WriteLine("Bumper" + "\t" + PositionHolder.x.ToString(System.Globalization.CultureInfo.InvariantCulture)
@@ -360,7 +360,7 @@ public class MagnetLevelGenerator : MonoBehaviour
 
         for (int b = 0; b < LevelHolder.ModificationZonesSpawnSetups.Count; b++)
         {
-            UnityEngine.Vector3 PositionHolder = LevelHolder.ModificationZonesSpawnSetups[b].Position;
+            Vector3 PositionHolder = LevelHolder.ModificationZonesSpawnSetups[b].Position;
             float ModificationCoefficientHolder = LevelHolder.ModificationZonesSpawnSetups[b].ModificationCoefficient;
             float ModificationZoneRangeHolder = LevelHolder.ModificationZonesSpawnSetups[b].ModificationZoneRange;
             OutputFile.WriteLine("ModificationZone" + "\t" + PositionHolder.x.ToString(System.Globalization.CultureInfo.InvariantCulture) + "\t" + PositionHolder.y.ToString(System.Globalization.CultureInfo.InvariantCulture) 
