@@ -117,24 +117,24 @@ public static class MagnetModeSupportFunctions
                 NewLevel.MaximumScoreAt = int.Parse(SplitText[1]);
             }
             if (SplitText[0] == "Marble") {
-                MagnetMarbleSpawnSetup HMHolder = new MagnetMarbleSpawnSetup();
-                HMHolder.Position = new Vector3(float.Parse(SplitText[1], ConversionNumberStyles), float.Parse(SplitText[2], ConversionNumberStyles), float.Parse(SplitText[3], ConversionNumberStyles));
-                HMHolder.NegativePolarity = bool.Parse(SplitText[4]);
-                NewLevel.MarblesSpawnSetups.Add(HMHolder);
+                MagnetMarbleSpawnSetup MarbleHolder = new MagnetMarbleSpawnSetup();
+                MarbleHolder.Position = new Vector3(float.Parse(SplitText[1], ConversionNumberStyles), float.Parse(SplitText[2], ConversionNumberStyles), float.Parse(SplitText[3], ConversionNumberStyles));
+                MarbleHolder.NegativePolarity = bool.Parse(SplitText[4]);
+                NewLevel.MarblesSpawnSetups.Add(MarbleHolder);
             }
             if (SplitText[0] == "Bumper") {
-                MagnetBumperSpawnSetup HBHolder = new MagnetBumperSpawnSetup();
-                HBHolder.Position = new Vector3(float.Parse(SplitText[1], ConversionNumberStyles), float.Parse(SplitText[2], ConversionNumberStyles), float.Parse(SplitText[3], ConversionNumberStyles));
-                HBHolder.OutwardForceMultiplier = float.Parse(SplitText[4], ConversionNumberStyles);
-                HBHolder.Size = float.Parse(SplitText[5], ConversionNumberStyles);
-                NewLevel.BumpersSpawnSetups.Add(HBHolder);
+                MagnetBumperSpawnSetup BumperHolder = new MagnetBumperSpawnSetup();
+                BumperHolder.Position = new Vector3(float.Parse(SplitText[1], ConversionNumberStyles), float.Parse(SplitText[2], ConversionNumberStyles), float.Parse(SplitText[3], ConversionNumberStyles));
+                BumperHolder.OutwardForceMultiplier = float.Parse(SplitText[4], ConversionNumberStyles);
+                BumperHolder.Size = float.Parse(SplitText[5], ConversionNumberStyles);
+                NewLevel.BumpersSpawnSetups.Add(BumperHolder);
             }
             if (SplitText[0] == "ModificationZone") {
-                MagnetModificationZoneSpawnSetup HMZHolder = new MagnetModificationZoneSpawnSetup();
-                HMZHolder.Position = new Vector3(float.Parse(SplitText[1], ConversionNumberStyles), float.Parse(SplitText[2], ConversionNumberStyles), float.Parse(SplitText[3], ConversionNumberStyles));
-                HMZHolder.ModificationCoefficient = float.Parse(SplitText[4], ConversionNumberStyles);
-                HMZHolder.ModificationZoneRange = float.Parse(SplitText[5], ConversionNumberStyles);
-                NewLevel.ModificationZonesSpawnSetups.Add(HMZHolder);
+                MagnetModificationZoneSpawnSetup ModificationZoneHolder = new MagnetModificationZoneSpawnSetup();
+                ModificationZoneHolder.Position = new Vector3(float.Parse(SplitText[1], ConversionNumberStyles), float.Parse(SplitText[2], ConversionNumberStyles), float.Parse(SplitText[3], ConversionNumberStyles));
+                ModificationZoneHolder.ModificationCoefficient = float.Parse(SplitText[4], ConversionNumberStyles);
+                ModificationZoneHolder.ModificationZoneRange = float.Parse(SplitText[5], ConversionNumberStyles);
+                NewLevel.ModificationZonesSpawnSetups.Add(ModificationZoneHolder);
             }
         }
 
@@ -312,7 +312,7 @@ public static class MagnetModeSupportFunctions
         bool[] HelperBoolReturner = new bool[3];
         /// [0] -> First Magnet Achieved
         /// 
-        /// [1] -> Down Star Achieved
+        /// [1] -> Three Stars Achieved
         /// 
         /// [2] -> New Magnet Achieved
 
@@ -357,9 +357,9 @@ public static class MagnetModeSupportFunctions
 
             // The total is computed after the new result is set, so this clear already counts
             // toward pack requirements. A pack with no levels throws at PackLevels[0].
-            int MagnetMetalHelper = CalculateTotalResult()[0];
+            int TotalStarsHelper = CalculateTotalResult()[0];
             for (int a = Persist.MagnetPacks.Count - 1; a >= 0; a--) {
-                if (MagnetMetalHelper >= Persist.MagnetPacks[a].PackRequirement && Persist.MagnetPacks[a].PackLevels[0].ClearedBestResult == -1) {
+                if (TotalStarsHelper >= Persist.MagnetPacks[a].PackRequirement && Persist.MagnetPacks[a].PackLevels[0].ClearedBestResult == -1) {
                     Persist.MagnetPacks[a].PackLevels[0].ClearedBestResult = 0;
                     NewBytes.AddRange(ConvertMagnetLevelToBytes(Persist.MagnetPacks[a].PackLevels[0]));
                 }
@@ -378,7 +378,7 @@ public static class MagnetModeSupportFunctions
         MemoryStream MS = new MemoryStream();
         BinaryWriter BW = new BinaryWriter(MS);
 
-        BW.Write(SharedFunctions.GetHashedString((MagnetLevelInput.LevelId)));
+        BW.Write(SharedFunctions.GetHashedString(MagnetLevelInput.LevelId));
         BW.Write(MagnetLevelInput.ClearedBestResult);
 
         MagnetLevelToBytes = MS.ToArray();
