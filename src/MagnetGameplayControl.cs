@@ -206,19 +206,19 @@ public class MagnetGameplayControl : MonoBehaviour
     /// </summary>
     private void CalculateMagneticFieldsForces()
     {
-        Vector3[] InstanceSubject = new Vector3[ActiveMarblesList.Count];
+        Vector3[] MarblePositions = new Vector3[ActiveMarblesList.Count];
 
         float InstanceDistance;
-        float InstanceMagnetModifier;
+        float FallOffForce;
 
-        for (int p = 0; p < InstanceSubject.Length; p++)
-            InstanceSubject[p] = ActiveMarblesList[p].RigidbodyMarble.position;
+        for (int p = 0; p < MarblePositions.Length; p++)
+            MarblePositions[p] = ActiveMarblesList[p].RigidbodyMarble.position;
 
-        for (int i = 0; i < InstanceSubject.Length; i++)
+        for (int i = 0; i < MarblePositions.Length; i++)
         {
             if (ActiveMarblesList[i].MagneticFieldActive && ActiveMarblesList[i].enabled)
             {
-                for (int o = 0; o < InstanceSubject.Length; o++)
+                for (int o = 0; o < MarblePositions.Length; o++)
                 {
                     if (i != o)
                     {
@@ -226,7 +226,7 @@ public class MagnetGameplayControl : MonoBehaviour
                         // larger Modifier makes its field reach further. Clamping keeps the
                         // divisor away from zero; for example, a 0.2 distance with Modifier 2
                         // counts as 0.1.
-                        InstanceDistance = Vector3.Distance(InstanceSubject[o], InstanceSubject[i]) * (1 / Mathf.Clamp(ActiveMarblesList[i].Modifier, 0.0635f, 10f));
+                        InstanceDistance = Vector3.Distance(MarblePositions[o], MarblePositions[i]) * (1 / Mathf.Clamp(ActiveMarblesList[i].Modifier, 0.0635f, 10f));
 
                         // Apart from the range limit, both marbles need MagneticFieldActive, so
                         // pausing (all fields off) stops every force.
@@ -236,14 +236,14 @@ public class MagnetGameplayControl : MonoBehaviour
                             // near-zero distances cannot blow up; at d = 0.1 this gives 1 before
                             // the cap. The result is multiplied by MagneticForce again when
                             // applied.
-                            InstanceMagnetModifier = Mathf.Clamp(0.01f / Mathf.Pow(InstanceDistance, 2), 0, MagneticForce);
+                            FallOffForce = Mathf.Clamp(0.01f / Mathf.Pow(InstanceDistance, 2), 0, MagneticForce);
 
                             // Like polarities push o away from i, and unlike polarities pull o
                             // toward i.
                             if (ActiveMarblesList[o].NegativePolarity == ActiveMarblesList[i].NegativePolarity)
-                                ActiveMarblesList[o].RigidbodyMarble.AddForce((InstanceSubject[o] - InstanceSubject[i]).normalized * InstanceMagnetModifier * MagneticForce, ForceMode.Force);
+                                ActiveMarblesList[o].RigidbodyMarble.AddForce((MarblePositions[o] - MarblePositions[i]).normalized * FallOffForce * MagneticForce, ForceMode.Force);
                             else
-                                ActiveMarblesList[o].RigidbodyMarble.AddForce((InstanceSubject[i] - InstanceSubject[o]).normalized * InstanceMagnetModifier * MagneticForce, ForceMode.Force);
+                                ActiveMarblesList[o].RigidbodyMarble.AddForce((MarblePositions[i] - MarblePositions[o]).normalized * FallOffForce * MagneticForce, ForceMode.Force);
                         }
                     }
                 }
