@@ -27,7 +27,7 @@ public class MagnetMarble : MonoBehaviour
             // Distance is divided by the clamped Modifier, so a Modifier of 2 makes marbles seem
             // half as far apart and extends the reach. The clamp keeps the divisor from reaching
             // zero.
-            float Distance = UnityEngine.Vector3.Distance(MarbleInput.RigidbodyMarble.position, RigidbodyMarble.position) * (1f / Mathf.Clamp(Modifier, 0.0635f, 10f));
+            float Distance = Vector3.Distance(MarbleInput.RigidbodyMarble.position, RigidbodyMarble.position) * (1f / Mathf.Clamp(Modifier, 0.0635f, 10f));
 
             if (Distance <= MagnetGameplay.MagneticForceRange && MarbleInput.MagneticFieldActive && !MarbleInput.Equals(this))
             {
@@ -143,7 +143,7 @@ public class MagnetMarble : MonoBehaviour
     {
         // Places the indicator in screen space above the marble, with the offset scaled by the
         // canvas scale.
-        PolarityIndicator.transform.position = MagnetRotationDome.PrimaryCamera.WorldToScreenPoint(RigidbodyMarble.position) + new UnityEngine.Vector3(0f, PlaygroundCanvas.transform.localScale.x * 60f);
+        PolarityIndicator.transform.position = MagnetRotationDome.PrimaryCamera.WorldToScreenPoint(RigidbodyMarble.position) + new Vector3(0f, PlaygroundCanvas.transform.localScale.x * 60f);
     }
 
     private void OnEnable()
