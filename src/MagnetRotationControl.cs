@@ -25,15 +25,15 @@ public class MagnetRotationControl : MonoBehaviour, IPointerDownHandler, IPointe
     private void RotateCameraAngle()
     {
         Vector2 CurrentMousePosition = Input.mousePosition;
-        float Signed = Vector2.SignedAngle((CurrentMousePosition - new Vector2(Screen.width / 2, Screen.height / 2)).normalized, (OriginalMousePosition - new Vector2(Screen.width / 2, Screen.height / 2)).normalized);
+        float SweptAngle = Vector2.SignedAngle((CurrentMousePosition - new Vector2(Screen.width / 2, Screen.height / 2)).normalized, (OriginalMousePosition - new Vector2(Screen.width / 2, Screen.height / 2)).normalized);
         // Sweeps over 45 degrees in one frame, such as a pointer passing near the centre, only
         // reset the reference point instead of spinning the view.
-        if(Mathf.Abs(Signed) > 45)
+        if(Mathf.Abs(SweptAngle) > 45)
         {
             OriginalMousePosition = CurrentMousePosition;
             return;
         }
-        PrimaryCameraPivot.Rotate(new Vector3(0, -Signed * RotationSensitivity, 0));
+        PrimaryCameraPivot.Rotate(new Vector3(0, -SweptAngle * RotationSensitivity, 0));
         OriginalMousePosition = CurrentMousePosition;
         if (Persist.MagnetGameplay.AngleControlInput.Extending)
         {
