@@ -620,11 +620,11 @@ public class MagnetTutorialControl : MonoBehaviour
 	/// </summary>
 	void MagnetInstruction0()
 	{
-		MagnetMarble Marble1 = Persist.MagnetMarbleCollection[0];
+		MagnetMarble FirstMarble = Persist.MagnetMarbleCollection[0];
 
-		Marble1.RigidbodyMarble.Sleep();
+		FirstMarble.RigidbodyMarble.Sleep();
 		
-		Marble1.transform.SetPositionAndRotation(StartingMagnetPositions[0], Quaternion.Euler(StartingMagnetRotations[0]));
+		FirstMarble.transform.SetPositionAndRotation(StartingMagnetPositions[0], Quaternion.Euler(StartingMagnetRotations[0]));
 		Persist.MagnetMarbleCollection[1].transform.SetPositionAndRotation(StartingMagnetPositions[1], Quaternion.Euler(StartingMagnetRotations[1]));
 		Persist.MagnetMarbleCollection[2].transform.SetPositionAndRotation(StartingMagnetPositions[2], Quaternion.Euler(StartingMagnetRotations[2]));
 		Persist.MagnetMarbleCollection[3].transform.SetPositionAndRotation(StartingMagnetPositions[3], Quaternion.Euler(StartingMagnetRotations[3]));
