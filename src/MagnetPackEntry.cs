@@ -43,7 +43,7 @@ public class MagnetPackEntry : MonoBehaviour, IPointerDownHandler, IPointerUpHan
 			enabled = false; 
 			Lock.SetActive (true);
 			PackProgress.text = "Need " + Persist.MagnetPacks[PackIndex].PackRequirement.ToString(); 
-			FitterPackProgress.GetComponent<RectTransform>().anchoredPosition = new Vector2 (-30f, 15f);
+			FitterPackProgress.anchoredPosition = new Vector2 (-30f, 15f);
 			StarIndicator.pivot = new Vector2 (1f, 0.5f); 
 			StarIndicator.anchorMin = new Vector2 (1f, 0.5f);
 			StarIndicator.anchorMax = new Vector2 (1f, 0.5f);
