@@ -118,7 +118,7 @@ public class MagnetOutcomeControl : MonoBehaviour
 		
 		BackgroundControlInput.OutcomeTransitionInitiate
 		(
-			new Vector2((315f) / BackgroundControlInput.ImageRectTransform.sizeDelta.y, OutcomeWindowDimensions.y), 
+			new Vector2(315f / BackgroundControlInput.ImageRectTransform.sizeDelta.y, OutcomeWindowDimensions.y), 
 			() =>
 			{
 				ProgressionIndicator.TriggerFlashing();
@@ -374,14 +374,14 @@ public class MagnetOutcomeControl : MonoBehaviour
 	{
 		// Flags are used as: index 0 grants yellow gems, 1 grants red gems, 2 sends the solved
 		// analytics event.
-		bool[] ResolveOutcome = MagnetModeSupportFunctions.ResolveOutcome(PlaygroundStart.LoadedLevel, Result);
+		bool[] ResolvedFlags = MagnetModeSupportFunctions.ResolveOutcome(PlaygroundStart.LoadedLevel, Result);
 
 		PlaygroundStart.NextLevel = MagnetModeSupportFunctions.GetNextLevel(PlaygroundStart.LoadedLevel);
 
-		RewardPlayer(ResolveOutcome);
+		RewardPlayer(ResolvedFlags);
 
 		// Gated so a repeat clear that ResolveOutcome does not flag sends no progress event.
-		if ( ResolveOutcome[2] )
+		if ( ResolvedFlags[2] )
 			SendOutcomeAnalyticsEvent(Result, true);
 
 		// Achievement tracking.
