@@ -807,7 +807,7 @@ public class MagnetTutorialControl : MonoBehaviour
 
 		Persist.MagnetGameplay.StartShooterPlacement();
 
-		Vector2 TempMarbleSpawnPosition = new Vector3(Persist.MagnetMarbleCollection[1].SphereShadow.transform.position.x, Persist.MagnetMarbleCollection[1].SphereShadow.transform.position.z);
+		Vector2 TempMarbleSpawnPosition = new Vector2(Persist.MagnetMarbleCollection[1].SphereShadow.transform.position.x, Persist.MagnetMarbleCollection[1].SphereShadow.transform.position.z);
 		// The same radial placement as step 2 around marble 1, but the 2D direction is rotated 20°
 		// clockwise about the table normal, so the shot has to be angled.
 		Vector2 TempTargetMarblePositonRotated = Quaternion.Euler(new Vector3(0, 0, -20)) * ((TempMarbleSpawnPosition - Vector2.zero).normalized * 1.305f);
