@@ -71,7 +71,7 @@ public class MagnetLevelSelection : MonoBehaviour
 		for (int a = 0; a < Persist.MagnetPacks.Count; a++)
 		{
 			MagnetPackEntry Holder; 
-			//There are extra recycled Magnet level entries 
+			//There are extra recycled Magnet pack entries 
 			if (RecycledMagnetPackEntries.Count > 0)
 			{
 				Holder = RecycledMagnetPackEntries [0]; 
