@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.UI;
 
-public partial class SpinScoreControl : MonoBehaviour
+public class SpinScoreControl : MonoBehaviour
 {
     public int SpinningScoreIncrement = 200;
     public int StreakScoreIncrement = 25;
@@ -50,7 +50,7 @@ public partial class SpinScoreControl : MonoBehaviour
             int Increment = SpinningScoreIncrement;
             Color NotificationColor = Color.white;
             // Both ratios only choose the notification colour. Multiplier is measured against 4.
-            float StreakRatio = (float)Streak / (float)Persist.SpinMarbleCollection.Count;
+            float StreakRatio = (float)Streak / Persist.SpinMarbleCollection.Count;
             float MultiplierRatio = Multiplier / 4f;
             // With Streak 3, StreakScore = 50. A pocket then scores (200 + 50) × Multiplier, and a
             // ricochet adds a flat 100 that is not multiplied.
@@ -114,7 +114,7 @@ public partial class SpinScoreControl : MonoBehaviour
         else if(EventType.IndexOf("StreakEnded") > -1)
         {
             // Ending a streak of 4 adds (4 - 1) × 25 = 75.
-            Score += (int)((Streak - 1) * StreakScoreIncrement);
+            Score += (Streak - 1) * StreakScoreIncrement;
             Color NotificationColor = Color.white;
             int StreakScore = (Streak - 1) * StreakScoreIncrement;
             ScoreIndicator.UpdateScore(Score);
@@ -208,7 +208,7 @@ public partial class SpinScoreControl : MonoBehaviour
             }
             else
             {
-                Score += (int)((Streak - 1) * StreakScoreIncrement);
+                Score += (Streak - 1) * StreakScoreIncrement;
                 ScoreIndicator.InstantUpdateScore(Score);
             }
         }
