@@ -424,10 +424,10 @@ public class SpinOutcomeControl : MonoBehaviour {
     /// </summary>
     private void GenerateOutcome(bool WinInput) {
         float StartTime = 0.5f;
-        float MidTime = 0f;
-        float MaxScore = 1500;
-        float MinFloat = 0.5f;
-        float MaxFloat = 2f;
+        float Duration = 0f;
+        float ScorePerSecond = 1500;
+        float MinDuration = 0.5f;
+        float MaxDuration = 2f;
         OutcomeHolder = new float[20];
 
         OutcomeHolder[0] = Persist.SpinGameplay.ScoreControl.GetSummaryData("Score");
@@ -440,13 +440,13 @@ public class SpinOutcomeControl : MonoBehaviour {
         OutcomeHolder[7] = Persist.SpinGameplay.ScoreControl.GetSummaryData("Ricochet");
         OutcomeHolder[8] = Persist.SpinGameplay.ScoreControl.GetSummaryData("ShooterErrors");
         OutcomeHolder[9] = Persist.SpinGameplay.ScoreControl.GetSummaryData("IndirectScoreCount");
-        MidTime = Mathf.Clamp((float)OutcomeHolder[0] / MaxScore, MinFloat, MaxFloat);
-        Score.UpdateScoreCustom(OutcomeHolder[0], StartTime, MidTime);
-        StartTime += MidTime;
+        Duration = Mathf.Clamp(OutcomeHolder[0] / ScorePerSecond, MinDuration, MaxDuration);
+        Score.UpdateScoreCustom(OutcomeHolder[0], StartTime, Duration);
+        StartTime += Duration;
 
-        MidTime = Mathf.Clamp((float)OutcomeHolder[1] / MaxScore, MinFloat, MaxFloat);
-        ShootersBonus.UpdateScoreCustom(OutcomeHolder[1], StartTime, MidTime);
-        StartTime += MidTime;
+        Duration = Mathf.Clamp(OutcomeHolder[1] / ScorePerSecond, MinDuration, MaxDuration);
+        ShootersBonus.UpdateScoreCustom(OutcomeHolder[1], StartTime, Duration);
+        StartTime += Duration;
 
         // On a loss the win bonus is forced to zero, so it neither counts up nor enters the total.
         if (WinInput) {
@@ -455,13 +455,13 @@ public class SpinOutcomeControl : MonoBehaviour {
             OutcomeHolder[10] = 0;
             OutcomeHolder[2] = 0;
         }
-        MidTime = Mathf.Clamp((float)OutcomeHolder[2] / MaxScore, MinFloat, MaxFloat);
-        WinBonus.UpdateScoreCustom(OutcomeHolder[2], StartTime, MidTime);
-        StartTime += MidTime;
+        Duration = Mathf.Clamp(OutcomeHolder[2] / ScorePerSecond, MinDuration, MaxDuration);
+        WinBonus.UpdateScoreCustom(OutcomeHolder[2], StartTime, Duration);
+        StartTime += Duration;
         
 
-        MidTime = Mathf.Clamp((float)(OutcomeHolder[0] + OutcomeHolder[1] + OutcomeHolder[2]) / MaxScore, MinFloat, MaxFloat);
-        TotalScore.UpdateScoreCustom(OutcomeHolder[0] + OutcomeHolder[1] + OutcomeHolder[2], StartTime, MidTime, () => {
+        Duration = Mathf.Clamp((OutcomeHolder[0] + OutcomeHolder[1] + OutcomeHolder[2]) / ScorePerSecond, MinDuration, MaxDuration);
+        TotalScore.UpdateScoreCustom(OutcomeHolder[0] + OutcomeHolder[1] + OutcomeHolder[2], StartTime, Duration, () => {
             HighscoreInsert();
         });
 
@@ -506,7 +506,7 @@ public class SpinOutcomeControl : MonoBehaviour {
     /// Same skip as the tap, but it also reports whether the highscore name prompt was opened.
     /// </summary>
     public bool SkipScoreAccumulationMenuButton() {
-        bool _GoToHighschoreMenuFlag = HighscoreRecordPositionHolder > -1;
+        bool GoToHighscoreMenu = HighscoreRecordPositionHolder > -1;
 
         if(SpinningOutcome) {
             Score.InstantFinish();
@@ -514,13 +514,13 @@ public class SpinOutcomeControl : MonoBehaviour {
             WinBonus.InstantFinish();
             TotalScore.InstantFinish();
             SpinningOutcome = false;
-            _GoToHighschoreMenuFlag = HighscoreInsert();
+            GoToHighscoreMenu = HighscoreInsert();
         }
 
-        if (_GoToHighschoreMenuFlag) {
+        if (GoToHighscoreMenu) {
             InputWindow.Initiate("You achieved a new highscore!\n\nEnter your name below:", "", PlayerPrefs.GetString("Player"), "Confirm Only", 15, new InputWindowButton { ButtonAction = InputFinish, ButtonColor = new Color(0.7490196f, 0.9372549f, 0.1921569f, 1f), ButtonText = "Save" }, new InputWindowButton { ButtonAction = null, ButtonColor = new Color(1f, 0.1830188f, 0.1830188f, 1f), ButtonText = "Cancel" });
         }
-        return _GoToHighschoreMenuFlag;
+        return GoToHighscoreMenu;
     }
 
     #endregion
