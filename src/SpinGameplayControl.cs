@@ -146,7 +146,7 @@ public class SpinGameplayControl : MonoBehaviour
                     }
 
                     SpinPlaygroundStartControl.OutcomeControl.GameMenu.MarkBenchmarkPressStart();
-                    SpinPlaygroundStartControl. OutcomeControl.GameMenu.OpenGameMenu();
+                    SpinPlaygroundStartControl.OutcomeControl.GameMenu.OpenGameMenu();
                     return;
                 }
             }
@@ -315,12 +315,12 @@ public class SpinGameplayControl : MonoBehaviour
 
     private void RotatingSurfaceEffect()
     {
-        Vector3 BuildPosition = CurrentShooter.ShooterRigidbody.position;
-        float BuildDistance = Vector3.Distance(new Vector3(BuildPosition.x, 0, BuildPosition.z), Vector3.zero);
+        Vector3 ObjectPosition = CurrentShooter.ShooterRigidbody.position;
+        float DistanceFromCentre = Vector3.Distance(new Vector3(ObjectPosition.x, 0, ObjectPosition.z), Vector3.zero);
         RecastAimingHelperFlag = false;
         // 1.375 is the radius where the rotating ring begins. If the aim helper could reach past
         // it, it must be recast as the ring moves.
-        if (BuildDistance + AngleControlInput.MaxExtend > 1.375f && AimingStarted == true)
+        if (DistanceFromCentre + AngleControlInput.MaxExtend > 1.375f && AimingStarted == true)
         {
             RecastAimingHelperFlag = true;
         }
@@ -328,7 +328,7 @@ public class SpinGameplayControl : MonoBehaviour
         // Past the ring radius the shooter is parented to the border so it rotates with it, and it
         // is flagged for retrieval. The parent only changes on transition so the transform is not
         // reparented every step.
-        if (BuildDistance > 1.375f)
+        if (DistanceFromCentre > 1.375f)
         {
             if (CurrentShooter.MarkedForRetrieval == false)
             {
@@ -351,9 +351,9 @@ public class SpinGameplayControl : MonoBehaviour
         // against repeated reparenting.
         for (int i = 0; i < Persist.SpinMarbleCollection.Count; i++)
         {
-            BuildPosition = Persist.SpinMarbleCollection[i].RigidbodyMarble.position;
-            BuildDistance = Vector3.Distance(new Vector3(BuildPosition.x, 0, BuildPosition.z), Vector3.zero);
-            if (BuildDistance > 1.375f)
+            ObjectPosition = Persist.SpinMarbleCollection[i].RigidbodyMarble.position;
+            DistanceFromCentre = Vector3.Distance(new Vector3(ObjectPosition.x, 0, ObjectPosition.z), Vector3.zero);
+            if (DistanceFromCentre > 1.375f)
             {
                 if (Persist.SpinMarbleCollection[i].OnRotatingRing == false)
                 {
@@ -385,20 +385,20 @@ public class SpinGameplayControl : MonoBehaviour
         // Wall sounds are only produced while nothing is being aimed.
         if (AimingStarted == false)
         {
-            Vector3 BuildPosition;
-            float BuildDistance;
+            Vector3 ObjectPosition;
+            float DistanceFromCentre;
 
             // SHOOTER
             if (CurrentShooter.gameObject.activeSelf == true && CurrentShooter.MarkedForRetrieval == true)
             {
-                BuildPosition = CurrentShooter.ShooterRigidbody.position;
+                ObjectPosition = CurrentShooter.ShooterRigidbody.position;
                 // Horizontal distance from the centre axis, measured at the shooter's own height.
-                BuildDistance = Vector3.Distance(BuildPosition, new Vector3(0, BuildPosition.y, 0));
+                DistanceFromCentre = Vector3.Distance(ObjectPosition, new Vector3(0, ObjectPosition.y, 0));
 
                 // 1.405 for the shooter and 1.41 for marbles are the contact radii at the outer
                 // wall. InWallCollision limits this to one sound per contact, and it rearms once
                 // the body moves back inside.
-                if (BuildDistance >= 1.405 )
+                if (DistanceFromCentre >= 1.405 )
                 {
                     if (CurrentShooter.InWallCollision == false)
                     {
@@ -428,24 +428,24 @@ public class SpinGameplayControl : MonoBehaviour
             // MARBLES
             for (int i = 0; i < Persist.SpinMarbleCollection.Count; i++)
             {
-                SpinMarble  BuildInstance = Persist.SpinMarbleCollection[i];
+                SpinMarble MarbleScript = Persist.SpinMarbleCollection[i];
 
-                if (BuildInstance.gameObject.activeSelf == true && BuildInstance.OnRotatingRing == true)
+                if (MarbleScript.gameObject.activeSelf == true && MarbleScript.OnRotatingRing == true)
                 {
-                    BuildPosition = BuildInstance.RigidbodyMarble.position;
-                    BuildDistance = Vector3.Distance(new Vector3(BuildPosition.x, 0, BuildPosition.z), Vector3.zero);
+                    ObjectPosition = MarbleScript.RigidbodyMarble.position;
+                    DistanceFromCentre = Vector3.Distance(new Vector3(ObjectPosition.x, 0, ObjectPosition.z), Vector3.zero);
 
-                    if (BuildDistance >= 1.41 )
+                    if (DistanceFromCentre >= 1.41 )
                     {
-                        if (BuildInstance.InWallCollision == false)
+                        if (MarbleScript.InWallCollision == false)
                         {
-                            BuildInstance.InWallCollision = true;
-                            float ImpactVelocity = BuildInstance.RigidbodyMarble.velocity.magnitude;
+                            MarbleScript.InWallCollision = true;
+                            float ImpactVelocity = MarbleScript.RigidbodyMarble.velocity.magnitude;
 
                             if (ImpactVelocity >= 0.05f)
                             {
                                 RaycastHit SurfaceInfo;
-                                Physics.Raycast(BuildInstance.RigidbodyMarble.position, Vector3.down, out SurfaceInfo, 3f, LayerMaskHelper);
+                                Physics.Raycast(MarbleScript.RigidbodyMarble.position, Vector3.down, out SurfaceInfo, 3f, LayerMaskHelper);
 
                                 if (SurfaceInfo.transform != null && SurfaceInfo.transform.name.Contains("Pocket") == false)
                                 {
@@ -456,7 +456,7 @@ public class SpinGameplayControl : MonoBehaviour
                     }
                     else
                     {
-                        BuildInstance.InWallCollision = false;
+                        MarbleScript.InWallCollision = false;
                     }
                 }
 
@@ -471,9 +471,9 @@ public class SpinGameplayControl : MonoBehaviour
     public void WallCollisionSphere(Rigidbody ExitingObject)
     {
         // Boundary Collision
-        float AssociatedPower = ExitingObject.velocity.magnitude;
+        float ImpactVelocity = ExitingObject.velocity.magnitude;
 
-        if (AssociatedPower >= 0.05f)
+        if (ImpactVelocity >= 0.05f)
         {
             RaycastHit      SurfaceInfo;
             Physics.Raycast(ExitingObject.position, Vector3.down, out SurfaceInfo, 3f, LayerMaskHelper);
@@ -482,13 +482,13 @@ public class SpinGameplayControl : MonoBehaviour
                 // Collider Over The Border Detected
                 if (SurfaceInfo.transform.name.Contains("Pocket") == false)
                 {
-                    Persist.PhysicsAudio.BorderHit(AssociatedPower);
+                    Persist.PhysicsAudio.BorderHit(ImpactVelocity);
                 }
 
                 // Collider Over Pocket Hole Detected
                 else
                 {
-                    Persist.PhysicsAudio.PocketRubberHit(AssociatedPower);
+                    Persist.PhysicsAudio.PocketRubberHit(ImpactVelocity);
                 }
             }
         }
@@ -704,8 +704,8 @@ public class SpinGameplayControl : MonoBehaviour
         // Negative values mean no target. CalculateNextInSequence returns -2 when none remain.
         if (NextInSequence > -1)
         {
-            Vector3 SinglePosition = Persist.SpinMarbleCollection[NextInSequence].transform.position;
-            AimingHelper.LookAt(new Vector3(SinglePosition.x, CurrentShooter.ShooterRigidbody.transform.localScale.y / 2 + 0.0135f, SinglePosition.z));
+            Vector3 TargetPosition = Persist.SpinMarbleCollection[NextInSequence].transform.position;
+            AimingHelper.LookAt(new Vector3(TargetPosition.x, CurrentShooter.ShooterRigidbody.transform.localScale.y / 2 + 0.0135f, TargetPosition.z));
         }
 
         if (AngleControlInput.Extending == true)
@@ -853,16 +853,16 @@ public class SpinGameplayControl : MonoBehaviour
     {
         KeyValuePair<int, int>  HitEntry;
 
-        int InstanceInSequence = Persist.SpinMarbleCollection.IndexOf(Hit);
+        int MarbleIndex = Persist.SpinMarbleCollection.IndexOf(Hit);
         // Key is the marble hit and Value is the index of the marble that hit it. -1 stands for
         // the shooter.
         if (Caller.name.Contains("Shooter") == false)
         {
-            HitEntry = new KeyValuePair<int, int>(InstanceInSequence, Persist.SpinMarbleCollection.IndexOf(Caller.GetComponent<SpinMarble>()));
+            HitEntry = new KeyValuePair<int, int>(MarbleIndex, Persist.SpinMarbleCollection.IndexOf(Caller.GetComponent<SpinMarble>()));
         }
         else
         {
-            HitEntry = new KeyValuePair<int, int>(InstanceInSequence, -1);
+            HitEntry = new KeyValuePair<int, int>(MarbleIndex, -1);
         }
 
         HitList.Add(HitEntry);
@@ -947,36 +947,36 @@ public class SpinGameplayControl : MonoBehaviour
         {
             return false;
         }
-        bool SleepState;
+        bool Stillness;
 
         for (int i = 0; i < Persist.SpinMarbleCollection.Count; i++)
         {
-            SpinMarble  BuildInstance = Persist.SpinMarbleCollection[i];
+            SpinMarble MarbleScript = Persist.SpinMarbleCollection[i];
 
             // A marble more than 2 units from y = 0 is treated as having left the table. It is
             // moved to the retrieval pocket and counted as pocketed.
-            if (Mathf.Abs(BuildInstance.transform.position.y) > 2)
+            if (Mathf.Abs(MarbleScript.transform.position.y) > 2)
             {
-                BuildInstance.RigidbodyMarble.Sleep();
-                BuildInstance.transform.position = MarbleRetrievalPocket.position;
+                MarbleScript.RigidbodyMarble.Sleep();
+                MarbleScript.transform.position = MarbleRetrievalPocket.position;
 
                 AchievementControl.UnlockR3ZFK();
 
-                EvaluateCollision(new DetectionEventInformation() { DetectedGameObject = BuildInstance.gameObject });
+                EvaluateCollision(new DetectionEventInformation() { DetectedGameObject = MarbleScript.gameObject });
             }
-            else if (BuildInstance.gameObject.activeSelf == true)
+            else if (MarbleScript.gameObject.activeSelf == true)
             {
-                SleepState = BuildInstance.RigidbodyMarble.velocity.magnitude < StillnessCeiling;
+                Stillness = MarbleScript.RigidbodyMarble.velocity.magnitude < StillnessCeiling;
 
                 // Pocketed marbles never block stillness. Once they settle they are made kinematic
                 // so they stay put.
-                if (SleepState == false && BuildInstance.Pocketed == false)
+                if (Stillness == false && MarbleScript.Pocketed == false)
                 {
                     return false;
                 }
-                else if (BuildInstance.Pocketed == true && SleepState == true)
+                else if (MarbleScript.Pocketed == true && Stillness == true)
                 {
-                    BuildInstance.RigidbodyMarble.isKinematic = true;
+                    MarbleScript.RigidbodyMarble.isKinematic = true;
                 }
             }
         }
@@ -986,23 +986,23 @@ public class SpinGameplayControl : MonoBehaviour
 
     public void EvaluateCollision(DetectionEventInformation Notification)
     {
-        SpinMarble          SinglePocketed =  Notification.DetectedGameObject.GetComponent<SpinMarble>();
-        if (SinglePocketed != null)
+        SpinMarble PocketedMarble = Notification.DetectedGameObject.GetComponent<SpinMarble>();
+        if (PocketedMarble != null)
         {
             // The sound plays only on the first pocketing, because PocketedMarblesIncrement sets
             // Pocketed.
-            if (Persist.PhysicsAudio != null && SinglePocketed.Pocketed == false)
+            if (Persist.PhysicsAudio != null && PocketedMarble.Pocketed == false)
             {
                 Persist.PhysicsAudio.PocketBottomHit(0);
             }
 
-            SinglePocketed.SphereShadow.gameObject.SetActive(false);
-            PocketedMarblesIncrement(SinglePocketed);
+            PocketedMarble.SphereShadow.gameObject.SetActive(false);
+            PocketedMarblesIncrement(PocketedMarble);
 
 
             // If the target is pocketed during aiming, the aim is moved on to the next unpocketed
             // marble, or the round is won if the last slot is already pocketed.
-            if (AimingStarted == true && Persist.SpinMarbleCollection.IndexOf(SinglePocketed) == NextInSequence)
+            if (AimingStarted == true && Persist.SpinMarbleCollection.IndexOf(PocketedMarble) == NextInSequence)
             {
                 for (int i = 0; i < Persist.SpinMarbleCollection.Count; i++)
                 {
@@ -1024,8 +1024,8 @@ public class SpinGameplayControl : MonoBehaviour
                         NextInSequence = i;
                         ArrowPointer.ToggleArrowPointer(true, i);
 
-                        Vector3  SinglePosition = Persist.SpinMarbleCollection[i].transform.position;
-                        AimingHelper.LookAt(new Vector3(SinglePosition.x, CurrentShooter.transform.localScale.y / 2 + 0.0135f, SinglePosition.z));
+                        Vector3 TargetPosition = Persist.SpinMarbleCollection[i].transform.position;
+                        AimingHelper.LookAt(new Vector3(TargetPosition.x, CurrentShooter.transform.localScale.y / 2 + 0.0135f, TargetPosition.z));
                         AngleControlInput.ExtendAngleHelper();
                         return;
                     }
@@ -1033,20 +1033,20 @@ public class SpinGameplayControl : MonoBehaviour
             }
         }
 
-        ShooterControl      SingleShooter = Notification.DetectedGameObject.GetComponent<ShooterControl>();
-        if (SingleShooter != null)
+        ShooterControl PocketedShooter = Notification.DetectedGameObject.GetComponent<ShooterControl>();
+        if (PocketedShooter != null)
         {
             if (Persist.PhysicsAudio != null && ShooterPocketed == false)
             {
                 Persist.PhysicsAudio.PocketBottomHit(0);
             }
 
-            SingleShooter.SphereShadow.gameObject.SetActive(false);
+            PocketedShooter.SphereShadow.gameObject.SetActive(false);
 
             // ShooterPocketed makes StillnessCheck ignore the shooter's velocity.
             ShooterPocketed = true;
 
-            SingleShooter.MarkedForRetrieval = true;
+            PocketedShooter.MarkedForRetrieval = true;
 
             // Pocketing during aiming treats it as a shot already taken and re-runs evaluation
             // through PrepareShot.
@@ -1059,7 +1059,7 @@ public class SpinGameplayControl : MonoBehaviour
 
                 AimingStarted = false;
 
-                SingleShooter.ShooterRigidbody.Sleep();
+                PocketedShooter.ShooterRigidbody.Sleep();
                 PrepareShot();
             }
         }
@@ -1067,7 +1067,7 @@ public class SpinGameplayControl : MonoBehaviour
 
     public void PocketedMarblesIncrement(SpinMarble PocketedMarble)
     {
-        int InstanceOrder = Persist.SpinMarbleCollection.IndexOf(PocketedMarble);
+        int MarbleIndex = Persist.SpinMarbleCollection.IndexOf(PocketedMarble);
 
         // The Pocketed guard makes repeated notifications for the same marble harmless.
         if (PocketedMarble.Pocketed == false)
@@ -1103,17 +1103,17 @@ public class SpinGameplayControl : MonoBehaviour
             {
                 // Counts as a clean pocket only when this marble was the first struck and no other
                 // marble struck it. Otherwise it scores as a ricochet.
-                if (InstanceOrder == HitList[0].Key)
+                if (MarbleIndex == HitList[0].Key)
                 {
-                    bool HitListTracker = false;
+                    bool RicochetFlag = false;
                     for (int i = 0; i < HitList.Count; i++)
                     {
-                        if (HitList[i].Value == InstanceOrder)
+                        if (HitList[i].Value == MarbleIndex)
                         {
-                            HitListTracker = true;
+                            RicochetFlag = true;
                         }
                     }
-                    if (HitListTracker == true)
+                    if (RicochetFlag == true)
                     {
                         ScoreControl.IncrementScore("PocketedMarbleRicochet", PocketedCount);
                     }
