@@ -36,19 +36,19 @@ public class SpinMarble : MonoBehaviour
     }
 
     //This function us call from the various collideres in the playground registering collisions fromk main wall, rotating ring, and marbles
-    private void OnCollisionEnter(Collision Helper)
+    private void OnCollisionEnter(Collision CollisionObject)
     {
         // Collisions are skipped while AdvancePhysics is true, and also while no PhysicsAudio
         // exists, in which case marble hits go unscored too.
         if (AdvancePhysics == false && Persist.PhysicsAudio != null)
         {
-            Persist.PhysicsAudio.RegisterCollision(Helper);
+            Persist.PhysicsAudio.RegisterCollision(CollisionObject);
 
             // Matching is by collider name, so any object with "Marble" in its name counts as a
             // marble hit.
-            if (Helper.collider.name.Contains("Marble")) //And also serve the number system
+            if (CollisionObject.collider.name.Contains("Marble")) //And also serve the number system
             {
-                Persist.SpinGameplay.MarkHit(this, Helper.gameObject);
+                Persist.SpinGameplay.MarkHit(this, CollisionObject.gameObject);
             }
         }
     }
