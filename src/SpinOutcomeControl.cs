@@ -586,7 +586,7 @@ public class SpinOutcomeControl : MonoBehaviour {
 
     private void UpdateRankIndicators() {
         int RankHolder;
-        float RectTransformMover = 0;
+        float HolderWidth = 0;
         RankHolder = CurrentProgress[0];
 
         // On the last rank with all stars filled, the next rank's image is shown to mark the end
@@ -604,7 +604,7 @@ public class SpinOutcomeControl : MonoBehaviour {
         for(int i = 0; i < 3; i++) {
             if(i < CurrentProgress[2]) {
                 StarIndicators[i].gameObject.SetActive(true);
-                RectTransformMover += 64;
+                HolderWidth += 64;
             }
 
             if (i < CurrentProgress[1]) {
@@ -613,18 +613,18 @@ public class SpinOutcomeControl : MonoBehaviour {
                 StarIndicators[i].color = Color.gray;
             }
         }
-        StarIndicatorsHolderRectTransform.sizeDelta = new Vector2(RectTransformMover, 64);
+        StarIndicatorsHolderRectTransform.sizeDelta = new Vector2(HolderWidth, 64);
 
         // The helper width is the stars plus 145, plus 34 and 135 around the reward block on a
         // win. For example, 3 stars on a win give 192+145+34+135=506.
-        RectTransformMover += 145;
+        HolderWidth += 145;
 
         if(Outcome) {
-            RectTransformMover += 34;
-            CurrencyRewardsHolderRectTransform.anchoredPosition = new Vector2(RectTransformMover, -7);
-            RectTransformMover += 135;
+            HolderWidth += 34;
+            CurrencyRewardsHolderRectTransform.anchoredPosition = new Vector2(HolderWidth, -7);
+            HolderWidth += 135;
         }
-        OutcomeHelpersHolderRectTransform.sizeDelta = new Vector2(RectTransformMover, 90);
+        OutcomeHelpersHolderRectTransform.sizeDelta = new Vector2(HolderWidth, 90);
     }
 
     public void ResetRewardsCollected() {

@@ -74,13 +74,13 @@ public class SpinPlayControl : MonoBehaviour
 	}
 	void UpdateTextIndicators()
 	{
-		int RankCount = CurrentProgress[0] + 2;
+		int NextRank = CurrentProgress[0] + 2;
 		RankIndicator.text = (CurrentProgress[0] + 1).ToString();
 		RankProgressLabel.text = "Progress:";
 		BallIndicator.text = CurrentProgress[3].ToString();
 		// Past the last rank with all stars earned: all three stars are shown, so [2] is
 		// overwritten with 3 in this copy.
-		if (RankCount > SpinHelperFunctions.TotalRanksCount && CurrentProgress[1] >= CurrentProgress[2])
+		if (NextRank > SpinHelperFunctions.TotalRanksCount && CurrentProgress[1] >= CurrentProgress[2])
 		{
 			RankProgressLabel.text = "Well done!";
 			CurrentProgress[2] = 3;
