@@ -939,7 +939,7 @@ public class SpinTutorialControl : MonoBehaviour
     {
         //angle aiming tutorial
         //help variables
-        Vector2 TempVector2;
+        Vector2 AimDirection;
         Vector3 SimplifiedPosition = new Vector3(0f, ShooterVerticalCoordinateHelper, 0f);
 
         //new shooter and timing
@@ -969,15 +969,15 @@ public class SpinTutorialControl : MonoBehaviour
 
         //get aiming destination for the player
 
-        TempVector2 = (Vector2)(Quaternion.Euler(0f, 0f, 4.2f) * (Vector3)(
+        AimDirection = (Vector2)(Quaternion.Euler(0f, 0f, 4.2f) * (Vector3)(
             new Vector2(Persist.SpinMarbleCollection[1].RigidbodyMarble.position.x, Persist.SpinMarbleCollection[1].RigidbodyMarble.position.z) - new Vector2(SimplifiedPosition.x, SimplifiedPosition.z) // Vector2 FROM positions
         ).normalized); // Normalize and rotate vector2
 
-        DestinationPositionHolder = SimplifiedPosition + new Vector3(TempVector2.x, 0, TempVector2.y) * Persist.SpinGameplay.AngleControlInput.MaxExtend; // Set destination position holder
+        DestinationPositionHolder = SimplifiedPosition + new Vector3(AimDirection.x, 0, AimDirection.y) * Persist.SpinGameplay.AngleControlInput.MaxExtend; // Set destination position holder
 
         // The marker is moved 0.11 to the side of the destination, at right angles to the aim
         // direction, so it sits beside the aim point rather than on top of it.
-        PositionIndicator.transform.position = DestinationPositionHolder + Vector3.Cross(new Vector3(TempVector2.x, 0, TempVector2.y), Vector3.up) * -0.11f; // Set position indicator position
+        PositionIndicator.transform.position = DestinationPositionHolder + Vector3.Cross(new Vector3(AimDirection.x, 0, AimDirection.y), Vector3.up) * -0.11f; // Set position indicator position
 
         PositionIndicator.transform.LookAt(DestinationPositionHolder); // Make position indicator look at destination
         PositionIndicator.transform.Rotate(new Vector3(90f, 0f, 0f), Space.Self); // Rotate position indicator
@@ -1110,7 +1110,7 @@ public class SpinTutorialControl : MonoBehaviour
     private void SpinInstruction8()
     {
         //backward spin instruction
-        Quaternion TempPushRotation = InstructionPushPointer.rotation;
+        Quaternion PointerRotation = InstructionPushPointer.rotation;
 
         InstructionIndex = 8; // Set instruction index to 8
 
@@ -1138,12 +1138,12 @@ public class SpinTutorialControl : MonoBehaviour
 
         // The pointer is flipped 180 degrees around y so it points the other way, toward the
         // contact point panel.
-        TempPushRotation.eulerAngles = new Vector3(0f, 180f, 0f); // Set temporary push rotation
+        PointerRotation.eulerAngles = new Vector3(0f, 180f, 0f); // Set pointer rotation
 
         InstructionPushPointer.gameObject.SetActive(true); // Activate instruction push pointer
         // This places the pointer one panel width plus 35 units to the left of the contact panel,
         // scaled by the canvas scale.
-        InstructionPushPointer.SetPositionAndRotation(Persist.SpinGameplay.ShooterContactPoint.Holder.transform.position + new Vector3(-Persist.SpinGameplay.ShooterContactPoint.Holder.rectTransform.sizeDelta.x - 35f, 0f, 0f) * Persist.PlaygroundCanvas.transform.localScale.x, TempPushRotation); // Set instruction push pointer position and rotation
+        InstructionPushPointer.SetPositionAndRotation(Persist.SpinGameplay.ShooterContactPoint.Holder.transform.position + new Vector3(-Persist.SpinGameplay.ShooterContactPoint.Holder.rectTransform.sizeDelta.x - 35f, 0f, 0f) * Persist.PlaygroundCanvas.transform.localScale.x, PointerRotation); // Set instruction push pointer position and rotation
 
         //shooter setup- adjust shooter height and border rotation
         Persist.SpinGameplay.StartShooterPlacement(); // Start shooter placement
@@ -1213,11 +1213,11 @@ public class SpinTutorialControl : MonoBehaviour
         TutorialNotifierText.enabled = true; // Enable tutorial notifier text
 
         //float for power limit
-        float TempFloat = Mathf.Clamp(ContactPointLocalPosition.x, -140f, -60f);
+        float ContactPointX = Mathf.Clamp(ContactPointLocalPosition.x, -140f, -60f);
 
         if (!Reset) //read out the last shooting position and pre-place shooting dot accordingly
         {
-            Persist.SpinGameplay.ShooterContactPoint.Target.localPosition = new Vector3(TempFloat, -42.5f, ContactPointLocalPosition.z);
+            Persist.SpinGameplay.ShooterContactPoint.Target.localPosition = new Vector3(ContactPointX, -42.5f, ContactPointLocalPosition.z);
         }
         else //place the shooting dot in the middle
         {
@@ -1796,7 +1796,7 @@ public class SpinTutorialControl : MonoBehaviour
     }
     private void SpinInstruction18()
     {
-        Quaternion TempQuaternion = InstructionPushPointer.rotation;
+        Quaternion PointerRotation = InstructionPushPointer.rotation;
 
         DelayStart = Time.fixedTime; // Set delay start time
         DelayDuration = 0f; // Set delay duration
@@ -1824,13 +1824,13 @@ public class SpinTutorialControl : MonoBehaviour
             },
         });
 
-        TempQuaternion.eulerAngles = new Vector3(0f, 0f, 0f); // Set temporary quaternion rotation
+        PointerRotation.eulerAngles = new Vector3(0f, 0f, 0f); // Set pointer rotation
 
         InstructionPushPointer.gameObject.SetActive(true); // Activate instruction push pointer
         // The pointer is placed half an indicator width to the left of the last lives indicator,
         // scaled by the canvas scale.
         InstructionPushPointer.SetPositionAndRotation(Persist.SpinGameplay.RemainingShooters.ShootersIndicators[3].transform.position + new Vector3(-Persist.SpinGameplay.RemainingShooters.ShootersIndicators[3].rectTransform.sizeDelta.x / 2, 0f, 0f) 
-            * Persist.PlaygroundCanvas.transform.localScale.x, TempQuaternion); // Set instruction push pointer position and rotation
+            * Persist.PlaygroundCanvas.transform.localScale.x, PointerRotation); // Set instruction push pointer position and rotation
     }
 
     private void SpinInstruction19()
@@ -1958,7 +1958,7 @@ public class SpinTutorialControl : MonoBehaviour
         //check cue ball velocity until it reaches the stillness range or is pocketed
         if ( (Persist.SpinGameplay.CurrentShooter.ShooterRigidbody.velocity.magnitude > StillnessCeiling) && (!Persist.SpinGameplay.ShooterPocketed) ) { return false; }
 
-        bool VelocityCheckHelper;
+        bool Stillness;
 
         for (int i = 0; i < Persist.SpinMarbleCollection.Count; i++)
         {
@@ -1984,13 +1984,13 @@ public class SpinTutorialControl : MonoBehaviour
             else if (TempMarble.gameObject.activeSelf) //for all other marbles
             {
                 //cache
-                VelocityCheckHelper = TempMarble.RigidbodyMarble.velocity.magnitude < StillnessCeiling;
+                Stillness = TempMarble.RigidbodyMarble.velocity.magnitude < StillnessCeiling;
 
                 //marble check for 9-ball state roll on
-                if ( (!VelocityCheckHelper) && (!TempMarble.Pocketed) ) { return false; }
+                if ( (!Stillness) && (!TempMarble.Pocketed) ) { return false; }
 
                 //reset velocity after pocketed
-                if(TempMarble.Pocketed && VelocityCheckHelper)
+                if(TempMarble.Pocketed && Stillness)
                 {
                     // Making settled pocketed marbles kinematic freezes them, so they cannot
                     // disturb later shots.
@@ -2106,10 +2106,10 @@ public class SpinTutorialControl : MonoBehaviour
             {
                 //doing math corrections to allow turning if target sticks into the marker
                 //since only the difference between yellow circle and start of playing field matters, logic is similar to one ball tutorial
-                float HelperFloat = Persist.SpinGameplay.BorderTransform.eulerAngles.y - Mathf.Clamp(DelayedTutorialNotifierEndAngle - 120f, 0f, 120f); // Calculate helper float
+                float TableAngle = Persist.SpinGameplay.BorderTransform.eulerAngles.y - Mathf.Clamp(DelayedTutorialNotifierEndAngle - 120f, 0f, 120f); // Calculate table angle
 
                 //keep the value within 0..120 degrees
-                HelperFloat = HelperFloat - Mathf.FloorToInt(HelperFloat / 120f) * 120f;
+                TableAngle = TableAngle - Mathf.FloorToInt(TableAngle / 120f) * 120f;
 
                 if (!TutorialNotifierHolder.enabled)
                 {
@@ -2117,7 +2117,7 @@ public class SpinTutorialControl : MonoBehaviour
                     TutorialNotifierText.enabled = true; // Enable tutorial notifier text
                 }
 
-                if (HelperFloat >= DelayedTutorialNotifierStartAngle && HelperFloat <= DelayedTutorialNotifierEndAngle) // Check if HelperFloat is within the range
+                if (TableAngle >= DelayedTutorialNotifierStartAngle && TableAngle <= DelayedTutorialNotifierEndAngle) // Check if TableAngle is within the range
                 {
                     // The text and colour are only changed when the state flips, so the material
                     // is not written every fixed step.
