@@ -258,8 +258,8 @@ public class SpinPlaygroundStart : MonoBehaviour
     /// </summary>
     void PositionMarblesAndShooter()
     {
-        float Delta = 0.25f;
-        float DeltaShift = 1.188f / CurrentLevel.Marbles;
+        float Radius = 0.25f;
+        float RadiusStep = 1.188f / CurrentLevel.Marbles;
         float Shift = 0;
         float SpaceAlloc = 10f;
         float RandomRangeWidth = (360 - CurrentLevel.Marbles * SpaceAlloc)/CurrentLevel.Marbles;
@@ -277,10 +277,10 @@ public class SpinPlaygroundStart : MonoBehaviour
         {
             int Index = Random.Range(0, RangeInfo.Count);
             Vector3 VectorChosen = RangeInfo[Index];
-            VectorChosen.z = Delta;
+            VectorChosen.z = Radius;
             MarblePositions.Add(VectorChosen);
             RangeInfo.RemoveAt(Index);
-            Delta += DeltaShift;
+            Radius += RadiusStep;
         }
 
         for(int i = 0; i < CurrentLevel.Marbles; i++)
