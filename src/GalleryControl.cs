@@ -29,7 +29,7 @@ public class GalleryControl : MonoBehaviour
 
     private IList<Sprite> Thumbnails;
     private string CurrentLoaded;
-    private AsyncOperationHandle<IList<Sprite>> Help;
+    private AsyncOperationHandle<IList<Sprite>> ThumbnailsHandle;
     public Vector3 ShooterEndPosition { get; set; }
     public Vector3 ShooterEndRotation { get; set; } = new Vector3(33.00568f, 11.261805f, 359.96634f);
     private int RaycastMaskHelper = ~(1 << 7);
@@ -52,22 +52,22 @@ public class GalleryControl : MonoBehaviour
     /// </summary>
     private IEnumerator LoadThumbnails()
     {
-        Help = Addressables.LoadAssetsAsync<Sprite>("ShooterThumbnails",null);
-        yield return Help;
-        if (Help.Status == AsyncOperationStatus.Succeeded)
+        ThumbnailsHandle = Addressables.LoadAssetsAsync<Sprite>("ShooterThumbnails",null);
+        yield return ThumbnailsHandle;
+        if (ThumbnailsHandle.Status == AsyncOperationStatus.Succeeded)
         {
-            Thumbnails = Help.Result;
+            Thumbnails = ThumbnailsHandle.Result;
             GenerateGallery();
         }
     }
 
     /// <summary>
-    /// Help is kept so the loaded sprites can be released later; GenerateGallery only drops its own
-    /// reference to the list.
+    /// ThumbnailsHandle is kept so the loaded sprites can be released later; GenerateGallery only
+    /// drops its own reference to the list.
     /// </summary>
     public void ReleaseShooterThumbnailSprites()
     {
-        Addressables.Release(Help);
+        Addressables.Release(ThumbnailsHandle);
     }
 
     public void SaveDefaultShooter(string DefaultShooterID)
@@ -97,10 +97,10 @@ public class GalleryControl : MonoBehaviour
         for (int i = 0; i < Persist.ShooterMaterials.Count; i++)
         {
             GalleryTile GalleryTileInput = Instantiate(GalleryTilePrefab,ContentRectTransform).GetComponent<GalleryTile>();
-            Sprite ThumbnailIndex = LocateThumbnail(Persist.ShooterMaterials[i].ID);
+            Sprite Thumbnail = LocateThumbnail(Persist.ShooterMaterials[i].ID);
             GalleryTileInput.MainGalleryControl = this;
-            GalleryTileInput.Display.sprite = ThumbnailIndex;
-            GalleryTileInput.Initiate(ThumbnailIndex, Persist.ShooterMaterials[i].ID, Persist.ShooterMaterials[i].Locked);
+            GalleryTileInput.Display.sprite = Thumbnail;
+            GalleryTileInput.Initiate(Thumbnail, Persist.ShooterMaterials[i].ID, Persist.ShooterMaterials[i].Locked);
 
             if (Persist.ShooterMaterials[i].ID == DefaultShooterID)
             {
@@ -285,23 +285,21 @@ public class GalleryControl : MonoBehaviour
 
     public void LoadShooterMaterialInDisplayInitial()
     {
-        // Despite its name, Unlocked holds the Locked flag; true means the default shooter is
-        // locked.
-        bool Unlocked = true;
+        bool Locked = true;
         string DefaultShooterID = PlayerPrefs.GetString("DefaultShooter", "567KT");
 
         for (int i = 0; i < Persist.ShooterMaterials.Count; i++)
         {
             if (Persist.ShooterMaterials[i].ID.Equals(DefaultShooterID))
             {
-                Unlocked = Persist.ShooterMaterials[i].Locked;
+                Locked = Persist.ShooterMaterials[i].Locked;
                 break;
             }
         }
 
         // A locked default falls back to "567KT" unless it is one of the two listed IDs, which
         // stay selected while locked.
-        if(Unlocked && Array.IndexOf(new string[] { "8RIA7", "U4EI9" }, DefaultShooterID) < 0)
+        if(Locked && Array.IndexOf(new string[] { "8RIA7", "U4EI9" }, DefaultShooterID) < 0)
         {
             DefaultShooterID = "567KT";
             PlayerPrefs.SetString("DefaultShooter", "567KT");
@@ -336,12 +334,12 @@ public class GalleryControl : MonoBehaviour
         ShooterControlInput.ShooterRenderer.sharedMaterial.SetFloat("RotationInDegrees", 60f);
         ShooterControlInput.ShooterRenderer.enabled = true;
 
-        UpdateUnlockSection(DefaultShooterID, Unlocked);
+        UpdateUnlockSection(DefaultShooterID, Locked);
     }
 
     private void LoadShooterMaterialInDisplay(string ShooterID)
     {
-        bool Unlocked = true;
+        bool Locked = true;
         ShooterMaterial CurrentShooterMaterial = new ShooterMaterial();
 
         for (int i = 0; i < Persist.ShooterMaterials.Count; i++)
@@ -349,9 +347,9 @@ public class GalleryControl : MonoBehaviour
             if (Persist.ShooterMaterials[i].ID.Equals(ShooterID))
             {
                 CurrentShooterMaterial = Persist.ShooterMaterials[i];
-                Unlocked = CurrentShooterMaterial.Locked;
+                Locked = CurrentShooterMaterial.Locked;
 
-                if (!Unlocked)
+                if (!Locked)
                 {
                     DisplayNameLock.enabled = false;
                 }
@@ -370,7 +368,7 @@ public class GalleryControl : MonoBehaviour
         ShooterControlInput.ShooterRenderer.sharedMaterial.SetFloat("RotationInDegrees", 45f);
         ShooterControlInput.ShooterRenderer.enabled = true;
 
-        UpdateUnlockSection(ShooterID, Unlocked);
+        UpdateUnlockSection(ShooterID, Locked);
     }
 
     private void SpendInGameCurrency(int CurrencyTypeBeingSpent)

@@ -12,7 +12,7 @@ public class ShooterUnlockNotification : MonoBehaviour
     public Text ShooterDescription;
     public Animator ShooterUnlockNotificationAnimator;
     private string ShooterIDHolder;
-    AsyncOperationHandle<Sprite> Help;
+    AsyncOperationHandle<Sprite> ThumbnailHandle;
 
     /// <summary>
     /// The animator stays off until the thumbnail load finishes, so the notice never plays with the
@@ -41,13 +41,13 @@ public class ShooterUnlockNotification : MonoBehaviour
 
     IEnumerator ShooterThumbnailLoad()
     {
-        Help = Addressables.LoadAssetAsync<Sprite>(ShooterIDHolder + "_thumbnail");
-        yield return Help;
+        ThumbnailHandle = Addressables.LoadAssetAsync<Sprite>(ShooterIDHolder + "_thumbnail");
+        yield return ThumbnailHandle;
 
         // On failure the sprite stays null because OnDisable cleared it.
-        if (Help.Status == AsyncOperationStatus.Succeeded)
+        if (ThumbnailHandle.Status == AsyncOperationStatus.Succeeded)
         {
-            ShooterThumbnail.sprite = Help.Result;
+            ShooterThumbnail.sprite = ThumbnailHandle.Result;
         }
 
         // Enabled after both outcomes so the notice still plays without a thumbnail.
@@ -78,7 +78,7 @@ public class ShooterUnlockNotification : MonoBehaviour
     {
         gameObject.SetActive(false);
         // Releases the handle from the last load.
-        Addressables.Release(Help);
+        Addressables.Release(ThumbnailHandle);
     }
 
     private void OnDisable()
