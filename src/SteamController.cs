@@ -47,7 +47,7 @@ public static class SteamController
     /// Index 0 is passed when rewriting the progress file after a reset and index 1 when cloud
     /// saves are switched or local progress is probed; the order matters.
     /// </summary>
-    private static string[] FileFlagsHelper = new string[] { "loadout.bin", "sallies.bin", "magnet.bin", "arcade.bin", "spin.bin" };
+    private static string[] ProgressFileNames = new string[] { "loadout.bin", "sallies.bin", "magnet.bin", "arcade.bin", "spin.bin" };
     /// <summary>
     /// Keys must match the Steam inventory definition IDs; GoldenTicketConsume relies on the ticket
     /// being 4.
@@ -154,13 +154,13 @@ public static class SteamController
 
             // An empty local file means no local progress exists, so the local loader runs before
             // the progress file is rebuilt.
-            if (SharedFunctions.TriggerRetrieveBytesFunctions(FileFlagsHelper[1]).Length == 0)
+            if (SharedFunctions.TriggerRetrieveBytesFunctions(ProgressFileNames[1]).Length == 0)
             {
                 Debug.Log("Loading local progress file");
                 SharedFunctions.TriggerReloadFunctions("sallies.bin");
             }
 
-            SharedFunctions.WriteToProgressFile(FileFlagsHelper[0], null, false, true, true);
+            SharedFunctions.WriteToProgressFile(ProgressFileNames[0], null, false, true, true);
             SharedFunctions.ReplicateCloudSave();
         }
     }
@@ -196,8 +196,8 @@ public static class SteamController
             {
                 for (int PixelY = 0; PixelY < AvatarImage.Height; PixelY++)
                 {
-                    Steamworks.Data.Color Holder2 = AvatarImage.GetPixel(PixelX, PixelY);
-                    Avatar.SetPixel(PixelX, (int)AvatarImage.Height - 1 - PixelY, new UnityEngine.Color(Holder2.r / 255f, Holder2.g / 255f, Holder2.b / 255f, Holder2.a / 255f));
+                    Steamworks.Data.Color Pixel = AvatarImage.GetPixel(PixelX, PixelY);
+                    Avatar.SetPixel(PixelX, (int)AvatarImage.Height - 1 - PixelY, new UnityEngine.Color(Pixel.r / 255f, Pixel.g / 255f, Pixel.b / 255f, Pixel.a / 255f));
                 }
             }
 
@@ -506,6 +506,6 @@ public static class SteamController
         CloudSaveHelperFunctions.CloudSavedProgressEnabled = !CloudSaveHelperFunctions.CloudSavedProgressEnabled;
         SteamRemoteStorage.IsCloudEnabledForApp = CloudSaveHelperFunctions.CloudSavedProgressEnabled;
         // The current cloud setting is stored in the local file at index 1.
-        SharedFunctions.WriteToProgressFile(FileFlagsHelper[1], null, false, true, true);
+        SharedFunctions.WriteToProgressFile(ProgressFileNames[1], null, false, true, true);
     }
 }
