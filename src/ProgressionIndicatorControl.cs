@@ -19,7 +19,7 @@ public class ProgressionIndicatorControl : MonoBehaviour
 	private float CurrentProgressHolder;
 	private bool SwitchDone;
 	private bool Flashing;
-	private float FlashingInitialValue;
+	private float FlashingTime;
 	private KeyValuePair<string, MagnetPack> PreviousPopulate = new KeyValuePair<string, MagnetPack>("", null);
 	public void PopulateProgressionIndicator(string GameModeInput, MagnetPack MagnetPackInput, float InitialProgressHolderInput)
 	{
@@ -71,21 +71,21 @@ public class ProgressionIndicatorControl : MonoBehaviour
 		if (Flashing)
 		{
 			// Unscaled time keeps the flash running independent of the time scale.
-			FlashingInitialValue += Time.unscaledDeltaTime;
+			FlashingTime += Time.unscaledDeltaTime;
 			// With FlashingDelay 0.5 the timeline is: outcome fades out 0.5–1.5 s, helper fades in
 			// 1.5–2.5 s, both are held until 6.5 s, helper fades out 6.5–7.5 s, outcome fades in
 			// 7.5–8.5 s, then flashing stops.
-			if (FlashingInitialValue >= FlashingDelay && FlashingInitialValue < FlashingDelay + 1f)
+			if (FlashingTime >= FlashingDelay && FlashingTime < FlashingDelay + 1f)
 			{
-				OutcomeElementCanvasGroup.alpha = 1f - Mathf.Clamp((FlashingInitialValue - FlashingDelay) / 1f, 0f, 1f);
+				OutcomeElementCanvasGroup.alpha = 1f - Mathf.Clamp((FlashingTime - FlashingDelay) / 1f, 0f, 1f);
 			}
-			if (FlashingInitialValue >= FlashingDelay + 1f && FlashingInitialValue < FlashingDelay + 2f)
+			if (FlashingTime >= FlashingDelay + 1f && FlashingTime < FlashingDelay + 2f)
 			{
-				HelperCanvasGroup.alpha = Mathf.Clamp((FlashingInitialValue - (FlashingDelay + 1f)) / 1f, 0f, 1f);
+				HelperCanvasGroup.alpha = Mathf.Clamp((FlashingTime - (FlashingDelay + 1f)) / 1f, 0f, 1f);
 			}
 			// Snaps both alphas to their end values in case a long frame skipped the end of the
 			// fade windows.
-			if (FlashingInitialValue > FlashingDelay + 2f && FlashingInitialValue < FlashingDelay + 3.6f)
+			if (FlashingTime > FlashingDelay + 2f && FlashingTime < FlashingDelay + 3.6f)
 			{
 				if (HelperCanvasGroup.alpha < 1f)
 				{
@@ -96,15 +96,15 @@ public class ProgressionIndicatorControl : MonoBehaviour
 					OutcomeElementCanvasGroup.alpha = 0f;
 				}
 			}
-			if (FlashingInitialValue >= FlashingDelay + 6f && FlashingInitialValue < FlashingDelay + 7f)
+			if (FlashingTime >= FlashingDelay + 6f && FlashingTime < FlashingDelay + 7f)
 			{
-				HelperCanvasGroup.alpha = 1f - Mathf.Clamp((FlashingInitialValue - (FlashingDelay + 6f)) / 1f, 0f, 1f);
+				HelperCanvasGroup.alpha = 1f - Mathf.Clamp((FlashingTime - (FlashingDelay + 6f)) / 1f, 0f, 1f);
 			}
-			if (FlashingInitialValue >= FlashingDelay + 7f && FlashingInitialValue < FlashingDelay + 8f)
+			if (FlashingTime >= FlashingDelay + 7f && FlashingTime < FlashingDelay + 8f)
 			{
-				OutcomeElementCanvasGroup.alpha = Mathf.Clamp((FlashingInitialValue - (FlashingDelay + 7f)) / 1f, 0f, 1f);
+				OutcomeElementCanvasGroup.alpha = Mathf.Clamp((FlashingTime - (FlashingDelay + 7f)) / 1f, 0f, 1f);
 			}
-			if (FlashingInitialValue >= FlashingDelay + 8f)
+			if (FlashingTime >= FlashingDelay + 8f)
 			{
 				Flashing = false;
 				OutcomeElementCanvasGroup.alpha = 1f;
@@ -199,7 +199,7 @@ public class ProgressionIndicatorControl : MonoBehaviour
 			// only on locked steps.
 			if (ProgressInput >= (1f / ProgressionSteps) * (i + 1))
 			{
-				Steps[i].color = new UnityEngine.Color(1f, 1f, 1f, 1f);
+				Steps[i].color = Color.white;
 				Steps[i].transform.GetChild(0).gameObject.SetActive(false);				
 			}
 			else
@@ -215,7 +215,7 @@ public class ProgressionIndicatorControl : MonoBehaviour
 		// Flashes only when progress changed since populating and no manual switch has happened.
 		if (InitialProgressHolder != CurrentProgressHolder && SwitchDone == false)
 		{
-			FlashingInitialValue = 0;
+			FlashingTime = 0;
 			Flashing = true;
 			HelperCanvasGroup.alpha = 0;
 			HelperCanvasGroup.gameObject.SetActive(true);
