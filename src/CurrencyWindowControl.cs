@@ -6,8 +6,8 @@ using UnityEngine.Events;
 public class CurrencyWindowControl : MonoBehaviour
 {
     // UI Elements.
-    public CurrencyUpdateSpinning Currency1Indicator; // Energy.
-    public CurrencyUpdateSpinning Currency2Indicator; // Sparkles.
+    public CurrencyUpdateSpinning Currency1Indicator; // Yellow gems.
+    public CurrencyUpdateSpinning Currency2Indicator; // Red gems.
     public Animator CurrencyWindowAnimator;
     public Canvas HolderCanvas;
     public RectTransform CurrencyIndicatorsRectTransform;
