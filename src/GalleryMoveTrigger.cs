@@ -39,7 +39,7 @@ public class GalleryMoveTrigger : MonoBehaviour, IPointerClickHandler
 
     private void FixedUpdate()
     {
-        if (!(PusherEnabled))
+        if (!PusherEnabled)
         {
             if(Time.fixedTime - ActivationStart > ActivationDelay)
             {
