@@ -104,8 +104,7 @@ public static class CurrencyControl
 
                 while (SalliesReader.BaseStream.Position != Length)
                 {
-                    LedgerEntry NewEntry = new LedgerEntry(SalliesReader.ReadString());
-                    Entries.Add(NewEntry);
+                    Entries.Add(new LedgerEntry(SalliesReader.ReadString()));
                 }
             }
             else
@@ -119,8 +118,7 @@ public static class CurrencyControl
 
                 while (SalliesReader.BaseStream.Position != Length)
                 {
-                    LedgerEntry NewEntry = new LedgerEntry(SalliesReader.ReadString());
-                    Entries.Add(NewEntry);
+                    Entries.Add(new LedgerEntry(SalliesReader.ReadString()));
                 }
             }
         }
