@@ -104,16 +104,16 @@ public static class AchievementControl
     public static void Unlock43ABX()
     {
         //Get current value.
-        int PreviousValue = PlayerPrefs.GetInt("43ABX", 0);
+        int CallCount = PlayerPrefs.GetInt("43ABX", 0);
 
         //Increment it.
-        PreviousValue = PreviousValue + 1;
+        CallCount = CallCount + 1;
 
         //Store it.
-        PlayerPrefs.SetInt("43ABX", PreviousValue);
+        PlayerPrefs.SetInt("43ABX", CallCount);
 
         //If the count has been reached.
-        if (PreviousValue >= 15)
+        if (CallCount >= 15)
         {
             //If shooter is locked
             if (ShooterMaterialFunctions.CheckShooterLockedState("43ABX"))
@@ -130,12 +130,12 @@ public static class AchievementControl
     public static void UnlockPEYK6()
     {
         //Increment it.
-        int PreviousValue = PlayerPrefs.GetInt("PEYK6", 0) + 1;
+        int CallCount = PlayerPrefs.GetInt("PEYK6", 0) + 1;
 
         //Store it.
-        PlayerPrefs.SetInt("PEYK6", PreviousValue);
+        PlayerPrefs.SetInt("PEYK6", CallCount);
 
-        if (PreviousValue >= 15)
+        if (CallCount >= 15)
         {
             //If shooter is locked
             if (ShooterMaterialFunctions.CheckShooterLockedState("PEYK6"))
