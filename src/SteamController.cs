@@ -170,12 +170,12 @@ public static class SteamController
         SteamRemoteStorage.FileWrite("progress.bin", SharedFunctions.GetAggregatedProgressFile());
     }
 
-    public static void UnlockAchievement(string ShooterID)
+    public static void UnlockAchievement(string AchievementID)
     {
         // Every achievement with a matching identifier is triggered; an unknown ID does nothing.
         for (int Edno = 0; Edno < AchievementsHolder.Count; Edno++)
         {
-            if (AchievementsHolder[Edno].Identifier == ShooterID)
+            if (AchievementsHolder[Edno].Identifier == AchievementID)
             {
                 AchievementsHolder[Edno].Trigger();
             }
