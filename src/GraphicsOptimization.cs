@@ -25,26 +25,23 @@ public class GraphicsOptimization
     private float CurrentCollect;
     private GameObject Repeater;
 
-    public void AdjustOrthographicSize(Vector3[] BoundsInput, Camera PrimaryCamera)
+    public void AdjustOrthographicSize(Vector3[] Bounds, Camera PrimaryCamera)
     {
-        Vector3[] Bounds = BoundsInput;
         bool InBounds;
-        float Threshold = 0;
 
         // Fits the camera's orthographic size so that every given bound lands inside the viewport
         // threshold. The size only ever grows, by 0.05 per pass and at most 61 passes, so it can
         // rise by about 3.05 at most.
-        Threshold = 1.0625f - (2.22222232818603515625f - Persist.GraphicsOptimizationInput.HolderResolution.width / Persist.GraphicsOptimizationInput.HolderResolution.height) * 0.14931f; //Ratio between two best detected results
+        float Threshold = 1.0625f - (2.2222223f - Persist.GraphicsOptimizationInput.HolderResolution.width / Persist.GraphicsOptimizationInput.HolderResolution.height) * 0.14931f; //Ratio between two best detected results
 
         for (int i = 0; i <= 60; i++)
         {
             InBounds = true;
             for (int j = 0; j < Bounds.Length; j++)
             {
-                Vector3 Bound = Bounds[j];
-                Vector3 BoundInScreenCoordinates = PrimaryCamera.WorldToViewportPoint(Bound);
+                Vector3 BoundInViewport = PrimaryCamera.WorldToViewportPoint(Bounds[j]);
 
-                if (Mathf.Abs(BoundInScreenCoordinates.x) > Threshold || Mathf.Abs(BoundInScreenCoordinates.y) > Threshold)
+                if (Mathf.Abs(BoundInViewport.x) > Threshold || Mathf.Abs(BoundInViewport.y) > Threshold)
                 {
                     InBounds = false;
                     break;
@@ -90,17 +87,17 @@ public class GraphicsOptimization
     }
     private void OptimizeGraphics()
     {
-        double[] Stats = DataOptimization();
+        double[] Stats = FilteredAverageFrameTimes();
 
         double FrameTime = Math.Round(Math.Max(Stats[0], Stats[1]), 2);
-        int Framerate = QualitySettings.vSyncCount;
+        int VSyncCount = QualitySettings.vSyncCount;
 
         FPS.text = FPS.text + "\nFrames: " + FrameDataCollection.Count.ToString() + " GPU: " + Math.Round(Stats[0], 2).ToString() + " CPU: " + Math.Round(Stats[1], 2).ToString();
 
         // A fresh list is needed before any retry, so each stage is judged only on its own frames.
         FrameDataCollection = new List<FrameTiming>();
         // The budget scales with the sync interval. vSyncCount 1 allows 17 ms and 2 allows 34 ms.
-        if (FrameTime > 17 * Framerate)
+        if (FrameTime > 17 * VSyncCount)
         {
             if (ReduceGraphicsLoad())
             {
@@ -113,7 +110,7 @@ public class GraphicsOptimization
                 // Once nothing is left to lower at sync 1, the tuner restarts at sync 2. Collect
                 // resets MSAA and render scale to full, so the reductions are tried again. At sync
                 // 2 (or sync 0) the result is accepted as it is.
-                if (Framerate == 1)
+                if (VSyncCount == 1)
                 {
                     ForceOptimization = true;
                     Collect(2);
@@ -140,14 +137,13 @@ public class GraphicsOptimization
         {
             // Rounding keeps the steps at exactly 1.0, 0.9, 0.8, 0.7 without float drift. The step
             // to 0.7 is the last, because 0.7 is not greater than 0.7.
-            float Result = (float)Math.Round(UniversalRenderPipeline.asset.renderScale - 0.1f, 2);
-            UniversalRenderPipeline.asset.renderScale = Result;
+            UniversalRenderPipeline.asset.renderScale = (float)Math.Round(UniversalRenderPipeline.asset.renderScale - 0.1f, 2);
             return true;
         }
 
         return false;
     }
-    private void StopOptimization() //should be only used by the graphics optimization funcion, not outside of it
+    private void StopOptimization() //should be only used by the graphics optimization function, not outside of it
     {
         if (CompletionAction != null)
         {
@@ -161,7 +157,7 @@ public class GraphicsOptimization
             Repeater.SetActive(false);
         }
     }
-    private double[] DataOptimization()
+    private double[] FilteredAverageFrameTimes()
     {
         double[] Timings = new double[2];
         double[] Averages = new double[2];
