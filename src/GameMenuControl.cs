@@ -304,7 +304,7 @@ public class GameMenuControl : MonoBehaviour
     }
     public void OpenGameMenu()
     {
-        //Dont do anything if benchmarking window is active
+        //Don't do anything if the shortcuts window is active
         if (Shortcuts != null)
         {
             if (Shortcuts.gameObject.activeSelf)
@@ -479,7 +479,7 @@ public class GameMenuControl : MonoBehaviour
         BackgroundControlInput.TransitionInitiate(false, 0.5f, delegate ()
         {
             gameObject.SetActive(false);
-            });
+        });
     }
     public void ToggleWindows(bool Graphics)
     {
@@ -517,7 +517,7 @@ public class GameMenuControl : MonoBehaviour
         FullScreen = Screen.fullScreen;
         FullScreenToggle.SetIsOnWithoutNotify(FullScreen);
         //VSync
-        VSyncToggle.SetIsOnWithoutNotify(QualitySettings.vSyncCount >= 1 ? true : false);
+        VSyncToggle.SetIsOnWithoutNotify(QualitySettings.vSyncCount >= 1);
         //Change params
         ChangedResolution = new KeyValuePair<int, int>(Screen.width, Screen.height);
         //Set antialiasing slider index
@@ -572,9 +572,9 @@ public class GameMenuControl : MonoBehaviour
         //Include logic for AspectRatioFitter
         GraphicsWindow.GetComponentInParent<Canvas>().enabled = true;
         GraphicsWindow.sizeDelta = GraphicsElements.rect.size;
-        Vector2 GraphicsOffset = GraphicsWindow.sizeDelta / BackgroundControlInput.ImageRectTransform.sizeDelta;
-        BackgroundControlInput.BackgroundMaterial.SetFloat("_Width", GraphicsOffset.x);
-        BackgroundControlInput.BackgroundMaterial.SetFloat("_Height", GraphicsOffset.y);
+        Vector2 GraphicsRelativeSize = GraphicsWindow.sizeDelta / BackgroundControlInput.ImageRectTransform.sizeDelta;
+        BackgroundControlInput.BackgroundMaterial.SetFloat("_Width", GraphicsRelativeSize.x);
+        BackgroundControlInput.BackgroundMaterial.SetFloat("_Height", GraphicsRelativeSize.y);
     }
     void OpenGeneralWindow()
     {
@@ -595,9 +595,9 @@ public class GameMenuControl : MonoBehaviour
         GeneralWindow.sizeDelta = GeneralElements.rect.size;
         // The window size as a fraction of the background image is passed to the background
         // shader, for example a 400x300 window on an 800x600 image gives 0.5 and 0.5.
-        Vector2 GeneralOffset = GeneralWindow.sizeDelta / BackgroundControlInput.ImageRectTransform.sizeDelta;
-        BackgroundControlInput.BackgroundMaterial.SetFloat("_Width", GeneralOffset.x);
-        BackgroundControlInput.BackgroundMaterial.SetFloat("_Height", GeneralOffset.y);
+        Vector2 GeneralRelativeSize = GeneralWindow.sizeDelta / BackgroundControlInput.ImageRectTransform.sizeDelta;
+        BackgroundControlInput.BackgroundMaterial.SetFloat("_Width", GeneralRelativeSize.x);
+        BackgroundControlInput.BackgroundMaterial.SetFloat("_Height", GeneralRelativeSize.y);
     }
     public void SetFullScreen()
     {
@@ -623,9 +623,9 @@ public class GameMenuControl : MonoBehaviour
         // The toggle stays locked for three seconds after a switch, or until the menu closes, so
         // repeated clicks cannot start overlapping switches.
         CloudSavesToggle.enabled = false;
-        StartCoroutine(ReactiveCloudSaveToggle());
+        StartCoroutine(ReactivateCloudSaveToggle());
     }
-    IEnumerator ReactiveCloudSaveToggle()
+    IEnumerator ReactivateCloudSaveToggle()
     {
         // The component may be destroyed during the wait. The catch logs the exception instead of
         // letting it escape the coroutine.
@@ -636,9 +636,9 @@ public class GameMenuControl : MonoBehaviour
             // This re-enables the toggle only if this behaviour is still enabled.
             CloudSavesToggle.enabled = enabled;
         }
-        catch (System.Exception Helper)
+        catch (System.Exception CaughtException)
         {
-            Debug.Log(Helper.ToString());
+            Debug.Log(CaughtException.ToString());
         }
     }
     public void SetAnalyticsState()
@@ -675,16 +675,16 @@ public class GenericDetector : MonoBehaviour
 {
     public UnityEngine.Events.UnityEvent OnEnterAction;
     public string Identifier;
-    System.Reflection.MethodInfo Holder;
+    System.Reflection.MethodInfo ListenerMethod;
     /// <summary>
     /// Each persistent listener is called through reflection with a DetectionEventInformation
     /// argument, instead of through its serialized arguments. The method is found by name only, so
     /// an overloaded name can be ambiguous.
     /// </summary>
-    private void OnTriggerEnter(Collider Helper)
+    private void OnTriggerEnter(Collider Other)
     {
         //If the object that entered is not null
-        if (Helper.gameObject)
+        if (Other.gameObject)
         {
             //If the event holds at least 1 method
             int MethodCount = OnEnterAction.GetPersistentEventCount();
@@ -697,11 +697,11 @@ public class GenericDetector : MonoBehaviour
                     //Get the target
                     Object TargetObject = OnEnterAction.GetPersistentTarget(MethodIndex);
                     //Get the corresponding method
-                    Holder = TargetObject.GetType().GetMethod(OnEnterAction.GetPersistentMethodName(MethodIndex));
+                    ListenerMethod = TargetObject.GetType().GetMethod(OnEnterAction.GetPersistentMethodName(MethodIndex));
                     //Invoke the method, with the detected object's game object as a parameter
-                    Holder.Invoke(TargetObject, new System.Object[] { new DetectionEventInformation
+                    ListenerMethod.Invoke(TargetObject, new System.Object[] { new DetectionEventInformation
                     {
-                        DetectedGameObject = Helper.gameObject,
+                        DetectedGameObject = Other.gameObject,
                         DetectorIdentifier = Identifier
                     } });
                 }
