@@ -105,9 +105,9 @@ public class MoustacheAudioSourceControl : MonoBehaviour
 		Audio.Stop();
 		Audio.loop = false;
 	}
-	void SetSettings(int NumberIdentificator)
+	void SetSettings(int ClipIndex)
 	{
-		Audio.clip = Clips[NumberIdentificator].Clip;
-		Audio.volume =  Clips[NumberIdentificator].Volume;
+		Audio.clip = Clips[ClipIndex].Clip;
+		Audio.volume =  Clips[ClipIndex].Volume;
 	}
 }
