@@ -89,9 +89,9 @@ public class MoustacheMusicControl : MonoBehaviour
 	}
 	IEnumerator LoadClipAddressable(MusicTrack MusicTrackInput, float DelayInput, UnityAction FinishActionInput)
 	{
-		MoustacheMusicTrack Helper = Tracks[MusicTrackInput.TrackIndex];
+		MoustacheMusicTrack TrackSettings = Tracks[MusicTrackInput.TrackIndex];
 		float StartLoad = Time.unscaledTime;
-		AsyncOperationHandle<AudioClip> AudioClipHandle = Addressables.LoadAssetAsync<AudioClip>(Helper.Clip);
+		AsyncOperationHandle<AudioClip> AudioClipHandle = Addressables.LoadAssetAsync<AudioClip>(TrackSettings.Clip);
 		yield return AudioClipHandle;
 		if (AudioClipHandle.Status == AsyncOperationStatus.Succeeded)
 		{
@@ -106,7 +106,7 @@ public class MoustacheMusicControl : MonoBehaviour
 				Addressables.Release(CurrentTrackAsyncOperationHandle);
 			}
 			MusicAudioSource.clip = AudioClipHandle.Result;
-			MusicAudioSource.volume = Helper.Volume;
+			MusicAudioSource.volume = TrackSettings.Volume;
 			MusicAudioSource.loop = MusicTrackInput.Looped;
 			// Starts from the saved position, which is nonzero only when resuming after a disable.
 			MusicAudioSource.time = MusicTrackInput.Progress;
