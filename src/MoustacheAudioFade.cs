@@ -13,7 +13,7 @@ public class MoustacheAudioFade : MonoBehaviour
 	private float[] OriginalVolumeLevel;
 	private float FadeStart;
 	private float FadeDuration;
-	private bool StartFlag;
+	private bool Fading;
 	private float ProgressHolder;
 
 	public void InitiateFade(float DurationInput, bool FadeInInput, UnityAction FinishActionInput)
@@ -36,12 +36,12 @@ public class MoustacheAudioFade : MonoBehaviour
 		FadeStart = Time.unscaledTime;
 		FinishAction = FinishActionInput;
 		enabled = true;
-		StartFlag = true;
+		Fading = true;
 	}
 
 	void Update()
     {
-		if (!StartFlag)
+		if (!Fading)
 			return;
 		float PassedTime= Time.unscaledTime - FadeStart;
 		// Linear ramp, e.g. a 2 s fade-out at 1 s plays at half the captured volume.
@@ -55,7 +55,7 @@ public class MoustacheAudioFade : MonoBehaviour
 				}
 				else
 				{
-					Audio[i].volume = OriginalVolumeLevel[i] * ((PassedTime) / (FadeDuration));
+					Audio[i].volume = OriginalVolumeLevel[i] * (PassedTime / FadeDuration);
 				}
 			}
 		}
@@ -76,7 +76,7 @@ public class MoustacheAudioFade : MonoBehaviour
 	/// </summary>
 	private void OnDisable()
 	{
-		StartFlag = false;
+		Fading = false;
 		if (OriginalVolumeLevel == null)
 			return;
 		for (int i = 0; i <= OriginalVolumeLevel.Length - 1; i++)
@@ -109,12 +109,12 @@ public class MoustacheAudioFade : MonoBehaviour
 	/// </summary>
 	public void PauseFade()
 	{
-		StartFlag = false;
+		Fading = false;
 		ProgressHolder =  Time.unscaledTime - FadeStart;
 	}
 	public void ResumeFade()
 	{
-		StartFlag = true;
+		Fading = true;
 		FadeStart =  Time.unscaledTime - ProgressHolder;
 	}
 }
