@@ -22,7 +22,7 @@ public class BackgroundControl : MonoBehaviour
 
     // Outcome (end of game) Screen
     private Vector2 OutcomeTransitionDimensions;
-    private float OutcomeTransitionWidthHolder;
+    private float OutcomeTransitionTargetWidth;
     private float OutcomeTransitionStart; // Store starting time for outcome screen transition.
     private float OutcomeTransitionDurationStage1 = 0.5f;
     private float OutcomeTransitionDurationStage2 = 0.5f;
@@ -99,7 +99,7 @@ public class BackgroundControl : MonoBehaviour
         // start the offset at -0.6.
         OutcomeTransitionDimensions = OutcomeTransitionDimensionsInput;
         // The current width becomes the target for stage 1 before the width is set to zero.
-        OutcomeTransitionWidthHolder = BackgroundMaterial.GetFloat("_Width");
+        OutcomeTransitionTargetWidth = BackgroundMaterial.GetFloat("_Width");
         OutcomeTransitionStart = Time.unscaledTime;
         Transitioning = true;
         // The flags bar keeps a height of 235 and grows from zero to 1104 wide during stage 1.
@@ -108,7 +108,6 @@ public class BackgroundControl : MonoBehaviour
         BackgroundMaterial.SetFloat("_Width", 0);
         BackgroundMaterial.SetFloat("_Height", OutcomeTransitionDimensions.x);
         BackgroundMaterial.SetTextureOffset("_MainTex", new Vector2(0, -OutcomeTransitionDimensions.y + OutcomeTransitionDimensions.x));
-        TransitionElementsWithoutTitle.alpha = 0;
         TransitionElementsWithoutTitle.alpha = 0;
         TransitionElementsOverall.alpha = 1;
 
@@ -208,7 +207,7 @@ public class BackgroundControl : MonoBehaviour
         if (OutcomeTransitionStage1)
         {
             t = Mathf.Clamp((CurrentTime / OutcomeTransitionDurationStage1), 0f, 1f);
-            float Lerped = Mathf.Lerp(0, OutcomeTransitionWidthHolder, t);
+            float Lerped = Mathf.Lerp(0, OutcomeTransitionTargetWidth, t);
             BackgroundMaterial.SetFloat("_Width", Lerped);
 
             OutcomeFlagsRectTransform.sizeDelta = Vector2.Lerp(new Vector2(0, 235), new Vector2(1104, 235), t);
