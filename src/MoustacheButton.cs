@@ -131,7 +131,7 @@ public class MoustacheButton : MonoBehaviour, IPointerDownHandler, IPointerUpHan
             // shrink on); otherwise the text keeps its scale.
             if (MoustacheText != null && TextOriginalLocalScale != Vector2.zero)
             {
-                MoustacheText.rectTransform.localScale = TextOriginalLocalScale * 1;
+                MoustacheText.rectTransform.localScale = TextOriginalLocalScale;
             }
         }
     }
