@@ -17,7 +17,7 @@ public class BlockingPanelControl : MonoBehaviour
     /// Renders the camera into its targetTexture and copies the pixels into a new Texture2D. The
     /// camera must have a targetTexture.
     /// </summary>
-    Texture2D RTImage(Camera camera) // Create image from iinput camera.
+    Texture2D RTImage(Camera camera) // Create image from input camera.
     {
         // The Render Texture in RenderTexture.active is the one
         // that will be read by ReadPixels.
