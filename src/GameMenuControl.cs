@@ -153,9 +153,9 @@ public class GameMenuControl : MonoBehaviour
         // This converts the linear slider value to decibels, 20*log10(v). A value of 0.5 gives
         // about -6 dB and 0.01 gives -40 dB. A value of 0 gives negative infinity, which is below
         // -40, so music is turned off.
-        float RealValue = Mathf.Log10(MusicSlider.value) * 20;
+        float Decibels = Mathf.Log10(MusicSlider.value) * 20;
         // Below -40 dB the music object is deactivated instead of only being lowered in the mixer.
-        if (RealValue < -40)
+        if (Decibels < -40)
         {
             Persist.Music.gameObject.SetActive(false);
         }
@@ -163,15 +163,15 @@ public class GameMenuControl : MonoBehaviour
         {
             Persist.Music.gameObject.SetActive(true);
         }
-        Persist.Settings.OverallMixer.SetFloat("MusicVolume", RealValue);
+        Persist.Settings.OverallMixer.SetFloat("MusicVolume", Decibels);
         SettingsChanged = true;
     }
     public void SetSFXLevel()
     {
         // This uses the same decibel mapping as the music level. Below -40 dB the sound object is
         // deactivated.
-        float RealValue = Mathf.Log10(SFXSlider.value) * 20;
-        if (RealValue < -40)
+        float Decibels = Mathf.Log10(SFXSlider.value) * 20;
+        if (Decibels < -40)
         {
             Persist.Sound.gameObject.SetActive(false);
         }
@@ -184,7 +184,7 @@ public class GameMenuControl : MonoBehaviour
             //Set audio
             Persist.Sound.AudioPlayIfNotPlaying(3);
         }
-        Persist.Settings.OverallMixer.SetFloat("SFXVolume", RealValue);
+        Persist.Settings.OverallMixer.SetFloat("SFXVolume", Decibels);
         SettingsChanged = true;
     }
     public void SetColorBlindMode()
