@@ -27,7 +27,7 @@ public class AngleControl : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
 
     private Vector3 StartingRotation;
 
-    private float MouseDownHolder;
+    private float PointerDownTime;
 
     /// <summary>
     /// A fixed layer mask for the aim raycast; its value is used as it stands.
@@ -40,14 +40,14 @@ public class AngleControl : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
         OriginalMousePosition = Input.mousePosition;
 
         //Helps track user input in mobile.
-        MouseDownHolder = Time.unscaledTime;
+        PointerDownTime = Time.unscaledTime;
     }
 
     public void OnPointerUp(PointerEventData eventData)
     {
         Rotating = false;
 
-        if (Time.unscaledTime - MouseDownHolder < 0.25f)
+        if (Time.unscaledTime - PointerDownTime < 0.25f)
         {
 
             //Code for if mouse hasn't moved.
@@ -66,11 +66,11 @@ public class AngleControl : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
 
     public void AlterAngle (Vector2 CenterInput, float AngleMultiplier)
     {
-        Vector2 Delta = Input.mousePosition;
+        Vector2 CurrentMousePosition = Input.mousePosition;
 
         // Measures the angle the pointer swept around CenterInput since the last sample; the
         // sample is updated afterwards so each call applies only the new movement.
-        float Angle = Vector2.SignedAngle((Delta - CenterInput).normalized, (OriginalMousePosition - CenterInput).normalized) * AngleMultiplier;
+        float Angle = Vector2.SignedAngle((CurrentMousePosition - CenterInput).normalized, (OriginalMousePosition - CenterInput).normalized) * AngleMultiplier;
 
         float FutureAngle = Arrow.eulerAngles.z - Angle;
 
@@ -96,7 +96,7 @@ public class AngleControl : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
         // opposite sign, which keeps the 2D arrow and the 3D aim in step.
         Arrow.Rotate(new Vector3(0, 0, -Angle));
         AimingHelper.Rotate(new Vector3(0, Angle, 0), Space.Self);
-        OriginalMousePosition = Delta;
+        OriginalMousePosition = CurrentMousePosition;
 
         ExtendAngleHelper();
     }
