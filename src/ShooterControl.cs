@@ -36,7 +36,7 @@ public class ShooterControl : MonoBehaviour
         ShooterRenderer.sharedMaterial.SetFloat ("RotationInDegrees", 90);
         RenderTexture.active = ShooterRenderTexture;
         // Orthographic size equal to the ball radius frames the ball exactly.
-        ShooterCaptureCamera.orthographicSize = transform.localScale.x / 2 * 1;
+        ShooterCaptureCamera.orthographicSize = transform.localScale.x / 2;
         ShooterCaptureCamera.targetTexture = ShooterRenderTexture;
         ShooterCaptureCamera.Render ();
         // ReadPixels copies from RenderTexture.active, which is set to the capture target above.
@@ -51,9 +51,9 @@ public class ShooterControl : MonoBehaviour
         // The picture is read into CustomTexture, so the render texture is let go.
         ShooterCaptureCamera.targetTexture = null;
         Destroy (ShooterRenderTexture);
-        Sprite AimLeftArrowSprite = Sprite.Create (CustomTexture, new Rect (Vector2.zero, PictureSize), new Vector2 (0.5f, 0.5f));
-        Persist.ShooterContactPoint.Holder.sprite = AimLeftArrowSprite;
-        Persist.ShooterContactPoint.MirrorHolder.sprite = AimLeftArrowSprite;
+        Sprite ShooterPictureSprite = Sprite.Create (CustomTexture, new Rect (Vector2.zero, PictureSize), new Vector2 (0.5f, 0.5f));
+        Persist.ShooterContactPoint.Holder.sprite = ShooterPictureSprite;
+        Persist.ShooterContactPoint.MirrorHolder.sprite = ShooterPictureSprite;
         ShooterCaptureCamera.gameObject.SetActive (false);
     }
 
