@@ -82,7 +82,7 @@ public static class ShooterMaterialFunctions
         if (ShooterMaterialsFile != null) {
             string[] textArray = ShooterMaterialsFile.text.Split(new char[] { '\n' });
 
-            string[] FlagedShooters = FlagShooters();
+            string[] FlaggedShooters = FlagShooters();
 
             Persist.ShooterMaterials = new List<ShooterMaterial>();
 
@@ -107,7 +107,7 @@ public static class ShooterMaterialFunctions
 
                     // Unlocked skins are matched by the hash of their ID, because the loadout data
                     // stores only hashes.
-                    if (Array.IndexOf(FlagedShooters, SharedFunctions.GetHashedString(Obj.ID)) > -1) {
+                    if (Array.IndexOf(FlaggedShooters, SharedFunctions.GetHashedString(Obj.ID)) > -1) {
                         Obj.Locked = false;
                     }
 
@@ -138,8 +138,7 @@ public static class ShooterMaterialFunctions
                 long LastPosition = BR.BaseStream.Length;
                 PlayerPrefs.SetString("DefaultShooter", BR.ReadString());
                 while (BR.BaseStream.Position != LastPosition) {
-                    string StringHolder = BR.ReadString();
-                    FlaggedShooter.Add(StringHolder);
+                    FlaggedShooter.Add(BR.ReadString());
                 }
             } else {
                 // If the loadout data is still empty, loads the local progress file first, which
@@ -218,7 +217,7 @@ public static class ShooterMaterialFunctions
 
         int ShooterDataInputLength = ShooterDataInput.Length;
         for (int a = 0; a < ShooterDataInputLength; a++) {
-            BW.Write(SharedFunctions.GetHashedString((ShooterDataInput[a])));
+            BW.Write(SharedFunctions.GetHashedString(ShooterDataInput[a]));
         }
 
         ShooterData = MS.ToArray();
@@ -296,11 +295,11 @@ public static class ShooterMaterialFunctions
         // Loads the skin table on first use. If the load fails, Persist.ShooterMaterials stays
         // null, and the loop below throws.
         if (Persist.ShooterMaterials == null) {
-            AsyncOperationHandle<TextAsset> Holder = Addressables.LoadAssetAsync<TextAsset>("ShooterMaterialsFile");
-            yield return Holder;
-            if (Holder.Status == AsyncOperationStatus.Succeeded) {
-                ParseShooterMaterialsFile(Holder.Result);
-                Addressables.Release(Holder);
+            AsyncOperationHandle<TextAsset> ShooterMaterialsFileHandle = Addressables.LoadAssetAsync<TextAsset>("ShooterMaterialsFile");
+            yield return ShooterMaterialsFileHandle;
+            if (ShooterMaterialsFileHandle.Status == AsyncOperationStatus.Succeeded) {
+                ParseShooterMaterialsFile(ShooterMaterialsFileHandle.Result);
+                Addressables.Release(ShooterMaterialsFileHandle);
             }
         }
 
@@ -331,28 +330,28 @@ public static class ShooterMaterialFunctions
             Addressables.Release(LoadedAdditionalGameObjectAsyncOperationHandle);
         }
 
-        AsyncOperationHandle<Material> Help = Addressables.LoadAssetAsync<Material>(CurrentMaterial);
-        yield return Help;
-        if (Help.Status == AsyncOperationStatus.Succeeded) {
+        AsyncOperationHandle<Material> MaterialHandle = Addressables.LoadAssetAsync<Material>(CurrentMaterial);
+        yield return MaterialHandle;
+        if (MaterialHandle.Status == AsyncOperationStatus.Succeeded) {
             // Uses a copy of the material, so changes made on the renderer don't change the shared
             // Addressables asset.
-            ShooterMeshRenderer.materials = new Material[] { new Material(Help.Result) };
-            LoadedMaterialAsyncOperationHandle = Help;
+            ShooterMeshRenderer.materials = new Material[] { new Material(MaterialHandle.Result) };
+            LoadedMaterialAsyncOperationHandle = MaterialHandle;
         }
 
-        ShooterControl Helper = ShooterMeshRenderer.GetComponent<ShooterControl>();
-        if (Helper != null && Helper.AdditionalObject != null) {
-            UnityEngine.Object.Destroy(Helper.AdditionalObject);
-            Helper.AdditionalObject = null;
+        ShooterControl Shooter = ShooterMeshRenderer.GetComponent<ShooterControl>();
+        if (Shooter != null && Shooter.AdditionalObject != null) {
+            UnityEngine.Object.Destroy(Shooter.AdditionalObject);
+            Shooter.AdditionalObject = null;
         }
 
         if (AdditionalObjectFlag) {
             // The decoration asset address is the skin ID plus "_Additional".
-            AsyncOperationHandle<GameObject> Help2 = Addressables.LoadAssetAsync<GameObject>(CurrentMaterial + "_Additional");
-            yield return Help2;
-            if (Help2.Status == AsyncOperationStatus.Succeeded) {
-                Helper.AdditionalObject = UnityEngine.Object.Instantiate(Help2.Result, ShooterMeshRenderer.transform);
-                LoadedAdditionalGameObjectAsyncOperationHandle = Help2;
+            AsyncOperationHandle<GameObject> AdditionalObjectHandle = Addressables.LoadAssetAsync<GameObject>(CurrentMaterial + "_Additional");
+            yield return AdditionalObjectHandle;
+            if (AdditionalObjectHandle.Status == AsyncOperationStatus.Succeeded) {
+                Shooter.AdditionalObject = UnityEngine.Object.Instantiate(AdditionalObjectHandle.Result, ShooterMeshRenderer.transform);
+                LoadedAdditionalGameObjectAsyncOperationHandle = AdditionalObjectHandle;
             }
         }
 
@@ -369,11 +368,11 @@ public static class ShooterMaterialFunctions
         bool AdditionalObjectFlag = false;
 
         if (Persist.ShooterMaterials == null) {
-            AsyncOperationHandle<TextAsset> Holder = Addressables.LoadAssetAsync<TextAsset>("ShooterMaterialsFile");
-            yield return Holder;
-            if (Holder.Status == AsyncOperationStatus.Succeeded) {
-                ParseShooterMaterialsFile(Holder.Result);
-                Addressables.Release(Holder);
+            AsyncOperationHandle<TextAsset> ShooterMaterialsFileHandle = Addressables.LoadAssetAsync<TextAsset>("ShooterMaterialsFile");
+            yield return ShooterMaterialsFileHandle;
+            if (ShooterMaterialsFileHandle.Status == AsyncOperationStatus.Succeeded) {
+                ParseShooterMaterialsFile(ShooterMaterialsFileHandle.Result);
+                Addressables.Release(ShooterMaterialsFileHandle);
             }
         }
 
@@ -392,25 +391,25 @@ public static class ShooterMaterialFunctions
             Addressables.Release(LoadedAdditionalGameObjectAsyncOperationHandle);
         }
 
-        AsyncOperationHandle<Material> Help = Addressables.LoadAssetAsync<Material>(ShooterID);
-        yield return Help;
-        if (Help.Status == AsyncOperationStatus.Succeeded) {
-            ShooterMeshRenderer.materials = new Material[] { new Material(Help.Result) };
-            LoadedMaterialAsyncOperationHandle = Help;
+        AsyncOperationHandle<Material> MaterialHandle = Addressables.LoadAssetAsync<Material>(ShooterID);
+        yield return MaterialHandle;
+        if (MaterialHandle.Status == AsyncOperationStatus.Succeeded) {
+            ShooterMeshRenderer.materials = new Material[] { new Material(MaterialHandle.Result) };
+            LoadedMaterialAsyncOperationHandle = MaterialHandle;
         }
 
-        ShooterControl Helper = ShooterMeshRenderer.GetComponent<ShooterControl>();
-        if (Helper != null && Helper.AdditionalObject != null) {
-            UnityEngine.Object.Destroy(Helper.AdditionalObject);
-            Helper.AdditionalObject = null;
+        ShooterControl Shooter = ShooterMeshRenderer.GetComponent<ShooterControl>();
+        if (Shooter != null && Shooter.AdditionalObject != null) {
+            UnityEngine.Object.Destroy(Shooter.AdditionalObject);
+            Shooter.AdditionalObject = null;
         }
 
         if (AdditionalObjectFlag) {
-            AsyncOperationHandle<GameObject> Help2 = Addressables.LoadAssetAsync<GameObject>(ShooterID + "_Additional");
-            yield return Help2;
-            if (Help2.Status == AsyncOperationStatus.Succeeded) {
-                Helper.AdditionalObject = UnityEngine.Object.Instantiate(Help2.Result, ShooterMeshRenderer.transform);
-                LoadedAdditionalGameObjectAsyncOperationHandle = Help2;
+            AsyncOperationHandle<GameObject> AdditionalObjectHandle = Addressables.LoadAssetAsync<GameObject>(ShooterID + "_Additional");
+            yield return AdditionalObjectHandle;
+            if (AdditionalObjectHandle.Status == AsyncOperationStatus.Succeeded) {
+                Shooter.AdditionalObject = UnityEngine.Object.Instantiate(AdditionalObjectHandle.Result, ShooterMeshRenderer.transform);
+                LoadedAdditionalGameObjectAsyncOperationHandle = AdditionalObjectHandle;
             }
         }
 
