@@ -20,27 +20,27 @@ public class WallCollisionDetector : MonoBehaviour
             }
         }
 
-        Transform GameObjectHolder = ExitingObject.transform;
+        Transform ExitingTransform = ExitingObject.transform;
 
-        if (GameObjectHolder.gameObject.layer == LayerMask.NameToLayer("Marbles"))
+        if (ExitingTransform.gameObject.layer == LayerMask.NameToLayer("Marbles"))
         {
-            if (!GameObjectHolder.name.Contains("Rake"))
+            if (!ExitingTransform.name.Contains("Rake"))
             {
-                Rigidbody HolderPocket = ExitingObject.GetComponent<Rigidbody>();
+                Rigidbody ExitingRigidbody = ExitingObject.GetComponent<Rigidbody>();
 
                 if (GameType == "Spin")
                 {
-                    Persist.SpinGameplay.WallCollisionSphere(HolderPocket);
+                    Persist.SpinGameplay.WallCollisionSphere(ExitingRigidbody);
                 }
 
                 if (GameType == "Pocket")
                 {
-                    Persist.PocketGameplay.WallCollisionSphere(HolderPocket);
+                    Persist.PocketGameplay.WallCollisionSphere(ExitingRigidbody);
                 }
 
                 if (GameType == "Magnet")
                 {
-                    Persist.MagnetGameplay.WallCollisionSphere(HolderPocket);
+                    Persist.MagnetGameplay.WallCollisionSphere(ExitingRigidbody);
                 }
             }
         }
