@@ -36,9 +36,9 @@ public class AudioSpectrumTextureGenerator_E18TN : MonoBehaviour
             SampleMultiplied *= 10;
             if (SampleMultiplied > .9f) { SampleMultiplied = .9f; }
             if (i <= 64) { SampleMultiplied = 1f; }
-            Color ColorTimeHolder = new Color(SampleMultiplied, SampleMultiplied, SampleMultiplied);
-            AudioSpectrumTexture.SetPixel(SampleLength / 2 + i, 0, ColorTimeHolder);
-            AudioSpectrumTexture.SetPixel(SampleLength / 2 - 1 - i, 0, ColorTimeHolder);
+            Color SampleColor = new Color(SampleMultiplied, SampleMultiplied, SampleMultiplied);
+            AudioSpectrumTexture.SetPixel(SampleLength / 2 + i, 0, SampleColor);
+            AudioSpectrumTexture.SetPixel(SampleLength / 2 - 1 - i, 0, SampleColor);
         }
 
         AudioSpectrumTexture.Apply();
@@ -74,7 +74,7 @@ public class AudioSpectrumTextureGenerator_E18TN : MonoBehaviour
 
             for (int k = 0; k < ChopStep; k++)
             {
-                Samples[i * ChopStep + k] = SampleArrayMax; ;
+                Samples[i * ChopStep + k] = SampleArrayMax;
             }
         }
     }
