@@ -38,7 +38,7 @@ public class AudioSource_V1C6O : MonoBehaviour
                 }
             }
 
-            TimeHolder = 0f; ;
+            TimeHolder = 0f;
             StartSnoring = true;
 
             // Audio starts only when the parent is within the main menu camera's viewport.
