@@ -168,12 +168,12 @@ public class Animation_6TZNT : MonoBehaviour
             // return to centre.
             if (Time.fixedTime >= EyeLookAroundFloats [0] + EyeLookAroundFloats [1] + EyeLookAroundFloats [4])
             {
-                float ModuloResponse = ((float)EyeLookAroundFloats [3] / 8);
+                float ModuloResponse = EyeLookAroundFloats [3] / 8;
                 EyeLookAroundPositions [0] = EyeLookAroundPositions [1];
                 EyeLookAroundFloats [4] = 0;
                 // Every eighth move (counter 8, 16, …) returns the gaze to centre and adds an
                 // extra pause.
-                if (ModuloResponse > 0 && (((float)ModuloResponse - Mathf.FloorToInt (ModuloResponse)) == 0))
+                if (ModuloResponse > 0 && ModuloResponse - Mathf.FloorToInt (ModuloResponse) == 0)
                 {
                     EyeLookAroundPositions [1] = Vector2.zero;
                     EyeLookAroundFloats [4] = 1;
@@ -182,8 +182,7 @@ public class Animation_6TZNT : MonoBehaviour
                 {
                     float RandomAngle = Random.Range (0, 360) * Mathf.Deg2Rad;
                     // Random direction with a random length up to the maximum radius.
-                    Vector2 InterpolationVectors = new Vector2 (Mathf.Sin (RandomAngle), Mathf.Cos (RandomAngle)) * Random.Range (0, EyeLookAroundFloats [2]);
-                    EyeLookAroundPositions [1] = InterpolationVectors;
+                    EyeLookAroundPositions [1] = new Vector2 (Mathf.Sin (RandomAngle), Mathf.Cos (RandomAngle)) * Random.Range (0, EyeLookAroundFloats [2]);
                 }
                 EyeLookAroundFloats [3]++;
                 EyeLookAroundActive = true;
