@@ -12,7 +12,6 @@ public class TestLaunch : MonoBehaviour
     public Rigidbody Sphere2;
     Vector3 ShooterPosition;
     Vector3 MarblePosition;
-    float Reset;
 
     private void Awake()
     {
