@@ -163,8 +163,7 @@ public static class SharedFunctions
     
     public static byte[] GetMD5HashOfBytes(byte[] ByteInput)
     {
-        byte[] HashBytes = MD5.Create().ComputeHash(ByteInput);
-        return HashBytes;
+        return MD5.Create().ComputeHash(ByteInput);
     }
     
     public static string GenerateRandomIdentificationString(int IdentificationStringLength)
@@ -229,8 +228,8 @@ public static class SharedFunctions
     
     public static float CalculateRoundWallCollisionAngleOffsetCoefficient(Rigidbody CollidingObject)
     {
-        Vector3 CollidingObjectTransform = CollidingObject.position;
-        Vector3 CollidingObjectNormal = (CollidingObjectTransform - new Vector3(0f, CollidingObjectTransform.y, 0f)).normalized;
+        Vector3 CollidingObjectPosition = CollidingObject.position;
+        Vector3 CollidingObjectNormal = (CollidingObjectPosition - new Vector3(0f, CollidingObjectPosition.y, 0f)).normalized;
         Vector3 CollidingObjectVelocityNormal = CollidingObject.velocity.normalized;
         return 1f - Vector3.Angle(CollidingObjectNormal, CollidingObjectVelocityNormal) / 90f;
     }
@@ -309,11 +308,11 @@ public static class SharedFunctions
         int BytesLength = 0;
         if (WriteEntry != null)
         {
-            BytesLength = BytesLength + WriteEntry.Length;
+            BytesLength += WriteEntry.Length;
         }
         if (SubsectionBytes != null)
         {
-            BytesLength = BytesLength + SubsectionBytes.Length;
+            BytesLength += SubsectionBytes.Length;
         }
 
         try
@@ -465,22 +464,21 @@ public static class SharedFunctions
         SubSectionHolder.Add(MagnetModeSupportFunctions.RetrieveMagnetBytes());
         SubSectionHolder.Add(ArcadeHelperFunctions.RetrieveArcadeBytes());
         SubSectionHolder.Add(SpinHelperFunctions.RetrieveSpinBytes());
-        List<byte[]> SubsectionListHolder = SubSectionHolder;
-        int[] SubSectionlengths = new int[] { SubsectionListHolder[0].Length,
-                                              SubsectionListHolder[1].Length,
-                                              SubsectionListHolder[2].Length,
-                                              SubsectionListHolder[3].Length,
-                                              SubsectionListHolder[4].Length};
+        int[] SubSectionlengths = new int[] { SubSectionHolder[0].Length,
+                                              SubSectionHolder[1].Length,
+                                              SubSectionHolder[2].Length,
+                                              SubSectionHolder[3].Length,
+                                              SubSectionHolder[4].Length};
 
         MemoryStream HolderStream = new MemoryStream();
         BinaryWriter HolderWriter = new BinaryWriter(HolderStream);
-        for (int Index = 0; Index < SubSectionlengths.Length; Index = Index + 1)
+        for (int Index = 0; Index < SubSectionlengths.Length; Index++)
         {
             HolderWriter.Write(SubSectionlengths[Index]);
         }
-        for (int Index = 0; Index < SubsectionListHolder.Count; Index++)
+        for (int Index = 0; Index < SubSectionHolder.Count; Index++)
         {
-            HolderWriter.Write(SubsectionListHolder[Index]);
+            HolderWriter.Write(SubSectionHolder[Index]);
         }
         byte[] CompleteArray = HolderStream.ToArray();
         HolderWriter.Close();
@@ -504,7 +502,7 @@ public static class SharedFunctions
             }
             CurrentPosition = (int)ProgressReader.BaseStream.Position;
             ProgressReader.Close();
-            for (int Index = 0; Index < 5; Index = Index + 1)
+            for (int Index = 0; Index < 5; Index++)
             {
                 SubsectionArray = ProgressHolder.GetRange(CurrentPosition, SubSectionlengths[Index]).ToArray();
                 CurrentPosition = CurrentPosition + SubSectionlengths[Index];
