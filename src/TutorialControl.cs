@@ -179,18 +179,18 @@ public class TutorialControl : MonoBehaviour
     private void FixedUpdate()
     {
         float TimeDiff = 0f;
-        float Helper;
+        float Alpha;
 
         if (InitialFade)
         {
             TimeDiff = Time.fixedTime - InitialFadeInStart;
-            Helper = Mathf.Clamp(TimeDiff / DurationInitialFadeIn, 0f, 1f);
-            HowToPlayCanvasGroup.alpha = Helper;
-            GameModeRulesCanvasGroup.alpha = Helper;
-            TutorialDisplay.material.SetFloat("_Alpha", Helper);
+            Alpha = Mathf.Clamp(TimeDiff / DurationInitialFadeIn, 0f, 1f);
+            HowToPlayCanvasGroup.alpha = Alpha;
+            GameModeRulesCanvasGroup.alpha = Alpha;
+            TutorialDisplay.material.SetFloat("_Alpha", Alpha);
 
             // The animator starts only once the fade-in finishes.
-            if (Helper == 1f)
+            if (Alpha == 1f)
             {
                 InitialFade = false;
                 DisplayAnimator.enabled = true;
@@ -200,8 +200,8 @@ public class TutorialControl : MonoBehaviour
         if (PlayButtonFadeIn)
         {
             TimeDiff = Time.fixedTime - PlayButtonFadeInStart;
-            Helper = Mathf.Clamp(TimeDiff / DurationPlayButtonFadeIn, 0f, 1f);
-            ColorPlayButtonFadeIn.a = Helper;
+            Alpha = Mathf.Clamp(TimeDiff / DurationPlayButtonFadeIn, 0f, 1f);
+            ColorPlayButtonFadeIn.a = Alpha;
             PlayButton.color = ColorPlayButtonFadeIn;
 
             if (TimeDiff >= 1f)
@@ -214,11 +214,11 @@ public class TutorialControl : MonoBehaviour
         {
             TimeDiff = Time.fixedTime - TutorialElementsFadeAwayStart;
             // Uses the fade-in duration in reverse, from 1 at the start down to 0.
-            Helper = 1f - Mathf.Clamp(TimeDiff / DurationInitialFadeIn, 0f, 1f);
-            HowToPlayCanvasGroup.alpha = Helper;
-            GameModeRulesCanvasGroup.alpha = Helper;
-            TutorialDisplay.material.SetFloat("_Alpha", Helper);
-            ColorPlayButtonFadeIn.a = Helper;
+            Alpha = 1f - Mathf.Clamp(TimeDiff / DurationInitialFadeIn, 0f, 1f);
+            HowToPlayCanvasGroup.alpha = Alpha;
+            GameModeRulesCanvasGroup.alpha = Alpha;
+            TutorialDisplay.material.SetFloat("_Alpha", Alpha);
+            ColorPlayButtonFadeIn.a = Alpha;
             PlayButton.color = ColorPlayButtonFadeIn;
 
             if (TimeDiff >= 1f)
@@ -248,16 +248,14 @@ public class TutorialControl : MonoBehaviour
         // The ray starts half a scale behind the shooter and 1/24 of a scale lower, so the impulse
         // lands just below centre. ShootWithSpin uses 1/4 for a lower hit that adds spin.
         Physics.Raycast(Shooter.transform.position - AimingHelper.forward * Shooter.transform.localScale.x / 2f - new Vector3(0f, Shooter.transform.localScale.x / 24f, 0f), AimingHelper.forward, out HitRaycast);
-        Vector3 Holder = HitRaycast.point;
-        Shooter.ShooterRigidbody.AddForceAtPosition(AimingHelper.forward * ShootForce, Holder, ForceMode.Impulse);
+        Shooter.ShooterRigidbody.AddForceAtPosition(AimingHelper.forward * ShootForce, HitRaycast.point, ForceMode.Impulse);
     }
 
     public void ShootWithSpin()
     {
         RaycastHit HitRaycast;
         Physics.Raycast(Shooter.transform.position - AimingHelper.forward * Shooter.transform.localScale.x / 2f - new Vector3(0f, Shooter.transform.localScale.x / 4f, 0f), AimingHelper.forward, out HitRaycast);
-        Vector3 Holder = HitRaycast.point;
-        Shooter.ShooterRigidbody.AddForceAtPosition(AimingHelper.forward * ShootForce, Holder, ForceMode.Impulse);
+        Shooter.ShooterRigidbody.AddForceAtPosition(AimingHelper.forward * ShootForce, HitRaycast.point, ForceMode.Impulse);
     }
 
     private void AimCenter()
