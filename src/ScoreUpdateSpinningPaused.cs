@@ -152,7 +152,7 @@ public class ScoreUpdateSpinningPaused : MonoBehaviour
     public void UpdateScore (float NewFinalValue)
     {
         CurrentValue = 0;
-        ScoreText.text = ("");
+        ScoreText.text = "";
         FinalValue = NewFinalValue;
         StartingValue = CurrentValue;
         UpdateStart = Time.unscaledTime;
@@ -163,7 +163,7 @@ public class ScoreUpdateSpinningPaused : MonoBehaviour
     public void UpdateScoreCustom (float NewFinalValue, float DelayInput, float DurationInput)
     {
         CurrentValue = 0;
-        ScoreText.text = ("");
+        ScoreText.text = "";
         UpdateDuration = DurationInput;
         Delay = DelayInput;
         FinalValue = NewFinalValue;
@@ -179,7 +179,7 @@ public class ScoreUpdateSpinningPaused : MonoBehaviour
     public void UpdateScoreCustom (float NewFinalValue, float DelayInput, float DurationInput, UnityAction FinishActionInput)
     {
         CurrentValue = 0;
-        ScoreText.text = ("");
+        ScoreText.text = "";
         UpdateDuration = DurationInput;
         Delay = DelayInput;
         FinalValue = NewFinalValue;
