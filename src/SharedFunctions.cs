@@ -191,24 +191,24 @@ public static class SharedFunctions
     
     public static bool TutorialCheck(string GameMode = "")
     {
-        bool PocketCheckHolder = ShooterMaterialFunctions.CheckShooterLockedState("P82OG");
-        bool MagnetCheckHolder = ShooterMaterialFunctions.CheckShooterLockedState("SIQE7");
-        bool SpinCheckHolder = ShooterMaterialFunctions.CheckShooterLockedState("DI3SO");
+        bool SpinTutorialShooterLocked = ShooterMaterialFunctions.CheckShooterLockedState("P82OG");
+        bool MagnetTutorialShooterLocked = ShooterMaterialFunctions.CheckShooterLockedState("SIQE7");
+        bool PocketTutorialShooterLocked = ShooterMaterialFunctions.CheckShooterLockedState("DI3SO");
         if (GameMode == "Spin")
         {
-            return PocketCheckHolder;
+            return SpinTutorialShooterLocked;
         }
         if (GameMode == "Pocket")
         {
-            return SpinCheckHolder;
+            return PocketTutorialShooterLocked;
         }
         if (GameMode == "Magnet")
         {
-            return MagnetCheckHolder;
+            return MagnetTutorialShooterLocked;
         }
         if (GameMode == "")
         {
-            if (PocketCheckHolder && MagnetCheckHolder && SpinCheckHolder)
+            if (SpinTutorialShooterLocked && MagnetTutorialShooterLocked && PocketTutorialShooterLocked)
             {
                 return true;
             }
@@ -464,7 +464,7 @@ public static class SharedFunctions
         SubSectionHolder.Add(MagnetModeSupportFunctions.RetrieveMagnetBytes());
         SubSectionHolder.Add(ArcadeHelperFunctions.RetrieveArcadeBytes());
         SubSectionHolder.Add(SpinHelperFunctions.RetrieveSpinBytes());
-        int[] SubSectionlengths = new int[] { SubSectionHolder[0].Length,
+        int[] SubSectionLengths = new int[] { SubSectionHolder[0].Length,
                                               SubSectionHolder[1].Length,
                                               SubSectionHolder[2].Length,
                                               SubSectionHolder[3].Length,
@@ -472,9 +472,9 @@ public static class SharedFunctions
 
         MemoryStream HolderStream = new MemoryStream();
         BinaryWriter HolderWriter = new BinaryWriter(HolderStream);
-        for (int Index = 0; Index < SubSectionlengths.Length; Index++)
+        for (int Index = 0; Index < SubSectionLengths.Length; Index++)
         {
-            HolderWriter.Write(SubSectionlengths[Index]);
+            HolderWriter.Write(SubSectionLengths[Index]);
         }
         for (int Index = 0; Index < SubSectionHolder.Count; Index++)
         {
@@ -493,19 +493,19 @@ public static class SharedFunctions
         {
             BinaryReader ProgressReader = new BinaryReader(new MemoryStream(AggregatedProgressFileHolderInput));
             List<byte> ProgressHolder = new List<byte>(AggregatedProgressFileHolderInput);
-            int[] SubSectionlengths = new int[5];
+            int[] SubSectionLengths = new int[5];
             int CurrentPosition = 0;
             byte[] SubsectionArray;
             for (int Index = 0; Index < 5; Index++)
             {
-                SubSectionlengths[Index] = ProgressReader.ReadInt32();
+                SubSectionLengths[Index] = ProgressReader.ReadInt32();
             }
             CurrentPosition = (int)ProgressReader.BaseStream.Position;
             ProgressReader.Close();
             for (int Index = 0; Index < 5; Index++)
             {
-                SubsectionArray = ProgressHolder.GetRange(CurrentPosition, SubSectionlengths[Index]).ToArray();
-                CurrentPosition = CurrentPosition + SubSectionlengths[Index];
+                SubsectionArray = ProgressHolder.GetRange(CurrentPosition, SubSectionLengths[Index]).ToArray();
+                CurrentPosition = CurrentPosition + SubSectionLengths[Index];
                 if (Index == 0)
                 {
                     ShooterMaterialFunctions.PopulateLoadOutHolder(SubsectionArray);
