@@ -34,12 +34,10 @@ public static class ShooterMaterialFunctions
     private static AsyncOperationHandle<Material> LoadedMaterialAsyncOperationHandle;
     private static AsyncOperationHandle<GameObject> LoadedAdditionalGameObjectAsyncOperationHandle;
 
-    //ONLY EDITOR
     public static byte[] RetrieveLoadOutBytes() {
         return LoadOutHolder;
     }
 
-    //ONLY EDITOR
     public static void PopulateLoadOutHolder(byte[] BytesInput) {
         LoadOutHolder = BytesInput;
     }
