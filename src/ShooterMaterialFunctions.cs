@@ -50,8 +50,8 @@ public static class ShooterMaterialFunctions
         MemoryStream MS = new MemoryStream(LoadOutHolder);
         BinaryReader BR = new BinaryReader(MS);
 
-        MemoryStream msout = new MemoryStream();
-        BinaryWriter BW = new BinaryWriter(msout);
+        MemoryStream MSOut = new MemoryStream();
+        BinaryWriter BW = new BinaryWriter(MSOut);
 
         string DefaultShooter = PlayerPrefs.GetString("DefaultShooter");
 
@@ -64,7 +64,7 @@ public static class ShooterMaterialFunctions
         // Copies the rest of the stream after the first string, so the unlocked IDs are kept byte
         // for byte.
         BW.Write(BR.ReadBytes((int)(MS.Length - MS.Position)));
-        LoadOutHolder = msout.ToArray();
+        LoadOutHolder = MSOut.ToArray();
         BW.Close();
         BR.Close();
         // A null payload here writes the whole LoadOutHolder that was just replaced.
@@ -84,7 +84,7 @@ public static class ShooterMaterialFunctions
 
             Persist.ShooterMaterials = new List<ShooterMaterial>();
 
-            ShooterMaterial Obj;
+            ShooterMaterial ShooterEntry;
 
             foreach (string LineText in textArray) {
                 string[] SplitText = LineText.Split(new char[] { '\t' });
@@ -92,24 +92,24 @@ public static class ShooterMaterialFunctions
                 // Lines with fewer than three fields, such as a blank trailing line, are skipped.
                 // A line with three to five fields still throws on the indexes below.
                 if (SplitText.Length >= 3) {
-                    Obj = new ShooterMaterial();
+                    ShooterEntry = new ShooterMaterial();
 
-                    Obj.ID = SplitText[0];
-                    Obj.DisplayName = SplitText[1];
-                    Obj.Description = SplitText[2];
-                    Obj.AdditionalObject = SplitText[3].Equals("1");
-                    Obj.PriceCategory = int.Parse(SplitText[4], ConversionNumberStyles);
+                    ShooterEntry.ID = SplitText[0];
+                    ShooterEntry.DisplayName = SplitText[1];
+                    ShooterEntry.Description = SplitText[2];
+                    ShooterEntry.AdditionalObject = SplitText[3].Equals("1");
+                    ShooterEntry.PriceCategory = int.Parse(SplitText[4], ConversionNumberStyles);
                     // Drops the '\r' left at the end of the line by CRLF files, since the split is
                     // only on '\n'.
-                    Obj.AchievementID = SplitText[5].Split(new char[] { '\r' })[0];
+                    ShooterEntry.AchievementID = SplitText[5].Split(new char[] { '\r' })[0];
 
                     // Unlocked skins are matched by the hash of their ID, because the loadout data
                     // stores only hashes.
-                    if (Array.IndexOf(FlaggedShooters, SharedFunctions.GetHashedString(Obj.ID)) > -1) {
-                        Obj.Locked = false;
+                    if (Array.IndexOf(FlaggedShooters, SharedFunctions.GetHashedString(ShooterEntry.ID)) > -1) {
+                        ShooterEntry.Locked = false;
                     }
 
-                    Persist.ShooterMaterials.Add(Obj);
+                    Persist.ShooterMaterials.Add(ShooterEntry);
                 }
             }
         }
