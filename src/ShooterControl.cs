@@ -61,12 +61,12 @@ public class ShooterControl : MonoBehaviour
     {
         // Converts the picker offset from UI units into world units, with the holder width
         // standing for the ball diameter.
-        Vector2 DeltaPixels = Persist.ShooterContactPoint.Target.anchoredPosition * (transform.localScale.x / Persist.ShooterContactPoint.Holder.rectTransform.rect.width);
+        Vector2 ContactOffset = Persist.ShooterContactPoint.Target.anchoredPosition * (transform.localScale.x / Persist.ShooterContactPoint.Holder.rectTransform.rect.width);
         Vector3 UpDirection = Vector3.up;
         Vector3 RightDirection = Vector3.Cross (ShootDirection, UpDirection).normalized;
         // Starts one ball diameter behind the centre, offset sideways and up, then casts forward
         // onto the ball. If nothing is hit, the returned point is the default zero vector.
-        Ray ContactPointRay = new Ray ((transform.position - ShootDirection * transform.localScale.x) - RightDirection * DeltaPixels.x + UpDirection * DeltaPixels.y, ShootDirection);
+        Ray ContactPointRay = new Ray ((transform.position - ShootDirection * transform.localScale.x) - RightDirection * ContactOffset.x + UpDirection * ContactOffset.y, ShootDirection);
         RaycastHit ContactPointRayHit;
         Physics.Raycast (ContactPointRay, out ContactPointRayHit);
         return ContactPointRayHit.point;
