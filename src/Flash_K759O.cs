@@ -39,8 +39,7 @@ public class Flash_K759O : MonoBehaviour
         if (TimeHolder <= 0)
         {
             FlashState = FlashState == 0 ? 1 :
-                         FlashState == 1 ? 2 :
-                         FlashState == 2 ? 0 : 0;
+                         FlashState == 1 ? 2 : 0;
 
             TimeHolder = FlashIntervals[FlashState];
 
