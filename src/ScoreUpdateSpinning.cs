@@ -41,7 +41,7 @@ public class ScoreUpdateSpinning : MonoBehaviour
 		}
 		else
 		{
-			// Worked: rolling from 100 to 200 over 0.5 s shows 150 at 0.25 s.
+			// For example, rolling from 100 to 200 over 0.5 s shows 150 at 0.25 s.
 			CurrentValue = Mathf.Lerp(StartingValue, FinalValue, DeltaValue / UpdateDuration);
 			if (FloatScorePrecision == -1)
 			{
