@@ -24,12 +24,10 @@ public static class MagnetModeSupportFunctions
 
     public const string MagnetFilesIdentifier = "M";
 
-    //ONLY EDITOR
     public static byte[] RetrieveMagnetBytes() {
         return MagnetHolder;
     }
 
-    //ONLY EDITOR
     public static void PopulateMagnetHolder(byte[] BytesInput) {
         MagnetHolder = BytesInput;
     }
