@@ -17,7 +17,7 @@ public static class ArcadeHelperFunctions
 
     static byte[] ArcadeHolder = new byte[0];
 
-    static System.Globalization.CultureInfo ConversionNumberStyles = new System.Globalization.CultureInfo("en-US");
+    static System.Globalization.CultureInfo ConversionCulture = new System.Globalization.CultureInfo("en-US");
 
     static ArcadeLevel[] Progression;
 
@@ -147,12 +147,12 @@ public static class ArcadeHelperFunctions
 
                 ArcadeLevel TemporaryProgression = new()
                 {
-                    Index = int.Parse(SplitString[0], ConversionNumberStyles),
-                    ProgressCount = int.Parse(SplitString[1], ConversionNumberStyles),
-                    Marbles = int.Parse(SplitString[2], ConversionNumberStyles),
-                    Seconds = int.Parse(SplitString[3], ConversionNumberStyles),
-                    WinBonus = int.Parse(SplitString[4], ConversionNumberStyles),
-                    TimeBonus = float.Parse(SplitString[5][..(SplitString[5].Length - 1)], ConversionNumberStyles),
+                    Index = int.Parse(SplitString[0], ConversionCulture),
+                    ProgressCount = int.Parse(SplitString[1], ConversionCulture),
+                    Marbles = int.Parse(SplitString[2], ConversionCulture),
+                    Seconds = int.Parse(SplitString[3], ConversionCulture),
+                    WinBonus = int.Parse(SplitString[4], ConversionCulture),
+                    TimeBonus = float.Parse(SplitString[5][..(SplitString[5].Length - 1)], ConversionCulture),
                 };
 
                 PopulatedProgression.Add(TemporaryProgression);

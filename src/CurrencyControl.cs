@@ -21,7 +21,7 @@ public static class CurrencyControl
 
     static byte[] SalliesHolder = new byte[0];
 
-    static System.Globalization.CultureInfo ConversionNumberStyles = new System.Globalization.CultureInfo("en-US");
+    static System.Globalization.CultureInfo ConversionCulture = new System.Globalization.CultureInfo("en-US");
 
     public static byte[] RetrieveSalliesBytes()
     {
@@ -54,19 +54,19 @@ public static class CurrencyControl
         {
             string[] SplitString = LedgerStringInput.Split(';');
 
-            ValueHolder = float.Parse(SplitString[0], ConversionNumberStyles);
-            SignHolder = int.Parse(SplitString[1], ConversionNumberStyles);
-            CurrencyTypeHolder = int.Parse(SplitString[2], ConversionNumberStyles);
-            TimestampHolder = DateTime.Parse(SplitString[3], ConversionNumberStyles);
+            ValueHolder = float.Parse(SplitString[0], ConversionCulture);
+            SignHolder = int.Parse(SplitString[1], ConversionCulture);
+            CurrencyTypeHolder = int.Parse(SplitString[2], ConversionCulture);
+            TimestampHolder = DateTime.Parse(SplitString[3], ConversionCulture);
             EntryIdentifierHolder = SplitString[4];
         }
 
         public string GetLedgerEntry()
         {
-            return ValueHolder.ToString(ConversionNumberStyles) + ";" +
-                SignHolder.ToString(ConversionNumberStyles) + ";" +
-                CurrencyTypeHolder.ToString(ConversionNumberStyles) + ";" +
-                TimestampHolder.ToString(ConversionNumberStyles) + ";" + EntryIdentifierHolder;
+            return ValueHolder.ToString(ConversionCulture) + ";" +
+                SignHolder.ToString(ConversionCulture) + ";" +
+                CurrencyTypeHolder.ToString(ConversionCulture) + ";" +
+                TimestampHolder.ToString(ConversionCulture) + ";" + EntryIdentifierHolder;
         }
 
         public float GetLedgerValue(int CurrencyType)

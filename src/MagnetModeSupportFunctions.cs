@@ -20,7 +20,7 @@ public static class MagnetModeSupportFunctions
     /// </summary>
     private static byte[] MagnetHolder = new byte[0];
 
-    private static CultureInfo ConversionNumberStyles = new CultureInfo("en-US");
+    private static CultureInfo ConversionCulture = new CultureInfo("en-US");
 
     public const string MagnetFilesIdentifier = "M";
 
@@ -116,22 +116,22 @@ public static class MagnetModeSupportFunctions
             }
             if (SplitText[0] == "Marble") {
                 MagnetMarbleSpawnSetup MarbleHolder = new MagnetMarbleSpawnSetup();
-                MarbleHolder.Position = new Vector3(float.Parse(SplitText[1], ConversionNumberStyles), float.Parse(SplitText[2], ConversionNumberStyles), float.Parse(SplitText[3], ConversionNumberStyles));
+                MarbleHolder.Position = new Vector3(float.Parse(SplitText[1], ConversionCulture), float.Parse(SplitText[2], ConversionCulture), float.Parse(SplitText[3], ConversionCulture));
                 MarbleHolder.NegativePolarity = bool.Parse(SplitText[4]);
                 NewLevel.MarblesSpawnSetups.Add(MarbleHolder);
             }
             if (SplitText[0] == "Bumper") {
                 MagnetBumperSpawnSetup BumperHolder = new MagnetBumperSpawnSetup();
-                BumperHolder.Position = new Vector3(float.Parse(SplitText[1], ConversionNumberStyles), float.Parse(SplitText[2], ConversionNumberStyles), float.Parse(SplitText[3], ConversionNumberStyles));
-                BumperHolder.OutwardForceMultiplier = float.Parse(SplitText[4], ConversionNumberStyles);
-                BumperHolder.Size = float.Parse(SplitText[5], ConversionNumberStyles);
+                BumperHolder.Position = new Vector3(float.Parse(SplitText[1], ConversionCulture), float.Parse(SplitText[2], ConversionCulture), float.Parse(SplitText[3], ConversionCulture));
+                BumperHolder.OutwardForceMultiplier = float.Parse(SplitText[4], ConversionCulture);
+                BumperHolder.Size = float.Parse(SplitText[5], ConversionCulture);
                 NewLevel.BumpersSpawnSetups.Add(BumperHolder);
             }
             if (SplitText[0] == "ModificationZone") {
                 MagnetModificationZoneSpawnSetup ModificationZoneHolder = new MagnetModificationZoneSpawnSetup();
-                ModificationZoneHolder.Position = new Vector3(float.Parse(SplitText[1], ConversionNumberStyles), float.Parse(SplitText[2], ConversionNumberStyles), float.Parse(SplitText[3], ConversionNumberStyles));
-                ModificationZoneHolder.ModificationCoefficient = float.Parse(SplitText[4], ConversionNumberStyles);
-                ModificationZoneHolder.ModificationZoneRange = float.Parse(SplitText[5], ConversionNumberStyles);
+                ModificationZoneHolder.Position = new Vector3(float.Parse(SplitText[1], ConversionCulture), float.Parse(SplitText[2], ConversionCulture), float.Parse(SplitText[3], ConversionCulture));
+                ModificationZoneHolder.ModificationCoefficient = float.Parse(SplitText[4], ConversionCulture);
+                ModificationZoneHolder.ModificationZoneRange = float.Parse(SplitText[5], ConversionCulture);
                 NewLevel.ModificationZonesSpawnSetups.Add(ModificationZoneHolder);
             }
         }

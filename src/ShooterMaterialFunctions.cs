@@ -23,7 +23,7 @@ public static class ShooterMaterialFunctions
     /// <summary>
     /// Fixed culture so numbers in the data file parse the same on every device locale.
     /// </summary>
-    private static CultureInfo ConversionNumberStyles = new CultureInfo("en-US");
+    private static CultureInfo ConversionCulture = new CultureInfo("en-US");
 
     public const string LoadOutFilesIdentifier = "L";
 
@@ -98,7 +98,7 @@ public static class ShooterMaterialFunctions
                     ShooterEntry.DisplayName = SplitText[1];
                     ShooterEntry.Description = SplitText[2];
                     ShooterEntry.AdditionalObject = SplitText[3].Equals("1");
-                    ShooterEntry.PriceCategory = int.Parse(SplitText[4], ConversionNumberStyles);
+                    ShooterEntry.PriceCategory = int.Parse(SplitText[4], ConversionCulture);
                     // Drops the '\r' left at the end of the line by CRLF files, since the split is
                     // only on '\n'.
                     ShooterEntry.AchievementID = SplitText[5].Split(new char[] { '\r' })[0];

@@ -17,7 +17,7 @@ public static class SpinHelperFunctions
 
     static byte[] SpinHolder = new byte[0];
 
-    static System.Globalization.CultureInfo ConversionNumberStyles = new System.Globalization.CultureInfo("en-US");
+    static System.Globalization.CultureInfo ConversionCulture = new System.Globalization.CultureInfo("en-US");
 
     static SpinLevel[] Progression;
 
@@ -146,11 +146,11 @@ public static class SpinHelperFunctions
             {
                 SpinLevel TemporaryProgression = new()
                 {
-                    Index = int.Parse(SplitString[0], ConversionNumberStyles),
-                    ProgressCount = int.Parse(SplitString[1], ConversionNumberStyles),
-                    Marbles = int.Parse(SplitString[2], ConversionNumberStyles),
-                    RotationLength = int.Parse(SplitString[3], ConversionNumberStyles),
-                    WinBonus = int.Parse(SplitString[4], ConversionNumberStyles)
+                    Index = int.Parse(SplitString[0], ConversionCulture),
+                    ProgressCount = int.Parse(SplitString[1], ConversionCulture),
+                    Marbles = int.Parse(SplitString[2], ConversionCulture),
+                    RotationLength = int.Parse(SplitString[3], ConversionCulture),
+                    WinBonus = int.Parse(SplitString[4], ConversionCulture)
                 };
 
                 PopulatedProgression.Add(TemporaryProgression);
