@@ -52,15 +52,15 @@ public static class MagnetModeSupportFunctions
     /// </summary>
     public static IEnumerator DelayedMagnetPacksLoad(UnityAction Finish) {
         if (Persist.MagnetPacks == null) {
-            AsyncOperationHandle<TextAsset> Holder = Addressables.LoadAssetAsync<TextAsset>("MagnetPacksFile");
-            yield return Holder;
-            AsyncOperationHandle<TextAsset> Holder2 = Addressables.LoadAssetAsync<TextAsset>("MagnetLevelsFile");
-            yield return Holder2;
+            AsyncOperationHandle<TextAsset> MagnetPacksFileHandle = Addressables.LoadAssetAsync<TextAsset>("MagnetPacksFile");
+            yield return MagnetPacksFileHandle;
+            AsyncOperationHandle<TextAsset> MagnetLevelsFileHandle = Addressables.LoadAssetAsync<TextAsset>("MagnetLevelsFile");
+            yield return MagnetLevelsFileHandle;
 
-            if (Holder.Status == AsyncOperationStatus.Succeeded && Holder2.Status == AsyncOperationStatus.Succeeded) {
-                ParseMagnetFiles(Holder.Result, Holder2.Result);
-                Addressables.Release(Holder);
-                Addressables.Release(Holder2);
+            if (MagnetPacksFileHandle.Status == AsyncOperationStatus.Succeeded && MagnetLevelsFileHandle.Status == AsyncOperationStatus.Succeeded) {
+                ParseMagnetFiles(MagnetPacksFileHandle.Result, MagnetLevelsFileHandle.Result);
+                Addressables.Release(MagnetPacksFileHandle);
+                Addressables.Release(MagnetLevelsFileHandle);
                 Finish();
             }
         }
